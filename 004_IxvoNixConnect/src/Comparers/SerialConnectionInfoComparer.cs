@@ -1,0 +1,40 @@
+using IxvoNix.Connect.Structs;
+using System.Collections.Generic;
+
+namespace IxvoNix.Connect.Comparers
+{
+    /// <summary>
+    /// Represents comparison of two serial connection infos
+    /// </summary>
+    public class SerialConnectionInfoComparer : IEqualityComparer<SerialConnectionInfo>
+    {
+        public static IEqualityComparer<SerialConnectionInfo> Default { get; } = new SerialConnectionInfoComparer();
+
+        /// <summary>
+        ///<inheritdoc/>
+        /// </summary>
+        public bool Equals(SerialConnectionInfo x, SerialConnectionInfo y)
+        {
+            if (x == null && y == null)
+                return true;
+
+            if (x == null || y == null)
+                return false;
+
+            // Equality is decided by hash alone, so a collision between different settings counts
+            // as equal.
+            return GetHashCode(x) == GetHashCode(y);
+        }
+
+        /// <summary>
+        ///<inheritdoc/>
+        /// </summary>
+        public int GetHashCode(SerialConnectionInfo obj)
+        {
+            // StopBits is not hashed, so infos differing only in stop bits are equal; a null
+            // PortName throws.
+            return obj.PortName.GetHashCode() ^ obj.BaudRate.GetHashCode() ^ obj.Parity.GetHashCode() ^
+                obj.Protocol.GetHashCode() ^ obj.DataBits.GetHashCode();
+        }
+    }
+}

@@ -1,0 +1,122 @@
+using System.ComponentModel;
+
+namespace IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarEnums
+{
+    /// <summary>
+    /// Calendar period type. VALUE is labelled as no time change.
+    /// </summary>
+    public enum CALENDAR_TYPE
+    {
+        [Description("Bez zmiany czasu")]
+        VALUE,
+        [Description("Dzienny")]
+        DAILY,
+        [Description("Tygodniowy")]
+        WEEKLY,
+        [Description("Miesięczny")]
+        MONTHLY,
+        [Description("Roczny")]
+        YEARLY
+    }
+}
+namespace IxvoNix.Core.ConcreteModels.MLG.ARNT
+{
+    /// <summary>
+    /// Whether a source is a digital signal or an analog signal.
+    /// </summary>
+    public enum SourceType
+    {
+        [Description("Sygnał cyfrowy")]
+        DIGITAL,
+        [Description("Sygnał analogowy")]
+        ANALOG,
+    }
+}
+namespace IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarEnums
+{
+    /// <summary>
+    /// Which coil measurement is used. The labels SN1 and SN2 map to TWO and THREE.
+    /// </summary>
+    public enum COIL_MEASUREMENT_TYPE
+    {
+        [Description("SN1")]
+        TWO,
+        [Description("SN2")]
+        THREE,
+        [Description("Wyższy")]
+        HIGH
+    }
+}
+namespace IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarEnums
+{
+    /// <summary>
+    /// Which view displays the calendar data.
+    /// </summary>
+    public enum VIEW_MODE
+    {
+        [Description("Lista")]
+        LIST,
+        [Description("Kalendarz")]
+        CALENDAR,
+        [Description("Wykres")]
+        CHART
+    }
+}
+namespace IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarEnums
+{
+    /// <summary>
+    /// Starts at 0, so JANUARY is 0, whereas DateTime.Month runs from 1 to 12. Conversion must add
+    /// or subtract 1.
+    /// </summary>
+    public enum MONTH
+    {
+        [Description("Styczeń")]
+        JANUARY,
+        [Description("Luty")]
+        FEBRUARY,
+        [Description("Marzec")]
+        MARCH,
+        [Description("Kwiecień")]
+        APRIL,
+        [Description("Maj")]
+        MAY,
+        [Description("Czerwiec")]
+        JUNE,
+        [Description("Lipiec")]
+        JULY,
+        [Description("Sierpień")]
+        AUGUST,
+        [Description("Wrzesień")]
+        SEPTEMBER,
+        [Description("Październik")]
+        OCTOBER,
+        [Description("Listopad")]
+        NOVEMBER,
+        [Description("Grudzień")]
+        DECEMBER,
+    }
+}
+namespace IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarEnums
+{
+    /// <summary>
+    /// Runs from 1 (Monday) to 7 (Sunday), whereas System.DayOfWeek has Sunday as 0. Cast with
+    /// care.
+    /// </summary>
+    public enum DAY_OF_THE_WEEK
+    {
+        [Description("Poniedziałek")]
+        MONDAY = 1,
+        [Description("Wtorek")]
+        TUESDAY = 2,
+        [Description("Środa")]
+        WEDNESDAY = 3,
+        [Description("Czwartek")]
+        THURSDAY = 4,
+        [Description("Piątek")]
+        FRIDAY = 5,
+        [Description("Sobota")]
+        SATURDAY = 6,
+        [Description("Niedziela")]
+        SUNDAY = 7,
+    }
+}

@@ -1,0 +1,9 @@
+namespace IxvoNix.Logic.Clauses.Concrete
+{
+    /// <summary>
+    /// Concrete clause with nothing beyond the inherited Name.
+    /// </summary>
+    public class TYPE_Clause : ClauseBase
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace IxvoNix.Logic.Files
+{
+    /// <summary>
+    /// Has no members beyond an empty constructor.
+    /// </summary>
+    class DeviceFileReader
+    {
+        public DeviceFileReader()
+        {
+
+        }
+    }
+}

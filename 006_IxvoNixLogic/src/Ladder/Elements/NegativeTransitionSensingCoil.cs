@@ -1,0 +1,9 @@
+namespace IxvoNix.Logic.Ladder.Elements
+{
+    /// <summary>
+    /// A coil subtype with no added members.
+    /// </summary>
+    public class NegativeTransitionSensingCoil : Coil
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace IxvoNix.ViewModels.Concrete.Modules.ZSZ
+{
+    public class BufferViewModel
+    {
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace IxvoNix.ViewModels.Interfaces
+{
+    /// <summary>
+    /// Implemented by views that can turn off all buffer indicators at once.
+    /// </summary>
+    internal interface IBuffers
+    {
+        void DisableAll();
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using IxvoNix.Core;
+using IxvoNix.Core.ConcreteModels;
+using IxvoNix.Core.ConcreteModels.SOLVATIX;
+using IxvoNix.ViewModels.Concrete.Modules.SOLVATIX;
+
+namespace IxvoNix.WPF.Views.Modules.SOLVATIX
+{
+	/// <summary>
+	/// Interaction logic for DuplicationView.xaml
+	/// </summary>
+	public partial class DuplicationView : Window
+	{
+
+		/// <summary>
+		/// Stays null until the data context is a DuplicationViewModel.
+		/// </summary>
+		public DuplicationViewModel ConcreteViewModel;
+		public DuplicationView()
+		{
+			InitializeComponent();
+			DataContextChanged += DuplicationView_DataContextChanged;
+		}
+
+		private void DuplicationView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+		{
+
+			try
+			{
+				// A data context of another type is ignored and keeps the previous view model.
+				ConcreteViewModel = (DuplicationViewModel)DataContext;
+			}
+			catch (InvalidCastException)
+			{
+			}
+		}
+
+		private void DuplicationDataGrid_SelectedCellsChanged(object sender, SelectedCellsChangedEventArgs e)
+		{
+			IList selectedItems = ((DataGrid)sender).SelectedItems;
+
+			var ss = ((IUsesTrackDuplication)ConcreteViewModel.CurrentTrack).GetTrackDuplications().Concat(selectedItems.Cast<TrackBase>());
+		}
+
+		private void DuplicationDataGrid_Loaded(object sender, RoutedEventArgs e)
+		{
+			// Preselects rows already recorded as duplications of the current track. This needs
+			// the view model to be set and every row to be a TrackBase.
+			for (int i = 0; i < DuplicationDataGrid.Items.Count; i++)
+			{
+				TrackBase item = (TrackBase)DuplicationDataGrid.Items[i];
+				if (((IUsesTrackDuplication)ConcreteViewModel.CurrentTrack).GetTrackDuplications().Any(x => x.Address == item.Address && x.Parent.Address == item.Address))
+				{
+					DuplicationDataGrid.SelectedItems.Add(DuplicationDataGrid.Items[i]);
+				}
+			}
+		}
+
+		private void AddNewDuplicationButton_Click(object sender, RoutedEventArgs e)
+		{
+
+		}
+	}
+}
