@@ -11,7 +11,8 @@ namespace Common.Library
     {
         /// <summary>
         /// Null gives false. Every byte from index 7 on must be 0xD5, so a frame of seven bytes or
-        /// fewer returns true.
+        /// fewer returns true. Callers pass it as a method group through `using static`, which an
+        /// extension method cannot be, so frame.IsConfirmationFrame() is in TALMERENExtensions.
         /// </summary>
         public static bool IsConfirmationFrame(byte[] frame)
         {
@@ -25,12 +26,12 @@ namespace Common.Library
         /// Null gives null. Defaults skip 6 bytes and keep up to 22; shorter input yields a shorter
         /// array.
         /// </summary>
-        public static byte[] GetActualData(System.Collections.Generic.IEnumerable<byte> data, int dataToSkip = 6, int dataBytesToExtract = 22)
+        public static byte[] GetActualData(this System.Collections.Generic.IEnumerable<byte> data, int dataColumnIndex = 6, int maximumBits = 22)
         {
             if (data == null)
                 return null;
 
-            return data.Skip(dataToSkip).Take(dataBytesToExtract).ToArray();
+            return data.Skip(dataColumnIndex).Take(maximumBits).ToArray();
         }
 
         /// <summary>
@@ -171,7 +172,7 @@ namespace Common.Library
         /// Writes exactly count bytes into target at index, zero where hex is missing: "0A1B" with
         /// count 3 writes 0x0A, 0x1B, 0x00 and returns 2.
         /// </summary>
-        public static int GetSerialBytesFromHex(string serial, byte[] target, int index, int count = 3)
+        public static int GetSerialBytesFromHex(this string serial, byte[] target, int index, int count = 3)
         {
             byte[] bytesToSave = new byte[count];
             var split = StringUtils.SplitByCount(serial, 2).Take(count).ToArray();

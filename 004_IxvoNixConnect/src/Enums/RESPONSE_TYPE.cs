@@ -17,5 +17,9 @@ namespace IxvoNix.Connect.Enums
         ERROR_DROP = 0x02,
         RESPONSE_VALID = 0x03,
         ERROR_NO_DATA = 0x04,
+        /// <summary>
+        /// A raw read without a protocol got nothing to judge.
+        /// </summary>
+        UNKNOWN = 0x05,
     };
 }

@@ -110,9 +110,9 @@ namespace IxvoNix.Connect.Mediums
             System.IO.Ports.SerialPort port =
                 new System.IO.Ports.SerialPort(request.PortName,
                                                request.BaudRate,
-                                               request.Parity,
+                                               (System.IO.Ports.Parity)request.Parity,
                                                request.DataBits,
-                                               request.StopBits);
+                                               (System.IO.Ports.StopBits)request.StopBits);
             return port;
         }
 

@@ -57,11 +57,12 @@ namespace TALMEREN.Tftp.Channel {
     // and with a throw on an ERROR frame.
     if (commandType == TFTP_COMMAND_TYPE.ACK) {
      var readCount = await this._internalReader.ReadAsync(outputDataBuffer, 0, outputDataBuffer.Length);
-     // Ending on a zero byte read means a file whose length is a multiple of 512 is not followed
-     // by an empty final block.
-     if (readCount == 0) {
+     // The transfer ends after a block shorter than 512 bytes; a file whose length is a multiple
+     // of 512 (or empty) ends with an empty block.
+     if (readCount == 0 && this._lastReadCount < DATA_LENGTH_IN_FRAME) {
       return true;
      }
+     this._lastReadCount = readCount;
      this._client.Report(readCount);
      
      // The block number starts at 1, and Data.Create throws once it passes 65535, so uploads are
@@ -125,5 +126,6 @@ namespace TALMEREN.Tftp.Channel {
   private readonly FileStream      _internalReader;
   private readonly TftpClient      _client;
   private          bool            _disposed;
+  private          int             _lastReadCount = DATA_LENGTH_IN_FRAME;
  }
 }
