@@ -8,6 +8,16 @@ namespace Common.Library
         LittleEndian,
         BigEndian,
         MidBigEndian,
-        MidLittleEndian
+        MidLittleEndian,
+
+        // The other names the callers use for the same orders.
+        Little = LittleEndian,
+        little = LittleEndian,
+        Small = LittleEndian,
+        Big = BigEndian,
+        big = BigEndian,
+        BIG = BigEndian,
+        Middle = MidBigEndian,
+        MixedEndian = MidBigEndian
     }
 }

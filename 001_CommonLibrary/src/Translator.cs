@@ -13,7 +13,7 @@ namespace Common.Library
         /// Only LittleEndian and BigEndian are handled for 16-bit values. The mid orders throw
         /// because they swap 16-bit words, which needs at least four bytes.
         /// </summary>
-        public static ushort ToUInt16(IList<byte> data, int index, Endianness endianness)
+        public static ushort ToUInt16(this IList<byte> data, int index, Endianness endianness = Endianness.BigEndian)
         {
             VerifyArgumentsValidity(data, index, 2);
             switch (endianness)
@@ -28,7 +28,7 @@ namespace Common.Library
             }
         }
 
-        public static short ToInt16(IList<byte> data, int index, Endianness endianness)
+        public static short ToInt16(this IList<byte> data, int index, Endianness endianness = Endianness.BigEndian)
         {
             VerifyArgumentsValidity(data, index, 2);
             switch (endianness)
@@ -48,7 +48,7 @@ namespace Common.Library
         /// MidBigEndian keeps the words in big-endian order but swaps the bytes inside each word.
         /// MidLittleEndian keeps the byte order inside each word and swaps the words.
         /// </summary>
-        public static uint ToUInt32(IList<byte> data, int index, Endianness endianness)
+        public static uint ToUInt32(this IList<byte> data, int index, Endianness endianness = Endianness.BigEndian)
         {
             VerifyArgumentsValidity(data, index, 4);
             switch (endianness)
@@ -70,7 +70,7 @@ namespace Common.Library
             }
         }
 
-        public static int ToInt32(IList<byte> data, int index, Endianness endianness)
+        public static int ToInt32(this IList<byte> data, int index, Endianness endianness = Endianness.BigEndian)
         {
             VerifyArgumentsValidity(data, index, 4);
             switch (endianness)
@@ -90,7 +90,7 @@ namespace Common.Library
             }
         }
 
-        public static ulong ToUInt64(IList<byte> data, int index, Endianness endianness)
+        public static ulong ToUInt64(this IList<byte> data, int index, Endianness endianness = Endianness.BigEndian)
         {
             VerifyArgumentsValidity(data, index, 8);
             switch (endianness)
@@ -116,7 +116,7 @@ namespace Common.Library
             }
         }
 
-        public static long ToInt64(IList<byte> data, int index, Endianness endianness)
+        public static long ToInt64(this IList<byte> data, int index, Endianness endianness = Endianness.BigEndian)
         {
             VerifyArgumentsValidity(data, index, 8);
             switch (endianness)
@@ -145,7 +145,7 @@ namespace Common.Library
         /// result assumes BitConverter reads big-endian. On a little-endian host the LittleEndian
         /// and BigEndian cases therefore map to the opposite host order.
         /// </summary>
-        public static float ToFloat(IList<byte> data, int index, Endianness endianness)
+        public static float ToFloat(this IList<byte> data, int index, Endianness endianness = Endianness.BigEndian)
         {
             VerifyArgumentsValidity(data, index, 4);
             switch (endianness)
@@ -169,7 +169,7 @@ namespace Common.Library
         /// Writes the same layout that ToUInt16 reads, so a value written and read back with the
         /// same Endianness returns unchanged.
         /// </summary>
-        public static void InsertUInt16(ushort value, IList<byte> data, int index, Endianness endianness)
+        public static void InsertUInt16(this ushort value, IList<byte> data, int index, Endianness endianness = Endianness.BigEndian)
         {
             VerifyArgumentsValidity(data, index, 2);
             switch (endianness)
@@ -188,7 +188,7 @@ namespace Common.Library
             }
         }
 
-        public static void InsertInt16(short value, IList<byte> data, int index, Endianness endianness)
+        public static void InsertInt16(this short value, IList<byte> data, int index, Endianness endianness = Endianness.BigEndian)
         {
             VerifyArgumentsValidity(data, index, 2);
             switch (endianness)
@@ -211,7 +211,7 @@ namespace Common.Library
         /// <summary>
         /// Each case must mirror the matching ToUInt32 case byte for byte, or round trips break.
         /// </summary>
-        public static void InsertUInt32(uint value, IList<byte> data, int index, Endianness endianness)
+        public static void InsertUInt32(this uint value, IList<byte> data, int index, Endianness endianness = Endianness.BigEndian)
         {
             VerifyArgumentsValidity(data, index, 4);
             switch (endianness)
@@ -248,7 +248,7 @@ namespace Common.Library
             }
         }
 
-        public static void InsertInt32(int value, IList<byte> data, int index, Endianness endianness)
+        public static void InsertInt32(this int value, IList<byte> data, int index, Endianness endianness = Endianness.BigEndian)
         {
             VerifyArgumentsValidity(data, index, 4);
             switch (endianness)
@@ -288,7 +288,7 @@ namespace Common.Library
         /// The eight-byte layouts match ToUInt64, with the mid orders swapping each of the four
         /// 16-bit pairs.
         /// </summary>
-        public static void InsertUInt64(ulong value, IList<byte> data, int index, Endianness endianness)
+        public static void InsertUInt64(this ulong value, IList<byte> data, int index, Endianness endianness = Endianness.BigEndian)
         {
             VerifyArgumentsValidity(data, index, 8);
             switch (endianness)
@@ -345,7 +345,7 @@ namespace Common.Library
         /// <summary>
         /// This uses the same layout as InsertUInt64 but on the signed bit pattern.
         /// </summary>
-        public static void InsertInt64(long value, IList<byte> data, int index, Endianness endianness)
+        public static void InsertInt64(this long value, IList<byte> data, int index, Endianness endianness = Endianness.BigEndian)
         {
             VerifyArgumentsValidity(data, index, 8);
             switch (endianness)
@@ -399,7 +399,7 @@ namespace Common.Library
         /// tempVal is in host byte order, and the cases place it as if tempVal[0] were the most
         /// significant byte. This matches the ToFloat convention, so the two round-trip.
         /// </summary>
-        public static void InsertFloat(float value, IList<byte> data, int index, Endianness endianness)
+        public static void InsertFloat(this float value, IList<byte> data, int index, Endianness endianness = Endianness.BigEndian)
         {
             VerifyArgumentsValidity(data, index, 4);
             var tempVal = BitConverter.GetBytes(value);
@@ -435,6 +435,15 @@ namespace Common.Library
                     throw new ArgumentException(String.Format("Endianness value of {0} is not supported for this method.", endianness));
             }
         }
+
+        /// <summary>
+        /// The same inserts called on the target, as in page[0].InsertUInt16(value, index).
+        /// </summary>
+        public static void InsertUInt16(this IList<byte> data, ushort value, int index, Endianness endianness = Endianness.BigEndian) => InsertUInt16(value, data, index, endianness);
+
+        public static void InsertUInt32(this IList<byte> data, uint value, int index, Endianness endianness = Endianness.BigEndian) => InsertUInt32(value, data, index, endianness);
+
+        public static void InsertFloat(this IList<byte> data, float value, int index, Endianness endianness = Endianness.BigEndian) => InsertFloat(value, data, index, endianness);
 
         /// <summary>
         /// Shared bounds check run before any byte is touched, so a failed call leaves data

@@ -470,6 +470,18 @@ namespace IxvoNix.Core
         }
 
         /// <summary>
+        /// The pages to write to the device; a model that edits its fields builds them from its
+        /// fields over the basis it was read from.
+        /// </summary>
+        public virtual List<byte[]> Translate()
+        {
+            return this.Basis;
+        }
+
+        /// <summary>A deep copy of this object and what it holds.</summary>
+        public virtual object Clone() => this.DeepClone<ConfigurationObject>();
+
+        /// <summary>
         /// The interface clone is a deep copy. Fields marked JsonIgnore, such as the connection,
         /// state and access level, may not survive it if the copy goes through JSON.
         /// </summary>

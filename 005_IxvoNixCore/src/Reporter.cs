@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using log4net;
 using log4net.Config;
 using Common.Library;
-using IxvoNix.Core.ConcreteModels.MLG.Definition;
 using IxvoNix.Core.Data;
 using IxvoNix.Core.StatusReporter.Interfaces;
 

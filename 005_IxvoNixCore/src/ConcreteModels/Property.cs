@@ -1,4 +1,3 @@
-using Common.Library.Reflect;
 using Newtonsoft.Json;
 using System;
 using System.Reflection;

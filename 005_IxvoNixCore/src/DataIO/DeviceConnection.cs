@@ -1,7 +1,6 @@
 using Common.Library;
 using Newtonsoft.Json;
 using IxvoNix.Connect;
-using IxvoNix.Core.ConcreteModels.COM;
 using IxvoNix.Core.ConcreteModels.MLG;
 using IxvoNix.Core.DataIO.Interfaces;
 using IxvoNix.Core.DataIO.IOTasks;

@@ -1,6 +1,5 @@
 using IxvoNix.Connect.Enums;
 using IxvoNix.Core.ConcreteModels.MLG;
-using IxvoNix.Core.ConcreteModels.RTP;
 using IxvoNix.Core.DataIO.Bases;
 using IxvoNix.Core.DataIO.Interfaces;
 using IxvoNix.Core.DataIO.Progress;

@@ -6,9 +6,7 @@ using Newtonsoft.Json;
 using Common.Library.Logging;
 using IxvoNix.Core.ConcreteModels.MLG;
 using ClosedXML.Excel;
-using IxvoNix.Core.Conversion;
 using IxvoNix.Core.ConcreteModels.Enums;
-using Common.Library.Atrtibutes;
 using Common.Library.Attributes;
 using IxvoNix.Core.ConcreteModels.Common;
 using IxvoNix.Core.Interfaces;
@@ -31,7 +29,7 @@ namespace IxvoNix.Core.ConcreteModels.MAI
             set => SetProperty(ref tracks, value);
         }
 
-        [Common.Library.Attributes.Parameter(false, true)]
+        [global::Common.Library.Attributes.Parameter(false, true)]
         public bool SkipAcousticsCopy
         {
             get => skipAcousticsCopy;

@@ -1,5 +1,4 @@
 using Common.Library.Attributes;
-using Common.Library.Atrtibutes;
 using Newtonsoft.Json;
 using IxvoNix.Core.ConcreteModels.Common;
 using IxvoNix.Core.ConcreteModels.Enums;
@@ -11,7 +10,7 @@ namespace IxvoNix.Core.ConcreteModels.MAI
     public class Track : TrackBase, ICopyable
     {
         [Copy]
-        [Common.Library.Attributes.Parameter(ACTION_TYPE.DEFAULT, ACTION_TYPE.FUNCTION_6)]
+        [global::Common.Library.Attributes.Parameter(ACTION_TYPE.DEFAULT, ACTION_TYPE.FUNCTION_6)]
         public ACTION_TYPE ActionType
         {
             get => actionType;
@@ -19,7 +18,7 @@ namespace IxvoNix.Core.ConcreteModels.MAI
         }
 
         [Copy]
-        [Common.Library.Attributes.Parameter(EXCITEMENT_TYPE.HIGH, EXCITEMENT_TYPE.LOW)]
+        [global::Common.Library.Attributes.Parameter(EXCITEMENT_TYPE.HIGH, EXCITEMENT_TYPE.LOW)]
         public EXCITEMENT_TYPE VoltageInputType
         {
             get => voltageInputType;
@@ -27,7 +26,7 @@ namespace IxvoNix.Core.ConcreteModels.MAI
         }
 
         [Copy]
-        [Common.Library.Attributes.Parameter(0, 2550)]
+        [global::Common.Library.Attributes.Parameter(0, 2550)]
         public int ExcitementDelay
         {
             get => excitementDelay;
@@ -35,7 +34,7 @@ namespace IxvoNix.Core.ConcreteModels.MAI
         }
 
         [Copy]
-        [Common.Library.Attributes.Parameter(0, 2550)]
+        [global::Common.Library.Attributes.Parameter(0, 2550)]
         public int VanishDelay
         {
             get => vanishDelay;
@@ -43,7 +42,7 @@ namespace IxvoNix.Core.ConcreteModels.MAI
         }
 
         [Copy]
-        [Common.Library.Attributes.Parameter(false, true)]
+        [global::Common.Library.Attributes.Parameter(false, true)]
         public bool OpticalSignalFast
         {
             get => opticalSignalFast;
@@ -51,7 +50,7 @@ namespace IxvoNix.Core.ConcreteModels.MAI
         }
 
         [Copy]
-        [Common.Library.Attributes.Parameter(false, true)]
+        [global::Common.Library.Attributes.Parameter(false, true)]
         public bool OpticalSignalSlow
         {
             get => opticalSignalSlow;
@@ -59,7 +58,7 @@ namespace IxvoNix.Core.ConcreteModels.MAI
         }
 
         [Copy]
-        [Common.Library.Attributes.Parameter(false, true)]
+        [global::Common.Library.Attributes.Parameter(false, true)]
         public bool AutoDeleteAfterVanish
         {
             get => autoDeleteAfterVanish;
@@ -67,7 +66,7 @@ namespace IxvoNix.Core.ConcreteModels.MAI
         }
 
         [Copy]
-        [Common.Library.Attributes.Parameter(INPUT_VOLTAGE.DC, INPUT_VOLTAGE.AC)]
+        [global::Common.Library.Attributes.Parameter(INPUT_VOLTAGE.DC, INPUT_VOLTAGE.AC)]
         public INPUT_VOLTAGE InputVoltage
         {
             get => inputVoltage;
@@ -75,7 +74,7 @@ namespace IxvoNix.Core.ConcreteModels.MAI
         }
 
         [Copy]
-        [Common.Library.Attributes.Parameter(false, true)]
+        [global::Common.Library.Attributes.Parameter(false, true)]
         public bool DuplicationDelete
         {
             get => duplicationDelete;
@@ -83,7 +82,7 @@ namespace IxvoNix.Core.ConcreteModels.MAI
         }
 
         [Copy]
-        [Common.Library.Attributes.Parameter(false, true)]
+        [global::Common.Library.Attributes.Parameter(false, true)]
         public bool DuplicationSustain
         {
             get => duplicationSustain;
@@ -91,7 +90,7 @@ namespace IxvoNix.Core.ConcreteModels.MAI
         }
 
         [Copy]
-        [Common.Library.Attributes.Parameter(ROTATION_CONTROL_TYPE.NONE, ROTATION_CONTROL_TYPE.RIGHT)]
+        [global::Common.Library.Attributes.Parameter(ROTATION_CONTROL_TYPE.NONE, ROTATION_CONTROL_TYPE.RIGHT)]
         public ROTATION_CONTROL_TYPE ControlPhasesRotation
         {
             get => controlPhasesRotation;

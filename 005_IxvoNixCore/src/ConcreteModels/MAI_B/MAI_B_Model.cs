@@ -1,14 +1,11 @@
 using Common.Library;
-using Common.Library.Atrtibutes;
 using Common.Library.Attributes;
-using Common.Library.Helpers;
 using Common.Library.Logging;
 using Newtonsoft.Json;
 using IxvoNix.Core.ConcreteModels.Common;
 using IxvoNix.Core.ConcreteModels.Enums;
 using IxvoNix.Core.ConcreteModels.MAI;
 using IxvoNix.Core.ConcreteModels.MLG;
-using IxvoNix.Core.Conversion;
 using IxvoNix.Core.Interfaces;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using Common.Library.Attributes;
-using Common.Library.Atrtibutes;
 using Newtonsoft.Json;
 using IxvoNix.Core.Interfaces;
 using System;

@@ -1,4 +1,3 @@
-using IxvoNix.Core.Properties;
 using System;
 
 namespace IxvoNix.Core.ConcreteModels.MLG

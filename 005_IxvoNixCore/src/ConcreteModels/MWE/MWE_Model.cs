@@ -6,7 +6,6 @@ using Newtonsoft.Json;
 using Common.Library;
 using Common.Library.Attributes;
 
-using IxvoNix.Core.DataTypes;
 using IxvoNix.Core.ConcreteModels.Common;
 using IxvoNix.Core.ConcreteModels.Enums;
 using IxvoNix.Core.ConcreteModels.MLG;

@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 
 using IxvoNix.Core.DataIO.IOStrategies;
 using IxvoNix.Core.Interfaces;
-using IxvoNix.Core.Models;
 
 using System;
 using System.Collections.Generic;

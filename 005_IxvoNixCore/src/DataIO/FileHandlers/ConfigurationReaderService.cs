@@ -1,4 +1,3 @@
-using IxvoNix.Core.DataIO.Exceptions;
 using System.Collections.Generic;
 
 namespace IxvoNix.Core.DataIO.FileHandlers

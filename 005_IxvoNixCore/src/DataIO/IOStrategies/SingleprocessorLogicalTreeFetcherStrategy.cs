@@ -7,7 +7,6 @@ using IxvoNix.Core.ConcreteModels.MLG;
 using IxvoNix.Core.ConcreteModels.MWE;
 using IxvoNix.Core.ConcreteModels.SOLVATIX;
 using IxvoNix.Core.DataIO.Interfaces;
-using IxvoNix.Core.Exceptions;
 using IxvoNix.Core.StatusReporter.Interfaces;
 
 using System;

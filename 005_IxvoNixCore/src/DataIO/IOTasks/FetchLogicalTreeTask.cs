@@ -3,10 +3,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using IxvoNix.Connect;
 
-using IxvoNix.Core.ConcreteModels.COM;
 using IxvoNix.Core.ConcreteModels.MLG;
 using IxvoNix.Core.ConcreteModels;
-using IxvoNix.Core.ConcreteModels.DIN;
 
 namespace IxvoNix.Core.DataIO.IOTasks
 {

@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using IxvoNix.Core.DataIO.IOStrategies;
 using IxvoNix.Core.Interfaces;
 using IxvoNix.Core;
-using IxvoNix.Core.Services;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,9 +1,4 @@
 using IxvoNix.Core.ConcreteModels.MLG.SC16;
-using IxvoNix.Core.Export.ConfigurationDocs.ConfigurationInteractions;
-using IxvoNix.Core.Export.ConfigurationDocs.DataProviders;
-using IxvoNix.Core.Export.ConfigurationDocs.DataProviders.Concrete.MLG.SC16;
-using IxvoNix.Core.Export.ConfigurationDocs.Management;
-using IxvoNix.Core.Export.OtherTypesDataProviders.Concrete;
 using Newtonsoft.Json;
 using System;
 using IxvoNix.Core.ConcreteModels.MWE;

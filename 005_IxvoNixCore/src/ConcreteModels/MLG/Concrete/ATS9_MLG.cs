@@ -1,9 +1,7 @@
 using Common.Library;
 using Newtonsoft.Json;
-using IxvoNix.Core.ConnectionPorts.Drivers;
 using IxvoNix.Core.ConnectionPorts.Standard;
 using IxvoNix.Core.ConnectionPorts.Strategies;
-using IxvoNix.Core.ConnectionPorts.Translators;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 using Common.Library;
 using Common.Library.Attributes;
-using Common.Library.Cast;
 
 namespace IxvoNix.Core.ConcreteModels.MLG.MPW
 {

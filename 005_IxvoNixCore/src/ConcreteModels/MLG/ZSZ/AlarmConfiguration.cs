@@ -1,6 +1,5 @@
 using Common.Library;
 using IxvoNix.Core.Interfaces;
-using IxvoNix.Core.Properties;
 
 namespace IxvoNix.Core.ConcreteModels.MLG.ZSZ
 {

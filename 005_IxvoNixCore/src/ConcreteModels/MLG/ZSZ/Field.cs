@@ -2,7 +2,6 @@ using Common.Library;
 using Common.Library.Attributes;
 using Newtonsoft.Json;
 using IxvoNix.Core.Interfaces;
-using IxvoNix.Core.Properties;
 using System;
 using System.Collections.Generic;
 using IxvoNix.Core.ConcreteModels.MAI;

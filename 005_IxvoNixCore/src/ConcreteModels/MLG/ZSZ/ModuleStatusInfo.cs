@@ -1,5 +1,4 @@
 using Common.Library;
-using IxvoNix.Core.Properties;
 
 namespace IxvoNix.Core.ConcreteModels.MLG.ZSZ
 {

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using IxvoNix.Core.DataIO.FileHandlers.Models;
-using IxvoNix.Core.DataIO.FileHandlers.Security;
 using System;
 using System.IO;
 using System.Reflection;

@@ -1,5 +1,3 @@
-using IxvoNix.Core.ConcreteModels.Modules;
-using IxvoNix.Core.ConcreteModels.Modules.SafetyModuleBase;
 
 
 namespace IxvoNix.Core.DataIO.FileHandlers.SafetyModules

@@ -3,8 +3,6 @@ using IxvoNix.Core.ConcreteModels;
 using IxvoNix.Core.ConcreteModels.MLG;
 using IxvoNix.Core.ConcreteModels.MLG.Concrete;
 using IxvoNix.Core.DataIO.Connection;
-using IxvoNix.Core.DataIO.IOStrategies.Factories;
-using IxvoNix.Core.DataIO.IOStrategies.Keywords;
 using IxvoNix.Core.StatusReporter.Interfaces;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using IxvoNix.Connect.Mediums;
-using IxvoNix.Core.DataIO.Scripts.Collections;
 using IxvoNix.Core.DataIO.Scripts.Exceptions;
 using IxvoNix.Core.DataIO.Scripts.Interfaces;
 using System;

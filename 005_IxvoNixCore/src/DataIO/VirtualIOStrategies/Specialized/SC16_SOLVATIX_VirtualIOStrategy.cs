@@ -10,7 +10,6 @@ using IxvoNix.Core.ConcreteModels.MLG.SC16;
 using IxvoNix.Core.ConcreteModels.SOLVATIX;
 using IxvoNix.Core.DataIO.Bases;
 using IxvoNix.Core.DataIO.Progress;
-using IxvoNix.Core.Language.xVL;
 
 namespace IxvoNix.Core.DataIO.VirtualIOStrategies.Specialized {
     /// <summary>

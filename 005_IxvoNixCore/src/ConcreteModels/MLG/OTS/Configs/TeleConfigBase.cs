@@ -1,5 +1,4 @@
 using Common.Library;
-using Common.Library.Keyboard;
 
 namespace IxvoNix.Core.ConcreteModels.MLG.OTS.Configs
 {

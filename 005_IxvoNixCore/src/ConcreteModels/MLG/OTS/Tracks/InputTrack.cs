@@ -1,5 +1,4 @@
 using Common.Library.Attributes;
-using Common.Library.Cast;
 using IxvoNix.Core.ConcreteModels.Enums;
 using System.Collections.Generic;
 

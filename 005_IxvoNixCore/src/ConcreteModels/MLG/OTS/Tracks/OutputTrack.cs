@@ -1,5 +1,4 @@
 using Common.Library.Attributes;
-using Common.Library.Cast;
 
 namespace IxvoNix.Core.ConcreteModels.MLG.OTS.Tracks
 {

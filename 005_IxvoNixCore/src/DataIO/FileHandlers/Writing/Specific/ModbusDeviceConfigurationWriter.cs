@@ -7,7 +7,6 @@ using Common.Library;
 using Newtonsoft.Json;
 
 using IxvoNix.Core.ConcreteModels.MLG;
-using IxvoNix.Core.ConcreteModels.Modules.SafetyModuleBase;
 using IxvoNix.Core.DataIO.FileHandlers.Interfaces;
 using IxvoNix.Core.DataIO.FileHandlers.Models;
 using IxvoNix.Core.DataIO.FileHandlers.Writing.Services;

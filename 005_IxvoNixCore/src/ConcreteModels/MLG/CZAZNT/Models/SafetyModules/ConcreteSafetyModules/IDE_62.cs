@@ -2,7 +2,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
 {
   using System.Collections.Generic;
   using System.Runtime.CompilerServices;
-  using Common.Library;
+  using global::Common.Library;
   using Interfaces;
   using Newtonsoft.Json;
 

@@ -2,7 +2,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
 {
   using System.Collections.Generic;
   using System.Runtime.CompilerServices;
-  using Common.Library;
+  using global::Common.Library;
 
   /// <summary>
   /// Settings model for function 17: start counting and regeneration timing, plus a single unblock

@@ -3,7 +3,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
   using System;
   using System.Collections.Generic;
   using System.Runtime.CompilerServices;
-  using Common.Library;
+  using global::Common.Library;
 
   /// <summary>
   /// Settings model for function 4: a current threshold with directional and magnetising-current

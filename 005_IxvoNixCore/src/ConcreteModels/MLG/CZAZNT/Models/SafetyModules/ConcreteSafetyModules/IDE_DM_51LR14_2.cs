@@ -1,6 +1,4 @@
 using Common.Library;
-using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Attributes;
-using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSafetyModules.Base;
 using System;
 using System.Collections.Generic;
 

@@ -1,7 +1,5 @@
 using Common.Library;
 using Newtonsoft.Json;
-using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Attributes;
-using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSafetyModules.Base;
 using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.HelperModels;
 using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.Interfaces;
 using System;
