@@ -1,6 +1,5 @@
 using Android.OS;
 using IXVONIX.Droid;
-using IXVONIX.ViewModels;
 
 [assembly: Xamarin.Forms.Dependency(typeof(AndroidMethods))]
 namespace IXVONIX.Droid

@@ -154,7 +154,7 @@ namespace IxvoNix.Core
         private bool TryLogInUsingStrategy( IDeviceLoginStrategy strategy, IDeviceUser targetUser, ConfigurationObject confObj, SecureString password )
         {
             ACCESS_LEVEL accessLevel = strategy.Use(confObj, password, targetUser);
-            if ( accessLevel == ACCESS_LEVEL.NONE )
+            if ( accessLevel == ACCESS_LEVEL.OBSERVER )
             {
                 return false;
             }

@@ -220,7 +220,7 @@ namespace IxvoNix.Core
 
         public IService ServiceStrategy { get; set; }
 
-        public ConfigurationObject(string _header, int _ID, ConfigurationObject _parent)
+        public ConfigurationObject(string _header, int _ID, ConfigurationObject _parent = null)
         {
             this.Header = _header;
             // Children must exist before the Parent is set, because the other methods enumerate
@@ -373,10 +373,7 @@ namespace IxvoNix.Core
 
         public void ChangeAccessLevel(ACCESS_LEVEL accessLevel)
         {
-            // Levels above OBSERVER in enum order are ignored. When a level is accepted, it
-            // spreads to the whole subtree.
-            if (accessLevel > ACCESS_LEVEL.OBSERVER)
-                return;
+            // The level spreads to the whole subtree.
             this.AccessLevel = accessLevel;
             // A null Children collection counts as empty here, so objects built with the JSON
             // constructor do not throw.
@@ -480,6 +477,9 @@ namespace IxvoNix.Core
 
         /// <summary>A deep copy of this object and what it holds.</summary>
         public virtual object Clone() => this.DeepClone<ConfigurationObject>();
+
+        /// <summary>A deep copy of this object, typed as T.</summary>
+        public T Clone<T>() where T : ConfigurationObject => (T)this.Clone();
 
         /// <summary>
         /// The interface clone is a deep copy. Fields marked JsonIgnore, such as the connection,

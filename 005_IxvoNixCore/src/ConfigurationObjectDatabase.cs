@@ -47,7 +47,7 @@
         // modules
         _modules = new List<ConfigurationObject>
         {
-            new ConcreteModels.MWE.MWE_Model("MWE", 0)
+            new ConcreteModels.MWE.MWE_Model("MWE", 0, null)
             {
                 // Entries here are prototypes. The Get methods hand out initialised clones, while
                 // the Prototype methods and GetAllModules return these shared objects themselves.
@@ -61,7 +61,7 @@
                 NumConfigurationHalfPages = 24,
                 LabelCount = 18
             },
-            new ConcreteModels.MAI.MAI_Model("MAI", 1)
+            new ConcreteModels.MAI.MAI_Model("MAI", 1, null)
             {
                 Name = "MAI",
                 Description = "Moduł pomiarowy",
@@ -69,7 +69,7 @@
                 NumConfigurationHalfPages = 6,
                 LabelCount = 18
             },
-            new ConcreteModels.MAI_B.MAI_B_Model("MAI", 3)
+            new ConcreteModels.MAI_B.MAI_B_Model("MAI", 3, null)
             {
                 Name = "MAI",
                 Description = "Moduł pomiarowy",
@@ -77,7 +77,7 @@
                 NumConfigurationHalfPages = 31,
                 LabelCount = 18
             },
-            new ConcreteModels.WSM.WSM_Model("WSM", 5)
+            new ConcreteModels.WSM.WSM_Model("WSM", 5, null)
             {
                 Name = "WSM",
                 Description = "Moduł obwodów wyłączających",
@@ -85,7 +85,7 @@
                 NumConfigurationHalfPages = 1,
                 LabelCount = 16
             },
-            new ConcreteModels.NAD.NAD_Model("NAD", 4)
+            new ConcreteModels.NAD.NAD_Model("NAD", 4, null)
             {
                 Name = "NAD",
                 Description = "Moduł pomiarowy",
@@ -93,7 +93,7 @@
                 NumConfigurationHalfPages = 16,
                 LabelCount = 22
             },
-            new ConcreteModels.SOLVATIX.SOLVATIX_Model("SOLVATIX", 10)
+            new ConcreteModels.SOLVATIX.SOLVATIX_Model("SOLVATIX", 10, null)
             {
                 Name = "SOLVATIX",
                 Description = "Moduł wyjść",
@@ -101,7 +101,7 @@
                 NumConfigurationHalfPages = 34,
                 LabelCount = 18
             },
-            new ConcreteModels.MGA.MGA_Model("MGA", 46)
+            new ConcreteModels.MGA.MGA_Model("MGA", 46, null)
             {
                 Name = "MGA",
                 Description = "Moduł generatora ASD",
@@ -109,7 +109,7 @@
                 NumConfigurationHalfPages = 0,
                 LabelCount = 2
             },
-            new MPW_Model("MPW", 50)
+            new MPW_Model("MPW", 50, null)
             {
                 Name = "MPW",
                 Description = "Moduł zasilania",
@@ -117,7 +117,7 @@
                 NumConfigurationHalfPages = 24,
                 LabelCount = 18
             },
-            new ConcreteModels.MLG.ZSZ.Modules.ZSZ_SOLVATIX_Model("SOLVATIX", 254)
+            new ConcreteModels.MLG.ZSZ.Modules.ZSZ_SOLVATIX_Model("SOLVATIX", 254, null)
             {
                 Name = "SOLVATIX",
                 Description = "Moduł wyjść",
@@ -175,7 +175,7 @@
                 Description = "Moduł pomiarowy",
                 NumConfigurationHalfPages = 10,
             },
-            new ARNTFront_Model("ARNT Front", 23)
+            new ARNTFront_Model("ARNT Front", 23, null)
             {
                 Name = "ARNTFront",
                 Description = "Moduł HMI",
@@ -183,7 +183,7 @@
                 NumConfigurationHalfPages = 44,
                 LabelCount = 72
             },
-            new ZSZFront_Model("CZAZ-SZ Front", 24)
+            new ZSZFront_Model("CZAZ-SZ Front", 24, null)
             {
                 Name = "ZSZFront",
                 Description = "Moduł HMI",
@@ -191,7 +191,7 @@
                 NumConfigurationHalfPages = 44,
                 LabelCount = 72
             },
-            new MPWFront_Model("MPW Front", 42)
+            new MPWFront_Model("MPW Front", 42, null)
             {
                 Name = "MPWFront",
                 Description = "Moduł HMI",
@@ -199,7 +199,7 @@
                 NumConfigurationHalfPages = 44,
                 LabelCount = 72
             },
-            new SC64Front_Model("SC-64 Front", 20)
+            new SC64Front_Model("SC-64 Front", 20, null)
             {
                 Name = "SC64Front",
                 Description = "Moduł HMI",
@@ -207,7 +207,7 @@
                 NumConfigurationHalfPages = 134,
                 LabelCount = 74
             },
-            new ConcreteModels.MLC.AZRFront.AZRFront_Model("ATS-9 Front", 21)
+            new ConcreteModels.MLC.AZRFront.AZRFront_Model("ATS-9 Front", 21, null)
             {
                 Name = "ATS9Front",
                 Description = "Moduł HMI",
@@ -215,7 +215,7 @@
                 NumConfigurationHalfPages = 134,
                 LabelCount = 44
             },
-            new ASD2Front_Model("ASD-2 Front", 22)
+            new ASD2Front_Model("ASD-2 Front", 22, null)
             {
                 Name = "ASD2Front",
                 Description = "Moduł HMI",
@@ -223,7 +223,7 @@
                 NumConfigurationHalfPages = 134,
                 LabelCount = 72
             },
-            new ATS3Front_Model("ATS-3 Front", 255)
+            new ATS3Front_Model("ATS-3 Front", 255, null)
             {
                 Name = "ATS3Front",
                 Description = "Moduł HMI",
@@ -231,7 +231,7 @@
                 NumConfigurationHalfPages = 134,
                 LabelCount = 45
             },
-            new SC16Front_Model("SC-16 Front", 255)
+            new SC16Front_Model("SC-16 Front", 255, null)
             {
                 Name = "SC16Front",
                 Description = "Moduł HMI",
@@ -239,7 +239,7 @@
                 NumConfigurationHalfPages = 134,
                 LabelCount = 72
             },
-            new UnknownModule("Nieznany moduł", -666)
+            new UnknownModule("Nieznany moduł", -666, null)
             {
                 Name = "-",
                 TypeIdent = "UNKN"
@@ -249,7 +249,7 @@
         // devices
         _devices = new List<MLGBase>
         {
-            new CZAZNT_MLG("CZAZ-NT", 11, deserializedModules: null)
+            new CZAZNT_MLG("CZAZ-NT", 11, null)
             {
                 // Device prototypes follow the same rules as the module list: lookups by ID or
                 // type return the first match. Both sentinel entries, UnknownModule and
@@ -261,7 +261,7 @@
                 TypeIdent = "MLG",
                 NumConfigurationHalfPages = 2853
             },
-            new ATS9_MLG("ATS-9", 25)
+            new ATS9_MLG("ATS-9", 25, null)
             {
                 Name = "ATS-9",
                 Description = "Automatyka załączenia rezerw",
@@ -269,7 +269,7 @@
                 NumConfigurationHalfPages = 64,
                 LabelCount = 2
             },
-            new SC64_MLG("SC-64", 26)
+            new SC64_MLG("SC-64", 26, null)
             {
                 Name = "SC-64",
                 Description = "Sygnalizacja centralna",
@@ -277,7 +277,7 @@
                 NumConfigurationHalfPages = 64,
                 LabelCount = 2
             },
-            new ASD2_MLG("ASD-2", 29)
+            new ASD2_MLG("ASD-2", 29, null)
             {
                 Name = "ASD-2",
                 Description = "Automatyka systemu kontroli doziemień",
@@ -285,7 +285,7 @@
                 NumConfigurationHalfPages = 74,
                 LabelCount = 2
             },
-            new ARNT_MLG("ARN-T", 31)
+            new ARNT_MLG("ARN-T", 31, null)
             {
                 Name = "ARN-T",
                 Description = "Automatyka regulacji napięcia transformatora",
@@ -293,7 +293,7 @@
                 NumConfigurationHalfPages = 254,
                 LabelCount = 2
             },
-            new ZSZ_MLG("CZAZ-SZ", 33)
+            new ZSZ_MLG("CZAZ-SZ", 33, null)
             {
                 Name = "CZAZ-SZ",
                 Description = "Zabezpieczenie szyn zbiorczych",
@@ -301,7 +301,7 @@
                 NumConfigurationHalfPages = 160,
                 LabelCount = 26
             },
-            new MPW_MLG("MPW-1", 40)
+            new MPW_MLG("MPW-1", 40, null)
             {
                 Name = "MPW-1",
                 Description = "Monitoring potrzeb własnych",
@@ -309,7 +309,7 @@
                 NumConfigurationHalfPages = 56,
                 LabelCount = 2
             },
-            new ConcreteModels.MLG.AWZ.AWZ_MLG("AWZ", 51)
+            new ConcreteModels.MLG.AWZ.AWZ_MLG("AWZ", 51, null)
             {
                 Name = "AWZ",
                 Description = "Automatyczny wskaźnik numeru zaczepu transformatora",
@@ -317,7 +317,7 @@
                 NumConfigurationHalfPages = 5,
                 LabelCount = 1
             },
-            new ConcreteModels.MLG.SC16.SC16_MLG("SC-16", 53)
+            new ConcreteModels.MLG.SC16.SC16_MLG("SC-16", 53, null)
             {
                 Name = "SC-16",
                 Description = "Sygnalizacja centralna",
@@ -333,7 +333,7 @@
                 NumConfigurationHalfPages = 64,
                 LabelCount = 2
             },
-            new WS_1UI_MLG("WS_1UI", 80)
+            new WS_1UI_MLG("WS_1UI", 80, null)
             {
                 Name = "WS_1UI",
                 Description = "Walizka serwisowa",
@@ -349,7 +349,7 @@
                 NumConfigurationHalfPages = 3,
                 LabelCount = 1
             },
-            new OTS_MLG("OTS", 70)
+            new OTS_MLG("OTS", 70, null)
             {
                 Name = "OTS",
                 Description = "Powiadomienie GSM, Synchronizacja GPS ",
@@ -357,7 +357,7 @@
                 NumConfigurationHalfPages = 7,
                 LabelCount = 20
             },
-            new UnknownDevice("Nieznane urządzenie", -666)
+            new UnknownDevice("Nieznane urządzenie", -666, null)
             {
                 Name = "-",
                 TypeIdent = "UNKN"

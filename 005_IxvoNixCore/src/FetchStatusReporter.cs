@@ -16,9 +16,9 @@ namespace IxvoNix.Core
         public FetchStatusReporter(ConfigurationObject confObj, bool Single)
         {
             // Total work counts configuration half pages plus labels, for the object and, unless
-            // Single, each child whose state is not NO_ACTION.
+            // Single, each child that is not OFFLINE.
             this.CompletePages = confObj.NumConfigurationHalfPages + confObj.LabelCount;
-            List<ConfigurationObject> onProject = confObj.Children.Where(x => x.State != MODULE_STATE.NO_ACTION).ToList();
+            List<ConfigurationObject> onProject = confObj.Children.Where(x => x.State != DEVICE_STATE.OFFLINE).ToList();
             if (!Single && onProject.Count>0)
             {
                 foreach (ConfigurationObject child in onProject)

@@ -26,5 +26,13 @@ namespace IxvoNix.Core
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
             return true;
         }
+
+        /// <summary>
+        /// SetProperty for short fields, so a literal such as 0 or 9999 needs no cast.
+        /// </summary>
+        protected bool SetProperty(ref short field, short value, [CallerMemberName] string propertyName = null)
+        {
+            return SetProperty<short>(ref field, value, propertyName);
+        }
     }
 }

@@ -45,6 +45,7 @@ namespace IxvoNix.Core
         [Description("Komunikacja za pomocą serwera TALMEREN")]
         public bool UseTALMERENServer { get; set; } = false;
         [Description("Ostatnio otwierane pliki")]
+        [JsonProperty(ItemConverterType = typeof(FileInfoJSONConverter))]
         public List<FileInfo> LastFiles { get; set; } = new List<FileInfo>();
         [Description("Automatycznie pobieraj konfigurację")]
         public bool AutoFetchEnabled { get; set; } = true;
@@ -70,7 +71,7 @@ namespace IxvoNix.Core
         [Description("Bity danych")]
         public PARITY Parity { get; set; }
         [Description("Bity stopu")]
-        public STOP_BITS StopBits { get; set; } = STOP_BITS.STOPB_1;
+        public STOP_BITS StopBits { get; set; } = STOP_BITS.ONE;
         #endregion
         #region Ethernet/TCP_IP properties
         [Description("Adres IP połączenia")]
@@ -179,7 +180,7 @@ namespace IxvoNix.Core
             this.ShowFullView = this.TryGetValueStruct<bool>(dataSource, nameof(this.ShowFullView)) ?? this.ShowFullView;
             // Repeats the read on the first line; both assign the same value.
             this.AutoFetchEnabled = this.TryGetValueStruct<bool>(dataSource, nameof(this.AutoFetchEnabled)) ?? this.AutoFetchEnabled;
-            this.LastFiles = this.TryGetValueClass<List<FileInfo>>(dataSource, nameof(this.LastFiles)) ?? this.LastFiles;
+            this.LastFiles = this.TryGetValueClass<List<string>>(dataSource, nameof(this.LastFiles))?.Where(path => !string.IsNullOrEmpty(path)).Select(path => new FileInfo(path)).ToList() ?? this.LastFiles;
             this.MediumType = this.TryGetValueEnum<MEDIUM_TYPE>(dataSource, nameof(this.MediumType)) ?? this.MediumType;
             this.ProtocolType = this.TryGetValueEnum<PROTOCOL_TYPE>(dataSource, nameof(this.ProtocolType)) ?? this.ProtocolType;
             this.SerialPort = this.TryGetValueClass<string>(dataSource, nameof(this.SerialPort)) ?? this.SerialPort;

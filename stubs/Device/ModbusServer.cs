@@ -15,13 +15,15 @@ namespace IxvoNix.DeviceStub
     /// Functions: 01 read coils, 03 read holding, 04 read input, 05 write single coil, 06 write
     /// single register, 10 write multiple registers, 17 read/write multiple registers, 2B/0E read
     /// device identification. Other functions get exception 01; bad quantities 03; addresses that
-    /// are not in the memory 02.
+    /// are not in the memory 02; a window read whose selector picks no page 04 (DeviceMemory).
     /// </summary>
     internal sealed class ModbusServer
     {
         private const byte IllegalFunction = 0x01;
         private const byte IllegalDataAddress = 0x02;
         private const byte IllegalDataValue = 0x03;
+        // 04 (server device failure) is what a window answers for a selector with no page; the
+        // client reports it as "no data" (ModbusProtocol.ResolveResponseType).
 
         private readonly DeviceMemory _memory;
         private readonly TcpListener _listener;
@@ -213,16 +215,37 @@ namespace IxvoNix.DeviceStub
             {
                 return Exception(pdu[0], IllegalDataValue);
             }
-            if (holding ? !_memory.HasHolding(address, count) : !_memory.HasInput(address, count))
+            var values = new ushort[count];
+            if (holding)
             {
-                return Exception(pdu[0], IllegalDataAddress);
+                byte error = _memory.ReadHolding(address, count, values);
+                if (error != DeviceMemory.Ok)
+                {
+                    return Exception(pdu[0], error);
+                }
             }
-            var reply = new byte[2 + count * 2];
-            reply[0] = pdu[0];
-            reply[1] = (byte)(count * 2);
-            for (int i = 0; i < count; i++)
+            else
             {
-                PutWord(reply, 2 + i * 2, holding ? _memory.GetHolding(address + i) : _memory.GetInput(address + i));
+                if (!_memory.HasInput(address, count))
+                {
+                    return Exception(pdu[0], IllegalDataAddress);
+                }
+                for (int i = 0; i < count; i++)
+                {
+                    values[i] = _memory.GetInput(address + i);
+                }
+            }
+            return RegistersReply(pdu[0], values);
+        }
+
+        private static byte[] RegistersReply(byte function, ushort[] values)
+        {
+            var reply = new byte[2 + values.Length * 2];
+            reply[0] = function;
+            reply[1] = (byte)(values.Length * 2);
+            for (int i = 0; i < values.Length; i++)
+            {
+                PutWord(reply, 2 + i * 2, values[i]);
             }
             return reply;
         }
@@ -253,13 +276,8 @@ namespace IxvoNix.DeviceStub
             {
                 return Exception(pdu[0], IllegalDataValue);
             }
-            int address = Word(pdu, 1);
-            if (!_memory.HasHolding(address, 1))
-            {
-                return Exception(pdu[0], IllegalDataAddress);
-            }
-            _memory.SetHolding(address, (ushort)Word(pdu, 3));
-            return (byte[])pdu.Clone();
+            byte error = _memory.WriteHolding(Word(pdu, 1), new[] { (ushort)Word(pdu, 3) });
+            return error == DeviceMemory.Ok ? (byte[])pdu.Clone() : Exception(pdu[0], error);
         }
 
         private byte[] WriteMultipleRegisters(byte[] pdu)
@@ -275,17 +293,14 @@ namespace IxvoNix.DeviceStub
             {
                 return Exception(pdu[0], IllegalDataValue);
             }
-            if (!_memory.HasHolding(address, count))
-            {
-                return Exception(pdu[0], IllegalDataAddress);
-            }
-            for (int i = 0; i < count; i++)
-            {
-                _memory.SetHolding(address + i, (ushort)Word(pdu, 6 + i * 2));
-            }
-            return new[] { pdu[0], pdu[1], pdu[2], pdu[3], pdu[4] };
+            byte error = _memory.WriteHolding(address, Words(pdu, 6, count));
+            return error == DeviceMemory.Ok ? new[] { pdu[0], pdu[1], pdu[2], pdu[3], pdu[4] } : Exception(pdu[0], error);
         }
 
+        /// <summary>
+        /// The write is done before the read, as the Modbus specification requires, so a write to
+        /// a window's selector picks the page the read returns. Both ranges are checked first.
+        /// </summary>
         private byte[] ReadWriteMultipleRegisters(byte[] pdu)
         {
             if (pdu.Length < 10)
@@ -302,23 +317,24 @@ namespace IxvoNix.DeviceStub
             {
                 return Exception(pdu[0], IllegalDataValue);
             }
-            if (!_memory.HasHolding(readAddress, readCount) || !_memory.HasHolding(writeAddress, writeCount))
+            if (!_memory.IsHoldingAddressable(readAddress, readCount) || !_memory.IsHoldingAddressable(writeAddress, writeCount))
             {
                 return Exception(pdu[0], IllegalDataAddress);
             }
-            // The write is done before the read, as the Modbus specification requires.
-            for (int i = 0; i < writeCount; i++)
+            _memory.WriteHolding(writeAddress, Words(pdu, 10, writeCount));
+            var values = new ushort[readCount];
+            byte error = _memory.ReadHolding(readAddress, readCount, values);
+            return error == DeviceMemory.Ok ? RegistersReply(pdu[0], values) : Exception(pdu[0], error);
+        }
+
+        private static ushort[] Words(byte[] data, int offset, int count)
+        {
+            var values = new ushort[count];
+            for (int i = 0; i < count; i++)
             {
-                _memory.SetHolding(writeAddress + i, (ushort)Word(pdu, 10 + i * 2));
+                values[i] = (ushort)Word(data, offset + i * 2);
             }
-            var reply = new byte[2 + readCount * 2];
-            reply[0] = pdu[0];
-            reply[1] = (byte)(readCount * 2);
-            for (int i = 0; i < readCount; i++)
-            {
-                PutWord(reply, 2 + i * 2, _memory.GetHolding(readAddress + i));
-            }
-            return reply;
+            return values;
         }
 
         /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for the device (stubs/Device): a memory-backed Modbus TCP and TFTP server on 127.0.0.1 for tests and tries; not a real device.
+// Stand-in for the device (stubs/Device): a memory-backed Modbus TCP, TALMEREN and TFTP server on 127.0.0.1 for tests and tries; not a real device.
 using System;
 using System.Threading;
 
@@ -7,13 +7,16 @@ namespace IxvoNix.DeviceStub
     /// <summary>
     /// Usage:
     ///   dotnet run --project stubs/Device -- --modbus 5020 --memory stubs/Device/data/device.json
-    ///       --tftp 6969 --files /tmp/device-files [--verbose]
+    ///       --tftp 6969 --files /tmp/device-files [--talmeren 5021] [--verbose]
     /// --modbus PORT   Modbus TCP port (0 = any free port); needs --memory FILE (see DeviceMemory).
+    /// --talmeren PORT TALMEREN frames over TCP (0 = any free port); needs --memory FILE with a
+    ///                 "talmeren" section (see TalmerenMap). Modbus and TALMEREN share one memory.
     /// --tftp PORT     TFTP port (0 = any free port); needs --files DIR (created if missing).
-    /// --verbose       log every Modbus request/reply and TFTP request to stderr.
-    /// Either server may be left out, but not both. Both listen on 127.0.0.1 only. When ready, one
-    /// line goes to stdout: "listening modbus=127.0.0.1:5020 tftp=127.0.0.1:6969" (a server that is
-    /// off shows "off"; the actual port is shown when 0 was given). Runs until killed.
+    /// --verbose       log every Modbus/TALMEREN request and reply and TFTP request to stderr.
+    /// Any server may be left out, but not all. All listen on 127.0.0.1 only. When ready, one line
+    /// goes to stdout: "listening modbus=127.0.0.1:5020 tftp=127.0.0.1:6969 talmeren=off" (a
+    /// server that is off shows "off"; the actual port is shown when 0 was given). Runs until
+    /// killed.
     /// Exit code 2 on bad arguments or a bad data file.
     /// </summary>
     internal static class Program
@@ -22,6 +25,7 @@ namespace IxvoNix.DeviceStub
         {
             int? modbusPort = null;
             int? tftpPort = null;
+            int? talmerenPort = null;
             string memoryPath = null;
             string filesPath = null;
             bool verbose = false;
@@ -34,6 +38,9 @@ namespace IxvoNix.DeviceStub
                     {
                         case "--modbus":
                             modbusPort = ParsePort(Next(args, ref i));
+                            break;
+                        case "--talmeren":
+                            talmerenPort = ParsePort(Next(args, ref i));
                             break;
                         case "--tftp":
                             tftpPort = ParsePort(Next(args, ref i));
@@ -55,13 +62,13 @@ namespace IxvoNix.DeviceStub
                             throw new ArgumentException("unknown option " + args[i]);
                     }
                 }
-                if (modbusPort == null && tftpPort == null)
+                if (modbusPort == null && tftpPort == null && talmerenPort == null)
                 {
-                    throw new ArgumentException("give --modbus PORT and/or --tftp PORT");
+                    throw new ArgumentException("give --modbus PORT, --talmeren PORT and/or --tftp PORT");
                 }
-                if (modbusPort != null && memoryPath == null)
+                if ((modbusPort != null || talmerenPort != null) && memoryPath == null)
                 {
-                    throw new ArgumentException("--modbus needs --memory FILE");
+                    throw new ArgumentException("--modbus and --talmeren need --memory FILE");
                 }
                 if (tftpPort != null && filesPath == null)
                 {
@@ -77,9 +84,10 @@ namespace IxvoNix.DeviceStub
 
             string modbusText = "off";
             string tftpText = "off";
-            if (modbusPort != null)
+            string talmerenText = "off";
+            DeviceMemory memory = null;
+            if (memoryPath != null)
             {
-                DeviceMemory memory;
                 try
                 {
                     memory = DeviceMemory.Load(memoryPath);
@@ -89,12 +97,27 @@ namespace IxvoNix.DeviceStub
                     Console.Error.WriteLine("error: cannot load " + memoryPath + ": " + ex.Message);
                     return 2;
                 }
+                Console.Error.WriteLine("[memory] " + memoryPath + ": unit " + (memory.UnitId?.ToString() ?? "any")
+                    + ", " + memory.HoldingCount + " holding, " + memory.WindowCount + " windows, " + memory.InputCount + " input, "
+                    + memory.CoilCount + " coils, " + memory.Identification.Count + " identification objects, "
+                    + memory.SectorCount + " sectors, " + (memory.Talmeren == null ? "no" : memory.Talmeren.Areas.Count.ToString()) + " TALMEREN areas");
+            }
+            if (modbusPort != null)
+            {
                 var modbus = new ModbusServer(memory, modbusPort.Value, verbose);
                 modbus.Start();
                 modbusText = "127.0.0.1:" + modbus.Port;
-                Console.Error.WriteLine("[modbus] memory " + memoryPath + ": unit " + (memory.UnitId?.ToString() ?? "any")
-                    + ", " + memory.HoldingCount + " holding, " + memory.InputCount + " input, " + memory.CoilCount
-                    + " coils, " + memory.Identification.Count + " identification objects");
+            }
+            if (talmerenPort != null)
+            {
+                if (memory.Talmeren == null)
+                {
+                    Console.Error.WriteLine("error: --talmeren: " + memoryPath + " has no \"talmeren\" section");
+                    return 2;
+                }
+                var talmeren = new TalmerenServer(memory, talmerenPort.Value, verbose);
+                talmeren.Start();
+                talmerenText = "127.0.0.1:" + talmeren.Port;
             }
             if (tftpPort != null)
             {
@@ -104,7 +127,7 @@ namespace IxvoNix.DeviceStub
                 Console.Error.WriteLine("[tftp] files under " + tftp.Root);
             }
 
-            Console.Out.WriteLine("listening modbus=" + modbusText + " tftp=" + tftpText);
+            Console.Out.WriteLine("listening modbus=" + modbusText + " tftp=" + tftpText + " talmeren=" + talmerenText);
             Console.Out.Flush();
             Thread.Sleep(Timeout.Infinite);
             return 0;
@@ -131,7 +154,7 @@ namespace IxvoNix.DeviceStub
 
         private static void PrintUsage()
         {
-            Console.Error.WriteLine("usage: IxvoNix.DeviceStub [--modbus PORT --memory FILE] [--tftp PORT --files DIR] [--verbose]");
+            Console.Error.WriteLine("usage: IxvoNix.DeviceStub [--modbus PORT] [--talmeren PORT] [--memory FILE] [--tftp PORT --files DIR] [--verbose]");
         }
     }
 }

@@ -90,7 +90,7 @@ namespace IXVONIX
                 }
                 else
                 {
-                    Xamarin.Essentials.AppInfo.ShowSettingsUI();
+                    AppInfo.ShowSettingsUI();
                 }
                 Latitude = "0.00";
                 Longitude = "0.00";
@@ -105,7 +105,7 @@ namespace IXVONIX
                 }
                 else
                 {
-                    Xamarin.Essentials.AppInfo.ShowSettingsUI();
+                    AppInfo.ShowSettingsUI();
                 }
                 Latitude = "0.00";
                 Longitude = "0.00";

@@ -243,8 +243,8 @@ namespace IXVONIX
 
                 // JsonConvert.ToString quotes and escapes user text. For null it yields null
                 // rather than a string.
-                string name = JsonConvert.ToString(Name.Text);
-                string ft = JsonConvert.ToString(enrtyforfeedback.Text);
+                string name = JsonConvert.ToString(Name.Text).Replace("{", "\\u007B").Replace("}", "\\u007D");
+                string ft = JsonConvert.ToString(enrtyforfeedback.Text).Replace("{", "\\u007B").Replace("}", "\\u007D");
 
 
 
@@ -285,7 +285,7 @@ namespace IXVONIX
                     {
                         var client = new HttpClient
                         {
-                            BaseAddress = new Uri("https://feedback-service.example/ixvonix/IxvonixWebService.svc/SaveFeedbackPost?")
+                            BaseAddress = new Uri(ServiceAddress.Of("https://feedback-service.example/ixvonix/IxvonixWebService.svc/SaveFeedbackPost?"))
 
                         };
                         var content = new StringContent(h2, System.Text.Encoding.UTF8, "application/json");

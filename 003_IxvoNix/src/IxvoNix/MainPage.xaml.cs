@@ -92,7 +92,7 @@ namespace IXVONIX
                     // the url for web service
                     string URL = "https://appupdates.example/versions/VersionService.svc/GetAppVersion?" +
                         "&Platform=" + platform + "&packageid=" + AppInfo.PackageName;
-                    HttpResponseMessage response = await httpClient.GetAsync(URL);
+                    HttpResponseMessage response = await httpClient.GetAsync(ServiceAddress.Of(URL));
                     string respondedstring = await response.Content.ReadAsStringAsync();
                     JObject parsed = JObject.Parse(respondedstring);
                     // The check goes on only when the service status is "200" and the raw body
@@ -138,7 +138,7 @@ namespace IXVONIX
 
                     ixvoNixDatabase = new IXVONIXDatabase();
                     HttpClient httpClient = new HttpClient();
-                    HttpResponseMessage responsed = await httpClient.GetAsync("https://worksdata.example/ixvonix/IxvonixWebService.svc/GetIxvonixMasterList");
+                    HttpResponseMessage responsed = await httpClient.GetAsync(ServiceAddress.Of("https://worksdata.example/ixvonix/IxvonixWebService.svc/GetIxvonixMasterList"));
                     string respondedstring = await responsed.Content.ReadAsStringAsync();
                     JArray parsed = JArray.Parse(respondedstring);
                     IXVONIXModel ixvoNixModel = new IXVONIXModel();

@@ -140,12 +140,12 @@ namespace IXVONIX
                 // The area code is looked up by ward name and block together because the same ward
                 // or panchayat name can recur under different blocks.
                 var GenUIDOf = ixvoNixDatabase
-                    .custom("select areacode from smismodel where PanchayatUrbanWardName = '"+ escapeSql(E4.Items[E4.SelectedIndex]) +"' and BlockUrbanName = '"+ escapeSql(E3.Items[E3.SelectedIndex]) +"'")
+                    .custom("select areacode from IXVONIXModel where PanchayatUrbanWardName = '"+ escapeSql(E4.Items[E4.SelectedIndex]) +"' and BlockUrbanName = '"+ escapeSql(E3.Items[E3.SelectedIndex]) +"'")
                     .ToList();
                 // The service returns works for one area code. ElementAt(0) needs at least one
                 // matching row in IXVONIXModel, or it throws.
-                GeneratedURL = "https://schemeportal.example/ixvonix/IxvonixWebService.svc/GetSchemes?areaCode=" +
-                               GenUIDOf.ElementAt(0).AreaCode;
+                GeneratedURL = ServiceAddress.Of("https://schemeportal.example/ixvonix/IxvonixWebService.svc/GetSchemes?areaCode=" +
+                               GenUIDOf.ElementAt(0).AreaCode);
                 Console.WriteLine(GeneratedURL);
 
                 // The filter selections belong to the previous area's works and are cleared before

@@ -67,14 +67,14 @@ namespace IxvoNix.Core.DataIO
 
         protected async Task<byte[]> GetConfigurationHalfBlock(ConfigurationObject obj, byte blockID, CancellationToken ct)
         {
-            byte[] question = obj.Connection.CreateFrame(null, QUESTION_TYPE.QUESTION_OF_CONFIGURATION, blockID);
+            byte[] question = obj.Connection.CreateFrame(null, QUESTION_TYPE.CONFIGURATION, blockID);
             byte[] readResult = await obj.Connection.ExchangeReadAsync(question, REQUEST_TYPE.READ, ct, MAX_NUMBER_COMMUNICATION_RETRIES);
             return readResult;
         }
 
         protected async Task<byte[]> GetLabel(ConfigurationObject obj, byte labelID, CancellationToken ct)
         {
-            byte[] question = obj.Connection.CreateFrame(null, QUESTION_TYPE.QUESTION_OF_TEXT, labelID);
+            byte[] question = obj.Connection.CreateFrame(null, QUESTION_TYPE.LABEL, labelID);
             byte[] readResult = await obj.Connection.ExchangeReadAsync(question, REQUEST_TYPE.READ, ct, MAX_NUMBER_COMMUNICATION_RETRIES);
             return readResult;
         }

@@ -62,14 +62,14 @@ namespace IxvoNix.Core.DataIO
 
         protected async Task<bool> WriteConfigurationHalfBlock(ConfigurationObject obj, PageInfo page, CancellationToken ct)
         {
-            byte[] confirmationRequestFrame = obj.Connection.CreateFrame(page.Data, ORDER_TYPE.WRITE_CONFIGURATION, (byte)page.PageNum);
+            byte[] confirmationRequestFrame = obj.Connection.CreateFrame(page.Data, ORDER_TYPE.CONFIGURATION, (byte)page.PageNum);
             // Each write is attempted up to three times before it counts as failed.
             return await obj.Connection.ExchangeWriteAsync(confirmationRequestFrame, TALMERENUtils.IsConfirmationFrame, ct, 3);
         }
 
         protected async Task<bool> WriteLabel(ConfigurationObject obj, PageInfo page, CancellationToken ct)
         {
-            byte[] confirmationRequestFrame = obj.Connection.CreateFrame(page.Data, ORDER_TYPE.WRITE_TEXTS, (byte)page.PageNum);
+            byte[] confirmationRequestFrame = obj.Connection.CreateFrame(page.Data, ORDER_TYPE.LABEL, (byte)page.PageNum);
             return await obj.Connection.ExchangeWriteAsync(confirmationRequestFrame, TALMERENUtils.IsConfirmationFrame, ct, 3);
         }
     }

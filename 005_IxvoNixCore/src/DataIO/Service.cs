@@ -54,7 +54,7 @@ namespace IxvoNix.Core.DataIO
                 return;
             }
 
-            byte[] Frame = confObj.Connection.CreateFrame(null, type, numOrder);
+            byte[] Frame = confObj.Connection.CreateFrame(null, (ORDER_TYPE)type, numOrder);
 
             // A failure is only logged, never thrown, so callers cannot tell success from failure.
             if (await confObj.Connection.ExchangeWriteAsync(Frame, TALMERENUtils.IsConfirmationFrame))

@@ -80,7 +80,7 @@ namespace IxvoNix.Core.DataIO
         /// <returns>Data of page</returns>
         public virtual async Task<byte[]> FetchPage(ConfigurationObject obj, CancellationToken ct, int loc, int special=0)
         {
-            byte[] question = obj.Connection.CreateFrame(null, QUESTION_TYPE.QUESTION_OF_CONFIGURATION, (byte)loc, (byte)special);
+            byte[] question = obj.Connection.CreateFrame(null, QUESTION_TYPE.CONFIGURATION, (byte)loc, (byte)special);
             byte[] readResult = await obj.Connection.ExchangeReadAsync(question, REQUEST_TYPE.READ_VIRT, ct, MAX_ASK_TRIES);
 
             // No null check here: a failed read passes null to GetActualData.
@@ -89,7 +89,7 @@ namespace IxvoNix.Core.DataIO
 
         public virtual async Task<byte[]> FetchLabel(ConfigurationObject obj, CancellationToken ct, int loc, int special=0)
         {
-            byte[] question = obj.Connection.CreateFrame(null, QUESTION_TYPE.QUESTION_OF_TEXT, (byte)loc, (byte)special);
+            byte[] question = obj.Connection.CreateFrame(null, QUESTION_TYPE.LABEL, (byte)loc, (byte)special);
             byte[] readResult = await obj.Connection.ExchangeReadAsync(question, REQUEST_TYPE.READ_VIRT, ct, MAX_ASK_TRIES);
 
 

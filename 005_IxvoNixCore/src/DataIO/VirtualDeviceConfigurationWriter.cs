@@ -48,13 +48,13 @@ namespace IxvoNix.Core.DataIO
 
         public async Task<bool> WritePage(ConfigurationObject obj, CancellationToken ct, PageInfo page, int special=0)
         {
-            byte[] confirmationRequestFrame = obj.Connection.CreateFrame(page.Data, ORDER_TYPE.WRITE_CONFIGURATION, (byte)page.PageNum, (byte)special);
+            byte[] confirmationRequestFrame = obj.Connection.CreateFrame(page.Data, ORDER_TYPE.CONFIGURATION, (byte)page.PageNum, (byte)special);
             return await obj.Connection.ExchangeWriteAsync(confirmationRequestFrame, TALMERENUtils.IsConfirmationFrame, ct, 3);
         }
 
         public async Task<bool> WriteLabel(ConfigurationObject obj, CancellationToken ct, PageInfo page, int special=0)
         {
-            byte[] confirmationRequestFrame = obj.Connection.CreateFrame(page.Data, ORDER_TYPE.WRITE_TEXTS, (byte)page.PageNum, (byte)special);
+            byte[] confirmationRequestFrame = obj.Connection.CreateFrame(page.Data, ORDER_TYPE.LABEL, (byte)page.PageNum, (byte)special);
             return await obj.Connection.ExchangeWriteAsync(confirmationRequestFrame, TALMERENUtils.IsConfirmationFrame, ct, 3);
         }
     }

@@ -5,7 +5,7 @@ using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Modules;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Enums;
+using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Enums;
 
 namespace IxvoNix.Core.ConcreteModels.MAN
 {
@@ -96,7 +96,7 @@ namespace IxvoNix.Core.ConcreteModels.MAN
         [JsonConstructor]
         private CZAZNT_MAN_Model() : base() { }
 
-        public CZAZNT_MAN_Model(string _header, int _ID, ConfigurationObject _parent) : base(_header, _ID, _parent)
+        public CZAZNT_MAN_Model(string _header, int _ID, ConfigurationObject _parent = null) : base(_header, _ID, _parent)
         {
             // Construction with a parent for which IsModbusDevice is true is rejected. A null
             // parent is accepted.
@@ -124,7 +124,7 @@ namespace IxvoNix.Core.ConcreteModels.MAN
             var result = Cloner.DeepClone(Basis);
 
             //Check, if this is not the first module of this type in the parent
-            bool isIkardOnlyModel = Parent?.FindChildrenOfType<CZAZNT_MAN_Model>().IndexOf(this) > 0;
+            bool isIkardOnlyModel = Parent?.FindChildrenOfType<CZAZNT_MAN_Model>().ToList().IndexOf(this) > 0;
 
             //Flags translation
             int dataShift = isIkardOnlyModel ? FLAGS_SECOND_CHILD_OFFSET : 0;
@@ -191,7 +191,7 @@ namespace IxvoNix.Core.ConcreteModels.MAN
             base.Translate(raw);
 
             //Check, if this is not the first module of this type in the parent
-            bool isIkardOnlyModel = Parent?.FindChildrenOfType<CZAZNT_MAN_Model>().IndexOf(this) > 0;
+            bool isIkardOnlyModel = Parent?.FindChildrenOfType<CZAZNT_MAN_Model>().ToList().IndexOf(this) > 0;
 
             //Flags translation
             int dataShift = isIkardOnlyModel ? FLAGS_SECOND_CHILD_OFFSET : 0;

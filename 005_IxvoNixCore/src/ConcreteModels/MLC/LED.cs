@@ -79,7 +79,7 @@ namespace IxvoNix.Core.ConcreteModels.MLC
             Color = (LEDColor)rawData[17];
         }
 
-        public void TranslateTrackDuplications(byte[][] rawData)
+        public void TranslateTrackDuplications(params byte[][] rawData)
         {
             byte[] moduleAddresses = rawData[0]; // Duplication module addresses            
             byte[] tracksMap = rawData[1]; // Duplication modules bools            

@@ -193,8 +193,8 @@ namespace IxvoNix.Core.ConcreteModels.MLG
 			Automations = new SafeObservableCollection<SafetyModuleBase>();
 
 			DateAndTime = DataGroup.Create("DATETIME",
-				new MemorySector("DATE", 0x60, 0x63, ModbusAccess.Read_Holding_Registers, ModbusAccess.Write_Multiple_Registers),
-				new MemorySector("TIME", 0x64, 0x67, ModbusAccess.Read_Holding_Registers, ModbusAccess.Write_Multiple_Registers));
+				new MemorySector("DATE", 0x60, 0x63, ModbusAccess.ReadRegister, ModbusAccess.WriteRegister),
+				new MemorySector("TIME", 0x64, 0x67, ModbusAccess.ReadRegister, ModbusAccess.WriteRegister));
 
 			var automationStatuses = IxvoNixDatabaseConnection.Read<AutomationStatus>("CZAZNT_AUTOMATION_STATUSES").ToArray();
 
@@ -361,7 +361,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG
 					// skipped in both directions.
 					var line1 = ModbusUtils.ReverseByPairs(new ArraySegment<byte>(raw[INPUTS_LABELS_HALFPAGE + 3 * i], 1, NUMBER_OF_LEDS));
 					var line2 = ModbusUtils.ReverseByPairs(new ArraySegment<byte>(raw[INPUTS_LABELS_HALFPAGE + 3 * i + 1], 1, NUMBER_OF_LEDS));
-					EmbeddedIO.Inputs[i].Header = StandardLabelTranslator.Translate(line1, line2, NUMBER_OF_LEDS);
+					EmbeddedIO.Inputs[i].Header = StandardLabelTranslator.Translate(line1, line2, NUMBER_OF_LEDS, 0);
 				}
 			}
 
@@ -371,7 +371,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG
 				{
 					var line1 = ModbusUtils.ReverseByPairs(new ArraySegment<byte>(raw[OUTPUTS_LABELS_HALFPAGE + 3 * i], 1, NUMBER_OF_LEDS));
 					var line2 = ModbusUtils.ReverseByPairs(new ArraySegment<byte>(raw[OUTPUTS_LABELS_HALFPAGE + 3 * i + 1], 1, NUMBER_OF_LEDS));
-					EmbeddedIO.Outputs[i].Header = StandardLabelTranslator.Translate(line1, line2, NUMBER_OF_LEDS);
+					EmbeddedIO.Outputs[i].Header = StandardLabelTranslator.Translate(line1, line2, NUMBER_OF_LEDS, 0);
 				}
 			}
 
@@ -379,7 +379,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG
 			{
 				var line1 = ModbusUtils.ReverseByPairs(new ArraySegment<byte>(raw[LED_LABELS_HALFPAGE + 2 * i], 1, NUMBER_OF_LEDS));
 				var line2 = ModbusUtils.ReverseByPairs(new ArraySegment<byte>(raw[LED_LABELS_HALFPAGE + 2 * i + 1], 1, NUMBER_OF_LEDS));
-				Leds[i].Header = StandardLabelTranslator.Translate(line1, line2, NUMBER_OF_LEDS);
+				Leds[i].Header = StandardLabelTranslator.Translate(line1, line2, NUMBER_OF_LEDS, 0);
 			}
 
 			for (int i = 0; i < UserEventDefinitions.Length; i++)
@@ -1197,6 +1197,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG
 			modulesInDevice.Where(module => module.Index > 0).ForEach(module => originalList[module.Index - 1] = module);
 			var searchableList = new List<SafetyModuleShortInfo>(originalList);
 			var result = new SafetyModuleBase[64];
+			var newLevels = new List<SafetyModuleBase>();
 			foreach (var module in modulesToWrite.SelectMany(x => x.EnumerateLevels()))
 			{
 				int index = searchableList.FindIndex(info => info != null && info.Identificator == module.FunctionIdentificator);
@@ -1210,6 +1211,13 @@ namespace IxvoNix.Core.ConcreteModels.MLG
 					continue;
 				}
 
+				newLevels.Add(module);
+			}
+
+			// Levels without a device slot are placed only after every other level has taken its
+			// old slot back, so a new level never takes a slot that a later module still owns.
+			foreach (var module in newLevels)
+			{
 				// The search starts from the last slot already taken by this identifier, so new
 				// levels stay after their siblings. When no sibling exists, FindLastIndex returns
 				// -1 and the clamp turns it into 0.
@@ -1219,6 +1227,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG
 				if (resultIndex < 0)
 				{
 					Reporter.LogError($"Did not find empty space to insert safety module {module.FunctionIdentificator} level {module.Level}.");
+					continue;
 				}
 				result[resultIndex] = module;
 			}

@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using IxvoNix.Core.ConnectionPorts.Standard;
 
 namespace IxvoNix.Core.ConcreteModels.MLG
 {

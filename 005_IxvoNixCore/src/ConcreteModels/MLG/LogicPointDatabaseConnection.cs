@@ -120,7 +120,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG
 
                         // Input points need Page and Byte columns, with the same long unboxing as
                         // Number.
-                        logicPointDefinition.Page = (int)((long)reader["Page"]);
+                        logicPointDefinition.Page = (byte)((long)reader["Page"]);
                         logicPointDefinition.ByteOrder = (byte)((long)reader["Byte"]);
                         logicPointDefinitionsList.Add(logicPointDefinition);
                     }

@@ -216,6 +216,14 @@ namespace IxvoNix.Core.ConcreteModels.MLG
         }
 
         /// <summary>
+        /// A copy made through the prototype constructor.
+        /// </summary>
+        public LogicPointDefinition Clone()
+        {
+            return new LogicPointDefinition(this);
+        }
+
+        /// <summary>
         /// Compares the specified to compare.
         /// </summary>
         /// <param name="toCompare">To compare.</param>

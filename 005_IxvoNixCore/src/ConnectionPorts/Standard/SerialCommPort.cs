@@ -78,7 +78,7 @@ namespace IxvoNix.Core.ConnectionPorts.Standard
         public override void Translate(byte[]rawData)
         {
             
-                ProtocolType = (PROTOCOL_TYPE)rawData[0];
+                ProtocolType = (Enums.PROTOCOL_TYPE)rawData[0];
                 // The speed key is the two bytes high-first, in BitConverter form like "06-C1",
                 // looked up in the speed map.
                 string key = BitConverter.ToString(new byte[] {

@@ -8,11 +8,10 @@ namespace IxvoNix.Core.Data.ModbusDataObjects
     public class BitSector : MemorySector
     {
         /// <summary>
-        /// The end address is inclusive. For example, 0 and 99 give 100 bits, read in four requests
-        /// of 32, 32, 32 and 4. Either the coil or the discrete input read function is accepted.
+        /// The end address is inclusive. For example, 0 and 99 give 100 bits, addressed in four blocks
+        /// of 32, 32, 32 and 4. Coils are written one at a time with the single-coil function.
         /// </summary>
-        public BitSector(ushort startAddrres, ushort endAddress) : base(startAddrres, endAddress, ModbusAccess.CoilStatus,
-                                                                      ModbusAccess.InputStatus)
+        public BitSector(ushort startAddrres, ushort endAddress) : base(startAddrres, endAddress, ModbusAccess.WriteSingleCoil)
         {
         }
     }

@@ -25,7 +25,7 @@ namespace IxvoNix.Core.Data.ModbusDataObjects
         public FunctionSector(ushort startAddress, ushort rRegisters, ushort ident, ushort mIndex, ushort fIndex, ushort cIndex,
                               string header = "Function sector", bool readOnly = false, bool supportsSets = false,
                               int structureIndex = 0)
-            : base(startAddress, rRegisters, header, ModbusAccess.ReadMultipleHoldingRegisters)
+            : base(startAddress, rRegisters, header, ModbusAccess.ReadWriteRegister)
         {
             Identificator = ident;
             ModuleIndex = mIndex;

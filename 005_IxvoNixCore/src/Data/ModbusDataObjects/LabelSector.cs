@@ -14,7 +14,7 @@ namespace IxvoNix.Core.Data.ModbusDataObjects
         /// </summary>
         public LabelSector(ushort startAddress, ushort rRegisters, ushort code, string header = "")
             : base(startAddress, rRegisters, header,
-                  ModbusAccess.ReadMultipleHoldingRegisters)
+                  ModbusAccess.ReadWriteRegister)
         {
             Code = code;
         }

@@ -1,11 +1,13 @@
 using IxvoNix.Connect.Protocols.ModbusProtocol;
-using IxvoNix.Core.DataIO;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace IxvoNix.Core.Data.ModbusDataObjects
 {
+    // Inside the namespace, so AddressPair binds to the DataIO one and not to IxvoNix.Core.AddressPair.
+    using IxvoNix.Core.DataIO;
+
     /// <summary>
     /// Przedstawienie spójnego obszaru danych w pamięci urządzenia
     /// </summary>

@@ -99,7 +99,7 @@ namespace IxvoNix.Core.DataIO.Connection
                 {
                     break;
                 }
-                else if (result.ResponseType == RESPONSE_TYPE.RESPONSE_RECEIVED)
+                else if (result.ResponseType == RESPONSE_TYPE.RESPONSE_VALID)
                 {
                     if (dataReceivedConfirmation == null || dataReceivedConfirmation(result.Frame))
                     {
@@ -160,7 +160,7 @@ namespace IxvoNix.Core.DataIO.Connection
 
         public async Task<byte[]> ReadDirectAsync()
         {
-            var result = await _connection.ReadDirectAsync();
+            var result = await _connection.ReadDirectAsync((int)REQUEST_TYPE.READ);
             return result.Frame;
         }
 
@@ -186,17 +186,17 @@ namespace IxvoNix.Core.DataIO.Connection
             return WriteAsync(data).Result;
         }
 
-        public byte[] CreateFrame(byte[] data, Enum type, byte commandNum, byte special = 0)
+        public byte[] CreateFrame(byte[] data, Enum type, byte commandNum = 0, byte special = 0)
         {
             switch (_protocolType)
             {
-                case PROTOCOL_TYPE.TALMEREN_PROTOCOL:
+                case PROTOCOL_TYPE.TALMEREN:
                     // Convert.ToByte throws OverflowException when ResolvedID is outside 0–255.
                     return TALMERENFrameFactory.Create(data, Convert.ToByte(ResolvedID), DeviceInterfaceAddress, FieldID, type, commandNum, special);
-                case PROTOCOL_TYPE.MODBUS_RTU_PROTOCOL:
-                case PROTOCOL_TYPE.MODBUS_TCP_PROTOCOL:
+                case PROTOCOL_TYPE.MODBUS_RTU:
+                case PROTOCOL_TYPE.MODBUS_TCP:
                     return ModbusFrameFactory.Create(data, DeviceInterfaceAddress, type);
-                case PROTOCOL_TYPE.IEC60870_5_104_PROTOCOL:
+                case PROTOCOL_TYPE.IEC60870_5_103:
                     throw new NotSupportedException($"Protocol type {_protocolType} is not supported.");
                 default:
                     throw new ArgumentException($"Invalid protocol type, value {_protocolType}");
@@ -311,7 +311,7 @@ namespace IxvoNix.Core.DataIO.Connection
             {
                 return new ConnectionRequest
                 {
-                    Medium = MEDIUM_TYPE.Ethernet,
+                    Medium = MEDIUM_TYPE.ETHERNET,
                     Protocol = ethernet.Protocol,
                     Timeout = ethernet.Timeout,
                     Address = ethernet.Address,

@@ -49,14 +49,14 @@ namespace IxvoNix.Core.DataIO.Connection
 
         private static ConnectionInfo CreateConnectionInfo()
         {
-            // Only RS232, RS485 and Ethernet are allowed; any other medium in the options throws.
+            // Only the two serial kinds and Ethernet are allowed; any other medium in the options throws.
             switch (Settings.Properties.MediumType)
             {
-                case MEDIUM_TYPE.RS232:
-                    return CreateSerialInfo(MEDIUM_TYPE.RS232); 
-                case MEDIUM_TYPE.RS485:
-                    return CreateSerialInfo(MEDIUM_TYPE.RS485);
-                case MEDIUM_TYPE.Ethernet:
+                case MEDIUM_TYPE.SERIALPORT:
+                    return CreateSerialInfo(MEDIUM_TYPE.SERIALPORT); 
+                case MEDIUM_TYPE.EM_SERIALPORT:
+                    return CreateSerialInfo(MEDIUM_TYPE.EM_SERIALPORT);
+                case MEDIUM_TYPE.ETHERNET:
                     return CreateEthernetInfo();
                 default:
                     throw new System.ArgumentException();
@@ -87,7 +87,7 @@ namespace IxvoNix.Core.DataIO.Connection
             return new EthernetConnectionInfo
             {
                 #region  Set medium parameters.
-                Medium = MEDIUM_TYPE.Ethernet,
+                Medium = MEDIUM_TYPE.ETHERNET,
                 Timeout = Settings.Properties.Timeout,
                 Address = Settings.Properties.DestinationIPAddress,
                 Port = Settings.Properties.DestinationPort,

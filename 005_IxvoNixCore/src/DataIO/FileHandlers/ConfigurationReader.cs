@@ -188,14 +188,14 @@ namespace IxvoNix.Core.DataIO.FileHandlers
         }
 
         /// <summary>
-        /// Reads only the first line. A missing file gives Header.Empty instead of null.
+        /// Reads only the first line. A missing file gives an empty header instead of null.
         /// </summary>
         public static async Task<Models.Header> ReadHeaderAsync(FileInfo file)
         {
             if (string.IsNullOrEmpty(file.FullName) || !file.Exists)
             {
                 Reporter.LogError("Configuration reader, Choosen path does not exist: " + file.FullName);
-                return Header.Empty;
+                return new Models.Header();
             }
 
             return ParseHeader(await LoadFileHeaderAsync(file.FullName));
@@ -320,7 +320,7 @@ namespace IxvoNix.Core.DataIO.FileHandlers
             // configuration and the reverse also fails.
             if (string.Compare(typeof(T).Name, header.FileType) != 0)
             {
-                Reporter.Status(null, APPLICATION_STATUS.ERROR, "Plik nie zawiera pełnej konfiguracji");
+                Reporter.Status(APPLICATION_STATUS.ERROR, "Plik nie zawiera pełnej konfiguracji");
                 Reporter.Log(null, LOG_ENTRY_TYPE.ERROR,
                     $"ConfigurationReader: Invalid saved object type: {header.FileType}");
                 return false;
@@ -334,7 +334,7 @@ namespace IxvoNix.Core.DataIO.FileHandlers
 
             if (!Hashing.Verify(data, header.Hash))
             {
-                Reporter.Status(null, APPLICATION_STATUS.ERROR, "Plik uszkodzony");
+                Reporter.Status(APPLICATION_STATUS.ERROR, "Plik uszkodzony");
                 Reporter.Log(null, LOG_ENTRY_TYPE.ERROR, "FileReader: Invalid hash values.");
                 return false;
             }

@@ -164,7 +164,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
         private async Task<CZAZNTModuleInfoStruct[]> FetchInfoAboutDeviceModulesAsync(DeviceConnection conn, 
             CZAZNT_MLG device, CancellationToken ct)
         {
-            var modbusModules = new MemorySector("MOD", 0x0080, 0x017F, ModbusAccess.Read);
+            var modbusModules = new MemorySector("MOD", 0x0080, 0x017F, ModbusAccess.ReadRegister);
             var foundModules = new System.Collections.Generic.List<CZAZNTModuleInfoStruct>(16);
             var fetchedDeviceModulesData = await _configurationFetcher.FetchSectorDataAsync(conn, modbusModules, ct);
 

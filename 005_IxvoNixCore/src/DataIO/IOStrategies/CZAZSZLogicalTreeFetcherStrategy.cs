@@ -66,7 +66,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
             // data[0] is sector 2 and data[1] is sector 3.
             for (byte sectorAddress = 2; sectorAddress <= 3; sectorAddress++)
             {
-                var askFrame = conn.CreateFrame(technicalType: QUESTION_TYPE.READ_PRESENCE_LIST, secondAddress: sectorAddress, sectorLength: 0);
+                var askFrame = conn.CreateFrame(null, QUESTION_TYPE.PRESENCE, sectorAddress, 0);
 
                 var answerFrame = await conn.ExchangeReadAsync(askFrame, REQUEST_TYPE.READ, ct, 3);
                 if (answerFrame != null)

@@ -46,7 +46,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
                 // Device sets are numbered from 1 on the wire, so set 0 in the model becomes 1; 0
                 // means the object uses no sets.
                 int setNum = sets == null ? 0 : sets.Set + 1;
-                IModbusDataFetchStrategy fetchStrategy = DataStrategiesBank.Get(obj);
+                IDataConstructor fetchStrategy = DataStrategiesBank.Get(obj);
                 if (fetchStrategy == null)
                 {
                     throw new ArgumentException("Invalid confObj type: " + obj.Type.Name + ". Could not find strategy.");
@@ -84,7 +84,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
         public async Task<int> FetchSetNumberAsync(ModbusDeviceConfigurationFetcher fetcher, DeviceConnection connection)
         {
             MemorySector s = new MemorySector("SET", 20,
-                20, ModbusAccess.READ);
+                20, ModbusAccess.ReadRegister);
 
             // A null result from the sector read means every retry failed.
             List<byte[]> data = await fetcher.FetchSectorDataAsync(connection, s, CancellationToken.None) ?? throw new ArgumentException("Could not fetch set number register value.");
@@ -116,7 +116,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
 
         private async Task<List<byte[]>> FetchLabelSectorAsync(DeviceConnection conn, LabelSector lSector, CancellationToken ct)
         {
-            AddressPair addrPair = lSector.GetAdresses(ModbusAccess.READ_WRITE).First();
+            AddressPair addrPair = lSector.GetAdresses(ModbusAccess.ReadWriteRegister).First();
             byte[] lblCode = new byte[2];
             // The label code is sent as the request payload, which selects which label the device
             // returns.
@@ -124,7 +124,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
             byte[] readSectorFrame = ModbusFrameFactory.Create(
                 lblCode,
                 conn.DeviceInterfaceAddress,
-                ModbusAccess.READ_WRITE,
+                ModbusAccess.ReadWriteRegister,
                 addrPair.StartAddress + 1, //addresing start addres
                 addrPair.RegistersCount,   //addservice start addres
                 addrPair.StartAddress,
@@ -138,13 +138,13 @@ namespace IxvoNix.Core.DataIO.IOStrategies
                 Result result = await conn.AdvancedExchangeRead(readSectorFrame, REQUEST_TYPE.READ);
                 switch (result.ResponseType)
                 {
-                    case RESPONSE_TYPE.OK:
+                    case RESPONSE_TYPE.RESPONSE_VALID:
                         if (ResponseDataLengthValidation(addrPair)(result.Frame))
                         {
                             return ExtractDataFromReceivedFrame(result.Frame);
                         }
                         break;
-                    case RESPONSE_TYPE.EXCEPTION_CODES:
+                    case RESPONSE_TYPE.ERROR_NO_DATA:
                         Reporter.LogError("No data in sector " + lSector.Header + ". Received exception 97-04.");
                         // An exception code means the sector is empty on the device, so
                         // zero-filled data of the expected size is returned instead of failing.
@@ -163,12 +163,12 @@ namespace IxvoNix.Core.DataIO.IOStrategies
             List<byte[]> data = new List<byte[]>();
             // Each address block is requested separately and appended in order, so the result
             // holds one array per block.
-            foreach (AddressPair address in sector.GetAdresses(ModbusAccess.READ))
+            foreach (AddressPair address in sector.GetAdresses(ModbusAccess.ReadRegister))
             {
                 byte[] frameData = ModbusFrameFactory.Create(
                     null,
                     conn.DeviceInterfaceAddress,
-                    ModbusAccess.READ,
+                    ModbusAccess.ReadRegister,
                     address.StartAddress,
                     address.RegistersCount,
                     0, 0
@@ -177,7 +177,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
                 {
                     ct.ThrowIfCancellationRequested();
                     Result result = await conn.AdvancedExchangeRead(frameData, REQUEST_TYPE.READ);
-                    if (result.ResponseType == RESPONSE_TYPE.OK)
+                    if (result.ResponseType == RESPONSE_TYPE.RESPONSE_VALID)
                     {
                         if (ResponseDataLengthValidation(address)(result.Frame))
                         {
@@ -185,7 +185,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
                             break;
                         }
                     }
-                    else if (result.ResponseType == RESPONSE_TYPE.EXCEPTION_CODES)
+                    else if (result.ResponseType == RESPONSE_TYPE.ERROR_NO_DATA)
                     {
                         Reporter.LogError("No data in sector " + sector.Header + ". Received exception 97-04.");
                         data.AddRange(CreateDefaultDataForSector(address));
@@ -198,7 +198,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
 
         private async Task<List<byte[]>> FetchReadWriteSectorAsync(DeviceConnection conn, FunctionSector sector, int setNum, CancellationToken ct)
         {
-            AddressPair addrPair = sector.GetAdresses(ModbusAccess.READ_WRITE).First();
+            AddressPair addrPair = sector.GetAdresses(ModbusAccess.ReadWriteRegister).First();
             byte[] frameData = CreateReadWriteFrame(conn, sector, addrPair, setNum);
             for (int i = 0; i < READ_WRITE_REQUEST_TRIES_NUMBER; i++)
             {
@@ -206,13 +206,13 @@ namespace IxvoNix.Core.DataIO.IOStrategies
                 Result result = await conn.AdvancedExchangeRead(frameData, REQUEST_TYPE.READ);
                 switch (result.ResponseType)
                 {
-                    case RESPONSE_TYPE.OK:
+                    case RESPONSE_TYPE.RESPONSE_VALID:
                         if (ResponseDataLengthValidation(addrPair)(result.Frame))
                         {
                             return ExtractDataFromReceivedFrame(result.Frame);
                         }
                         break;
-                    case RESPONSE_TYPE.EXCEPTION_CODES:
+                    case RESPONSE_TYPE.ERROR_NO_DATA:
                         Reporter.LogError("No data in sector " + sector.Header + ". Received exception 97-04.");
                         return CreateDefaultDataForSector(addrPair);
                     default:
@@ -258,7 +258,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
 
             return ModbusFrameFactory.Create(builder.GetArray(),
                 conn.DeviceInterfaceAddress,
-                ModbusAccess.READ_WRITE,
+                ModbusAccess.ReadWriteRegister,
                 addrPair.StartAddress + 4,
                 addrPair.RegistersCount,
                 addrPair.StartAddress,

@@ -79,7 +79,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
 
         private async Task<bool> WriteLabelSectorAsync(DeviceConnection conn, LabelSector sector, byte[] data, CancellationToken ct)
         {
-            AddressPair addrPair = sector.GetAdresses(ModbusAccess.READ_WRITE).FirstOrDefault() ?? throw new ArgumentException("Input function sector contains no write addreses");
+            AddressPair addrPair = sector.GetAdresses(ModbusAccess.ReadWriteRegister).FirstOrDefault() ?? throw new ArgumentException("Input function sector contains no write addreses");
 
             // send label code as 1st block data
             byte[] lblCode = new byte[2];
@@ -100,7 +100,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
             byte[] frameData = ModbusFrameFactory.Create(
                 regData,
                 conn.DeviceInterfaceAddress,
-                ModbusAccess.READ_WRITE,
+                ModbusAccess.ReadWriteRegister,
                 addrPair.StartAddress + 1,  //addresing start addres
                 addrPair.RegistersCount,    //addservice start addres
                 addrPair.StartAddress,
@@ -124,7 +124,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
             bool result;
             // Sectors that have single-write addresses use a single-register write; all others use
             // write-multiple.
-            if (msector.GetAdresses(ModbusAccess.WRITE).Count > 0)
+            if (msector.GetAdresses(ModbusAccess.WriteSingleCoil).Count > 0)
             {
                 result = await WriteSectorSingleAsync(conn, msector, data, ct);
             }
@@ -139,7 +139,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
         {
             bool writeResult = true;
             int writeIndex = 0;
-            foreach (AddressPair addrPair in sector.GetAdresses(ModbusAccess.WRITE_MULTIPLE))
+            foreach (AddressPair addrPair in sector.GetAdresses(ModbusAccess.WriteRegister))
             {
                 ArrayBuilder<byte> builder = new ArrayBuilder<byte>();
                 // Data is consumed sequentially across blocks, so data must hold at least two
@@ -156,7 +156,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
                 byte[] frameData = ModbusFrameFactory.Create(
                     builder.GetArray(),
                     conn.DeviceInterfaceAddress,
-                    ModbusAccess.WRITE_MULTIPLE,
+                    ModbusAccess.WriteRegister,
                     0, 0,
                     addrPair.StartAddress,
                     addrPair.RegistersCount
@@ -184,7 +184,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
         {
             bool writeResult = true;
 
-            AddressPair addrPair = sector.GetAdresses(ModbusAccess.WRITE).FirstOrDefault() ?? throw new ArgumentException("Input bit sector contains no write addreses");
+            AddressPair addrPair = sector.GetAdresses(ModbusAccess.WriteSingleCoil).FirstOrDefault() ?? throw new ArgumentException("Input bit sector contains no write addreses");
             // At most one register (2 bytes) can be written; data shorter than 2 bytes throws when
             // indexed below.
             if (data.Length > REG_BYTE_COUNT)
@@ -196,7 +196,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
             byte[] frameData = ModbusFrameFactory.Create(
                 writeData,
                 conn.DeviceInterfaceAddress,
-                ModbusAccess.WRITE,
+                ModbusAccess.WriteSingleCoil,
                 0, 0,
                 addrPair.StartAddress,
                 addrPair.RegistersCount
@@ -214,7 +214,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
 
         private async Task<bool> WriteReadWriteSectorAsync(DeviceConnection conn, FunctionSector sector, byte[] data, CancellationToken ct)
         {
-            AddressPair addrPair = sector.GetAdresses(ModbusAccess.READ_WRITE).FirstOrDefault() ?? throw new ArgumentException("Input function sector contains no write addreses");
+            AddressPair addrPair = sector.GetAdresses(ModbusAccess.ReadWriteRegister).FirstOrDefault() ?? throw new ArgumentException("Input function sector contains no write addreses");
             // Read-only sectors are reported as written without touching the device.
             if (sector.ReadOnly)
             {
@@ -240,7 +240,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
             byte[] frameData = ModbusFrameFactory.Create(
                 frmData,
                 conn.DeviceInterfaceAddress,
-                ModbusAccess.READ_WRITE,
+                ModbusAccess.ReadWriteRegister,
                 addrPair.StartAddress + 4,
                 addrPair.RegistersCount,
                 addrPair.StartAddress,
@@ -258,7 +258,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
 
         private async Task<bool> WriteReadWriteSafetyModuleSector(DeviceConnection conn, SafetyModuleConfigSector sector, byte[] data, CancellationToken ct)
         { 
-            AddressPair addrPair = sector.GetAdresses(ModbusAccess.READ_WRITE).FirstOrDefault() ?? throw new ArgumentException("Input function sector contains no write addreses");
+            AddressPair addrPair = sector.GetAdresses(ModbusAccess.ReadWriteRegister).FirstOrDefault() ?? throw new ArgumentException("Input function sector contains no write addreses");
             ArrayBuilder<byte> headerData = new ArrayBuilder<byte>();
             headerData.AppendReverse(BitConverter.GetBytes(sector.Identificator));
             headerData.AppendReverse(BitConverter.GetBytes(sector.ModuleIndex));
@@ -277,7 +277,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
             byte[] frameData = ModbusFrameFactory.Create(
                 frmData,
                 conn.DeviceInterfaceAddress,
-                ModbusAccess.READ_WRITE,
+                ModbusAccess.ReadWriteRegister,
                 addrPair.StartAddress,  //jezeli tablica to dlugosc danych znajduje sie na poczatku
                 FUNC_SECTOR_ADDRESSING_REG_NUMBER,
                 addrPair.StartAddress,  //jezeli tablica to dlugosc danych znajduje sie na poczatku

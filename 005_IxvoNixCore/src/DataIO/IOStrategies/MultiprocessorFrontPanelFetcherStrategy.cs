@@ -87,13 +87,13 @@ namespace IxvoNix.Core.DataIO.IOStrategies
 
         private async Task<byte[]> GetConfigurationHalfBlock(ConfigurationObject obj, byte blockID, CancellationToken ct)
         {
-            byte[] frame = obj.Connection.CreateFrame(null, QUESTION_TYPE.Q_RD_CONFIG_MLG, blockID, 0);
+            byte[] frame = obj.Connection.CreateFrame(null, QUESTION_TYPE.CONFIGURATION, blockID, 0);
             return await obj.Connection.ExchangeReadAsync(frame, REQUEST_TYPE.READ, ct, MAX_COMMUNICATION_RETRIES);
         }
 
         private async Task<byte[]> GetLabel(ConfigurationObject obj, byte labelID, CancellationToken ct)
         {
-            byte[] frame = obj.Connection.CreateFrame(null, QUESTION_TYPE.Q_RD_LABELS, labelID, 0);
+            byte[] frame = obj.Connection.CreateFrame(null, QUESTION_TYPE.LABEL, labelID, 0);
             return await obj.Connection.ExchangeReadAsync(frame, REQUEST_TYPE.READ, ct, MAX_COMMUNICATION_RETRIES);
         }
     }

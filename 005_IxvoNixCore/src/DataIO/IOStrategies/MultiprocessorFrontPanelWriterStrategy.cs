@@ -37,7 +37,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
             // already sent stay written on the device.
             foreach (var item in changed)
             {
-                var frame = obj.Connection.CreateFrame(item.Data, ORDER_TYPE.WRITE_IO_CONFIG, (byte)item.PageNum);
+                var frame = obj.Connection.CreateFrame(item.Data, ORDER_TYPE.CONFIGURATION, (byte)item.PageNum);
                 if (await obj.Connection.ExchangeWriteAsync(frame, Common.Library.TALMERENUtils.IsConfirmationFrame, ct, 3) == false)
                 {
                     return false;
@@ -64,7 +64,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
 
             foreach (var item in changed)
             {
-                var frame = obj.Connection.CreateFrame(item.Data, ORDER_TYPE.WRITE_ADDRESS, (byte)item.PageNum);
+                var frame = obj.Connection.CreateFrame(item.Data, ORDER_TYPE.LABEL, (byte)item.PageNum);
                 if (await obj.Connection.ExchangeWriteAsync(frame, Common.Library.TALMERENUtils.IsConfirmationFrame, ct, 3) == false)
                 {
                     return false;

@@ -93,7 +93,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
 
         protected async Task<int> FetchNumberOFModulesToRead(DataIO.Connection.DeviceConnection targetConnection, CancellationToken ct)
         {
-            var askFrame = targetConnection.CreateFrame(null, QUESTION_TYPE.READ_FILE);
+            var askFrame = targetConnection.CreateFrame(null, QUESTION_TYPE.PRESENCE);
             var response = await targetConnection.ExchangeReadAsync(askFrame, REQUEST_TYPE.READ, ct, NUMBER_OF_FETCH_RETRIES);
             if (response == null)
             {
@@ -122,7 +122,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
             // to 128.
             for (byte i = 0; i < pagesToFetch; i++)
             {
-                var askFrame = targetConnection.CreateFrame(null, QUESTION_TYPE.READ_FILE, i);
+                var askFrame = targetConnection.CreateFrame(null, QUESTION_TYPE.PRESENCE, i);
                 var response = await targetConnection.ExchangeReadAsync(askFrame, REQUEST_TYPE.READ, ct, NUMBER_OF_FETCH_RETRIES);
                 // A page with no reply is skipped silently, which shifts the pages that follow it.
                 if (response != null)

@@ -78,13 +78,13 @@ namespace IxvoNix.Core.DataIO.IOStrategies
         {
             // The request is built on the parent's connection but sent over this object's
             // connection.
-            var askFrame = obj.Parent.Connection.CreateFrame(null, QUESTION_TYPE.READ_CROSSWALK_CONFIG, blockID);
+            var askFrame = obj.Parent.Connection.CreateFrame(null, QUESTION_TYPE.VIRT_MLC_CONF, blockID);
             return await obj.Connection.ExchangeReadAsync(askFrame, REQUEST_TYPE.READ_VIRT, ct, 3);
         }
 
         private async Task<byte[]> GetLabel(ConfigurationObject obj, byte labelID, CancellationToken ct)
         {
-            var askFrame = obj.Parent.Connection.CreateFrame(null, QUESTION_TYPE.READ_ADDRESS, labelID);
+            var askFrame = obj.Parent.Connection.CreateFrame(null, QUESTION_TYPE.VIRT_MLC_TEXT, labelID);
             return await obj.Connection.ExchangeReadAsync(askFrame, REQUEST_TYPE.READ_VIRT, ct, 3);
         }
     }

@@ -25,7 +25,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
 
             foreach (var page in changed)
             {
-                var frame = obj.Connection.CreateFrame(page.Data, ORDER_TYPE.WRITE_CONFIG_CROSSWALK, (byte)page.PageNum);
+                var frame = obj.Connection.CreateFrame(page.Data, ORDER_TYPE.VIRT_MLC_CONF, (byte)page.PageNum);
                 if (await obj.Connection.ExchangeWriteAsync(frame, Common.Library.TALMERENUtils.IsConfirmationFrame, ct, 3) == false)
                 {
                     return false;
@@ -51,7 +51,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
 
             foreach (var page in changed)
             {
-                var frame = obj.Connection.CreateFrame(page.Data, ORDER_TYPE.WRITE_ADDRESS_CROSSWALK, (byte)page.PageNum);
+                var frame = obj.Connection.CreateFrame(page.Data, ORDER_TYPE.VIRT_MLC_TEXT, (byte)page.PageNum);
                 if (await obj.Connection.ExchangeWriteAsync(frame, Common.Library.TALMERENUtils.IsConfirmationFrame, ct, 3) == false)
                 {
                     return false;

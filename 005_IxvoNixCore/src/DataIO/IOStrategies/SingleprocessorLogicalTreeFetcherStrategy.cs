@@ -83,7 +83,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
 
         private async Task<byte[]> FetchLogicConfigPage(DataIO.Connection.DeviceConnection conn, CancellationToken ct, IProgressReporter reporter)
         {
-            var askFrame = conn.CreateFrame(null, QUESTION_TYPE.READ_IO_CONFIG, 3);
+            var askFrame = conn.CreateFrame(null, QUESTION_TYPE.CONFIGURATION, 3);
             var response = await conn.ExchangeReadAsync(askFrame, REQUEST_TYPE.READ, ct, NUMBER_OF_FETCH_RETRIES);
             if (response == null)
             {

@@ -6,7 +6,6 @@ using IxvoNix.Connect.Enums;
 using IxvoNix.Core.ConcreteModels.MLG;
 using IxvoNix.Core.DataIO.Connection;
 using IxvoNix.Core.DataIO.Interfaces;
-using IxvoNix.Core.DataIO.IOTasks;
 
 using System;
 using System.Linq;
@@ -52,7 +51,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
 
         private async Task<DateTime> GetProgramVersion(ConfigurationObject confObj, CancellationToken ct)
         {
-            var frame = confObj.Connection.CreateFrame(null, QUESTION_TYPE.READ_VERS);
+            var frame = confObj.Connection.CreateFrame(null, QUESTION_TYPE.PROGRAM_VER);
             var response = await confObj.Connection.ExchangeReadAsync(frame, REQUEST_TYPE.READ, ct, 3);
             if (response != null)
             {
@@ -73,7 +72,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
 
         private async Task<string> GetSerial(ConfigurationObject obj, CancellationToken ct)
         {
-            var frame = obj.Connection.CreateFrame(null, QUESTION_TYPE.READ_ID);
+            var frame = obj.Connection.CreateFrame(null, QUESTION_TYPE.SERIAL);
             var response = await obj.Connection.ExchangeReadAsync(frame, REQUEST_TYPE.READ, ct, 3);
 
             if (response != null)
@@ -90,7 +89,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
 
         private async Task<(string, string)> GetPasswords(ConfigurationObject confObj, CancellationToken ct)
         {
-            var frame = confObj.Connection.CreateFrame(null, QUESTION_TYPE.READ_PASSWD);
+            var frame = confObj.Connection.CreateFrame(null, QUESTION_TYPE.PASSWORD);
             var response = await confObj.Connection.ExchangeReadAsync(frame, REQUEST_TYPE.READ, ct, 3);
             if (response != null)
             {
@@ -131,7 +130,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
             payload.InsertRange(1, pass1Bytes);
             payload.InsertRange(5, pass2Bytes);
 
-            var frame = obj.Connection.CreateFrame(payload.ToArray(), ORDER_TYPE.WRITE_PASSWD, 0x00);
+            var frame = obj.Connection.CreateFrame(payload.ToArray(), ORDER_TYPE.PASSWORD, 0x00);
 
             // This write ignores the caller's token and its confirmation result.
             await obj.Connection.ExchangeWriteAsync(frame, TALMERENUtils.IsConfirmationFrame, default(CancellationToken), 3);

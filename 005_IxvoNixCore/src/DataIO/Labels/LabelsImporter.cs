@@ -14,15 +14,15 @@ namespace IxvoNix.Core.DataIO.Labels
     {
         private readonly XLWorkbook _workbook;
 
-        private readonly Func<LabelInfo, bool> isHeaderType = x => x.TypeNumber == (int)LabelType.Header;
+        private readonly Func<LabelInfo, bool> isHeaderType = x => x.TypeNumber == (int)LABEL_TYPE.HEADER;
 
-        private readonly Func<LabelInfo, bool> isTrackType = x => x.TypeNumber == (int)LabelType.Track;
+        private readonly Func<LabelInfo, bool> isTrackType = x => x.TypeNumber == (int)LABEL_TYPE.TRACK;
 
-        private readonly Func<LabelInfo, bool> isLedType = x => x.TypeNumber == (int)LabelType.LED;
+        private readonly Func<LabelInfo, bool> isLedType = x => x.TypeNumber == (int)LABEL_TYPE.LED;
 
-        private readonly Func<LabelInfo, bool> isLedGroupType = x => x.TypeNumber == (int)LabelType.LEDGroup;
+        private readonly Func<LabelInfo, bool> isLedGroupType = x => x.TypeNumber == (int)LABEL_TYPE.LED_GROUP;
 
-        private readonly Func<LabelInfo, bool> isOtherType = x => x.TypeNumber == (int)LabelType.Other;
+        private readonly Func<LabelInfo, bool> isOtherType = x => x.TypeNumber == (int)LABEL_TYPE.OTHER;
 
 
         /// <exception cref="ArgumentException"></exception>

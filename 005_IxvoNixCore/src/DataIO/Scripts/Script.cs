@@ -1,6 +1,5 @@
 using IxvoNix.Connect.Mediums;
 using IxvoNix.Connect.Structs;
-using IxvoNix.Core.DataIO.Scripts.Exceptions;
 using IxvoNix.Core.DataIO.Scripts.Interfaces;
 using IxvoNix.Core.DataIO.Scripts.Models;
 using System.Collections.Generic;

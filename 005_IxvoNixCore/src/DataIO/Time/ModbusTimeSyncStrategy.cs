@@ -20,18 +20,18 @@ namespace IxvoNix.Core.DataIO.Time
             if (nmz.DateAndTime.MemorySectors.Count != 2)
                 throw new ArgumentException("Not enough memory sectors for reading date and time");
 
-            var tmOrderRead = nmz.DateAndTime.MemorySectors[0].GetAdresses(ModbusAccess.ReadHoldingRegisters)[0];
-            var tmValueRead = nmz.DateAndTime.MemorySectors[1].GetAdresses(ModbusAccess.ReadHoldingRegisters)[0];
+            var tmOrderRead = nmz.DateAndTime.MemorySectors[0].GetAdresses(ModbusAccess.ReadRegister)[0];
+            var tmValueRead = nmz.DateAndTime.MemorySectors[1].GetAdresses(ModbusAccess.ReadRegister)[0];
 
             var askTime = ModbusFrameFactory.Create(null,
                 obj.Connection.DeviceInterfaceAddress,
-                ModbusAccess.ReadHoldingRegisters,
+                ModbusAccess.ReadRegister,
                 tmValueRead.StartAddress,
                 tmValueRead.RegistersCount,
                 0, 0);
             var setTime = ModbusFrameFactory.Create(null,
                 obj.Connection.DeviceInterfaceAddress,
-                ModbusAccess.ReadHoldingRegisters,
+                ModbusAccess.ReadRegister,
                 tmOrderRead.StartAddress,
                 tmOrderRead.RegistersCount,
                 0, 0);
@@ -73,20 +73,20 @@ namespace IxvoNix.Core.DataIO.Time
             if (nmz.DateAndTime.MemorySectors.Count != 2)
                 throw new ArgumentException("Not enough memory sectors for reading date and time");
 
-            var tmOrderWrite = nmz.DateAndTime.MemorySectors[0].GetAdresses(ModbusAccess.ReadHoldingRegisters)[0];
-            var tmValueWrite = nmz.DateAndTime.MemorySectors[1].GetAdresses(ModbusAccess.ReadHoldingRegisters)[0];
+            var tmOrderWrite = nmz.DateAndTime.MemorySectors[0].GetAdresses(ModbusAccess.ReadRegister)[0];
+            var tmValueWrite = nmz.DateAndTime.MemorySectors[1].GetAdresses(ModbusAccess.ReadRegister)[0];
 
             // Index 0 is the date block and index 1 is the time block, each 8 bytes.
             List<byte[]> arrays = ParseModbusDateTime();
 
             var setTime = ModbusFrameFactory.Create(arrays[1],
                 obj.Connection.DeviceInterfaceAddress,
-                ModbusAccess.WriteMultipleRegisters,
+                ModbusAccess.WriteRegister,
                 0, 0,
                 tmValueWrite.StartAddress, tmValueWrite.RegistersCount);
             var sendOrder = ModbusFrameFactory.Create(arrays[0],
                 obj.Connection.DeviceInterfaceAddress,
-                ModbusAccess.WriteMultipleRegisters,
+                ModbusAccess.WriteRegister,
                 0, 0,
                 tmOrderWrite.StartAddress, tmOrderWrite.RegistersCount);
 

@@ -11,7 +11,7 @@ namespace IxvoNix.Core.DataIO.Time
     {
         public virtual async Task<bool> FetchTimeAsync(MLGBase obj, CancellationToken ct)
         {
-            var createQuestion = obj.Connection.CreateFrame(null, QUESTION_TYPE.TIME, MemoryType.NONE);
+            var createQuestion = obj.Connection.CreateFrame(null, QUESTION_TYPE.TIME, 0);
             var readTime = await obj.Connection.ExchangeReadAsync(createQuestion, REQUEST_TYPE.READ, ct, 3);
             // Payload bytes are taken with the arguments 6 and 22 before parsing. A null or short
             // reply gives a null time here.
@@ -25,7 +25,7 @@ namespace IxvoNix.Core.DataIO.Time
         {
             // Unlike the Modbus strategy, this sends local time rather than UTC.
             var talmerenTime = TALMERENUtils.ParseTalmerenDateTime(DateTime.Now);
-            var setTime = obj.Connection.CreateFrame(talmerenTime, ORDER_TYPE.TIME, MemoryType.NONE);
+            var setTime = obj.Connection.CreateFrame(talmerenTime, ORDER_TYPE.TIME, 0);
             // The write counts as successful only when the reply is a confirmation frame.
             return await obj.Connection.ExchangeWriteAsync(setTime, TALMERENUtils.IsConfirmationFrame, ct, 3);
         }

@@ -243,10 +243,10 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ARNT
             // One byte encodes both source and type: values up to 4 are IEC101 code types, higher
             // values are analog signal types, so the byte is cast to whichever enum applies and
             // the other becomes none.
-            InputSourceType = raw[45][2] > 4 ? SourceType.ANALOG : SourceType.IEC101;
-            OutputSourceType = raw[45][3] > 4 ? SourceType.ANALOG : SourceType.IEC101;
-            InputCodeType = InputSourceType != SourceType.IEC101 ? CodeType.NONE : (CodeType)raw[45][2];
-            OutputCodeType = OutputSourceType != SourceType.IEC101 ? CodeType.NONE : (CodeType)raw[45][3];
+            InputSourceType = raw[45][2] > 4 ? SourceType.ANALOG : SourceType.DIGITAL;
+            OutputSourceType = raw[45][3] > 4 ? SourceType.ANALOG : SourceType.DIGITAL;
+            InputCodeType = InputSourceType != SourceType.DIGITAL ? CodeType.NONE : (CodeType)raw[45][2];
+            OutputCodeType = OutputSourceType != SourceType.DIGITAL ? CodeType.NONE : (CodeType)raw[45][3];
             InputSignalType = InputSourceType != SourceType.ANALOG ? SignalType.none : (SignalType)raw[45][2];
             OutputSignalType = OutputSourceType != SourceType.ANALOG ? SignalType.none : (SignalType)raw[45][3];
             OffsetTwentyFiveKV = BitUtils.IsBitSet(raw[42][4], 0);
@@ -285,7 +285,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ARNT
                 // byte 15.
                 Options[i].Prop = BitUtils.IsBitSet(raw[45][14 + i / 8], i % 8);
             }
-            Calendar.CalendarType = (CALENDAR_TYPE)raw[42][6];
+            Calendar.CalendarType = (CalendarEnums.CALENDAR_TYPE)raw[42][6];
             // Remembers the type read from the device so later edits can be compared against it.
             Calendar.FetchedCalendarType = Calendar.CalendarType;
             // Offset in kV is 25 for the 25 kV flag plus 10 for the 10 kV flag, so both set gives
@@ -368,8 +368,8 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ARNT
             BitUtils.ToggleBit(ref result[45][1], 0, !HookMemory);
             // Writes back whichever of code type or signal type matches the source, keeping the
             // single-byte encoding used on read.
-            result[45][2] = InputSourceType == SourceType.IEC101 ? (byte)InputCodeType : (byte)InputSignalType;
-            result[45][3] = OutputSourceType == SourceType.IEC101 ? (byte)OutputCodeType : (byte)OutputSignalType;
+            result[45][2] = InputSourceType == SourceType.DIGITAL ? (byte)InputCodeType : (byte)InputSignalType;
+            result[45][3] = OutputSourceType == SourceType.DIGITAL ? (byte)OutputCodeType : (byte)OutputSignalType;
             
             var maxPage = _points.Max(x => x.Page);
             var minPage = _points.Min(x => x.Page);

@@ -16,6 +16,8 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ARNT
         [Description("Energopomiar")]
         ENERGOPOMIAR,
         [Description("Niestandardowy")]
-        CLIENT
+        CLIENT,
+        [Description("Brak")]
+        NONE
     }
 }

@@ -16,7 +16,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ASD2
     /// Configuration of a device with two sections of 32 wires each, converted to and from the
     /// device's list of raw configuration pages.
     /// </summary>
-    public class ASD2_MLG : MLGBase
+    public class ASD2_MLG : RemoteControlMLGBase
     {
         #region Constants
 

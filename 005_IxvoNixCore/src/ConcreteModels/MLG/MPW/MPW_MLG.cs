@@ -43,7 +43,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.MPW
             base.Initialize();
             DeviceBindingType = MLGBase.BINDING_TYPE.LOGIC_POINTS_ONLY;
             _points = IxvoNixDatabaseConnection.Read<LogicPointDefinition>("MPW_MLG_LOGIC_POINTS").Where(x => x.Type == LOGIC_POINT_TYPE.INPUT).ToArray();
-            LogicPointDefinitions = new Common.Library.SafeObservableCollection<LogicPointDefinition>(_points);
+            LogicPointDefinitions = new global::Common.Library.SafeObservableCollection<LogicPointDefinition>(_points);
             CommPorts.Clear();
             CommPorts.Add(new SerialCommPort { Name = "Port Komunikacyjny 1 - Światłowód" });
             CommPorts.Add(new SerialCommPort { Name = "Port Komunikacyjny 2 - Światłowód" });
@@ -132,7 +132,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.MPW
             // "0A1B2C".
             SerialNumber = BitConverter.ToString(new byte[] { raw[1][13], raw[1][14], raw[1][15] }).Replace("-", string.Empty);
             MultiprocessorPortsTranslatorStrategy.TranslateIn(raw, CommPorts);
-            SectionsConfig = BitUtils.IsBitSet(raw[49][2], 0) ? SECTIONS_CONFIG.SECTION_ONE_AND_TWO : SECTIONS_CONFIG.SECTION_TWO_ONLY;
+            SectionsConfig = BitUtils.IsBitSet(raw[49][2], 0) ? SECTIONS_CONFIG.SECTION_ONE_AND_TWO : SECTIONS_CONFIG.SECTION_ONE;
             NoLowDCVoltage = BitUtils.IsBitSet(raw[49][2], 1);
             VoltageConfig = (VOLTAGE_CONFIG)raw[49][3];
             for (int i = 0; i < 8; i++)

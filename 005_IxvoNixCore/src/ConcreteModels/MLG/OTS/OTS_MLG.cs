@@ -203,7 +203,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.OTS
                 // Inputs use three per page, six bytes each, from offset 1: a config byte, a
                 // per-user notify byte, the excitement delay and the vanish delay. Input index 4
                 // maps to page 6, with its config byte at offset 7.
-                track.ExcitementType = ((rawData[5 + (i / 3)][1 + (i % 3) * 6] & 0b00110000) > 0) ? EXCITEMENT_TYPE.POSITIVE : EXCITEMENT_TYPE.NEGATIVE;
+                track.ExcitementType = ((rawData[5 + (i / 3)][1 + (i % 3) * 6] & 0b00110000) > 0) ? EXCITEMENT_TYPE.LOW : EXCITEMENT_TYPE.HIGH;
                 // Excitement is read from bits 4-5 and voltage from bits 2-3 of the same config
                 // byte that also carries the duplication bits.
                 track.VoltageType = ((rawData[5 + (i / 3)][1 + (i % 3) * 6] & 0b00001100) > 0) ? INPUT_VOLTAGE.DC : INPUT_VOLTAGE.AC;

@@ -1,3 +1,5 @@
+using System.ComponentModel;
+
 namespace IxvoNix.Core.ConcreteModels.MLG.PSN_3D
 {
 	/// <summary>
@@ -18,6 +20,26 @@ namespace IxvoNix.Core.ConcreteModels.MLG.PSN_3D
 		_19200B,
 		_38400B,
 		_57600B,
-		_115200B
+		_115200B,
+		[Description("1200")]
+		B1200 = 0x40,
+		[Description("2400")]
+		B2400 = 0xA0,
+		[Description("4800")]
+		B4800 = 0xD0,
+		[Description("9600")]
+		B9600 = 0xE8,
+		[Description("14400")]
+		B14400 = 0xF0,
+		[Description("19200")]
+		B19200 = 0xF4,
+		[Description("38400")]
+		B38400 = 0xFA,
+		[Description("57600")]
+		B57600 = 0xFC,
+		[Description("115200")]
+		B115200 = 0xFE,
+		[Description("230400")]
+		B230400 = 0xFF
 	}
 }

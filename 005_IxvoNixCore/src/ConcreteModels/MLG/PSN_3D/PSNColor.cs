@@ -1,3 +1,5 @@
+using System.ComponentModel;
+
 namespace IxvoNix.Core.ConcreteModels.MLG.PSN_3D
 {
 	/// <summary>
@@ -8,6 +10,10 @@ namespace IxvoNix.Core.ConcreteModels.MLG.PSN_3D
 		ORANGE,
 		RED,
 		WHITE,
-		BLUE
+		BLUE,
+		[Description("Czerwono-Niebieski")]
+		RedBlue = 4,
+		[Description("Niebiesko-Zielony")]
+		BlueGreen = 5
 	}
 }

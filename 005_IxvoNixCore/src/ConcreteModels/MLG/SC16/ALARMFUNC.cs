@@ -7,6 +7,8 @@ namespace IxvoNix.Core.ConcreteModels.MLG.SC16
     /// </summary>
     public enum ALARMFUNC
     {
+        /// <summary>No alarm function: its position lies outside the byte, so no bit is set.</summary>
+        NONE = -1,
         [EditorFieldPenetration("Funkcja #1", "Stan zasilania 2", "Stan zasilania 2", "Stan zasilania 1", "Stan zasilania 1", "Błąd uniwersalny protokołu pisemnieniczego (ERR.COM)")]
         F1,
         [EditorFieldPenetration("Funkcja #2", "Kod 98", "Kod 98", "Kod 99", "Kod 99", "Nieprawidłowe dane KLIENT na porcie 1, 2 lub EoE (kod = 105)")]
@@ -16,6 +18,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.SC16
         [EditorFieldPenetration("Funkcja #4", "Całkowita rozbieżność punktów dyskretnych ze źródłem MLG - IP-MLG (69)", "Całkowita rozbieżność punktów dyskretnych ze źródłem MLG - IP-MLG (69)", "Całkowita rozbieżność punktów dyskretnych ze źródłem MLG - IP-MLG (69)", "Całkowita rozbieżność punktów dyskretnych ze źródłem MLG - IP-MLG (69)", "")]
         F4 = 3 | F1,
         [EditorFieldPenetration("Funkcja #5", "Stan zasilania 2", "Stan zasilania 2", "Stan zasilania 1", "Stan zasilania 1", "Brak logicznej siatki (kod = 154)")]
-        F5
+        F5,
+        F6
     }
 }

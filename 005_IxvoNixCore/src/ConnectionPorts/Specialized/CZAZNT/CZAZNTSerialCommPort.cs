@@ -77,7 +77,7 @@ namespace IxvoNix.Core.ConnectionPorts.Specialized.CZAZNT
         {
             // The bitrate is stored as two byte-swapped 16-bit words at offsets 1 to 4.
             Bitrate = Translator.ToInt32(
-                new byte[] { raw[2], raw[1], raw[4], raw[3] });
+                new byte[] { raw[2], raw[1], raw[4], raw[3] }, 0, Endianness.Little);
 
             // Nibble layout: bits 0-3 data bits, 4-7 parity, 8-11 stop chars, bit 15 read-only
             // flag.

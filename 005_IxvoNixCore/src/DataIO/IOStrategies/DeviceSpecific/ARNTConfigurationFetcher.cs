@@ -64,13 +64,13 @@ namespace IxvoNix.Core.DataIO.IOStrategies.DeviceSpecific
 
         private async Task<byte[]> GetConfigurationHalfBlock(ConfigurationObject obj, byte blockID, CancellationToken ct)
         {
-            byte[] question = obj.Connection.CreateFrame(null, QUESTION_TYPE.READ_CONFIG_PART, blockID, 0);
+            byte[] question = obj.Connection.CreateFrame(null, QUESTION_TYPE.CONFIGURATION, blockID, 0);
             return await obj.Connection.ExchangeReadAsync(question, REQUEST_TYPE.READ, ct, MAX_COMMUNICATION_TRIES);
         }
 
         private async Task<byte[]> GetLabel(ConfigurationObject obj, byte labelID, CancellationToken ct)
         {
-            byte[] frame = obj.Connection.CreateFrame(null, QUESTION_TYPE.READ_LABEL, labelID, 0);
+            byte[] frame = obj.Connection.CreateFrame(null, QUESTION_TYPE.LABEL, labelID, 0);
             return await obj.Connection.ExchangeReadAsync(frame, REQUEST_TYPE.READ, ct, MAX_COMMUNICATION_TRIES);
         }
     }

@@ -134,7 +134,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies.DeviceSpecific
 
         private async Task<bool> FetchDeviceConfigurationTypeInfo(DeviceConnection targetConnection, CancellationToken ct)
         {
-            byte[] q01 = targetConnection.CreateFrame(null, QUESTION_TYPE.READ_CONFIG_PART, 1);
+            byte[] q01 = targetConnection.CreateFrame(null, QUESTION_TYPE.CONFIGURATION, 1);
             byte[] r01 = await targetConnection.ExchangeReadAsync(q01, REQUEST_TYPE.READ, ct) ?? throw new System.ArgumentException("Failed to receive configuration data from device");
 
             return (r01[7] & 0b00000001) == 0b00000001;

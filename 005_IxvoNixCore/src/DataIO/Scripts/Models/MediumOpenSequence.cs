@@ -80,8 +80,7 @@ namespace IxvoNix.Core.DataIO.Scripts.Models
         {
             return new SerialConnectionInfo()
             {
-                Medium = MEDIUM_TYPE.SERIAL,
-                Protocol = PROTOCOL_TYPE.NONE,
+                Medium = MEDIUM_TYPE.SERIALPORT,
                 PortName = serialConnectionInfoRegexMatch.Groups["PortName"].Value,
                 BaudRate = int.Parse(serialConnectionInfoRegexMatch.Groups["BaudRate"].Value),
                 Parity = (PARITY)int.Parse(serialConnectionInfoRegexMatch.Groups["Parity"].Value),
@@ -95,7 +94,6 @@ namespace IxvoNix.Core.DataIO.Scripts.Models
             return new EthernetConnectionInfo()
             {
                 Medium = MEDIUM_TYPE.ETHERNET,
-                Protocol = PROTOCOL_TYPE.NONE,
                 Address = ethernetConnectionInfoRegexMatch.Groups["Address"].Value,
                 Port = int.Parse(ethernetConnectionInfoRegexMatch.Groups["Port"].Value)
             };

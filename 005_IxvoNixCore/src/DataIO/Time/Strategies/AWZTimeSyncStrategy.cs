@@ -16,7 +16,7 @@ namespace IxvoNix.Core.DataIO.Time.Strategies
         public override async Task<bool> SetTimeAsync(MLGBase obj, CancellationToken ct)
         {
             var talmerenTime = TALMERENUtils.ParseTalmerenDateTime(DateTime.Now);
-            var setTime = obj.Connection.CreateFrame(talmerenTime, ORDER_TYPE.TIME, MemoryType.NONE);
+            var setTime = obj.Connection.CreateFrame(talmerenTime, ORDER_TYPE.TIME, 0);
             return await obj.Connection.ExchangeWriteAsync(setTime, TALMERENUtils.IsConfirmationFrame, ct, 3);
         }
     }

@@ -2,7 +2,7 @@ using Common.Library;
 using System;
 using System.Linq;
 
-namespace IxvoNix.Core.ConcreteModels.LORLAVO.ARNT.CalendarModels
+namespace IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarModels
 {
     public class CalendarEntriesGroup : ObservableModel
     {

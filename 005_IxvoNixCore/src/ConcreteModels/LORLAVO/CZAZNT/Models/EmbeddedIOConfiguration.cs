@@ -1,12 +1,12 @@
 using IxvoNix.Core.Interfaces;
-using IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Modules.Tracks;
+using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Modules.Tracks;
 using System.Collections.Generic;
 using System;
 
-namespace IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Models
+namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models
 {
     /// <summary>
-    /// Holds the built-in input and output tracks of a CZAZNT_LORLAVO device, built once in the
+    /// Holds the built-in input and output tracks of a CZAZNT_MLG device, built once in the
     /// constructor with fixed names, numbers and connectors.
     /// </summary>
     public class EmbeddedIOConfiguration : ObservableModel
@@ -40,9 +40,9 @@ namespace IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Models
 
         public EmbeddedIOConfiguration(ConfigurationObject parent)
         {
-            // Only a CZAZNT_LORLAVO parent is accepted; any other type, including null, throws
+            // Only a CZAZNT_MLG parent is accepted; any other type, including null, throws
             // before any track is created.
-            if (!(parent is CZAZNT_LORLAVO))
+            if (!(parent is CZAZNT_MLG))
             {
                 throw new ArgumentException("Invalid parent type.");
             }

@@ -1,9 +1,9 @@
 using Common.Library.Attributes;
-using IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Enums;
+using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Enums;
 using IxvoNix.Core.Interfaces;
 using System.Collections.Generic;
 
-namespace IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Models
+namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models
 {
     /// <summary>
     /// Default bay settings: the 38TE case, the first parameter set for both primary and backup,

@@ -1,4 +1,4 @@
-namespace IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Models
+namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models
 {
     /// <summary>
     /// A generator whose period, offset and fill are held as raw ushort values with no range

@@ -1,4 +1,4 @@
-namespace IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Models
+namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models
 {
     /// <summary>
     /// Holds one ushort identifier per place, all zero at creation.

@@ -2,7 +2,7 @@ using Common.Library.Attributes;
 using IxvoNix.Core.Interfaces;
 using System;
 
-namespace IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Models
+namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models
 {
     /// <summary>
     /// Binds a named function to a module, track and optional negation. Module, Track and Negation

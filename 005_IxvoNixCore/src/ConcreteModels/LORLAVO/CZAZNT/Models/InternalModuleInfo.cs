@@ -1,7 +1,7 @@
 using IxvoNix.Core.Interfaces;
 using System;
 
-namespace IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Models
+namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models
 {
     /// <summary>
     /// Name and Address are fixed at construction. SoftwareVersion is held as a DateTime.

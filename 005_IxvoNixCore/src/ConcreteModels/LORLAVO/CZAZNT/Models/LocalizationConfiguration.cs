@@ -1,8 +1,8 @@
 using Common.Library.Attributes;
-using IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Enums;
+using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Enums;
 using IxvoNix.Core.Interfaces;
 
-namespace IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Models
+namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models
 {
     /// <summary>
     /// Defaults: UTC time zone and device communication address 248. Language and the

@@ -1,9 +1,9 @@
 using Common.Library.Attributes;
-using IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Enums;
+using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Enums;
 using IxvoNix.Core.Interfaces;
 using System;
 
-namespace IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Models
+namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models
 {
     /// <summary>
     /// Row mapped from a database table by column name.

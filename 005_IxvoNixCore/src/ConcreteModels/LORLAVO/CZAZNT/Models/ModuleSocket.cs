@@ -1,4 +1,4 @@
-namespace IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Models
+namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models
 {
     /// <summary>
     /// A connector socket whose identifier starts at zero.

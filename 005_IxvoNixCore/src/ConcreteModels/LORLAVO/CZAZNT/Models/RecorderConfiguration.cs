@@ -1,9 +1,10 @@
 using Common.Library.Attributes;
-using IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Enums;
+using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Enums;
+using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules;
 using IxvoNix.Core.Interfaces;
 using System;
 
-namespace IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Models
+namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models
 {
     /// <summary>
     /// Recorder settings. Only the [Copy] properties take part in copying, and Header is not among
@@ -65,7 +66,7 @@ namespace IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Models
         public Type Type => typeof(RecorderConfiguration);
 
         [Newtonsoft.Json.JsonIgnore]
-        public Type ParentType => typeof(CZAZNT_LORLAVO);
+        public Type ParentType => typeof(CZAZNT_MLG);
 
         public RecorderConfiguration(string header, AutomationStatus[] automationStatuses, TriggerMask[] userDefinedSignals)
         {

@@ -1,7 +1,6 @@
 using Common.Library.Attributes;
-using IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Enums;
 
-namespace IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Models
+namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models
 {
     /// <summary>
     /// Recorder signal row read from the database by column name.

@@ -34,9 +34,9 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarStrategies
 
 			switch (calendar.CalendarType)
 			{
-				// For VALUE_TYPE the interval stays zero, so the loop below adds its entries, all
+				// For VALUE the interval stays zero, so the loop below adds its entries, all
 				// at the start time, after the six bank entries.
-				case CalendarEnums.CALENDAR_TYPE.VALUE_TYPE:
+				case CalendarEnums.CALENDAR_TYPE.VALUE:
 					source = GenerateValueType().ToList();
 					break;
 				case CalendarEnums.CALENDAR_TYPE.DAILY:

@@ -3,7 +3,7 @@ using IxvoNix.Core.DataIO;
 using IxvoNix.Core.DataIO.Connection;
 using System;
 using System.Threading.Tasks;
-using static IxvoNix.Connect.Enums;
+using IxvoNix.Connect.Enums;
 
 namespace IxvoNix.Core.ConcreteModels.MLG.ZSZ.Modules
 {
@@ -124,7 +124,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ZSZ.Modules
             // index 0, and values past the page length throw, which the public callers turn into
             // false.
             configurationPage[(2 * (trackNum - 1)) + 2] = targetValue;
-            byte[] requestFrame = _target.Connection.CreateFrame(configurationPage, ORDER_TYPE.CONFIGURATION_PAGE_WRITE, targetPage);
+            byte[] requestFrame = _target.Connection.CreateFrame(configurationPage, ORDER_TYPE.CONFIGURATION, targetPage);
             // If the device refuses or the exchange fails, false is returned and the local copy of
             // the page is simply dropped.
             bool isSuccess = await SendRequest(_target, requestFrame);
@@ -159,7 +159,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ZSZ.Modules
         /// <exception cref="ArgumentException">Thrown when response data is null.</exception>
         private async Task<byte[]> FetchCurrentConfigurationPage(DeviceConnection connection, int targetPage)
         {
-            byte[] readSpecificPageFrame = connection.CreateFrame(null, QUESTION_TYPE.CONFIGURATION_PAGE_READ, (byte)targetPage);
+            byte[] readSpecificPageFrame = connection.CreateFrame(null, QUESTION_TYPE.CONFIGURATION, (byte)targetPage);
             byte[] result = await connection.ExchangeReadAsync(readSpecificPageFrame, REQUEST_TYPE.READ_VIRT);
             // A null response is turned into an exception, which the public Request methods catch,
             // log and report as false.

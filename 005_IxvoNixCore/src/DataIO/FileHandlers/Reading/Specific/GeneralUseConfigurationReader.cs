@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using IxvoNix.Core.ConcreteModels.MLG;
 using IxvoNix.Core.DataIO.FileHandlers.Models;
-using IxvoNix.Core.Utils;
 using IxvoNix.Core;
 using System;
 using System.IO;

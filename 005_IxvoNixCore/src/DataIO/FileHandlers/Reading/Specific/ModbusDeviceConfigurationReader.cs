@@ -3,7 +3,6 @@ using IxvoNix.Core.ConcreteModels.MLG;
 using IxvoNix.Core.DataIO.FileHandlers.Models;
 using IxvoNix.Core.DataIO.FileHandlers.Writing.Services;
 using IxvoNix.Core.DataIO.IOStrategies.Modbus;
-using IxvoNix.Core.Utils;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -275,7 +274,7 @@ namespace IxvoNix.Core.DataIO.FileHandlers.Reading.Specific
 			IModbusOfflineConfigurationReader sectorsReader = new ModbusSectorsOfllineReader(
 				new ReadOnlyDictionary<String, byte[]>(objectInfo.Data),
 				new ReadOnlyDictionary<String, byte[]>(defaultConfiguration?.Data ?? new Dictionary<String, byte[]>()));
-			return DataConstructionBank.DataStrategiesBank.Get(module).ConstructOfflineConfiguration(sectorsReader, module);
+			return IOStrategies.Modbus.DataConstructionBank.DataStrategiesBank.Get(module).ConstructOfflineConfiguration(sectorsReader, module);
 		}
 
 		private List<byte[]> ExtractSectorsDataOrFillFromDefault(ModbusConfigurationInfoObject objectInfo, ConfigurationObject module, Type parentType)
@@ -284,7 +283,7 @@ namespace IxvoNix.Core.DataIO.FileHandlers.Reading.Specific
 			IModbusOfflineConfigurationReader sectorsReader = new ModbusSectorsOfllineReader(
 				new ReadOnlyDictionary<String, byte[]>(objectInfo.Data),
 				new ReadOnlyDictionary<String, byte[]>(defaultConfiguration?.Data ?? new Dictionary<String, byte[]>()));
-			return DataConstructionBank.DataStrategiesBank.Get(module, parentType).ConstructOfflineConfiguration(sectorsReader, module);
+			return IOStrategies.Modbus.DataConstructionBank.DataStrategiesBank.Get(module, parentType).ConstructOfflineConfiguration(sectorsReader, module);
 		}
 
 		//Database

@@ -5,8 +5,6 @@ using Common.Library;
 using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules;
 using IxvoNix.Core.Data.ModbusDataObjects;
 using IxvoNix.Core.DataIO.Progress;
-using IxvoNix.Core.DataIO.Requests.Modbus;
-using IxvoNix.Core.Utils;
 
 namespace IxvoNix.Core.DataIO.IOStrategies.Modbus.DataConstructionObjects
 {
@@ -88,7 +86,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies.Modbus.DataConstructionObjects
             ("SFT_LIST",
                 (ushort)start,
                 (ushort)(start + NUMBER_OF_ALL_SAFETY_MODULES - 1),
-                IxvoNix.Connect.Protocols.ModbusProtocol.ModbusAccess.Read);
+                IxvoNix.Connect.Protocols.ModbusProtocol.ModbusAccess.ReadRegister);
             var safetyModulesList = await client.FetchSectorDataAsync(obj.Connection, safetyModulesListSector, ct, setNum);
 
             // An empty reply is treated as a list of all-zero identifiers, so no module counts as

@@ -44,15 +44,15 @@ namespace IxvoNix.Core.DataIO.IOStrategies.Modbus.DataConstructionStrategies
             // registers each. The nine entries match RECORDERS_DATA_COUNT.
             _recordersSectors =
             [
-                new(60000, 4,   IDE_DSP, 6, 0, 0, $"Recorders global settings", s_out: false),
-                new(60000, 117, IDE_DSP, 6, 1, 0, $"Recorder {1} settings", s_out: false),
-                new(60000, 117, IDE_DSP, 6, 2, 0, $"Recorder {2} settings", s_out: false),
-                new(60000, 117, IDE_DSP, 6, 3, 0, $"Recorder {3} settings", s_out: false),
-                new(60000, 117, IDE_DSP, 6, 4, 0, $"Recorder {4} settings", s_out: false),
-                new(60000, 117, IDE_DSP, 6, 5, 0, $"Recorder {5} settings", s_out: false),
-                new(60000, 117, IDE_DSP, 6, 6, 0, $"Recorder {6} settings", s_out: false),
-                new(60000, 117, IDE_DSP, 6, 7, 0, $"Recorder {7} settings", s_out: false),
-                new(60000, 117, IDE_DSP, 6, 8, 0, $"Recorder {8} settings", s_out: false)
+                new(60000, 4,   IDE_DSP, 6, 0, 0, $"Recorders global settings", readOnly: false),
+                new(60000, 117, IDE_DSP, 6, 1, 0, $"Recorder {1} settings", readOnly: false),
+                new(60000, 117, IDE_DSP, 6, 2, 0, $"Recorder {2} settings", readOnly: false),
+                new(60000, 117, IDE_DSP, 6, 3, 0, $"Recorder {3} settings", readOnly: false),
+                new(60000, 117, IDE_DSP, 6, 4, 0, $"Recorder {4} settings", readOnly: false),
+                new(60000, 117, IDE_DSP, 6, 5, 0, $"Recorder {5} settings", readOnly: false),
+                new(60000, 117, IDE_DSP, 6, 6, 0, $"Recorder {6} settings", readOnly: false),
+                new(60000, 117, IDE_DSP, 6, 7, 0, $"Recorder {7} settings", readOnly: false),
+                new(60000, 117, IDE_DSP, 6, 8, 0, $"Recorder {8} settings", readOnly: false)
             ];
             var recorderSectors = _recordersSectors;
             _recordersFetcher = new(recorderSectors);
@@ -62,55 +62,55 @@ namespace IxvoNix.Core.DataIO.IOStrategies.Modbus.DataConstructionStrategies
             [
                 DataGroup.Create("ALT",
                     new MemorySector("ALT", 0x860, 0x860,
-                        new[] { ModbusAccess.SingleSectorRead })),
+                        new[] { ModbusAccess.ReadRegister })),
 
                 DataGroup.Create("CMP",
                     new MemorySector("CMP", 0x858, 0x85b,
-                        new[] { ModbusAccess.SingleSectorRead })),
+                        new[] { ModbusAccess.ReadRegister })),
 
                 DataGroup.Create("CODE",
                     new MemorySector("CODE 1", 0x0000, 0x0010,
-                        new[] { ModbusAccess.SingleSectorRead }),
+                        new[] { ModbusAccess.ReadRegister }),
                     new MemorySector("CODE 2", 0x0011, 0x0011,
-                        new[] { ModbusAccess.SingleSectorRead, ModbusAccess.SingleSectorWrite })),
+                        new[] { ModbusAccess.ReadRegister, ModbusAccess.WriteRegister })),
 
                 DataGroup.Create("IDENT",
                     new MemorySector("Ident", 0x400, 0x41F,
-                        new[] { ModbusAccess.SingleSectorRead })),
+                        new[] { ModbusAccess.ReadRegister })),
 
                 DataGroup.Create("MODULE",
                     new MemorySector("Module", 0x0080, 0x017F,
-                        new[] { ModbusAccess.SingleSectorRead })),
+                        new[] { ModbusAccess.ReadRegister })),
 
                 DataGroup.Create("HWV",
                     new MemorySector("HWV", 0x440, 0x45F,
-                        new[] { ModbusAccess.SingleSectorRead })),
+                        new[] { ModbusAccess.ReadRegister })),
 
                 DataGroup.Create("SWV",
                     new MemorySector("SWV", 0x460, 0x49F,
-                        new[] { ModbusAccess.SingleSectorRead })),
+                        new[] { ModbusAccess.ReadRegister })),
 
                 DataGroup.Create("LED",
                     new MemorySector("LED", 0x85c, 0x85f,
-                        new[] { ModbusAccess.SingleSectorRead })),
+                        new[] { ModbusAccess.ReadRegister })),
 
                 DataGroup.Create("PLC",
                     new MemorySector("PLC", 0x840, 0x84f,
-                        new[] { ModbusAccess.SingleSectorRead })),
+                        new[] { ModbusAccess.ReadRegister })),
 
                 DataGroup.Create("SFT",
                     new MemorySector("SFT", 0x2810, 0x284f,
-                        new[] { ModbusAccess.SingleSectorRead })),
+                        new[] { ModbusAccess.ReadRegister })),
 
                 DataGroup.Create("LOC",
-                    new FunctionSector(0xea60, 8, IDE_MKM, 0x0, 1, 0, "Localization", s_out: false, s_additionalCrcPresent: false, structureIndex: 1)),
+                    new FunctionSector(0xea60, 8, IDE_MKM, 0x0, 1, 0, "Localization", readOnly: false, supportsSets: false, structureIndex: 1)),
 
                 DataGroup.Create("NMS",
-                    new FunctionSector(0xea60, 0x36, IDE_LCD, 3, 0x00, 0, "Module names", s_out: false, s_additionalCrcPresent: false, structureIndex: 7)),
+                    new FunctionSector(0xea60, 0x36, IDE_LCD, 3, 0x00, 0, "Module names", readOnly: false, supportsSets: false, structureIndex: 7)),
 
                 DataGroup.Create("NMS", Enumerable.Range(0, 12).Select(i =>
-                    new FunctionSector(0xea60, 0x1a, IDE_MKM, 1, (ushort)(i), 0, $"USER {i + 1}", s_out: false, s_additionalCrcPresent: false, structureIndex: (ushort)(17 + i))),
-                            new FunctionSector(0xea60, 0x1a, IDE_MKM, 1, 12, 0, $"PRODUCENT", s_out: false, s_additionalCrcPresent: false, structureIndex: 29)
+                    new FunctionSector(0xea60, 0x1a, IDE_MKM, 1, (ushort)(i), 0, $"USER {i + 1}", readOnly: false, supportsSets: false, structureIndex: (ushort)(17 + i))),
+                            new FunctionSector(0xea60, 0x1a, IDE_MKM, 1, 12, 0, $"PRODUCENT", readOnly: false, supportsSets: false, structureIndex: 29)
                         ),
                     
                 DataGroup.Create("DEV_LBL",
@@ -127,17 +127,17 @@ namespace IxvoNix.Core.DataIO.IOStrategies.Modbus.DataConstructionStrategies
                 DataGroup.Create("REC_SIG_LBL", CreateRecorderSignalsLabelsSectors()),
 
                 DataGroup.Create("TMR",
-                    new FunctionSector(0xea60, 0x15, IDE_PWR, 0x1d, 3, 0, "Dedicated timers", s_out: false, s_additionalCrcPresent: true, structureIndex: 8)),
+                    new FunctionSector(0xea60, 0x15, IDE_PWR, 0x1d, 3, 0, "Dedicated timers", readOnly: false, supportsSets: true, structureIndex: 8)),
 
-                DataGroup.Create("ALR", Enumerable.Range(0,8).Select(i => new FunctionSector(0xea60, 0xe, IDE_MKM, 4, (ushort)(i), 0, $"Alarm {i+1}", s_out: false, s_additionalCrcPresent: true, structureIndex: (ushort)(593 + i)))),
+                DataGroup.Create("ALR", Enumerable.Range(0,8).Select(i => new FunctionSector(0xea60, 0xe, IDE_MKM, 4, (ushort)(i), 0, $"Alarm {i+1}", readOnly: false, supportsSets: true, structureIndex: (ushort)(593 + i)))),
 
-                DataGroup.Create("GEN", Enumerable.Range(0, 8).Select(i => new FunctionSector(0xea60, 3, IDE_PWR, 0x1a, (ushort)i, 0, $"Generator {i+1}", s_out: false, s_additionalCrcPresent: true, structureIndex: (ushort)(577 + i)))),                   
+                DataGroup.Create("GEN", Enumerable.Range(0, 8).Select(i => new FunctionSector(0xea60, 3, IDE_PWR, 0x1a, (ushort)i, 0, $"Generator {i+1}", readOnly: false, supportsSets: true, structureIndex: (ushort)(577 + i)))),                   
                     
                 DataGroup.Create("IO", CreateIoSectorsForCZAZNT()),
 
                 DataGroup.Create("PARAM",
-                    new FunctionSector(0xea60, 0x5b, IDE_MKM, 0, 2, 0, "Field parameters", s_out: false, s_additionalCrcPresent: true, structureIndex: 2),
-                    new FunctionSector(0xea60, 0x5c, IDE_MKM, 0, 3, 0, "Analog parameters", s_out: false, s_additionalCrcPresent: true, structureIndex: 3)),
+                    new FunctionSector(0xea60, 0x5b, IDE_MKM, 0, 2, 0, "Field parameters", readOnly: false, supportsSets: true, structureIndex: 2),
+                    new FunctionSector(0xea60, 0x5c, IDE_MKM, 0, 3, 0, "Analog parameters", readOnly: false, supportsSets: true, structureIndex: 3)),
 
                 DataGroup.Create("AUT", Enumerable.Range(0, 10).Select(i => new SafetyModuleConfigSector(0xea60, 0x2c, IDE_DSP, 0x07, (ushort)(i), 0, $"Automation config, Module {i}", 0x221 + i)))
             ];
@@ -189,20 +189,20 @@ namespace IxvoNix.Core.DataIO.IOStrategies.Modbus.DataConstructionStrategies
             // sequence sets the layout of the IO group.
             for (ushort i = 0; i < 0x10; i++)
             {
-                yield return new FunctionSector(10000, 4, IDE_EMBEDDED_INPUTS, EMBEDDED_INPUTS_ADDRESS, i, 0, $"IN, Track {i + 1}", s_out: false, s_additionalCrcPresent: false, structureIndex: 0);
+                yield return new FunctionSector(10000, 4, IDE_EMBEDDED_INPUTS, EMBEDDED_INPUTS_ADDRESS, i, 0, $"IN, Track {i + 1}", readOnly: false, supportsSets: false, structureIndex: 0);
             }
             for (ushort i = 0; i < 0xa; i++)
             {
-                yield return new FunctionSector(10000, 4, IDE_EMBEDDED_OUTPUTS, EMBEDDED_OUTPUTS_ADDRESS, i, 0, $"OUT, Track {i + 1}", s_out: false, s_additionalCrcPresent: false, structureIndex: 0);
+                yield return new FunctionSector(10000, 4, IDE_EMBEDDED_OUTPUTS, EMBEDDED_OUTPUTS_ADDRESS, i, 0, $"OUT, Track {i + 1}", readOnly: false, supportsSets: false, structureIndex: 0);
             }
 
             // Port numbers start at 1, not 0, and serve as the sector index.
             for (byte i = 0x1; i <= 0x4; i++)
             {
-                yield return new FunctionSector(0x2710, 6, IDE_485, 0, i, 0, $"RS485, Port {i}", s_out: false, s_additionalCrcPresent: false, structureIndex: 0);
+                yield return new FunctionSector(0x2710, 6, IDE_485, 0, i, 0, $"RS485, Port {i}", readOnly: false, supportsSets: false, structureIndex: 0);
             }
 
-            yield return new FunctionSector(0x2710, 0x5a, 2, 0, 0, 0, "Ethernet", s_out: false, s_additionalCrcPresent: false, structureIndex: 4);
+            yield return new FunctionSector(0x2710, 0x5a, 2, 0, 0, 0, "Ethernet", readOnly: false, supportsSets: false, structureIndex: 4);
         }
 
         public override async Task<List<byte[]>> ConstructConfiguration(IModbusConfigurationFetcher client, ConfigurationObject obj, IProgressObserver observer, int setNum, CancellationToken ct)
@@ -238,7 +238,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies.Modbus.DataConstructionStrategies
 
         private async Task<bool[]> FetchStructuresAvailabilityArray(IModbusConfigurationFetcher client, ConfigurationObject obj, int setNum, CancellationToken ct)
         {
-            var sector = new MemorySector("STR", 0x2100, 0x213f, new[] { ModbusAccess.SingleSectorRead });
+            var sector = new MemorySector("STR", 0x2100, 0x213f, new[] { ModbusAccess.ReadRegister });
             var blocks = await client.FetchSectorDataAsync(obj.Connection, sector, ct, 0)
                 ?? throw new ArgumentException("Could not fetch neccessary data");
 

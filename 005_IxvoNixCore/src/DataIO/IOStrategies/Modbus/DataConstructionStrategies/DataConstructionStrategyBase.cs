@@ -4,7 +4,6 @@ using System.Linq;
 using IxvoNix.Core.ConcreteModels.MLG.CZAZNT;
 using IxvoNix.Core.Data.ModbusDataObjects;
 using IxvoNix.Core.DataIO.Requests.Modbus;
-using IxvoNix.Core.Utils;
 using IxvoNix.Core.DataIO.Progress;
 using Common.Library;
 using System.Threading.Tasks;

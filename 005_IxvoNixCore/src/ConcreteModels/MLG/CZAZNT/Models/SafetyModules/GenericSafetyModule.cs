@@ -154,32 +154,32 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules
 
         /// <summary>
         /// raw[0] is the header record, raw[1..2] hold track pairs and raw[2..5] hold parameter
-        /// floats. Header fields are little-endian, floats big-endian.
+        /// floats. Header fields are big-endian words, like those of every other module.
         /// </summary>
         public override void Translate(List<byte[]> raw)
         {
             base.Translate(raw);
-            ModuleIdentificator = Translator.ToUInt16(raw[0], 1, Endianness.LittleEndian);
-            FunctionIdentificator = Translator.ToUInt16(raw[0], 3, Endianness.LittleEndian);
+            ModuleIdentificator = Translator.ToUInt16(raw[0], 1, Endianness.BigEndian);
+            FunctionIdentificator = Translator.ToUInt16(raw[0], 3, Endianness.BigEndian);
             var info = GetInfo((int)FunctionIdentificator);
             Header = info?.Description;
             Ident = info?.Name;
             Description = info?.LongDescription;
-            FunctionIndex = Translator.ToUInt16(raw[0], 5, Endianness.LittleEndian);
+            FunctionIndex = Translator.ToUInt16(raw[0], 5, Endianness.BigEndian);
             // The stored value is one-based. Subtracting 1 and clamping to 0..64 means a stored 0
             // reads as 0 rather than wrapping.
-            Estimate = Convert.ToUInt16(MathUtils.LimitToRange(Translator.ToUInt16(raw[0], 9, Endianness.LittleEndian) - 1, 0, 64));
-            // Only the low byte at offset 12 is read here, but Translate writes a full UInt16 at
+            Estimate = Convert.ToUInt16(MathUtils.LimitToRange(Translator.ToUInt16(raw[0], 9, Endianness.BigEndian) - 1, 0, 64));
+            // The count is the low byte, at offset 12, of the word that Translate writes at
             // offset 11.
             NumberOfEnergizedPhases = raw[0][12];
-            ProfileOne = Translator.ToUInt16(raw[0], 13, Endianness.LittleEndian);
-            ProfileTwo = Translator.ToUInt16(raw[0], 15, Endianness.LittleEndian);
+            ProfileOne = Translator.ToUInt16(raw[0], 13, Endianness.BigEndian);
+            ProfileTwo = Translator.ToUInt16(raw[0], 15, Endianness.BigEndian);
             // Profiles are one-based on the device. A stored 0 wraps to 65535 in the ushort.
             ProfileOne -= 1;
             ProfileTwo -= 1;
             // Bit i of the flag word becomes SafetyFlags[i]. Bits 0..2 also drive IsUserVisible,
             // IsEnabled and ActionType.
-            var flags = Translator.ToUInt16(raw[0], 7, Endianness.LittleEndian);
+            var flags = Translator.ToUInt16(raw[0], 7, Endianness.BigEndian);
             for (int i = 0; i < 16; ++i)
             {
                 this.SafetyFlags[i].Prop = Convert.ToBoolean(flags >> i & 1);
@@ -216,15 +216,15 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules
         {
             List<byte[]> buf = (Basis is null) ? CreateNewBasis() : this.Basis.DeepClone();
 
-            Translator.InsertUInt16(ModuleIdentificator, buf[0], 1, Endianness.LittleEndian);
-            Translator.InsertUInt16(FunctionIdentificator, buf[0], 3, Endianness.LittleEndian);
-            Translator.InsertUInt16(FunctionIndex, buf[0], 5, Endianness.LittleEndian);
+            Translator.InsertUInt16(ModuleIdentificator, buf[0], 1, Endianness.BigEndian);
+            Translator.InsertUInt16(FunctionIdentificator, buf[0], 3, Endianness.BigEndian);
+            Translator.InsertUInt16(FunctionIndex, buf[0], 5, Endianness.BigEndian);
 
-            Translator.InsertUInt16((ushort)(Estimate + 1), buf[0], 9, Endianness.LittleEndian);
-            Translator.InsertUInt16(NumberOfEnergizedPhases, buf[0], 11, Endianness.LittleEndian);
+            Translator.InsertUInt16((ushort)(Estimate + 1), buf[0], 9, Endianness.BigEndian);
+            Translator.InsertUInt16(NumberOfEnergizedPhases, buf[0], 11, Endianness.BigEndian);
 
-            Translator.InsertUInt16((ushort)(ProfileOne + 1), buf[0], 13, Endianness.LittleEndian);
-            Translator.InsertUInt16((ushort)(ProfileTwo + 1), buf[0], 15, Endianness.LittleEndian);
+            Translator.InsertUInt16((ushort)(ProfileOne + 1), buf[0], 13, Endianness.BigEndian);
+            Translator.InsertUInt16((ushort)(ProfileTwo + 1), buf[0], 15, Endianness.BigEndian);
 
             // The properties are pushed into the flag bits before packing, so they win over the
             // SafetyFlags list for bits 0..2.
@@ -234,10 +234,10 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules
 
             // The existing word is read and each bit is set or cleared, so all 16 bits come from
             // SafetyFlags.
-            var flags = Translator.ToUInt16(buf[0], 7, Endianness.LittleEndian);
+            var flags = Translator.ToUInt16(buf[0], 7, Endianness.BigEndian);
             for (int i = 0; i < 16; ++i)
                 BitUtils.ToggleBit(ref flags, i, SafetyFlags[i].Prop);
-            Translator.InsertUInt16(flags, buf[0], 7, Endianness.LittleEndian);
+            Translator.InsertUInt16(flags, buf[0], 7, Endianness.BigEndian);
 
             // Uses the same index layout as the reading loop; both must change together.
             for (int i = 0; i < TrackBindings.Count * 2; i += 2)

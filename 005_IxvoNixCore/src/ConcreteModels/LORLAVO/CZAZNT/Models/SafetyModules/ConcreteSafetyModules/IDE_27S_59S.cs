@@ -2,7 +2,7 @@ using Common.Library;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 
-namespace IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Models.SafetyModules.ConcreteSafetyModules
+namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSafetyModules
 {
     /// <summary>
     /// Safety module responsible for the setting of generator’s safety under high and low voltage conditions.

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 
-namespace IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Models.SafetyModules.ConcreteSafetyModules
+namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSafetyModules
 {
     /// <summary>
     ///Safety module responsible for the protection of starting conditions for the ongoing motor.The protection protects the motor against an excessive temperature during its startup.

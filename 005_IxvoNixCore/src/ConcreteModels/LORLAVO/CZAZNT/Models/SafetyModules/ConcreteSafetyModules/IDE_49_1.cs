@@ -2,7 +2,7 @@ using Common.Library;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 
-namespace IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Models.SafetyModules.ConcreteSafetyModules
+namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSafetyModules
 {
     /// <summary>
     /// Safety module responsible for the motor protection against high temperature symmetric and asymmetric loads. The module may be used for protecting motors, cables, transformers or other devices.

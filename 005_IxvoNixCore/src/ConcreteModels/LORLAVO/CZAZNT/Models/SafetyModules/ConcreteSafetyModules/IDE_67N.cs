@@ -2,7 +2,7 @@ using Common.Library;
 using System;
 using System.Collections.Generic;
 
-namespace IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Models.SafetyModules.ConcreteSafetyModules
+namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSafetyModules
 {
     /// <summary>
     /// Holds the settings of function 8, spread over frames 0, 2, 3, 4 and 5. Reading needs at

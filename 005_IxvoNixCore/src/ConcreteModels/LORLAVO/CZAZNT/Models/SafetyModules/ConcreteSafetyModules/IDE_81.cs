@@ -1,7 +1,7 @@
 using Common.Library;
 using System.Collections.Generic;
 
-namespace IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Models.SafetyModules.ConcreteSafetyModules
+namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSafetyModules
 {
     /// <summary>
     /// Holds the settings of function 30. Values in frames 2, 3, 4 and 5 are copied to and from the

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Common.Library;
 using Newtonsoft.Json;
-using IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Models.SafetyModules.HelperModels;
-using IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Models.SafetyModules.Interfaces;
+using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.HelperModels;
+using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.Interfaces;
 
-namespace IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Models.SafetyModules.ConcreteSafetyModules
+namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSafetyModules
 {
 	/// <summary>
 	/// Settings model for one protection function, converted to and from the device's raw blocks;

@@ -1,9 +1,9 @@
 using Common.Library;
 using Newtonsoft.Json;
-using IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Models.SafetyModules.Interfaces;
+using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.Interfaces;
 using System.Collections.Generic;
 
-namespace IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Models.SafetyModules.ConcreteSafetyModules
+namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSafetyModules
 {
 	/// <summary>
 	/// Settings model for a function with twelve track inputs, converted to and from the device's

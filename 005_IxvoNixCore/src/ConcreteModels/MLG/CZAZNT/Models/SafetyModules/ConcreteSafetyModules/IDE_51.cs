@@ -259,8 +259,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
             this.VanishTimeProfile = Translator.ToUInt16(raw[0], 15);
 
             // The device stores both profiles one-based, and the model uses zero-based values. A
-            // raw 0 wraps the ushort to 65535. Writing that value back then throws, because 65535
-            // + 1 does not fit Convert.ToUInt16.
+            // raw 0 wraps the ushort to 65535, which the write wraps back to 0.
             this.DependentTimeProfile -= 1;
             this.VanishTimeProfile -= 1;
 
@@ -310,8 +309,8 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
             // The phase count is written as a 16-bit value at offset 11, which covers bytes 11 and
             // 12.
             Translator.InsertUInt16(this.MinimumNumberOfEnergizedPhases, result[0], 11);
-            Translator.InsertUInt16(Convert.ToUInt16(this.DependentTimeProfile + 1), result[0], 13);
-            Translator.InsertUInt16(Convert.ToUInt16(this.VanishTimeProfile + 1), result[0], 15);
+            Translator.InsertUInt16((ushort)(this.DependentTimeProfile + 1), result[0], 13);
+            Translator.InsertUInt16((ushort)(this.VanishTimeProfile + 1), result[0], 15);
 
 
             // Only bits 0 to 4, 6 and 7 are rewritten. Bit 5 and any higher bits keep the values

@@ -222,15 +222,15 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
 			// identifiers with the values stored in record 0.
 			base.Translate(raw);
 
-			// Record 0 holds little-endian integers at odd offsets, while records 2 to 4 hold
-			// big-endian floats; the byte order has to match the record it is read from.
-			this.ModuleIdentificator = Translator.ToUInt16(raw[0], 1, Endianness.little);
-			this.FunctionIdentificator = Translator.ToUInt16(raw[0], 3, Endianness.little);
-			this.FunctionIndex = Translator.ToUInt16(raw[0], 5, Endianness.little);
+			// Record 0 holds big-endian integers at odd offsets, and records 2 to 4 hold the
+			// floats; the byte order has to match the record it is read from.
+			this.ModuleIdentificator = Translator.ToUInt16(raw[0], 1, Endianness.BigEndian);
+			this.FunctionIdentificator = Translator.ToUInt16(raw[0], 3, Endianness.BigEndian);
+			this.FunctionIndex = Translator.ToUInt16(raw[0], 5, Endianness.BigEndian);
 			// The record stores the criterion as 1-based and the property as 0-based; the result
 			// is clamped to 0..64, so a stored 0 becomes 0 rather than wrapping, and a stored 70
 			// becomes 64.
-			this.Criterium = Convert.ToUInt16(MathUtils.LimitToRange(Translator.ToUInt16(raw[0], 9, Endianness.little) - 1, 0, 64));
+			this.Criterium = Convert.ToUInt16(MathUtils.LimitToRange(Translator.ToUInt16(raw[0], 9, Endianness.BigEndian) - 1, 0, 64));
 
 			this.StartingCurrentMultiplier = Translator.ToFloat(raw[2], 9, Endianness.big);
 			this.StartingCurrentSlope = Translator.ToFloat(raw[2], 13, Endianness.big);
@@ -253,7 +253,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
 
 			// Word 7 is a flag word. Only bits 0 (visible) and 1 (enabled) belong to this block;
 			// the other bits are left untouched.
-			ushort word7 = Translator.ToUInt16(raw[0], 7, Endianness.little);
+			ushort word7 = Translator.ToUInt16(raw[0], 7, Endianness.BigEndian);
 			this.IsUserVisible = BitUtils.IsBitSet(word7, 0);
 			this.IsEnabled = BitUtils.IsBitSet(word7, 1);
 		}
@@ -270,12 +270,12 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
 			// has been loaded yet.
 			List<byte[]> ret = (this.Basis == null) ? CreateNewBasis() : Cloner.DeepClone(this.Basis);
 
-			Translator.InsertUInt16(this.ModuleIdentificator, ret[0], 1, Endianness.little);
-			Translator.InsertUInt16(this.FunctionIdentificator, ret[0], 3, Endianness.little);
-			Translator.InsertUInt16(this.FunctionIndex, ret[0], 5, Endianness.little);
+			Translator.InsertUInt16(this.ModuleIdentificator, ret[0], 1, Endianness.BigEndian);
+			Translator.InsertUInt16(this.FunctionIdentificator, ret[0], 3, Endianness.BigEndian);
+			Translator.InsertUInt16(this.FunctionIndex, ret[0], 5, Endianness.BigEndian);
 			// Turns the 0-based property back into the 1-based stored value, matching the -1 in
 			// Translate(raw).
-			Translator.InsertUInt16((ushort)(this.Criterium + 1), ret[0], 9, Endianness.little);
+			Translator.InsertUInt16((ushort)(this.Criterium + 1), ret[0], 9, Endianness.BigEndian);
 
 			ret[0][11] = this.FunctionTriggerInput.Module;
 			ret[0][12] = this.FunctionTriggerInput.Track;
@@ -294,11 +294,11 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
 
 			// Read-modify-write, so the bits of word 7 that this block does not own keep the
 			// values they had in the basis.
-			ushort word7 = Translator.ToUInt16(ret[0], 7, Endianness.little);
+			ushort word7 = Translator.ToUInt16(ret[0], 7, Endianness.BigEndian);
 			BitUtils.ToggleBit(ref word7, 0, this.IsUserVisible);
 			BitUtils.ToggleBit(ref word7, 1, this.IsEnabled);
 
-			Translator.InsertUInt16(word7, ret[0], 7, Endianness.little);
+			Translator.InsertUInt16(word7, ret[0], 7, Endianness.BigEndian);
 
 			return ret;
 		}

@@ -297,13 +297,13 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
 		{
 			base.Translate(raw);
 
-			this.ModuleIdentificator = Translator.ToUInt16(raw[0], 1, Endianness.little);
-			this.FunctionIdentificator = Translator.ToUInt16(raw[0], 3, Endianness.little);
-			this.FunctionIndex = Translator.ToUInt16(raw[0], 5, Endianness.little);
+			this.ModuleIdentificator = Translator.ToUInt16(raw[0], 1, Endianness.BigEndian);
+			this.FunctionIdentificator = Translator.ToUInt16(raw[0], 3, Endianness.BigEndian);
+			this.FunctionIndex = Translator.ToUInt16(raw[0], 5, Endianness.BigEndian);
 			// The stored profile codes are 1-based. A stored 0 underflows and wraps to 65535 after
 			// the cast, because nothing clamps it here.
-			this.DependentTimeProfile = (ushort)(Translator.ToUInt16(raw[0], 13, Endianness.little) - 1);
-			this.VanishTimeProfile = (ushort)(Translator.ToUInt16(raw[0], 15, Endianness.little) - 1);
+			this.DependentTimeProfile = (ushort)(Translator.ToUInt16(raw[0], 13, Endianness.BigEndian) - 1);
+			this.VanishTimeProfile = (ushort)(Translator.ToUInt16(raw[0], 15, Endianness.BigEndian) - 1);
 
 			// The record stores the current divided by 1000. A stored 2.0 gives 2000. The cast
 			// truncates, so 1.9996 gives 1999.
@@ -324,7 +324,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
 			this.MinimumStartingVoltage = (ushort)Translator.ToFloat(raw[4], 9, Endianness.big);
 			this.MaxSensitivityAngle = (short)Translator.ToFloat(raw[4], 13, Endianness.big);
 
-			ushort word7 = Translator.ToUInt16(raw[0], 7, Endianness.little);
+			ushort word7 = Translator.ToUInt16(raw[0], 7, Endianness.BigEndian);
 			this.IsUserVisible = BitUtils.IsBitSet(word7, 0);
 			this.IsEnabled = BitUtils.IsBitSet(word7, 1);
 			// Bits 2 and 5 each become a 0/1 enum value. Bit 4 is not read by this block.
@@ -343,11 +343,11 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
 		{
 			List<byte[]> ret = (this.Basis == null) ? CreateNewBasis() : Cloner.DeepClone(this.Basis);
 
-			Translator.InsertUInt16(this.ModuleIdentificator, ret[0], 1, Endianness.little);
-			Translator.InsertUInt16(this.FunctionIdentificator, ret[0], 3, Endianness.little);
-			Translator.InsertUInt16(this.FunctionIndex, ret[0], 5, Endianness.little);
-			Translator.InsertUInt16((ushort)(this.DependentTimeProfile + 1), ret[0], 13, Endianness.little);
-			Translator.InsertUInt16((ushort)(this.VanishTimeProfile + 1), ret[0], 15, Endianness.little);
+			Translator.InsertUInt16(this.ModuleIdentificator, ret[0], 1, Endianness.BigEndian);
+			Translator.InsertUInt16(this.FunctionIdentificator, ret[0], 3, Endianness.BigEndian);
+			Translator.InsertUInt16(this.FunctionIndex, ret[0], 5, Endianness.BigEndian);
+			Translator.InsertUInt16((ushort)(this.DependentTimeProfile + 1), ret[0], 13, Endianness.BigEndian);
+			Translator.InsertUInt16((ushort)(this.VanishTimeProfile + 1), ret[0], 15, Endianness.BigEndian);
 
 			// Rebuilds word 7 from zero: bits 0 visible, 1 enabled, 2 action type, 3 block after
 			// action, 5 criterion mode, 6 direction blockade. Any other bits in the basis,
@@ -359,7 +359,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
 					Convert.ToUInt16(this.BlockAfterAction == true ? 1 : 0) << 3) |
 					Convert.ToUInt16(this.ActionType << 2)) | Convert.ToUInt16(this.CriteriumMode << 5) |
 					Convert.ToUInt16(this.IsEnabled == true ? 1 : 0) << 1) | Convert.ToUInt16(this.IsUserVisible == true ? 1 : 0)),
-					ret[0], 7, Endianness.little);
+					ret[0], 7, Endianness.BigEndian);
 
 			// The inverse of the *1000 in Translate(raw): 2000 is written as 2.0.
 			Translator.InsertFloat(this.StartingCurrent / 1000.0f, ret[2], 9, Endianness.big);

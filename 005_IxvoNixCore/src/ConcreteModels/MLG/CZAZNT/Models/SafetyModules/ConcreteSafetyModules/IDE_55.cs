@@ -182,15 +182,15 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
 		{
 			base.Translate(raw);
 
-			this.ModuleIdentificator = Translator.ToUInt16(raw[0], 1, Endianness.little);
-			this.FunctionIdentificator = Translator.ToUInt16(raw[0], 3, Endianness.little);
-			this.FunctionIndex = Translator.ToUInt16(raw[0], 5, Endianness.little);
+			this.ModuleIdentificator = Translator.ToUInt16(raw[0], 1, Endianness.BigEndian);
+			this.FunctionIdentificator = Translator.ToUInt16(raw[0], 3, Endianness.BigEndian);
+			this.FunctionIndex = Translator.ToUInt16(raw[0], 5, Endianness.BigEndian);
 
 			// The record codes the measurement method with an offset of 6: a stored 6 becomes 0,
 			// and the property is written back +6. A stored value below 6 gives a negative method.
-			this.PowerMeasurementMethod = Translator.ToUInt16(raw[0], 9, Endianness.little) - 6;
+			this.PowerMeasurementMethod = Translator.ToUInt16(raw[0], 9, Endianness.BigEndian) - 6;
 			// Unlike the other blocks, the phase count is a plain integer with no 1-based offset.
-			this.MinimumNumberOfEnergizedPhases = Translator.ToUInt16(raw[0], 11, Endianness.little);
+			this.MinimumNumberOfEnergizedPhases = Translator.ToUInt16(raw[0], 11, Endianness.BigEndian);
 
 			this.StartingValue = Translator.ToFloat(raw[2], 9, Endianness.big);
 			this.ReversionValue = Translator.ToFloat(raw[2], 13, Endianness.big);
@@ -202,7 +202,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
 			this.ActionTime = Translator.ToFloat(raw[5], 1, Endianness.big);
 			this.ReversionFactor = Translator.ToFloat(raw[5], 5, Endianness.big);
 
-			ushort word7 = Translator.ToUInt16(raw[0], 7, Endianness.little);
+			ushort word7 = Translator.ToUInt16(raw[0], 7, Endianness.BigEndian);
 			this.IsUserVisible = BitUtils.IsBitSet(word7, 0);
 			this.IsEnabled = BitUtils.IsBitSet(word7, 1);
 			this.ActionType = (ushort)(BitUtils.IsBitSet(word7, 2) == true ? 1 : 0);
@@ -221,16 +221,16 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
 		{
 			List<byte[]> ret = (this.Basis == null) ? CreateNewBasis() : Cloner.DeepClone(this.Basis);
 
-			Translator.InsertUInt16(this.ModuleIdentificator, ret[0], 1, Endianness.little);
-			Translator.InsertUInt16(this.FunctionIdentificator, ret[0], 3, Endianness.little);
-			Translator.InsertUInt16(this.FunctionIndex, ret[0], 5, Endianness.little);
+			Translator.InsertUInt16(this.ModuleIdentificator, ret[0], 1, Endianness.BigEndian);
+			Translator.InsertUInt16(this.FunctionIdentificator, ret[0], 3, Endianness.BigEndian);
+			Translator.InsertUInt16(this.FunctionIndex, ret[0], 5, Endianness.BigEndian);
 
-			Translator.InsertUInt16((ushort)(this.PowerMeasurementMethod + 6), ret[0], 9, Endianness.little);
-			Translator.InsertUInt16(this.MinimumNumberOfEnergizedPhases, ret[0], 11, Endianness.little);
+			Translator.InsertUInt16((ushort)(this.PowerMeasurementMethod + 6), ret[0], 9, Endianness.BigEndian);
+			Translator.InsertUInt16(this.MinimumNumberOfEnergizedPhases, ret[0], 11, Endianness.BigEndian);
 
 			// Read-modify-write, so the word 7 bits that this block does not model stay as they
 			// are in the basis.
-			ushort word7 = Translator.ToUInt16(ret[0], 7, Endianness.little);
+			ushort word7 = Translator.ToUInt16(ret[0], 7, Endianness.BigEndian);
 			BitUtils.ToggleBit(ref word7, 0, this.IsUserVisible);
 			BitUtils.ToggleBit(ref word7, 1, this.IsEnabled);
 			// Any ActionType greater than 0 sets bit 2, so it reads back as 1.
@@ -241,7 +241,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
 			// writing it never touches bit 15.
 			BitUtils.CopyBits(ref word7, (ushort)((this.ActionMode & 0x0003) << 13), 13, 2);
 
-			Translator.InsertUInt16(word7, ret[0], 7, Endianness.little);
+			Translator.InsertUInt16(word7, ret[0], 7, Endianness.BigEndian);
 
 			Translator.InsertFloat(this.StartingValue, ret[2], 9, Endianness.big);
 			Translator.InsertFloat(this.ReversionValue, ret[2], 13, Endianness.big);

@@ -34,9 +34,9 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
         {
             base.Translate(raw);
 
-            ModuleIdentificator = Translator.ToUInt16(raw[0], 1, Endianness.Little);
-            FunctionIdentificator = Translator.ToUInt16(raw[0], 3, Endianness.Little);
-            FunctionIndex = Translator.ToUInt16(raw[0], 5, Endianness.Little);
+            ModuleIdentificator = Translator.ToUInt16(raw[0], 1, Endianness.BigEndian);
+            FunctionIdentificator = Translator.ToUInt16(raw[0], 3, Endianness.BigEndian);
+            FunctionIndex = Translator.ToUInt16(raw[0], 5, Endianness.BigEndian);
             SpeedMeasurementInput.Module = raw[0][11];
             SpeedMeasurementInput.Track = raw[0][12];
             StartingCurrent = Translator.ToFloat(raw[2], 9, Endianness.Middle);
@@ -47,7 +47,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
             TriggerTime = (int)(Translator.ToFloat(raw[3], 1, Endianness.Middle) * 1000);
 
 
-            ushort bools = Translator.ToUInt16(raw[0], 7, Endianness.Little);
+            ushort bools = Translator.ToUInt16(raw[0], 7, Endianness.BigEndian);
             IsUserVisible = bools.IsBitSet(0);
             IsEnabled = bools.IsBitSet(1);
             ActionType = (ushort)(bools.IsBitSet(2) ? 1 : 0);
@@ -66,15 +66,15 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
             // sent back unchanged; without a basis a fresh default set is built.
             List<byte[]> ret = Basis == null ? CreateNewBasis() : Basis.DeepClone();
 
-            ret[0].InsertUInt16(ModuleIdentificator, 1, Endianness.Little);
-            ret[0].InsertUInt16(FunctionIdentificator, 3, Endianness.Little);
-            ret[0].InsertUInt16(FunctionIndex, 5, Endianness.Little);
+            ret[0].InsertUInt16(ModuleIdentificator, 1, Endianness.BigEndian);
+            ret[0].InsertUInt16(FunctionIdentificator, 3, Endianness.BigEndian);
+            ret[0].InsertUInt16(FunctionIndex, 5, Endianness.BigEndian);
             ret[0][11] = SpeedMeasurementInput.Module;
             ret[0][12] = SpeedMeasurementInput.Track;
 
             // Reads the existing flag word first so bits other than 0 to 3, 5 and 12 keep their
             // received values.
-            ushort bools = ret[0].ToUInt16(7, Endianness.Little);
+            ushort bools = ret[0].ToUInt16(7, Endianness.BigEndian);
 
             bools.ToggleBit(0, IsUserVisible);
             bools.ToggleBit(1, IsEnabled);
@@ -87,7 +87,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
             bools.ToggleBit(5, BitUtils.IsBitSet(Criterium + 1, 0));
             bools.ToggleBit(12, BitUtils.IsBitSet(Criterium + 1, 1));
 
-            ret[0].InsertUInt16(bools, 7, Endianness.Little);
+            ret[0].InsertUInt16(bools, 7, Endianness.BigEndian);
 
             ret[2].InsertFloat(StartingCurrent, 9, Endianness.Middle);
             ret[2].InsertFloat(MinimumSpeed, 13, Endianness.Middle);

@@ -34,9 +34,9 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
         {
             base.Translate(raw);
 
-            ModuleIdentificator = Translator.ToUInt16(raw[0], 1, Endianness.Little);
-            FunctionIdentificator = Translator.ToUInt16(raw[0], 3, Endianness.Little);
-            FunctionIndex = Translator.ToUInt16(raw[0], 5, Endianness.Little);
+            ModuleIdentificator = Translator.ToUInt16(raw[0], 1, Endianness.BigEndian);
+            FunctionIdentificator = Translator.ToUInt16(raw[0], 3, Endianness.BigEndian);
+            FunctionIndex = Translator.ToUInt16(raw[0], 5, Endianness.BigEndian);
 
             MinimumSpeed = Translator.ToFloat(raw[2], 13, Endianness.Middle);
             AcceptableStartingTime = Translator.ToFloat(raw[3], 1, Endianness.Middle);
@@ -45,7 +45,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
             RegenerationTime = (int)Translator.ToFloat(raw[3], 9, Endianness.Middle);
             SpeedMeasurementInput.Module = raw[0][11];
             SpeedMeasurementInput.Track = raw[0][12];
-            ushort bools = Translator.ToUInt16(raw[0], 7, Endianness.Little);
+            ushort bools = Translator.ToUInt16(raw[0], 7, Endianness.BigEndian);
             IsUserVisible = bools.IsBitSet(0);
             IsEnabled = bools.IsBitSet(1);
             ActionType = (ushort)(bools.IsBitSet(2) ? 1 : 0);
@@ -63,14 +63,14 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
             // and 12, pass through unchanged.
             List<byte[]> ret = Basis == null ? CreateNewBasis() : Basis.DeepClone();
 
-            ret[0].InsertUInt16(ModuleIdentificator, 1, Endianness.Little);
-            ret[0].InsertUInt16(FunctionIdentificator, 3, Endianness.Little);
-            ret[0].InsertUInt16(FunctionIndex, 5, Endianness.Little);
+            ret[0].InsertUInt16(ModuleIdentificator, 1, Endianness.BigEndian);
+            ret[0].InsertUInt16(FunctionIdentificator, 3, Endianness.BigEndian);
+            ret[0].InsertUInt16(FunctionIndex, 5, Endianness.BigEndian);
             // Besides the two flag bits, this writes Criterium + 1 as a whole word at offset 9,
             // which the read side never decodes.
-            ret[0].InsertUInt16(((ushort)(Criterium + 1)), 9, Endianness.Little);
+            ret[0].InsertUInt16(((ushort)(Criterium + 1)), 9, Endianness.BigEndian);
 
-            ushort bools = ret[0].ToUInt16(7, Endianness.Little);
+            ushort bools = ret[0].ToUInt16(7, Endianness.BigEndian);
 
             bools.ToggleBit(0, IsUserVisible);
             bools.ToggleBit(1, IsEnabled);
@@ -80,7 +80,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
             bools.ToggleBit(5, BitUtils.IsBitSet(Criterium + 1, 0));
             bools.ToggleBit(12, BitUtils.IsBitSet(Criterium + 1, 1));
 
-            ret[0].InsertUInt16(bools, 7, Endianness.Little);
+            ret[0].InsertUInt16(bools, 7, Endianness.BigEndian);
 
             ret[2].InsertFloat(MinimumSpeed, 13, Endianness.Middle);
             ret[3].InsertFloat(AcceptableStartingTime, 1, Endianness.Middle);

@@ -55,14 +55,14 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
         public override void Translate(List<byte[]> raw)
         {
             base.Translate(raw);
-            var id = Translator.ToUInt16(raw[0], 1, Endianness.Little);
+            var id = Translator.ToUInt16(raw[0], 1, Endianness.BigEndian);
             ModuleIdentificator = id;
-            FunctionIdentificator = Translator.ToUInt16(raw[0], 3, Endianness.Little);
-            FunctionIndex = Translator.ToUInt16(raw[0], 5, Endianness.Little);
+            FunctionIdentificator = Translator.ToUInt16(raw[0], 3, Endianness.BigEndian);
+            FunctionIndex = Translator.ToUInt16(raw[0], 5, Endianness.BigEndian);
             // The two linked protections are stored as plain indices at offsets 13 and 15 of the
             // first frame.
-            ushort firstSafetyNumber = Translator.ToUInt16(raw[0], 13, Endianness.Little);
-            ushort secondSafetyNumber = Translator.ToUInt16(raw[0], 15, Endianness.Little);
+            ushort firstSafetyNumber = Translator.ToUInt16(raw[0], 13, Endianness.BigEndian);
+            ushort secondSafetyNumber = Translator.ToUInt16(raw[0], 15, Endianness.BigEndian);
             // Links the first earth-fault protection by its index in the frame; with no
             // SafetyInfos list, or no entry with that index, the binding is set to null.
             SafetyBindings[0].BindedModule = SafetyInfos?.FirstOrDefault(sft => sft.Index == firstSafetyNumber);
@@ -73,7 +73,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
             // The reversion factor sits in the sixth frame, so the raw list must hold at least six
             // frames.
             ReversionFactor = Translator.ToFloat(raw[5], 5, Endianness.Middle);
-            ushort bools = Translator.ToUInt16(raw[0], 7, Endianness.Little);
+            ushort bools = Translator.ToUInt16(raw[0], 7, Endianness.BigEndian);
             IsUserVisible = bools.IsBitSet(0);
             IsEnabled = bools.IsBitSet(1);
             ActionType = (ushort)(bools.IsBitSet(2) ? 1 : 0);
@@ -87,29 +87,29 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
         {
             List<byte[]> ret = Basis == null ? CreateNewBasis() : Basis.DeepClone();
 
-            ret[0].InsertUInt16(ModuleIdentificator, 1, Endianness.Little);
-            ret[0].InsertUInt16(FunctionIdentificator, 3, Endianness.Little);
-            ret[0].InsertUInt16(FunctionIndex, 5, Endianness.Little);
+            ret[0].InsertUInt16(ModuleIdentificator, 1, Endianness.BigEndian);
+            ret[0].InsertUInt16(FunctionIdentificator, 3, Endianness.BigEndian);
+            ret[0].InsertUInt16(FunctionIndex, 5, Endianness.BigEndian);
             // An unbound slot is written as index 0, so on read it links only to a protection
             // whose index is 0, if one exists.
             ushort firstSafetyNumber = (ushort)(SafetyBindings[0].BindedModule?.Index ?? 0);
             ushort secondSafetyNumber = (ushort)(SafetyBindings[1].BindedModule?.Index ?? 0);
-            ret[0].InsertUInt16(firstSafetyNumber, 13, Endianness.Little);
-            ret[0].InsertUInt16(secondSafetyNumber, 15, Endianness.Little);
+            ret[0].InsertUInt16(firstSafetyNumber, 13, Endianness.BigEndian);
+            ret[0].InsertUInt16(secondSafetyNumber, 15, Endianness.BigEndian);
             ret[2].InsertFloat(ImpulseGroundThreshold, 9, Endianness.Middle);
             ret[2].InsertFloat(NumberOfImpulsesBoundary, 13, Endianness.Middle);
             ret[3].InsertFloat(MeasurementWindow, 1, Endianness.Middle);
             ret[5].InsertFloat(ReversionFactor, 5, Endianness.Middle);
             // Reads the current flag word so that bits above 5 keep their received values when it
             // is written back.
-            ushort bools = ret[0].ToUInt16(7, Endianness.Little);
+            ushort bools = ret[0].ToUInt16(7, Endianness.BigEndian);
             bools.ToggleBit(0, IsUserVisible);
             bools.ToggleBit(1, IsEnabled);
             bools.ToggleBit(2, ActionType > 0);
             bools.ToggleBit(3, BlockAfterAction);
             bools.ToggleBit(4, ZeroCurrentTrigger);
             bools.ToggleBit(5, ZeroCurrentEstimateTrigger);
-            ret[0].InsertUInt16(bools, 7, Endianness.Little);
+            ret[0].InsertUInt16(bools, 7, Endianness.BigEndian);
 
 
             return ret;

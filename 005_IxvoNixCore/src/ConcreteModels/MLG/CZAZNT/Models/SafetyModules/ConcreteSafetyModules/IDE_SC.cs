@@ -69,11 +69,10 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
         public override void Translate(List<byte[]> raw)
         {
             base.Translate(raw);
-            // Identifier fields in block 0 are little-endian, while the float settings in later
-            // blocks are big-endian. Keep each field's byte order as it stands.
-            ModuleIdentificator = Translator.ToUInt16(raw[0], 1, Endianness.LittleEndian);
-            FunctionIdentificator = Translator.ToUInt16(raw[0], 3, Endianness.LittleEndian);
-            FunctionIndex = Translator.ToUInt16(raw[0], 5, Endianness.LittleEndian);
+            // Identifier fields in block 0 are big-endian words, as in every other module.
+            ModuleIdentificator = Translator.ToUInt16(raw[0], 1, Endianness.BigEndian);
+            FunctionIdentificator = Translator.ToUInt16(raw[0], 3, Endianness.BigEndian);
+            FunctionIndex = Translator.ToUInt16(raw[0], 5, Endianness.BigEndian);
 
             // Each float takes 4 bytes, so offsets 9 and 13 fill bytes 9 to 16 of block 2. Any new
             // field in the same block must start outside that span.
@@ -93,7 +92,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
 
             // Flags word layout: bit 0 visible, bit 1 enabled, bit 4 synchro control, bits 5 and 6
             // side layouts, bits 8 to 9 sync type, bits 10 to 12 voltage control.
-            ushort flags = Translator.ToUInt16(raw[0], 7, Endianness.LittleEndian);
+            ushort flags = Translator.ToUInt16(raw[0], 7, Endianness.BigEndian);
             IsUserVisible = BitUtils.IsBitSet(flags, 0);
             IsEnabled = BitUtils.IsBitSet(flags, 1);
             SynchroControl = BitUtils.IsBitSet(flags, 4);
@@ -115,9 +114,9 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
             // model does not own are kept, and the source blocks are not modified.
             List<byte[]> safetyDataArray = Basis == null ? CreateNewBasis() : Basis.DeepClone();
 
-            Translator.InsertUInt16(ModuleIdentificator, safetyDataArray[0], 1, Endianness.LittleEndian);
-            Translator.InsertUInt16(FunctionIdentificator, safetyDataArray[0], 3, Endianness.LittleEndian);
-            Translator.InsertUInt16(FunctionIndex, safetyDataArray[0], 5, Endianness.LittleEndian);
+            Translator.InsertUInt16(ModuleIdentificator, safetyDataArray[0], 1, Endianness.BigEndian);
+            Translator.InsertUInt16(FunctionIdentificator, safetyDataArray[0], 3, Endianness.BigEndian);
+            Translator.InsertUInt16(FunctionIndex, safetyDataArray[0], 5, Endianness.BigEndian);
 
             Translator.InsertFloat(MaximumVoltageDifferenceGreaterThanRef, safetyDataArray[2], 9, Endianness.BigEndian);
             Translator.InsertFloat(maximumVoltageDifferenceLowerThanRef, safetyDataArray[2], 13, Endianness.BigEndian);
@@ -133,7 +132,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
 
             // The current flags word is read first, so bits this model does not map (2, 3, 7, 13
             // to 15) keep their values after the write.
-            ushort flags = Translator.ToUInt16(safetyDataArray[0], 7, Endianness.LittleEndian);
+            ushort flags = Translator.ToUInt16(safetyDataArray[0], 7, Endianness.BigEndian);
             BitUtils.ToggleBit(ref flags, 0, IsUserVisible);
             BitUtils.ToggleBit(ref flags, 1, IsEnabled);
             BitUtils.ToggleBit(ref flags, 4, SynchroControl);
@@ -144,7 +143,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
             BitUtils.CopyBits(ref flags, (ushort)((VoltageSynchronizationType & 3) << 8), 8, 2);
             BitUtils.CopyBits(ref flags, (ushort)((VoltageControl & 7) << 10), 10, 3);
 
-            Translator.InsertUInt16(flags, safetyDataArray[0], 7, Endianness.LittleEndian);
+            Translator.InsertUInt16(flags, safetyDataArray[0], 7, Endianness.BigEndian);
             return safetyDataArray;
         }
 

@@ -86,9 +86,9 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
         public override void Translate(List<byte[]> raw)
         {
             base.Translate(raw);
-            ModuleIdentificator = Translator.ToUInt16(raw[0], 1, Endianness.LittleEndian);
-            FunctionIdentificator = Translator.ToUInt16(raw[0], 3, Endianness.LittleEndian);
-            FunctionIndex = Translator.ToUInt16(raw[0], 5, Endianness.LittleEndian);
+            ModuleIdentificator = Translator.ToUInt16(raw[0], 1, Endianness.BigEndian);
+            FunctionIdentificator = Translator.ToUInt16(raw[0], 3, Endianness.BigEndian);
+            FunctionIndex = Translator.ToUInt16(raw[0], 5, Endianness.BigEndian);
             // Both times are stored in the device at one tenth of their model value. For example,
             // a raw 1.5 reads as 15, and the write divides by 10 again.
             StabilizationTimeout = 10 * Translator.ToFloat(raw[4], 5, Endianness.BigEndian);
@@ -98,7 +98,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
             ReversionFactor = Translator.ToFloat(raw[5], 5, Endianness.BigEndian);
 
             // Flags word layout: bit 0 visible, bit 1 enabled, bits 4 to 8 trigger sources.
-            ushort flags = Translator.ToUInt16(raw[0], 7, Endianness.LittleEndian);
+            ushort flags = Translator.ToUInt16(raw[0], 7, Endianness.BigEndian);
             IsUserVisible = BitUtils.IsBitSet(flags, 0);
             IsEnabled = BitUtils.IsBitSet(flags, 1);
             TriggerSCOFromPlcOrIO = BitUtils.IsBitSet(flags, 4);
@@ -128,9 +128,9 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
         {
             List<byte[]> safetyDataArray = Basis == null ? CreateNewBasis() : Basis.DeepClone();
 
-            Translator.InsertUInt16(ModuleIdentificator, safetyDataArray[0], 1, Endianness.LittleEndian);
-            Translator.InsertUInt16(FunctionIdentificator, safetyDataArray[0], 3, Endianness.LittleEndian);
-            Translator.InsertUInt16(FunctionIndex, safetyDataArray[0], 5, Endianness.LittleEndian);
+            Translator.InsertUInt16(ModuleIdentificator, safetyDataArray[0], 1, Endianness.BigEndian);
+            Translator.InsertUInt16(FunctionIdentificator, safetyDataArray[0], 3, Endianness.BigEndian);
+            Translator.InsertUInt16(FunctionIndex, safetyDataArray[0], 5, Endianness.BigEndian);
             // This divides by 10, the inverse of the scaling on read. A model value of 15 is
             // stored as 1.5.
             Translator.InsertFloat(StabilizationTimeout / 10, safetyDataArray[4], 5, Endianness.BigEndian);
@@ -141,7 +141,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
 
             // The current flags word is read first, so bits this model does not map are kept
             // unchanged.
-            ushort flags = Translator.ToUInt16(safetyDataArray[0], 7, Endianness.LittleEndian);
+            ushort flags = Translator.ToUInt16(safetyDataArray[0], 7, Endianness.BigEndian);
             BitUtils.ToggleBit(ref flags, 0, IsUserVisible);
             BitUtils.ToggleBit(ref flags, 1, IsEnabled);
             BitUtils.ToggleBit(ref flags, 4, TriggerSCOFromPlcOrIO);
@@ -149,7 +149,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
             BitUtils.ToggleBit(ref flags, 6, TriggerSPZAfterSCOFromEmbeddedFunction);
             BitUtils.ToggleBit(ref flags, 7, TriggerSPZAfterSCOFromFunction);
             BitUtils.ToggleBit(ref flags, 8, TriggerSPZAfterSCOFromPlcOrIO);
-            Translator.InsertUInt16(flags, safetyDataArray[0], 7, Endianness.LittleEndian);
+            Translator.InsertUInt16(flags, safetyDataArray[0], 7, Endianness.BigEndian);
 
             // With no bound module, index 0 is written. Convert.ToByte throws if the index is
             // outside 0 to 255.
