@@ -51,6 +51,27 @@ namespace Common.Library
             return source.Chunk(size);
         }
 
+        /// <summary>
+        /// Position of the first element equal to item, counted from 0, or -1.
+        /// </summary>
+        public static int IndexOf<T>(this IEnumerable<T> source, T item)
+        {
+            var comparer = EqualityComparer<T>.Default;
+            int index = 0;
+
+            foreach (T element in source)
+            {
+                if (comparer.Equals(element, item))
+                {
+                    return index;
+                }
+
+                index++;
+            }
+
+            return -1;
+        }
+
         public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)
         {
             foreach (T item in source)

@@ -109,6 +109,32 @@ namespace Common.Library
             });
         }
 
+        /// <summary>
+        /// Orders the items by the key, keeping the order of equal keys, with a single Reset
+        /// notification.
+        /// </summary>
+        public void Sort<TKey>(Func<T, TKey> keySelector)
+        {
+            Execute(() =>
+            {
+                CheckReentrancy();
+
+                lock (_sync)
+                {
+                    T[] sorted = Items.OrderBy(keySelector).ToArray();
+                    Items.Clear();
+
+                    foreach (T item in sorted)
+                    {
+                        Items.Add(item);
+                    }
+                }
+
+                OnPropertyChanged(IndexerChangedArgs);
+                OnCollectionChanged(ResetArgs);
+            });
+        }
+
         public bool IsEmpty()
         {
             return Count == 0;

@@ -22,8 +22,9 @@ namespace IxvoNix.Core.DataIO.FileHandlers
         public ConfigurationObjectInfo(ConfigurationObject confObj)
         {
             Type = confObj.GetType();
-            Basis = confObj.Basis;
-            Checksum = CheckSum32.Compute(confObj.Basis);
+            // The pages as the model now holds them, so edits made since the last read are kept.
+            Basis = confObj.Translate();
+            Checksum = CheckSum32.Compute(Basis);
             MetaData = confObj.MetaData;
             // The readers take these by position, so the order must stay as it is.
             Properties = new List<Property>

@@ -1,5 +1,4 @@
 using Common.Library;
-using IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarEnums;
 
 namespace IxvoNix.Core.ConcreteModels.MLG.ARNT
 {
@@ -11,10 +10,10 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ARNT
     {
         public const int MAX_CALENDAR_ENTRIES = 900;
 
-        CALENDAR_TYPE calendarType;
-        public CALENDAR_TYPE CalendarType { get => calendarType; set => SetProperty(ref calendarType, value); }
-        CALENDAR_TYPE fetchedCalendarType;
-        public CALENDAR_TYPE FetchedCalendarType { get => fetchedCalendarType; set => SetProperty(ref fetchedCalendarType, value); }
+        CalendarEnums.CALENDAR_TYPE calendarType;
+        public CalendarEnums.CALENDAR_TYPE CalendarType { get => calendarType; set => SetProperty(ref calendarType, value); }
+        CalendarEnums.CALENDAR_TYPE fetchedCalendarType;
+        public CalendarEnums.CALENDAR_TYPE FetchedCalendarType { get => fetchedCalendarType; set => SetProperty(ref fetchedCalendarType, value); }
         int offset;
         public int Offset { get => offset; set => SetProperty(ref offset, value); }
         SafeObservableCollection<CalendarEntry> entries;
@@ -23,7 +22,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ARNT
         public ARNTCalendar()
         {
             Entries = new SafeObservableCollection<CalendarEntry>();
-            CalendarType = CALENDAR_TYPE.DAILY;
+            CalendarType = CalendarEnums.CALENDAR_TYPE.DAILY;
             Offset = 0;
         }
 

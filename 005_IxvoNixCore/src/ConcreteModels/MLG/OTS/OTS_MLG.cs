@@ -206,7 +206,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.OTS
                 track.ExcitementType = ((rawData[5 + (i / 3)][1 + (i % 3) * 6] & 0b00110000) > 0) ? EXCITEMENT_TYPE.LOW : EXCITEMENT_TYPE.HIGH;
                 // Excitement is read from bits 4-5 and voltage from bits 2-3 of the same config
                 // byte that also carries the duplication bits.
-                track.VoltageType = ((rawData[5 + (i / 3)][1 + (i % 3) * 6] & 0b00001100) > 0) ? INPUT_VOLTAGE.DC : INPUT_VOLTAGE.AC;
+                track.VoltageType = ((rawData[5 + (i / 3)][1 + (i % 3) * 6] & 0b00001100) > 0) ? INPUT_VOLTAGE.AC : INPUT_VOLTAGE.DC;
                 track.ExcitementDelay = Translator.ToUInt16(rawData[5 + (i / 3)], 3 + (i % 3) * 6);
                 track.VanishDelay = Translator.ToUInt16(rawData[5 + (i / 3)], 5 + (i % 3) * 6);
 

@@ -171,7 +171,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ZSZ
                 SetProperty(ref schematicNumber, value, "SchematicNumber");
                 // The event is raised on every set, even when SetProperty leaves the value
                 // unchanged.
-                SchematicNumberChanged(this, schematicNumber);
+                SchematicNumberChanged?.Invoke(this, schematicNumber);
             }
         }
 

@@ -27,7 +27,7 @@ namespace IxvoNix.Core.DataIO.FileHandlers.SafetyModules
         // incomplete.
         using (var sw = new StreamWriter(File.Open(filePath, FileMode.Create, FileAccess.ReadWrite, FileShare.None)))
         {
-          sw.WriteLine(CreateFileHeader(safetyModule, version));
+          sw.Write(CreateFileHeader(safetyModule, version));
 
           sw.WriteLine($"{ModuleIdentifierText}: {data.ToUInt16(0, Endianness.BigEndian)};");
           sw.WriteLine($"{FunctionIdentifierText}: {data.ToUInt16(2, Endianness.BigEndian)};");

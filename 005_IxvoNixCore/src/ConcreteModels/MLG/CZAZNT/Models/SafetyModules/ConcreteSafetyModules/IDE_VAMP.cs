@@ -55,10 +55,10 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
         public override void Translate(List<byte[]> raw)
         {
             base.Translate(raw);
-            ModuleIdentificator = ToUInt16(raw[0], 1);
-            FunctionIdentificator = ToUInt16(raw[0], 3);
-            FunctionIndex = ToUInt16(raw[0], 5);
-            var conf = ToUInt16(raw[0], 7);
+            ModuleIdentificator = Translator.ToUInt16(raw[0], 1);
+            FunctionIdentificator = Translator.ToUInt16(raw[0], 3);
+            FunctionIndex = Translator.ToUInt16(raw[0], 5);
+            var conf = Translator.ToUInt16(raw[0], 7);
             IsUserVisible = conf.IsBitSet(0);
             IsEnabled = conf.IsBitSet(1);
             // ActionType reads only bit 8, so any nonzero value is written back as 1.
@@ -74,17 +74,17 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
                 TrackBindings[i / 2].Module = (byte) (raw[1][1 + i] - 8).LimitToRange(0, 255);
                 TrackBindings[i / 2].Track = raw[1][i + 2];
             }
-            StartingVoltage = ToFloat(raw[4], 13);
-            MinimumStartingCurrent = ToFloat(raw[5], 1);
+            StartingVoltage = Translator.ToFloat(raw[4], 13);
+            MinimumStartingCurrent = Translator.ToFloat(raw[5], 1);
         }
 
         public override List<byte[]> Translate()
         {
             var res = Basis == null ? CreateNewBasis() : Cloner.DeepClone(Basis);
-            InsertUInt16(ModuleIdentificator, res[0], 1);
-            InsertUInt16(FunctionIdentificator, res[0], 3);
-            InsertUInt16(FunctionIndex, res[0], 5);
-            var conf = ToUInt16(res[0], 7);
+            Translator.InsertUInt16(ModuleIdentificator, res[0], 1);
+            Translator.InsertUInt16(FunctionIdentificator, res[0], 3);
+            Translator.InsertUInt16(FunctionIndex, res[0], 5);
+            var conf = Translator.ToUInt16(res[0], 7);
             BitUtils.ToggleBit(ref conf, 0, IsUserVisible);
             BitUtils.ToggleBit(ref conf, 1, IsEnabled);
             BitUtils.ToggleBit(ref conf, 8, ActionType > 0);
@@ -92,7 +92,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
             // Only the low two bits of Criterium are kept, so a value of 5 is written as 1. The
             // remaining configuration bits are preserved.
             BitUtils.CopyBits(ref conf, (ushort)((Criterium & 0b11) << 14), 14, 2);
-            InsertUInt16(conf, res[0], 7);
+            Translator.InsertUInt16(conf, res[0], 7);
             for (int i = 0; i < TrackBindings.Count * 2; i+=2)
             {
                 // Module 0 is written as a raw 0 rather than 8, so an unbound input reads back as
@@ -100,8 +100,8 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
                 res[1][i + 1] = (byte)(TrackBindings[i / 2].Module > 0 ? (TrackBindings[i / 2].Module + 8).LimitToRange(0, 255) : 0);
                 res[1][i + 2] = TrackBindings[i / 2].Track;
             }
-            InsertFloat(StartingVoltage, res[4], 13);
-            InsertFloat(MinimumStartingCurrent, res[5], 1);
+            Translator.InsertFloat(StartingVoltage, res[4], 13);
+            Translator.InsertFloat(MinimumStartingCurrent, res[5], 1);
             return res;
         }
     }
