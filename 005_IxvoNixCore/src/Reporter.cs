@@ -37,7 +37,7 @@ namespace IxvoNix.Core
             ApplicationLogger = loggers?[0];
             CommunicationLogger = loggers?[1];
         }
-        public static void Status(APPLICATION_STATUS st, string text)
+        public static void Status(APPLICATION_STATUS st = APPLICATION_STATUS.NORMAL, string text = "")
         {
             Instance.NewStatus(null, st, text);
         }

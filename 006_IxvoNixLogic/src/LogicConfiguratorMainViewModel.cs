@@ -1,5 +1,5 @@
 using Common.Library;
-using ICSharpCode.AvalonEdit.CodeCompletion;
+using IxvoNix.ViewModels.Base;
 using IxvoNix.Core;
 using IxvoNix.Core.Enums;
 using IxvoNix.Core.Interfaces;
@@ -14,6 +14,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using IxvoNix.ViewModels.Command.Base;
 
 namespace IxvoNix.Logic
 {
@@ -153,7 +154,7 @@ namespace IxvoNix.Logic
             {
                 try
                 {
-                    if (!AccessControl.Check(ACCESS_LEVEL.UPLOAD_AND_DOWNLOAD_PROGRAM) || !ShowDialogService.WriteProgramConfirmation())
+                    if (!AccessControl.Check(ACCESS_LEVEL.CONFIGURATION_LEVEL_2) || !ShowDialogService.WriteProgramConfirmation())
                     {
                         return;
                     }
@@ -162,7 +163,7 @@ namespace IxvoNix.Logic
                     // refused attempt leaves the command enabled.
                     _writePlcProgramOperationInProgress = true;
 
-                    Reporter.Status(APPLICATION_STATUS.WAIT, "Zapisywanie programu do urządzenia...");
+                    Reporter.Status(APPLICATION_STATUS.BUSY, "Zapisywanie programu do urządzenia...");
 
                     string binaryFileName = Path.GetTempFileName();
                     string storeFileName = Path.GetTempFileName();
@@ -186,7 +187,7 @@ namespace IxvoNix.Logic
                     // otherwise the upload is cancelled before anything reaches the device.
                     VerifyStoreAndBinaryHashes(binaryFileName, storeFileName);
 
-                    bool binaryUploadSuccessfull = await _plcManager.PlcController.UploadAsync(binaryFileName, PlcFileType.BINARY);
+                    bool binaryUploadSuccessfull = await _plcManager.PlcController.UploadAsync(binaryFileName, PlcFileType.Compiled);
                     // The store file type follows the current editor, so the device records which
                     // editor can reopen the program.
                     bool storeFileUploadSuccessfull = await _plcManager.PlcController.UploadAsync(storeFileName, GetPlcFileTypeFromEditorType(EditorType));
@@ -225,9 +226,9 @@ namespace IxvoNix.Logic
                 {
                     _readPlcProgramOperationInProgress = true;
 
-                    Reporter.Status(APPLICATION_STATUS.WAIT, "Pobieranie programu z urządzenia...");
+                    Reporter.Status(APPLICATION_STATUS.BUSY, "Pobieranie programu z urządzenia...");
 
-                    string binaryFilePath = await _plcManager.PlcController.DownloadAsync(PlcFileType.BINARY)
+                    string binaryFilePath = await _plcManager.PlcController.DownloadAsync(PlcFileType.Compiled)
                         ?? throw new Exception("Could not fetch binary file fromm device.");
 
                     // The first byte of the binary holds the editor type in its low two bits.
@@ -295,7 +296,7 @@ namespace IxvoNix.Logic
             {
                 try
                 {
-                    if (!AccessControl.Check(ACCESS_LEVEL.UPLOAD_AND_DOWNLOAD_PROGRAM) || !ShowDialogService.ResetProgramConfirmation())
+                    if (!AccessControl.Check(ACCESS_LEVEL.CONFIGURATION_LEVEL_2) || !ShowDialogService.ResetProgramConfirmation())
                     {
                         return;
                     }
@@ -304,7 +305,7 @@ namespace IxvoNix.Logic
                     // same time.
                     _writePlcProgramOperationInProgress = true;
 
-                    Reporter.Status(APPLICATION_STATUS.WAIT, "Zapisywanie programu do urządzenia...");
+                    Reporter.Status(APPLICATION_STATUS.BUSY, "Zapisywanie programu do urządzenia...");
 
                     string binaryFileName = Path.GetTempFileName();
                     bool createFileSuccess = CreateResetPlcProgramFile(binaryFileName);
@@ -314,7 +315,7 @@ namespace IxvoNix.Logic
                         throw new Exception("Failed to compile program or write it to file.");
                     }
 
-                    bool uploadFileSuccess = await _plcManager.PlcController.UploadAsync(binaryFileName, PlcFileType.BINARY);
+                    bool uploadFileSuccess = await _plcManager.PlcController.UploadAsync(binaryFileName, PlcFileType.Compiled);
 
                     if (uploadFileSuccess)
                     {
@@ -411,9 +412,9 @@ namespace IxvoNix.Logic
             switch (editorType)
             {
                 case EditorType.InstructionList:
-                    return PlcFileType.INSTRUCTION_LIST_STORE_FILE;
+                    return PlcFileType.InstructionList;
                 case EditorType.Ladder:
-                    return PlcFileType.LADDER_DIAGRAM_STORE_FILE;
+                    return PlcFileType.LadderDiagram;
                 default:
                     throw new ArgumentException("Unsupported editor type.");
             }

@@ -1,7 +1,6 @@
 using ICSharpCode.AvalonEdit.CodeCompletion;
 using ICSharpCode.AvalonEdit.Document;
 using ICSharpCode.AvalonEdit.Editing;
-using IxvoNix.Logic.Instructions.Models.Symbols.Abstract;
 using IxvoNix.Logic.Models;
 using System;
 using System.Globalization;

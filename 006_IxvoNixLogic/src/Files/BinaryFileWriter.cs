@@ -12,6 +12,12 @@ namespace IxvoNix.Logic.Files
     public class BinaryFileWriter : IDisposable
     {
         private const int FILE_PREAMBLE_LENGTH = 24;
+
+        /// <summary>
+        /// Bits of the preamble's first byte that hold the program type (the EditorType value).
+        /// </summary>
+        public const int LADDER_SOURCE_FLAGS_BIT_I = 0;
+        public const int LADDER_SOURCE_FLAGS_BIT_II = 1;
         private readonly BinaryWriter _writer;
 
         private BinaryFileWriter(string filePath)

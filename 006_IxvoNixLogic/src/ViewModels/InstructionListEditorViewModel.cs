@@ -146,7 +146,7 @@ namespace IxvoNix.Logic.ViewModels
                 {
                     using (TextFileReader reader = TextFileReader.Create(filepath))
                     {
-                        UserCode = reader.ReadContents();
+                        UserCode = reader.ReadContents(FILE_PREAMBLE_LENGTH);
                     }
 
                     // Pushes the loaded text into the view; without it the editor keeps the old

@@ -256,7 +256,7 @@ namespace IxvoNix.Logic.ViewModels
         {
             ConsoleMessages.Clear();
 
-            if (!string.IsNullOrWhiteSpace(filepath) || FileDialogService.OpenLadderProgram(ref filepath))
+            if (!string.IsNullOrWhiteSpace(filepath) || FileDialogService.OpenLadderProgram(out filepath))
             {
                 try
                 {
@@ -522,6 +522,7 @@ namespace IxvoNix.Logic.ViewModels
             using (var md5 = MD5.Create())
             {
                 var buffer = new byte[FILE_PREAMBLE_LENGTH];
+                serializedProgram.Seek(0, SeekOrigin.Begin);
                 var hash = md5.ComputeHash(serializedProgram);
 
                 // With a 16-byte hash and a 24-byte header, the copy starts at 24 - 16 = 8,

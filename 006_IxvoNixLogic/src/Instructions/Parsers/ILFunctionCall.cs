@@ -6,7 +6,7 @@ using IxvoNix.Logic.Instructions.Models;
 using IxvoNix.Logic.Instructions.Models.InstructionList;
 using IxvoNix.Logic.Instructions.Models.Symbols;
 using IxvoNix.Logic.Instructions.Services;
-using IxvoNix.Logic.LogicObjects.BaseLogicObject;
+using ISymbolTable = IxvoNix.Logic.Instructions.Interfaces.ISymbolTable;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -16,7 +16,7 @@ namespace IxvoNix.Logic.Instructions.Rules
         {
             // A zero index passes for any type, so only a nonzero bit index on a non-Bool variable
             // is rejected.
-            if (variable.ValueType == SetValueType.RelativeAddress  && variable.Value.DataType != (int) DataStructure.Bool && tuple.Index != 0)
+            if (variable.ValueType == SetValueType.RelativeAddress  && variable.Value.DataType != (int) ConstantType.BOOL && tuple.Index != 0)
             {
                 throw new InvalidOperationException("Zmienna typu " + variable.Type + " nie może odnosić się do pojedycznych bitów");
             }

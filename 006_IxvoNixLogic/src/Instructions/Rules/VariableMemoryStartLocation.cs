@@ -16,7 +16,7 @@ namespace IxvoNix.Logic.Instructions.Rules
         {
             // This relies on the DataStructure ordering, where every type after Word needs
             // alignment. Example: byte 3 fails and byte 4 passes.
-            if (variable.Value.DataType > (int) DataStructure.Word && tuple.Argument % 2 > 0)
+            if (variable.Value.DataType > (int) ConstantType.WORD && tuple.Argument % 2 > 0)
             {
                 throw new InvalidOperationException("Adres bajtowy zmiennej typu " + variable.Type + " musi być parzysty.");
             }

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Filler = IxvoNix.Logic.Ladder.Elements.Filler;
+using Type = System.Type;
 
 namespace IxvoNix.Logic.Ladder.Configuration {
 	public class ProjectSerializer {
@@ -27,7 +28,8 @@ namespace IxvoNix.Logic.Ladder.Configuration {
 			[typeof(ResetCoil)] = 9,
 			[typeof(SetCoil)] = 10,
 			[typeof(Filler)] = 11,
-			[typeof(Connector)] = 12
+			[typeof(Connector)] = 12,
+			[typeof(Counter)] = 13
 		};
 		private static readonly ParametersParser _parser = new ParametersParser();
 
@@ -42,10 +44,9 @@ namespace IxvoNix.Logic.Ladder.Configuration {
 		}
 
 		private static IEnumerable<LadderProjectElement> CreateElementsInfoFromDiagram(LadderElement[,] diagram) {
-			// GetUpperBound returns the last index, so with < the last row and column are never
-			// saved; column 0 is skipped too. For a 35x25 grid, rows 0 to 33 and columns 1 to 23
-			// are written.
-			for (int row = 0; row < diagram.GetUpperBound(0); row++) {
+			// Every row is saved; the rail columns, 0 and the last, are skipped. For a 35x25 grid,
+			// rows 0 to 34 and columns 1 to 23 are written.
+			for (int row = 0; row <= diagram.GetUpperBound(0); row++) {
 				for (int column = 1; column < diagram.GetUpperBound(1); column++) {
 					// Every cell must be filled, with LadderElement.Empty for blanks; a null cell
 					// aborts the save.
@@ -125,10 +126,10 @@ namespace IxvoNix.Logic.Ladder.Configuration {
 		}
 
 		/// <summary>
-		/// Each element type needs a public parameterless constructor for Activator.
+		/// Each element type needs a parameterless constructor for Activator.
 		/// </summary>
 		private static LadderElement CreateLadderElementOfType(int typeId) {
-			return (LadderElement) Activator.CreateInstance(GetElementTypeById(typeId));
+			return (LadderElement) Activator.CreateInstance(GetElementTypeById(typeId), nonPublic: true);
 		}
 
 		/// <summary>

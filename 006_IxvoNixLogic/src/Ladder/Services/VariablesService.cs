@@ -31,7 +31,7 @@ namespace IxvoNix.Logic.Ladder.Services
                 Name = request.Name,
                 Type = string.Empty,
                 Value = value,
-                ValueType = value.OperandType == OperandType.Constant ? SetValueType.Direct : SetValueType.Variable,
+                ValueType = value.OperandType == OperandType.Constant ? SetValueType.Constant : SetValueType.RelativeAddress,
                 VariableType = VariableType.Global
             };
             variables.Add(variable);

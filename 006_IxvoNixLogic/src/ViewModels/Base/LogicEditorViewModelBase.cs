@@ -4,6 +4,7 @@ using Common.Library;
 using IxvoNix.Logic.Base;
 using IxvoNix.Logic.Instructions.Models.Symbols;
 using IxvoNix.Logic.Models;
+using IxvoNix.ViewModels.Base;
 
 namespace IxvoNix.Logic.ViewModels.Base
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using IxvoNix.Logic.Ladder.Resolving.Tree;
 using IxvoNix.Logic.Instructions;
 using IxvoNix.Logic.Instructions.Interfaces;
-using IxvoNix.Logic.Ladder.Elements.Reductions;
 
 namespace IxvoNix.Logic.Ladder.Compiling.Rules
 {

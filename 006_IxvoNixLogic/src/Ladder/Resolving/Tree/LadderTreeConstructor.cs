@@ -134,8 +134,8 @@ namespace IxvoNix.Logic.Ladder.Resolving.Tree
                 }
             }
 
-            // After reductions settle, what remains should be the source followed by one chain.
-            var elementsInTree = GetElementsFromGraph(rootOriginal, anyElement)
+            // After reductions settle, what remains after the source should be one chain.
+            var elementsInTree = GetElementsFromGraph(rootOriginal, e => e.Type != EntryType.Source)
                     .Distinct()
                     .ToList();
 

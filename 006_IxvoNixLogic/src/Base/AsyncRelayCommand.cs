@@ -1,0 +1,94 @@
+using System;
+using System.Threading.Tasks;
+using System.Windows.Input;
+
+namespace IxvoNix.ViewModels.Command.Base
+{
+    /// <summary>
+    /// Command running an asynchronous action. It cannot execute again while a run is in progress.
+    /// </summary>
+    public class AsyncRelayCommand : ICommand
+    {
+        private readonly Func<Task> _execute;
+        private readonly Func<bool> _canExecute;
+        private bool _isExecuting;
+
+        public event EventHandler CanExecuteChanged;
+
+        public AsyncRelayCommand(Func<Task> execute, Func<bool> canExecute = null)
+        {
+            _execute = execute ?? throw new ArgumentNullException(nameof(execute));
+            _canExecute = canExecute;
+        }
+
+        public bool CanExecute(object parameter = null)
+        {
+            return !_isExecuting && (_canExecute?.Invoke() ?? true);
+        }
+
+        public async Task ExecuteAsync()
+        {
+            _isExecuting = true;
+            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+
+            try
+            {
+                await _execute();
+            }
+            finally
+            {
+                _isExecuting = false;
+                CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public async void Execute(object parameter = null)
+        {
+            await ExecuteAsync();
+        }
+    }
+
+    /// <summary>
+    /// Command running an asynchronous action on the command parameter cast to T.
+    /// </summary>
+    public class ParameterizedAsyncRelayCommand<T> : ICommand
+    {
+        private readonly Func<T, Task> _execute;
+        private readonly Func<T, bool> _canExecute;
+        private bool _isExecuting;
+
+        public event EventHandler CanExecuteChanged;
+
+        public ParameterizedAsyncRelayCommand(Func<T, Task> execute, Func<T, bool> canExecute = null)
+        {
+            _execute = execute ?? throw new ArgumentNullException(nameof(execute));
+            _canExecute = canExecute;
+        }
+
+        public bool CanExecute(object parameter)
+        {
+            return !_isExecuting && (_canExecute?.Invoke((T)parameter) ?? true);
+        }
+
+        public async Task ExecuteAsync(T parameter)
+        {
+            _isExecuting = true;
+            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+
+            try
+            {
+                await _execute(parameter);
+            }
+            finally
+            {
+                _isExecuting = false;
+                CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public async void Execute(object parameter)
+        {
+            await ExecuteAsync((T)parameter);
+        }
+    }
+}
