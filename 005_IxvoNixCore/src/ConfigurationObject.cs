@@ -192,6 +192,12 @@ namespace IxvoNix.Core
             set => this.SetProperty<bool>(ref this.isVirtual, value, nameof(IsVirtual));
         }
 
+        /// <summary>
+        /// Size of the data part of an order frame built for this object: one 22-byte page.
+        /// </summary>
+        [JsonIgnore]
+        public int MaxFrameSize => 22;
+
         /// <summary>Версия ПО устройства</summary>
         public DateTime ProgramVersion
         {

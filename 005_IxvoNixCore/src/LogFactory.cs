@@ -28,14 +28,13 @@ namespace IxvoNix.Core
 
             List<string> files = Directory.GetFiles(currentDirectory).ToList();
 
-            // The backslash in the pattern ties matching to Windows-style paths.
-            Regex currentAppLogRegex = new Regex($@".*\\{APPLICATION_LOG_FILE_NAME}");
-            Regex currentCommLogRegex = new Regex($@".*\\{COMMUNICATION_LOG_FILE_NAME}");
+            Regex currentAppLogRegex = new Regex($@".*[\\/]{APPLICATION_LOG_FILE_NAME}");
+            Regex currentCommLogRegex = new Regex($@".*[\\/]{COMMUNICATION_LOG_FILE_NAME}");
 
             var appLogFilePath = files.Find(x => currentAppLogRegex.IsMatch(x));
             var commLogFilePath = files.Find(x => currentCommLogRegex.IsMatch(x));
 
-            string appPath = Path.Combine(currentDirectory + @"\Logs\");
+            string appPath = Path.Combine(currentDirectory, "Logs");
             DirectoryInfo appDir = Directory.CreateDirectory(appPath);
 
             // Archives only when both log files exist; with one of them missing nothing is moved.
@@ -55,8 +54,8 @@ namespace IxvoNix.Core
                 try
                 {
                     Directory.CreateDirectory(newLogFolderPath);
-                    File.Copy(appLogFilePath, Path.Combine(newLogFolderPath + $@"\{APPLICATION_LOG_FILE_NAME}"), true);
-                    File.Copy(commLogFilePath, Path.Combine(newLogFolderPath + $@"\{COMMUNICATION_LOG_FILE_NAME}"), true);
+                    File.Copy(appLogFilePath, Path.Combine(newLogFolderPath, APPLICATION_LOG_FILE_NAME), true);
+                    File.Copy(commLogFilePath, Path.Combine(newLogFolderPath, COMMUNICATION_LOG_FILE_NAME), true);
 
                     File.Delete(appLogFilePath);
                     File.Delete(commLogFilePath);
@@ -97,7 +96,7 @@ namespace IxvoNix.Core
             // Backup runs first so the logs are moved before log4net opens new files.
             Backup();
 
-            string configPath = Path.Combine(Directory.GetCurrentDirectory() + @"\Properties\", CONFIGURATION_FILE_NAME);
+            string configPath = Path.Combine(Directory.GetCurrentDirectory(), "Properties", CONFIGURATION_FILE_NAME);
             if (File.Exists(configPath))
             {
                 FileInfo loggerProperties = new FileInfo(configPath);

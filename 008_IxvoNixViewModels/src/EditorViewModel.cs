@@ -9,8 +9,8 @@ using IxvoNix.ViewModels.Concrete;
 using IxvoNix.ViewModels.Concrete.Service;
 using IxvoNix.ViewModels.Delegates;
 using IxvoNix.ViewModels.FactoryConfigurations;
+using System;
 using System.Threading.Tasks;
-using System.Windows;
 using System.IO;
 
 namespace IxvoNix.ViewModels
@@ -205,8 +205,8 @@ namespace IxvoNix.ViewModels
             ConfigurationExplorerViewModel.DeviceChanged += FactoryConfigurationsViewModel.DeviceChanged;
 
             // Settings are saved on application exit, not in the finalizer, because finalizers may
-            // never run at shutdown.
-            Application.Current.Exit += IxvoNix_ApplicationExitHandler;
+            // never run at shutdown. The process exit is used, so no WPF application is needed.
+            AppDomain.CurrentDomain.ProcessExit += IxvoNix_ApplicationExitHandler;
             #endregion Event Connections
         }
         #endregion Constructors
@@ -258,24 +258,24 @@ namespace IxvoNix.ViewModels
         {
             if (Settings.Properties.AutoFetchEnabled)
             {
-                Reporter.Log(LOG_ENTRY_TYPE.INFO_SPECIAL, $"Loading new configuration of type {confObj.GetType().Name}");
+                Reporter.Log(LOG_ENTRY_TYPE.INFO, $"Loading new configuration of type {confObj.GetType().Name}");
                 ConfigurationExplorerViewModel.OnNewConfigurationFetched(confObj);
                 return;
             }
 
             if (await FileMenuViewModel.FindAndLoadPreviousConfigIntoObject(confObj))
             {
-                Reporter.Log(LOG_ENTRY_TYPE.INFO_SPECIAL, $"Loading previously saved offline config");
+                Reporter.Log(LOG_ENTRY_TYPE.INFO, $"Loading previously saved offline config");
                 ConfigurationExplorerViewModel.AddConfigurationObject(confObj);
             }
             else
             {
-                Reporter.Log(LOG_ENTRY_TYPE.INFO_SPECIAL, $"Could not find auto saved offline config, creating new configuration");
+                Reporter.Log(LOG_ENTRY_TYPE.INFO, $"Could not find auto saved offline config, creating new configuration");
                 ConfigurationExplorerViewModel.OnNewConfigurationFetched(confObj);
             }
         }
 
-        private void IxvoNix_ApplicationExitHandler(object sender, ExitEventArgs e)
+        private void IxvoNix_ApplicationExitHandler(object sender, EventArgs e)
         {
             Settings.Save();
         }

@@ -98,21 +98,21 @@ namespace IxvoNix.ViewModels
         /// <param name="text">Additional info associated with the new state.</param>
         public void ChangeState(APPLICATION_STATUS status, string text)
         {
-            // Offline write errors show ERROR and clear after the timeout. In both write-error
-            // branches the entry is left out of the history list.
-            if (status == APPLICATION_STATUS.OFFLINE_WRITE_ERROR)
+            // BUSY_NOT_KEPT shows BUSY and clears after the timeout. In both BUSY_NOT_* branches
+            // the entry is left out of the history list.
+            if (status == APPLICATION_STATUS.BUSY_NOT_KEPT)
             {
-                Status = APPLICATION_STATUS.ERROR;
+                Status = APPLICATION_STATUS.BUSY;
                 LastInfoText = text;
                 _timer.Start();
                 return;
             }
 
-            // Online write errors have no timer restart, so ERROR stays visible until another
-            // status replaces it.
-            if (status == APPLICATION_STATUS.ONLINE_WRITE_ERROR)
+            // BUSY_NOT_RESET has no timer restart, so BUSY stays visible until another status
+            // replaces it.
+            if (status == APPLICATION_STATUS.BUSY_NOT_RESET)
             {
-                Status = APPLICATION_STATUS.ERROR;
+                Status = APPLICATION_STATUS.BUSY;
                 LastInfoText = text;
                 return;
             }
@@ -135,11 +135,11 @@ namespace IxvoNix.ViewModels
         #region Private Methods
 
         /// <summary>
-        /// Clears the <see cref="StatusBar"/> and sets the <see cref="APPLICATION_STATUS"/> to <see cref="APPLICATION_STATUS.DEFAULT"/> after an event has timed out.
+        /// Clears the <see cref="StatusBar"/> and sets the <see cref="APPLICATION_STATUS"/> to <see cref="APPLICATION_STATUS.NORMAL"/> after an event has timed out.
         /// </summary>
         private void ClearStatusBar()
         {
-            Status = APPLICATION_STATUS.DEFAULT;
+            Status = APPLICATION_STATUS.NORMAL;
             LastInfoText = string.Empty;
         }
 

@@ -1,5 +1,5 @@
 using IxvoNix.Core;
-using IxvoNix.Core.ConcreteModels.MAI.Concrete.NAD;
+using IxvoNix.Core.ConcreteModels.NAD;
 using IxvoNix.Core.ConcreteModels.MLC.AZRFront;
 using IxvoNix.Core.ConcreteModels.MLC.Concrete;
 using IxvoNix.Core.ConcreteModels.MLG.ARNT;

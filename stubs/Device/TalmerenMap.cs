@@ -15,7 +15,8 @@ namespace IxvoNix.DeviceStub
     ///     "address": 1,                 interface address answered; absent or null: any. A frame
     ///                                   for another address gets no reply (nobody is there).
     ///     "units": { "0": 31, "3": 4 }, field number to device type byte; absent: any pair. A frame
-    ///                                   naming a pair not listed gets an E0 reply.
+    ///                                   naming a pair not listed gets an E0 reply; device type
+    ///                                   0xFF (the scan's who-is) is taken for any unit's type.
     ///     "areas": [ {
     ///       "name": "configuration",    free text for the log
     ///       "question": "0x04",         optional: a question answered with the page

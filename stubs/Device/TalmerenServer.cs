@@ -24,6 +24,8 @@ namespace IxvoNix.DeviceStub
         private const int ReplyDataBytes = 22;
         private const byte Confirmation = 0xD5;
         private const byte ValueNotFound = 0xE0;
+        // Device type byte of a frame any unit answers: the scan's who-is question (ScanForDeviceTask.cs, Tasks.cs).
+        private const byte AnyDeviceType = 0xFF;
         private const int SectorChunkBytes = 128;
 
         private readonly DeviceMemory _memory;
@@ -150,7 +152,7 @@ namespace IxvoNix.DeviceStub
             {
                 return null;
             }
-            if (_map.Units != null && (!_map.Units.TryGetValue(field, out int type) || type != request[0]))
+            if (_map.Units != null && (!_map.Units.TryGetValue(field, out int type) || (type != request[0] && request[0] != AnyDeviceType)))
             {
                 return Reply(request, Filled(ValueNotFound));
             }

@@ -86,6 +86,8 @@ namespace IxvoNix.Core.DataIO.IOTasks
 
                     var probe = connection.Clone();
                     probe.DeviceInterfaceAddress = address;
+                    // The type is what the scan looks for, so it asks as type 0xFF, as the first scan did.
+                    probe.ResolvedID = byte.MaxValue;
                     byte[] response = await AskWhoIsAsync(probe, ct, PING_TRIES);
                     if (response != null && response.Length > deviceTypeIndex)
                     {

@@ -101,14 +101,14 @@ namespace IxvoNix.ViewModels.AccessControls
             LevelTwoPassword = _currentDevice?.LevelTwoPassword ?? string.Empty;
             // The flags are computed once at construction and do not follow later log-ins while
             // the panel is open.
-            CanChangeLevelOnePassword = _currentDevice != null && AccessControl.Check(ACCESS_LEVEL.USER, _currentDevice);
-            CanChangeLevelTwoPassword = _currentDevice != null && AccessControl.Check(ACCESS_LEVEL.ENGINEER, _currentDevice);
+            CanChangeLevelOnePassword = _currentDevice != null && AccessControl.Check(ACCESS_LEVEL.CONFIGURATION_LEVEL_1, _currentDevice);
+            CanChangeLevelTwoPassword = _currentDevice != null && AccessControl.Check(ACCESS_LEVEL.CONFIGURATION_LEVEL_2, _currentDevice);
         }
 
         private IEnumerable<ValueDescription> GetLevelsAvailableForLogIn()
         {
-            yield return EnumHelper.GetValueDescription(ACCESS_LEVEL.USER);
-            yield return EnumHelper.GetValueDescription(ACCESS_LEVEL.ENGINEER);
+            yield return EnumHelper.GetValueDescription(ACCESS_LEVEL.CONFIGURATION_LEVEL_1);
+            yield return EnumHelper.GetValueDescription(ACCESS_LEVEL.CONFIGURATION_LEVEL_2);
             yield return EnumHelper.GetValueDescription(ACCESS_LEVEL.ADMIN);
             yield return EnumHelper.GetValueDescription(ACCESS_LEVEL.SERVICE);
         }
@@ -125,7 +125,7 @@ namespace IxvoNix.ViewModels.AccessControls
             {
                 // The check is repeated here because the access level may have changed since the
                 // panel was built.
-                if (!AccessControl.Check(ACCESS_LEVEL.USER, _currentDevice))
+                if (!AccessControl.Check(ACCESS_LEVEL.CONFIGURATION_LEVEL_1, _currentDevice))
                 {
                     Reporter.StatusError("Brak uprawnień do wykonania tej operacji");
                     return;
@@ -134,7 +134,7 @@ namespace IxvoNix.ViewModels.AccessControls
                 _currentDevice.LevelTwoPassword = levelTwoPassword;
                 // Marking the settings as changed is what lets the new passwords be treated as
                 // unsaved device settings.
-                _currentDevice.ChangeState(DEVICE_STATE.SETTINGS_CHANGED);
+                _currentDevice.ChangeState(DEVICE_STATE.NOT_IN_SYNC);
                 HidePanel?.Invoke();
             }
         }
@@ -147,7 +147,7 @@ namespace IxvoNix.ViewModels.AccessControls
         {
             var selectedLevel = (ACCESS_LEVEL)SelectedLevel.Value;
 
-            if (selectedLevel == ACCESS_LEVEL.USER || selectedLevel == ACCESS_LEVEL.ENGINEER)
+            if (selectedLevel == ACCESS_LEVEL.CONFIGURATION_LEVEL_1 || selectedLevel == ACCESS_LEVEL.CONFIGURATION_LEVEL_2)
             {
                 if (!AccessControl.Instance.LogIn(_currentDevice, LevelPassword))
                 {
@@ -242,16 +242,16 @@ namespace IxvoNix.ViewModels.AccessControls
             return new ValueDescription[4]
             {
                 EnumHelper.GetValueDescription(ACCESS_LEVEL.OBSERVER),
-                EnumHelper.GetValueDescription(ACCESS_LEVEL.OPERATOR),
+                EnumHelper.GetValueDescription(ACCESS_LEVEL.CONTROL),
                 EnumHelper.GetValueDescription(ACCESS_LEVEL.ADMIN),
-                EnumHelper.GetValueDescription(ACCESS_LEVEL.MANUFACTURER)
+                EnumHelper.GetValueDescription(ACCESS_LEVEL.PRODUCENT)
             };
         }
 
         private CZAZNTUser[] GetAvailableUsers(CZAZNTUser[] usersConfig)
         {
             // Users at NONE are left out because they cannot log in.
-            return usersConfig.Where(x => x.Level > ACCESS_LEVEL.NONE).ToArray();
+            return usersConfig.Where(x => x.Level > 0).ToArray();
         }
 
         private void ChangeAccessLevel()

@@ -29,11 +29,11 @@ namespace IxvoNix.ViewModels.AccessControls
 
         public AccessControlViewModel()
         {
-            _userBasedAccessControl = AccessControl.GetCurrentAccessLevel() ?? ACCESS_LEVEL.NONE;
+            _userBasedAccessControl = AccessControl.GetCurrentAccessLevel() ?? ACCESS_LEVEL.OBSERVER;
             CurrentAccessLevel = _userBasedAccessControl;
 
             // Writing is allowed for any level above NONE.
-            CanWrite = CurrentAccessLevel > ACCESS_LEVEL.NONE;
+            CanWrite = CurrentAccessLevel > ACCESS_LEVEL.OBSERVER;
         }
 
         public void AccessControlViewModel_HandleOnUserChanged(object sender, ACCESS_LEVEL e)
@@ -68,7 +68,7 @@ namespace IxvoNix.ViewModels.AccessControls
         private void DetermineCurrentAccessLevel()
         {
             // If user has admin or higher privileges, get them - global for all devices
-            if (_userBasedAccessControl > ACCESS_LEVEL.ENGINEER)
+            if (_userBasedAccessControl > ACCESS_LEVEL.CONFIGURATION_LEVEL_2)
             {
                 CurrentAccessLevel = _userBasedAccessControl;
             }
@@ -80,10 +80,10 @@ namespace IxvoNix.ViewModels.AccessControls
             // NONE if no device selected
             else
             {
-                CurrentAccessLevel = ACCESS_LEVEL.NONE;
+                CurrentAccessLevel = ACCESS_LEVEL.OBSERVER;
             }
 
-            CanWrite = CurrentAccessLevel > ACCESS_LEVEL.NONE;
+            CanWrite = CurrentAccessLevel > ACCESS_LEVEL.OBSERVER;
         }
         private void AccessControlViewModel_HandlerCurrentDeviceAccessLevelChanged(object sender, PropertyChangedEventArgs e)
         {

@@ -1,7 +1,6 @@
 using Common.Library;
 using IxvoNix.Connect;
 using IxvoNix.ViewModels.Command.Base;
-using IxvoNix.ViewModels.Concrete.Modules.MLG.MSP.Confs;
 
 namespace IxvoNix.ViewModels.Base
 {

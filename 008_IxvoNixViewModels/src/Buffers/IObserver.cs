@@ -1,7 +1,7 @@
 using IxvoNix.Core;
-using IxvoNix.ViewModels.Base;
 using System.Collections.Generic;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace IxvoNix.ViewModels.Buffers
 {
@@ -10,22 +10,19 @@ namespace IxvoNix.ViewModels.Buffers
     /// </summary>
     public interface IObserver
     {
-        bool Active { get; }
-        int Faults { get; }
+        bool IsActive { get; }
+        bool IsBlocked { get; }
         bool IsFaulted { get; }
         bool IsObserving { get; }
-        int Asks { get; set; }
-        bool AskVirtual { get; set; }
         ConfigurationObject ConfObj { get; }
-        ModuleBaseViewModel Parent { get; set; }
 
         /// <summary>
         /// Returns the buffers that were read, which are then passed to HandleData.
         /// </summary>
-        List<byte[]> Observe(CancellationToken ct);
+        Task<List<byte[]>> ObserveAsync(CancellationToken ct);
         void HandleData(List<byte[]> data);
-        void Activate();
-        void Deactivate();
+        void ToggleActive(bool isActive);
+        void ToggleBlock(bool isBlocked);
         void Restart();
 
     }

@@ -1,4 +1,3 @@
-using IxvoNix.ViewModels.Events.Controllers;
 using IxvoNix.ViewModels.Misc;
 using System.Collections.Generic;
 using System.IO;

@@ -34,7 +34,7 @@ namespace IxvoNix.ViewModels.Concrete
             ToggleBuffersCommand = new RelayCommand(ToggleObserving);
             // This matches the initial _currentBufferReadStatus, so the loop's first FAILURE
             // report raises no extra notification.
-            Status = BUFFER_READ_STATUS.FAILURE;
+            Status = BUFFER_READ_STATUS.ERROR;
             // The loop is started off the calling thread so the constructor returns immediately.
             Task.Run(StartObservation);
         }
@@ -139,7 +139,7 @@ namespace IxvoNix.ViewModels.Concrete
                             // A fresh source for each read pass means a toggle or stop cancels
                             // only the pass in progress, not later ones.
                             _buffersReadCts = new CancellationTokenSource();
-                            ChangeBufferReadStatus(BUFFER_READ_STATUS.READING);
+                            ChangeBufferReadStatus(BUFFER_READ_STATUS.OPERATIONAL);
                             // Virtual modules are excluded from buffer reads.
                             foreach (var observable in _currentDevice.GetObservables().Where(isNotVirtualModule))
                             {
@@ -165,7 +165,7 @@ namespace IxvoNix.ViewModels.Concrete
                                     await _currentDevice.ConfObj.CheckConnectionAsync(CancellationToken.None);
                                 else
                                 {
-                                    ChangeBufferReadStatus(BUFFER_READ_STATUS.FAILURE);
+                                    ChangeBufferReadStatus(BUFFER_READ_STATUS.ERROR);
                                     continue;
                                 }
 
@@ -178,9 +178,9 @@ namespace IxvoNix.ViewModels.Concrete
                         {
                             // When the device cannot be read, a reconnect is tried. Only a failed
                             // reconnect reports FAILURE and waits 15 s before the next attempt.
-                            if (!await _currentDevice.ConfObj.CheckAndRetryConnectionAsync(CancellationToken.None))
+                            if (!await CheckAndRetryConnectionAsync(_currentDevice.ConfObj, CancellationToken.None))
                             {
-                                ChangeBufferReadStatus(BUFFER_READ_STATUS.FAILURE);
+                                ChangeBufferReadStatus(BUFFER_READ_STATUS.ERROR);
                                 await Task.Delay(15000);
                             }
                         }
@@ -188,7 +188,7 @@ namespace IxvoNix.ViewModels.Concrete
                     else
                     {
                         // No module has an active observer, so nothing is read this pass.
-                        ChangeBufferReadStatus(BUFFER_READ_STATUS.FAILURE);
+                        ChangeBufferReadStatus(BUFFER_READ_STATUS.ERROR);
                     }
 
                     // This is the pause between read passes while observing is enabled.
@@ -200,6 +200,16 @@ namespace IxvoNix.ViewModels.Concrete
                     await Task.Delay(200);
                 }
             }
+        }
+
+        /// <summary>
+        /// Opens the link of the device again (the whole hierarchy is enabled) and pings it; true
+        /// only when the device answers.
+        /// </summary>
+        private static async Task<bool> CheckAndRetryConnectionAsync(ConfigurationObject confObj, CancellationToken ct)
+        {
+            ConfigurationObject top = confObj.GetHierarchyTop();
+            return await top.Enable() && await top.CheckConnectionAsync(ct);
         }
 
         private void ChangeBufferReadStatus(BUFFER_READ_STATUS nextStatus)
@@ -214,7 +224,7 @@ namespace IxvoNix.ViewModels.Concrete
         }
 
         private bool _bufferObservingEnabled = true;
-        private BUFFER_READ_STATUS _currentBufferReadStatus = BUFFER_READ_STATUS.FAILURE;
+        private BUFFER_READ_STATUS _currentBufferReadStatus = BUFFER_READ_STATUS.ERROR;
         private readonly Func<IObserver, bool> isFaulted = (x) => x.IsFaulted;
         private readonly Func<ModuleBaseViewModel, bool> isNotVirtualModule = (x) => !x.ConfObj.IsVirtual;
         private readonly Func<ModuleBaseViewModel, bool> isAnyObserverActive = (x) => x.GetComponents<IObserver>().Any(y => y.IsActive);

@@ -83,13 +83,13 @@ namespace IxvoNix.ViewModels.Concrete
                     Status("Podane hasło jest zbyt długie", false);
                     return;
                 }
-                if (string.Compare(oldPassword.ToUnsafeString(), confObj.LevelOnePassword) == 0 && AccessControl.Check(ACCESS_LEVEL._1, confObj))
+                if (string.Compare(oldPassword.ToUnsafeString(), confObj.LevelOnePassword) == 0 && AccessControl.Check(ACCESS_LEVEL.CONFIGURATION_LEVEL_1, confObj))
                 {
                     confObj.LevelOnePassword = newPassword.ToUnsafeString();
                     Status("Zmieniono hasło do urządzenia: " + confObj.Name, true);
                     CloseAction();
                 }
-                else if (string.Compare(oldPassword.ToUnsafeString(), confObj.LevelTwoPassword) == 0 && AccessControl.Check(ACCESS_LEVEL._2, confObj))
+                else if (string.Compare(oldPassword.ToUnsafeString(), confObj.LevelTwoPassword) == 0 && AccessControl.Check(ACCESS_LEVEL.CONFIGURATION_LEVEL_2, confObj))
                 {
                     confObj.LevelTwoPassword = newPassword.ToUnsafeString();
                     Status("Zmieniono hasło do urządzenia: " + confObj.Name, true);

@@ -109,7 +109,7 @@ namespace IxvoNix.ViewModels.Concrete
             // is no tree to add to.
             if (CurrentlySelected == null)
             {
-                Reporter.Status(APPLICATION_STATUS.NOT_OK, "Błąd wewnętrzny aplikacji");
+                Reporter.Status(APPLICATION_STATUS.ERROR, "Błąd wewnętrzny aplikacji");
                 return;
             }
 
@@ -138,7 +138,7 @@ namespace IxvoNix.ViewModels.Concrete
 
         public void OnNewConfigurationFetched(ConfigurationObject e)
         {
-            Reporter.Log(this, LOG_ENTRY_TYPE.DEBUG, "New device configuration fetched");
+            Reporter.Log(this, LOG_ENTRY_TYPE.INFO, "New device configuration fetched");
             // The detail view is cleared first, and the new configuration is added before its
             // fetch is requested, so the request refers to a view model already in the tree.
             ChangeViewModelRequest(this, null);
@@ -285,28 +285,28 @@ namespace IxvoNix.ViewModels.Concrete
             {
                 // The user message depends on whether a device or a module failed to be added.
                 if (obj is MLGBase)
-                    Reporter.Status(APPLICATION_STATUS.NOT_OK, string.Format("{0} {1}", UserMessages.AddDeviceFailed, obj.Name));
+                    Reporter.Status(APPLICATION_STATUS.ERROR, string.Format("{0} {1}", UserMessages.AddDeviceFailed, obj.Name));
                 else
-                    Reporter.Status(APPLICATION_STATUS.NOT_OK, string.Format("{0} {1}", UserMessages.AddModuleFailed, obj.Name));
+                    Reporter.Status(APPLICATION_STATUS.ERROR, string.Format("{0} {1}", UserMessages.AddModuleFailed, obj.Name));
                 if (ex is ArgumentNullException ex1)
                 {
-                    Reporter.Log(LOG_ENTRY_TYPE.WARNING, string.Format("ViewModel creation failed, reference null, obj = {0} parameName = {1}", obj.GetType(), ex1.ParamName));
+                    Reporter.Log(LOG_ENTRY_TYPE.INFO, string.Format("ViewModel creation failed, reference null, obj = {0} parameName = {1}", obj.GetType(), ex1.ParamName));
                 }
                 else if (ex is System.Reflection.TargetInvocationException)
                 {
-                    Reporter.Log(LOG_ENTRY_TYPE.WARNING, string.Format("ViewModel creation failed, constructor threw exception, obj = {0}", obj.GetType()));
+                    Reporter.Log(LOG_ENTRY_TYPE.INFO, string.Format("ViewModel creation failed, constructor threw exception, obj = {0}", obj.GetType()));
                 }
                 else if (ex is MissingMethodException)
                 {
-                    Reporter.Log(LOG_ENTRY_TYPE.WARNING, string.Format("ViewModel creation failed, no public constructor for {0}", obj.GetType()));
+                    Reporter.Log(LOG_ENTRY_TYPE.INFO, string.Format("ViewModel creation failed, no public constructor for {0}", obj.GetType()));
                 }
                 else if (ex is KeyNotFoundException)
                 {
-                    Reporter.Log(LOG_ENTRY_TYPE.WARNING, string.Format("ViewModel creation failed, key not found in viewmodels dictionary {0}", obj.GetType()));
+                    Reporter.Log(LOG_ENTRY_TYPE.INFO, string.Format("ViewModel creation failed, key not found in viewmodels dictionary {0}", obj.GetType()));
                 }
                 else
                 {
-                    Reporter.Log(LOG_ENTRY_TYPE.WARNING, string.Format("ViewModel creation failed, {0}, exception {1}", obj.GetType(), ex.GetType().Name));
+                    Reporter.Log(LOG_ENTRY_TYPE.INFO, string.Format("ViewModel creation failed, {0}, exception {1}", obj.GetType(), ex.GetType().Name));
                 }
                 return null;
             }

@@ -1,6 +1,5 @@
 using Common.Library;
 using IxvoNix.Core;
-using IxvoNix.Core.Communication;
 using IxvoNix.Core.DataIO.IOTasks;
 using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Command;
@@ -270,7 +269,7 @@ namespace IxvoNix.ViewModels.Concrete
 
         private async Task FetchAllConfigurations (ModuleBaseViewModel targetParent, CancellationToken ct)
         {
-            Reporter.Log (LOG_ENTRY_TYPE.DEBUG, "Fetch all configuration operation requested on device of type Name", null);
+            Reporter.Log (LOG_ENTRY_TYPE.INFO, "Fetch all configuration operation requested on device of type Name", null);
 
             // Materialised once so the parent and its current children are fixed before the loop
             // starts. Each target is checked with CanFetch on its own, and the ones that fail are
@@ -292,7 +291,7 @@ namespace IxvoNix.ViewModels.Concrete
 
         private async Task FetchConfiguration (ModuleBaseViewModel target, CancellationToken ct)
         {
-            Reporter.Log (LOG_ENTRY_TYPE.DEBUG, "Fetch configuration operation requested on module of type Name", null);
+            Reporter.Log (LOG_ENTRY_TYPE.INFO, "Fetch configuration operation requested on module of type Name", null);
             OnConfigurationBeginFetch (this, null);
             await Tasks.FetchConfiguration (target.ConfObj, FetchProgress, ct);
             await HandleFetchOperationFinished (target, true);
@@ -309,7 +308,7 @@ namespace IxvoNix.ViewModels.Concrete
             IEnumerable<ConfigurationObject> configurationObjects = IsSingleOperation ? Enumerable.Empty<ConfigurationObject> () : target_ConfObj.Children;
             if (configurationObjects.With (target_ConfObj).Where (isNotOffline).All (isInSync))
             {
-                Reporter.Log (LOG_ENTRY_TYPE.DEBUG, $"Fetch configuration task finished successfully on target {target_ConfObj.Name}", null);
+                Reporter.Log (LOG_ENTRY_TYPE.INFO, $"Fetch configuration task finished successfully on target {target_ConfObj.Name}", null);
 
                 FileOperationRequested (this, new FileOperationRequest (FILE_OPERATION.UPDATE, target, null));
 
@@ -317,7 +316,7 @@ namespace IxvoNix.ViewModels.Concrete
             }
             else
             {
-                Reporter.Log (LOG_ENTRY_TYPE.DEBUG, $"Fetch configuration task failed on target {target_ConfObj.Name}", null);
+                Reporter.Log (LOG_ENTRY_TYPE.INFO, $"Fetch configuration task failed on target {target_ConfObj.Name}", null);
                 OnConfigurationFetchFailed (this, null);
             }
 
@@ -327,7 +326,7 @@ namespace IxvoNix.ViewModels.Concrete
 
         private async Task WriteAllConfigurations (ModuleBaseViewModel targetParent, CancellationToken ct)
         {
-            Reporter.Log (LOG_ENTRY_TYPE.DEBUG, "Fetch configuration operation requested on module of type Name", null);
+            Reporter.Log (LOG_ENTRY_TYPE.INFO, "Fetch configuration operation requested on module of type Name", null);
 
             OnConfigurationBeginWrite (this, null);
             var targets = GetBatchOperationTargets (targetParent.ConfObj).ToList ();
@@ -347,7 +346,7 @@ namespace IxvoNix.ViewModels.Concrete
 
         private async Task WriteConfigurationToDevice (ModuleBaseViewModel target, CancellationToken ct)
         {
-            Reporter.Log (LOG_ENTRY_TYPE.DEBUG, "Write configuration operation requested on module of type Name", null);
+            Reporter.Log (LOG_ENTRY_TYPE.INFO, "Write configuration operation requested on module of type Name", null);
 
             OnConfigurationBeginWrite (this, null);
             await Tasks.WriteConfiguration (target.ConfObj, WriteProgress, ct);
@@ -362,7 +361,7 @@ namespace IxvoNix.ViewModels.Concrete
             IEnumerable<ConfigurationObject> configurationObjects = IsSingleOperation ? Enumerable.Empty<ConfigurationObject> () : target_ConfObj.Children;
             if (configurationObjects.With (target_ConfObj).Where (isNotOffline).All (isInSync))
             {
-                Reporter.Log (LOG_ENTRY_TYPE.DEBUG, $"Write configuration task finished successfully on target {target_ConfObj.Name}", null);
+                Reporter.Log (LOG_ENTRY_TYPE.INFO, $"Write configuration task finished successfully on target {target_ConfObj.Name}", null);
 
                 FileOperationRequested (this, new FileOperationRequest (FILE_OPERATION.UPDATE, target, null));
 
@@ -370,7 +369,7 @@ namespace IxvoNix.ViewModels.Concrete
             }
             else
             {
-                Reporter.Log (LOG_ENTRY_TYPE.DEBUG, $"Write configuration task failed on target {target_ConfObj.Name}", null);
+                Reporter.Log (LOG_ENTRY_TYPE.INFO, $"Write configuration task failed on target {target_ConfObj.Name}", null);
                 OnConfigurationWriteFailed (this, null);
             }
 

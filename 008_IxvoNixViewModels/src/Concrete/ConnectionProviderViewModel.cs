@@ -16,7 +16,6 @@ using System.Management;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Windows;
 
 namespace IxvoNix.ViewModels.Concrete
 {
@@ -194,7 +193,7 @@ namespace IxvoNix.ViewModels.Concrete
         /// </summary>
         private SerialConnectionInfoAdapter CreateSerialInfoFromSettings() => new SerialConnectionInfoAdapter()
         {
-            Medium = Settings.Properties.MediumType == MEDIUM_TYPE.RemoteSerial ? MEDIUM_TYPE.RemoteSerial : MEDIUM_TYPE.Serial,
+            Medium = Settings.Properties.MediumType == MEDIUM_TYPE.EM_SERIALPORT ? MEDIUM_TYPE.EM_SERIALPORT : MEDIUM_TYPE.SERIALPORT,
             Timeout = Settings.Properties.Timeout,
             PortName = Settings.Properties.SerialPort,
             BaudRate = (BITRATE)Settings.Properties.BitRate,
@@ -205,7 +204,7 @@ namespace IxvoNix.ViewModels.Concrete
 
         private EthernetConnectionInfo CreateEthernetInfoFromSettings() => new EthernetConnectionInfo()
         {
-            Medium = MEDIUM_TYPE.Ethernet,
+            Medium = MEDIUM_TYPE.ETHERNET,
             Timeout = Settings.Properties.Timeout,
             Address = Settings.Properties.DestinationIPAddress,
             Port = Settings.Properties.DestinationPort
@@ -246,7 +245,10 @@ namespace IxvoNix.ViewModels.Concrete
             // API doc: https://docs.microsoft.com/en-us/windows/win32/wmisdk/example-detecting-insertion-removal-of-usb-memory-device
             // Very simple and efficient implementation that uses a connection to WMI as seen in example:
             // https://docs.microsoft.com/en-us/windows/win32/wmisdk/example-receiving-event-notification
+            // WMI exists on Windows only; elsewhere the port list is read once and not watched.
             //
+            if (!OperatingSystem.IsWindows())
+                return;
             
             //
             // Start watching for port addition
@@ -277,10 +279,10 @@ namespace IxvoNix.ViewModels.Concrete
         /// </summary>
         private void StopWatchingSystemPortsChanges()
         {
-            _insertionWatcher.Stop();
-            _removalWatcher.Stop();
-            _insertionWatcher.Dispose();
-            _removalWatcher.Dispose();
+            _insertionWatcher?.Stop();
+            _removalWatcher?.Stop();
+            _insertionWatcher?.Dispose();
+            _removalWatcher?.Dispose();
         }
 
         private void UpdatePorts(object sender, EventArrivedEventArgs e) => UpdateAvailablePorts();
@@ -328,13 +330,13 @@ namespace IxvoNix.ViewModels.Concrete
 
                     if (!await _searchTargetConnection.Start())
                     {
-                        Reporter.Status(APPLICATION_STATUS.Error, UserMessages.FailedToOpenConnection);
+                        Reporter.Status(APPLICATION_STATUS.ERROR, UserMessages.FailedToOpenConnection);
                     }
                     else
                     {
                         await Tasks.ScanForDevice(_searchTargetConnection, _searchProgress, _searchCancellationTokenSource.Token);
-                        Reporter.Log(LOG_ENTRY_TYPE.Debug, "Scan for device task, all addresses searched");
-                        Reporter.Status(APPLICATION_STATUS.Success, UserMessages.ScanOperationFinished);
+                        Reporter.Log(LOG_ENTRY_TYPE.INFO, "Scan for device task, all addresses searched");
+                        Reporter.Status(APPLICATION_STATUS.NORMAL, UserMessages.ScanOperationFinished);
                     }
                 }
                 catch (OperationCanceledException)
@@ -421,9 +423,9 @@ namespace IxvoNix.ViewModels.Concrete
         {
             switch(SelectedMedium)
             {
-                case MEDIUM_TYPE.Ethernet: return ValidateEthernetSettings();
-                case MEDIUM_TYPE.Serial: return ValidateSerialSettings();
-                case MEDIUM_TYPE.RemoteSerial: return ValidateSerialSettings();
+                case MEDIUM_TYPE.ETHERNET: return ValidateEthernetSettings();
+                case MEDIUM_TYPE.SERIALPORT: return ValidateSerialSettings();
+                case MEDIUM_TYPE.EM_SERIALPORT: return ValidateSerialSettings();
                 // Any other medium is a programming error, not user input, so it throws instead of
                 // reporting.
                 default:

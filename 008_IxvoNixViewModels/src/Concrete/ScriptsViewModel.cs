@@ -1,8 +1,7 @@
 using IxvoNix.Connect.Mediums;
+using IxvoNix.Core.DataIO.Connection;
 using IxvoNix.Core.DataIO.Scripts;
-using IxvoNix.Core.DataIO.Scripts.Commands;
 using IxvoNix.Core.DataIO.Scripts.Interfaces;
-using IxvoNix.Core.DataIO.Scripts.Sequences;
 using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Command;
 using System.Collections.Generic;
@@ -67,21 +66,21 @@ namespace IxvoNix.ViewModels.Concrete
             if (e.PropertyName == "ScriptContentToParse")
             {
                 // On success the new script replaces the old one and the queue is rebuilt before
-                // the state goes to IDLE, so IDLE is only set once the script is ready to run.
+                // the state goes to NOT_STARTED, so it is only set once the script is ready to run.
                 if (Script.TryParse(ScriptContentToParse, out var newScript))
                 {
                     CurrentScript = newScript;
                     PrepareForExecution(CurrentScript);
-                    ScriptState = SCRIPT_EXECUTION_STATE.IDLE;
+                    ScriptState = SCRIPT_EXECUTION_STATE.NOT_STARTED;
                 }
                 else
                 {
                     // Script inválido - limpar foco e estado
                     CurrentScript = null;
                     // A failed parse drops the script and the prepared run state, then returns to
-                    // INIT so nothing stale can be started.
+                    // NO_SCRIPT so nothing stale can be started.
                     CleanupAfterExecution();
-                    ScriptState = SCRIPT_EXECUTION_STATE.INIT;
+                    ScriptState = SCRIPT_EXECUTION_STATE.NO_SCRIPT;
                 }
             }
         }
@@ -96,7 +95,7 @@ namespace IxvoNix.ViewModels.Concrete
             // while a parsed script exists.
             if (CurrentScript.MediumInfo != null)
             {
-                return MediumFactory.CreateMedium(CurrentScript.MediumInfo);
+                return MediumFactory.CreateMedium(DeviceConnection.CreateRequest(CurrentScript.MediumInfo));
             }
             else if (SelectedMedium != null)
             {

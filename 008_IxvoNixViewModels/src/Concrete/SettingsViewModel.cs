@@ -1,6 +1,4 @@
 using IxvoNix.Connect;
-using IxvoNix.Core.Mediums;
-using IxvoNix.Entities;
 using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Command;
 using IxvoNix.ViewModels.Concrete;

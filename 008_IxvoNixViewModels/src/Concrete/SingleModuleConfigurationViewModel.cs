@@ -1,6 +1,4 @@
-using IxvoNix.Entities;
 using IxvoNix.ViewModels.Base;
-using IxvoNix.ViewModels.PBA.Mask;
 
 namespace IxvoNix.ViewModels.Concrete
 {

@@ -67,7 +67,7 @@ namespace IxvoNix.ViewModels.Concrete
             }
             else
             {
-                Reporter.Status(APPLICATION_STATUS.STATUS_ERROR, UserMessages.ExecutableFileNotFound);
+                Reporter.Status(APPLICATION_STATUS.ERROR, UserMessages.ExecutableFileNotFound);
             }
             return Task.CompletedTask;
         }
@@ -96,7 +96,7 @@ namespace IxvoNix.ViewModels.Concrete
                     catch (Exception ex)
                     {
                         Reporter.LogError("In ToolsViewModel in OpenRemoteDesktopTool", ex);
-                        Reporter.Status(APPLICATION_STATUS.STATUS_ERROR, UserMessages.AnydeskToolDownloadFailed);
+                        Reporter.Status(APPLICATION_STATUS.ERROR, UserMessages.AnydeskToolDownloadFailed);
                     }
                 }
             }
@@ -104,7 +104,7 @@ namespace IxvoNix.ViewModels.Concrete
 
         private async Task<string> DownloadRemoteDesktopTool()
         {
-            Reporter.Status(APPLICATION_STATUS.STATUS_WARNING, UserMessages.FilesDownload);
+            Reporter.Status(APPLICATION_STATUS.NORMAL, UserMessages.FilesDownload);
             if (await TryDownloadFileFromServer(new Uri(ANYDESK_FILE_DOWNLOAD),
                                                    Path.Combine(TOOLS_FOLDER_NAME, ANYDESK_FILE_NAME)))
             {
@@ -140,7 +140,7 @@ namespace IxvoNix.ViewModels.Concrete
                     catch (Exception ex)
                     {
                         Reporter.LogError("In ToolsViewModel in OpenWiznetConfigurationTool", ex);
-                        Reporter.Status(APPLICATION_STATUS.STATUS_ERROR, UserMessages.WiznetToolDownloadFailed);
+                        Reporter.Status(APPLICATION_STATUS.ERROR, UserMessages.WiznetToolDownloadFailed);
                     }
                 }
             }
@@ -150,7 +150,7 @@ namespace IxvoNix.ViewModels.Concrete
         {
             using (HttpClient client = new HttpClient())
             {
-                Reporter.Status(APPLICATION_STATUS.STATUS_PROGRESS, UserMessages.WiznetToolDownloadInProgress);
+                Reporter.Status(APPLICATION_STATUS.BUSY, UserMessages.WiznetToolDownloadInProgress);
                 JObject releaseInfobApiResponse = await GetRepositoryInformationPacket(new Uri(WIZNET_REPOSITORY_ADDRESS));
                 JObject licenseInfoApiResponse = await GetRepositoryInformationPacket(new Uri(WIZNET_LICENSE_ADDRESS));
                 Uri executableFileDownloadUrl = FindExecutableAssetUrl(releaseInfobApiResponse);
@@ -283,7 +283,7 @@ namespace IxvoNix.ViewModels.Concrete
         {
             try
             {
-                Reporter.Status(APPLICATION_STATUS.STATUS_PROGRESS, UserMessages.ToolStartingInProgress);
+                Reporter.Status(APPLICATION_STATUS.BUSY, UserMessages.ToolStartingInProgress);
                 Process tool = Process.Start(programName);
                 return tool?.HasExited == false;
             }
@@ -300,7 +300,7 @@ namespace IxvoNix.ViewModels.Concrete
         {
             public void Report(float value)
             {
-                Reporter.Status(APPLICATION_STATUS.STATUS_OK, $"{UserMessages.FilesDownload} - {value * 100:0} %");
+                Reporter.Status(APPLICATION_STATUS.NORMAL, $"{UserMessages.FilesDownload} - {value * 100:0} %");
             }
         }
     }

@@ -1,6 +1,4 @@
 using IxvoNix.ViewModels.Base;
-using IxvoNix.ViewModels.NestedTypes;
-using IxvoNix.ViewModels.Util;
 
 namespace IxvoNix.ViewModels.Delegates
 {

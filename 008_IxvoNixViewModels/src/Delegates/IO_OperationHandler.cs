@@ -1,5 +1,3 @@
-using IxvoNix.ViewModels.NestedTypes;
-using IxvoNix.ViewModels.Util;
 
 namespace IxvoNix.ViewModels.Delegates
 {

@@ -108,7 +108,7 @@ namespace IxvoNix.ViewModels.FactoryConfigurations
                 // Children are rebuilt before translation so that the matching by address and type
                 // below sees the resolved module set.
                 _currentDevice.ResetChildren();
-                Reporter.Status(APPLICATION_STATUS.INFORMATION, "Domyślna konfiguracja została wczytana");
+                Reporter.Status(APPLICATION_STATUS.NORMAL, "Domyślna konfiguracja została wczytana");
                 
                 TranslateDataFromFile(_currentDevice.ConfObj, configFromFile, reader);
             }
@@ -145,7 +145,7 @@ namespace IxvoNix.ViewModels.FactoryConfigurations
             programObject.Translate(fileObject.Basis);
             // Merged objects are marked saved, so the loaded defaults do not show as unsaved
             // changes.
-            programObject.ChangeState(DEVICE_STATE.SAVED);
+            programObject.ChangeState(DEVICE_STATE.IN_SYNC);
         }
 
         private FileInfo GetConfigurationFilePath(FactoryConfiguration factoryConfiguration)

@@ -3,7 +3,7 @@ namespace IxvoNix.ViewModels.Interfaces
     /// <summary>
     /// Implemented by views that can turn off all buffer indicators at once.
     /// </summary>
-    internal interface IBuffers
+    public interface IManagesBuffers
     {
         void DisableAll();
     }

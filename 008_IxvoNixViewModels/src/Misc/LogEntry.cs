@@ -10,7 +10,7 @@ namespace IxvoNix.ViewModels.Misc
         /// <summary>
         /// The default type is INFORMATION.
         /// </summary>
-        public LogEntry(string content) : this(content, LOG_ENTRY_TYPE.INFORMATION) { }
+        public LogEntry(string content) : this(content, LOG_ENTRY_TYPE.INFO) { }
 
         public LogEntry(string content, LOG_ENTRY_TYPE type)
         {

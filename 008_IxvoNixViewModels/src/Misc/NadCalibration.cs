@@ -191,7 +191,7 @@ namespace IxvoNix.ViewModels.Misc
             // Each track's calibration is written at offset i*2+1, so track 0 is at byte 1 and
             // track 3 at byte 7. Byte 0 is not written here.
             _target.Tracks.Indexed((track, i) => Translator.InsertUInt16(track.RepresentedTrack.Calibration, data, i * 2 + 1));
-            var frame = _target.ConfObj.Connection.CreateFrame(data, ORDER_TYPE.SET_CALIBRATION, 0, 0);
+            var frame = _target.ConfObj.Connection.CreateFrame(data, ORDER_TYPE.CONFIGURATION, 0, 0);
 
             // Waits for a confirmation frame and cannot be cancelled.
             await _target.ConfObj.Connection.ExchangeWriteAsync(frame, Common.Library.TALMERENUtils.IsConfirmationFrame, CancellationToken.None);

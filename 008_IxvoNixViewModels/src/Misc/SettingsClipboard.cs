@@ -7,13 +7,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Windows.Forms;
+using System.Windows;
 
 namespace IxvoNix.ViewModels.Misc
 {
     /// <summary>
     /// Copies properties marked with the Copy attribute between two ICopyable objects through the
-    /// system clipboard. Clipboard calls need an STA thread, as WinForms requires.
+    /// system clipboard. Clipboard calls need an STA thread.
     /// </summary>
     public static class SettingsClipboard
     {

@@ -4,14 +4,10 @@ using System.Linq;
 using IxvoNix.Core;
 using IxvoNix.Core.ConcreteModels;
 using IxvoNix.Core.ConcreteModels.MLG.Concrete;
-using IxvoNix.Core.ConcreteModels.MLG.Dispatchers;
 
-using IxvoNix.ViewModels.Stores;
 using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Interfaces;
-using IxvoNix.ViewModels.Concrete.Collections;
 using IxvoNix.ViewModels.Concrete.Modules.MLG;
-using IxvoNix.ViewModels.WindowSelectors;
 
 
 namespace IxvoNix.ViewModels.Misc

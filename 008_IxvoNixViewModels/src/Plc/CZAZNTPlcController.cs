@@ -3,7 +3,6 @@ using IxvoNix.Core.ConnectionPorts.Specialized.CZAZNT;
 using IxvoNix.Core.Enums;
 using IxvoNix.Core.Interfaces;
 using IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT;
-using IxvoNix.ViewModels.Recorders;
 using System;
 using System.IO;
 using System.Linq;
@@ -43,7 +42,7 @@ namespace IxvoNix.ViewModels.Plc
             _confObj = viewModel.ConfObj as CZAZNT_MLG ?? throw new ArgumentException("Invalid confObj type or confObj null.");
         }
 
-        public async Task<string> DownloadAsync(PlcFileType type = PlcFileType.Binary, IProgress<long> progress = null)
+        public async Task<string> DownloadAsync(PlcFileType type = PlcFileType.Compiled, IProgress<long> progress = null)
         {
             // The temp file is created before the transfer and is not deleted here when the
             // download fails and null is returned.
@@ -53,7 +52,7 @@ namespace IxvoNix.ViewModels.Plc
             return await DownloadFileWithTFTP(remoteFilePath, filepath, progress) ? filepath : null;
         }
 
-        public async Task<bool> UploadAsync(string filepath, PlcFileType type = PlcFileType.Binary, IProgress<long> progress = null)
+        public async Task<bool> UploadAsync(string filepath, PlcFileType type = PlcFileType.Compiled, IProgress<long> progress = null)
         {
             // Missing local files are rejected before any connection is opened or observers are
             // blocked.
@@ -72,8 +71,8 @@ namespace IxvoNix.ViewModels.Plc
             // Any enum value without a mapping throws before a transfer client is created.
             return type switch
             {
-                PlcFileType.Binary => BINARY_PROGRAM_FILE_PATH,
-                PlcFileType.LadderProgram => LADDER_PROGRAM_FILE_PATH,
+                PlcFileType.Compiled => BINARY_PROGRAM_FILE_PATH,
+                PlcFileType.LadderDiagram => LADDER_PROGRAM_FILE_PATH,
                 PlcFileType.InstructionList => INSTRUCTION_LIST_PROGRAM_FILE_PATH,
                 _ => throw new NotSupportedException("Invalid plc file type.")
             };

@@ -4,25 +4,23 @@ using System;
 namespace ICSharpCode.AvalonEdit.Document
 {
     /// <summary>
-    /// The text of an editor; every change raises Changed.
+    /// The text of an editor; every change raises Changed with the range it replaced.
     /// </summary>
     public class TextDocument
     {
         private string _text = string.Empty;
 
-        public event EventHandler Changed;
+        public event EventHandler<DocumentChangeEventArgs> Changed;
 
         public string Text
         {
             get => _text;
-            set
-            {
-                _text = value ?? string.Empty;
-                Changed?.Invoke(this, EventArgs.Empty);
-            }
+            set => Replace(0, _text.Length, value);
         }
 
         public int TextLength => _text.Length;
+
+        public void Insert(int offset, string text) => Replace(offset, 0, text);
 
         public void Remove(int offset, int length) => Replace(offset, length, string.Empty);
 
@@ -30,7 +28,14 @@ namespace ICSharpCode.AvalonEdit.Document
 
         public void Replace(int offset, int length, string text)
         {
-            Text = _text.Remove(offset, length).Insert(offset, text ?? string.Empty);
+            text ??= string.Empty;
+            if (offset < 0 || length < 0 || offset + length > _text.Length)
+            {
+                throw new ArgumentOutOfRangeException(nameof(offset), $"{offset}+{length} is outside 0..{_text.Length}.");
+            }
+
+            _text = _text.Remove(offset, length).Insert(offset, text);
+            Changed?.Invoke(this, new DocumentChangeEventArgs(offset, length, text));
         }
     }
 }

@@ -57,6 +57,7 @@ namespace IxvoNix.Core.ConcreteModels.MLC
     public enum BUTTON_COLOR
     {
         BLUE,
-        RED
+        RED,
+        GRAY
     }
 }

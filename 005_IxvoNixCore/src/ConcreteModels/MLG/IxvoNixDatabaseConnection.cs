@@ -16,7 +16,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG
         /// The path is relative, so it resolves against the process working directory. The
         /// read-only flag means no query here can change the database.
         /// </summary>
-        private const string CONNECTION_STRING = "Data Source=Data\\IxvoNixDatabase.db; Version=3; Read Only=True";
+        private const string CONNECTION_STRING = "Data Source=Data/IxvoNixDatabase.db; Version=3; Read Only=True";
 
         private readonly SQLiteConnection _sqlConnection = null;
 
@@ -26,6 +26,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG
 
         private IxvoNixDatabaseConnection()
         {
+            DatabaseFile.CreateFromSql(CONNECTION_STRING);
             _sqlConnection = new SQLiteConnection(CONNECTION_STRING);
         }
 

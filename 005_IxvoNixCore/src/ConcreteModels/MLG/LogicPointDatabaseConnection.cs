@@ -14,7 +14,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG
         /// <summary>
         /// The database is opened read-only, relative to the working directory.
         /// </summary>
-        private static string DBpath = "Data Source=Data\\MLGLogicPointDatabase.db; Version=3; Read Only=True";
+        private static string DBpath = "Data Source=Data/MLGLogicPointDatabase.db; Version=3; Read Only=True";
         private SQLiteConnection connection;
 
         public static LogicPointDatabaseConnection instance = null;
@@ -24,6 +24,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG
             if (instance != null) return;
             instance = this;
 
+            DatabaseFile.CreateFromSql(DBpath);
             connection = new SQLiteConnection(@DBpath);
         }
 

@@ -286,9 +286,10 @@ namespace IxvoNix.Core.DataIO.Connection
         }
 
         /// <summary>
-        /// Serial and Ethernet are the only supported info types; any other type throws.
+        /// Serial and Ethernet are the only supported info types; any other type throws. Also the
+        /// request a script's OPEN line (Script.MediumInfo) opens its medium with.
         /// </summary>
-        private ConnectionRequest CreateRequest(ConnectionInfo info)
+        public static ConnectionRequest CreateRequest(ConnectionInfo info)
         {
             if (info is SerialConnectionInfo serial)
             {

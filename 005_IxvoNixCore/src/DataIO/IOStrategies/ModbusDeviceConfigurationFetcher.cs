@@ -173,6 +173,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
                     address.RegistersCount,
                     0, 0
                 );
+                int blocksRead = data.Count;
                 for (int i = 0; i < REQUEST_TRIES_NUMBER; i++)
                 {
                     ct.ThrowIfCancellationRequested();
@@ -191,6 +192,12 @@ namespace IxvoNix.Core.DataIO.IOStrategies
                         data.AddRange(CreateDefaultDataForSector(address));
                         break;
                     }
+                }
+                // A block no try could read fails the sector (null, as the callers expect),
+                // rather than leaving it out and shifting every later offset.
+                if (data.Count == blocksRead)
+                {
+                    return null;
                 }
             }
             return data;

@@ -92,7 +92,7 @@ namespace IxvoNix.ViewModels.Buffers.Components
 				ct.ThrowIfCancellationRequested();
 
 				var recivedData = await
-					ConfObj.Connection.ExchangeReadAsync(ConstructAsk(i), REQUEST_TYPE.WITH_CONFIRMATION, ct, 3);
+					ConfObj.Connection.ExchangeReadAsync(ConstructAsk(i), REQUEST_TYPE.READ, ct, 3);
 
 				// One failed exchange abandons the whole poll, so the states are never half
 				// updated.
@@ -140,7 +140,7 @@ namespace IxvoNix.ViewModels.Buffers.Components
 			// Marks the device faulty but leaves _isFaulted unset, so polling carries on.
 			if (_faults > MAX_BUFFER_FAULTS)
 			{
-				ConfObj.ChangeState(DEVICE_STATE.FAULTY);
+				ConfObj.ChangeState(DEVICE_STATE.ERROR);
 			}
 		}
 		
@@ -191,7 +191,7 @@ namespace IxvoNix.ViewModels.Buffers.Components
 
 		private byte[] ConstructAsk(byte askNum)
 		{
-			return ConfObj.Connection.CreateFrame(null, QUESTION_TYPE.GET_CYCLIC_STATES, askNum);
+			return ConfObj.Connection.CreateFrame(null, QUESTION_TYPE.LOGIC_POINTS, askNum);
 		}
 	}
 }

@@ -89,7 +89,7 @@ namespace IxvoNix.ViewModels.Buffers.Components
 
 				if(_faults > MAX_BUFFER_FAULTS)
 				{
-					ConfObj.ChangeState(DEVICE_STATE.FAULTY);
+					ConfObj.ChangeState(DEVICE_STATE.ERROR);
 					// Stays faulted until Restart; IsActive is false meanwhile.
 					_isFaulted = true;
 				}

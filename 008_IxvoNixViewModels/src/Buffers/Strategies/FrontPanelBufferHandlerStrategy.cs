@@ -39,7 +39,7 @@ namespace IxvoNix.ViewModels.Buffers.Strategies
             for (var idx = 0; idx < viewModel.FunctionButtons.Count; idx++)
             {
                 viewModel.FunctionButtons[idx].State =
-                    (presences & 1 << idx) > 0 ? Core.ConcreteModels.MLC.BUTTON_STATE.ON : Core.ConcreteModels.MLC.BUTTON_STATE.OFF;
+                    (presences & 1 << idx) > 0 ? Core.ConcreteModels.MLC.BUTTON_STATE.POWERED : Core.ConcreteModels.MLC.BUTTON_STATE.NOT_POWERED;
             }
 
             var section1 = data[0].Skip(19).Take(3);

@@ -21,7 +21,7 @@ namespace IxvoNix.ViewModels.Buffers.Strategies
                 {
                     // A cleared bit leaves a known state unchanged; only UNKNOWN children are
                     // given the parent's connection.
-                    if (track.State == DEVICE_STATE.UNKNOWN)
+                    if (track.State == DEVICE_STATE.UNDEFINED)
                     {
                         track.ChangeConnection(client.ConfObj.Connection);
                     }

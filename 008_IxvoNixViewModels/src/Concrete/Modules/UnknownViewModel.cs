@@ -1,5 +1,4 @@
 using IxvoNix.Core;
-using IxvoNix.Core.ConcreteModels;
 using IxvoNix.ViewModels.Base;
 
 namespace IxvoNix.ViewModels.Concrete.Modules

@@ -41,7 +41,7 @@ namespace IxvoNix.ViewModels.Concrete.Service
         public LogFileViewModel(LOG_TYPE logType)
         {
             _logType = logType;
-            var fileName = logType == LOG_TYPE.APPLICATION_EVENT
+            var fileName = logType == LOG_TYPE.APPLICATION
                                                     ? APPLICATION_LOG_FILENAME
                                                     : COMMUNICATION_LOG_FILENAME;
             _filePath = Path.Combine(Directory.GetCurrentDirectory(), fileName + LOG_FILE_EXTENSION);
@@ -54,7 +54,7 @@ namespace IxvoNix.ViewModels.Concrete.Service
             try
             {
                 var lines = LoadLogFileLines(_filePath, EntriesToDisplay).Reverse().ToArray();
-                if (_logType == LOG_TYPE.APPLICATION_EVENT)
+                if (_logType == LOG_TYPE.APPLICATION)
                     LogEntries = ExtractApplicationLogEntriesFromEnd(lines).ToArray();
                 else
                     LogEntries = ExtractCommunicationLogEntriesFromEnd(lines).ToArray();
@@ -71,7 +71,7 @@ namespace IxvoNix.ViewModels.Concrete.Service
             {
                 var match = Regex.Match(logLine, APPLICATION_LOG_REGEX_PATTERN);
                 yield return new LogEntry(match.Groups["Content"].Value,
-                    Regex.IsMatch(match.Groups["Type"].Value, "ERROR") ? LOG_ENTRY_TYPE.ERROR : LOG_ENTRY_TYPE.NORMAL);
+                    Regex.IsMatch(match.Groups["Type"].Value, "ERROR") ? LOG_ENTRY_TYPE.ERROR : LOG_ENTRY_TYPE.INFO);
             }
         }
 
@@ -79,7 +79,7 @@ namespace IxvoNix.ViewModels.Concrete.Service
         {
             foreach (string logLine in logContent)
             {
-                yield return new LogEntry(logLine, Regex.IsMatch(logLine, "ERR") ? LOG_ENTRY_TYPE.ERROR : LOG_ENTRY_TYPE.COMMUNICATION_REQUEST);
+                yield return new LogEntry(logLine, Regex.IsMatch(logLine, "ERR") ? LOG_ENTRY_TYPE.ERROR : LOG_ENTRY_TYPE.DATA);
             }
         }
 

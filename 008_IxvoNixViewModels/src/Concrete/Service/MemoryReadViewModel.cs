@@ -273,7 +273,7 @@ namespace IxvoNix.ViewModels.Concrete.Service
 
             fetcherHelper.ChangeAccessLevel(ACCESS_LEVEL.SERVICE);
             fetcherHelper.ChangeConnection(inputObject.Connection);
-            fetcherHelper.ChangeState(DEVICE_STATE.PARAMETER);
+            fetcherHelper.ChangeState(DEVICE_STATE.NOT_IN_SYNC);
 
             return new ModuleBaseViewModel(fetcherHelper);
 
@@ -360,7 +360,7 @@ namespace IxvoNix.ViewModels.Concrete.Service
             {
                 newConfigPages.Add(page);
                 if (!FetchedAll)
-                    page.Type = page.PageNum < numConfPages ? MemoryInfo.MEMORY_TYPE.CONFIG_MEMORY : MemoryInfo.MEMORY_TYPE.CATALOG_MEMORY;
+                    page.Type = page.PageNum < numConfPages ? MemoryInfo.MEMORY_TYPE.CONFIGURATION : MemoryInfo.MEMORY_TYPE.LABELS;
             }
 
             // This snapshot is what row revert restores; it has to be a deep copy, since the grid

@@ -52,11 +52,11 @@ namespace IxvoNix.ViewModels.Concrete.Service
                 return;
             }
 
-            byte[] frame = _target.Connection.CreateFrame(info.Data, ORDER_TYPE.TO_NVM, (byte)info.PageNum, 0);
+            byte[] frame = _target.Connection.CreateFrame(info.Data, ORDER_TYPE.CONFIGURATION, (byte)info.PageNum, 0);
 
             // Up to three attempts, and only a confirmation frame counts as success; the outcome
             // is stored on the row for display.
-            info.WrittenSucessfully = await _target.Connection.ExchangeWriteAsync(frame, x => x.IsConfirmationFrame(), numTries: 3);
+            info.WrittenSucessfully = await _target.Connection.ExchangeWriteAsync(frame, x => x.IsConfirmationFrame(), numberOfTries: 3);
         }
     }
 }

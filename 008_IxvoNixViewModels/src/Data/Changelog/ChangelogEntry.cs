@@ -9,7 +9,6 @@ using IO = System.IO;
 using Common.Library;
 using IxvoNix.Core;
 using IxvoNix.Core.ConcreteModels.MLG;
-using IOModels = IxvoNix.Core.ConcreteModels.IO;
 using IxvoNix.ViewModels.Concrete.Modules;
 
 namespace IxvoNix.ViewModels.Data.Changelog

@@ -65,7 +65,7 @@ namespace IxvoNix.ViewModels.Events.Controllers
 
             // Registered against this instance only; if Events is replaced, the new collection
             // must be registered again with the same lock.
-            System.Windows.Data.BindingOperations.EnableCollectionSynchronization(Events, _eventsCollectionLock);
+            EnableCollectionSynchronization(Events);
 
             ToggleObservingEventsCommand = new ParameterizedRelayCommand<bool>(ToggleObservingEvents);
             FetchNumberOfEventsCommand = new ParameterizedRelayCommand<int>(FetchSpecifiedNumberOfEvents);
@@ -79,6 +79,31 @@ namespace IxvoNix.ViewModels.Events.Controllers
 
             ReadServiceCountersCommand = new AsyncRelayCommand(ReadServiceCounters);
             SaveServiceCountersCommand = new AsyncRelayCommand(SaveServiceCounters);
+        }
+
+        /// <summary>
+        /// Lets WPF bindings read the collection while background threads change it, under
+        /// _eventsCollectionLock. A host without the WPF runtime shows no views, so there is
+        /// nothing to register with and the collection is used as it is.
+        /// </summary>
+        protected void EnableCollectionSynchronization(System.Collections.IEnumerable collection)
+        {
+            try
+            {
+                EnableWpfCollectionSynchronization(collection, _eventsCollectionLock);
+            }
+            catch (System.IO.FileNotFoundException)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Kept apart so the WPF assembly is loaded only when this runs.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void EnableWpfCollectionSynchronization(System.Collections.IEnumerable collection, object lockObject)
+        {
+            System.Windows.Data.BindingOperations.EnableCollectionSynchronization(collection, lockObject);
         }
 
         public abstract void AddEventsReports(System.Collections.Generic.IEnumerable<EventReport> reports);

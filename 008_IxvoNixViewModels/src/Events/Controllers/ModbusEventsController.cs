@@ -18,7 +18,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Windows.Data;
 
 namespace IxvoNix.ViewModels.Events.Controllers
 {
@@ -59,7 +58,7 @@ namespace IxvoNix.ViewModels.Events.Controllers
             // has to be registered for synchronization again below.
             Events = new EventsObservableCollection<EventReport>(CZAZNT_BUFFER_EVENT_COUNT);
 
-            BindingOperations.EnableCollectionSynchronization(Events, _eventsCollectionLock);
+            EnableCollectionSynchronization(Events);
 
             // Two slots per sector: write index at 2*i, read index at 2*i+1; e.g. 3 sectors give 6
             // slots.
@@ -192,10 +191,17 @@ namespace IxvoNix.ViewModels.Events.Controllers
         {
             if (FileDialogService.SaveEvents(_parentViewModel.ConfObj.Name, out string filePath))
             {
-                // Exports the full history rather than only the filtered view; the cast needs
-                // every report to be a ModbusEventReport.
-                System.Threading.Tasks.Task.Run(() => SaveAsync(_allReports.Cast<ModbusEventReport>(), filePath));
+                System.Threading.Tasks.Task.Run(() => SaveEventsToFile(filePath));
             }
+        }
+
+        /// <summary>
+        /// Exports the full history rather than only the filtered view; the cast needs every
+        /// report to be a ModbusEventReport.
+        /// </summary>
+        public Task SaveEventsToFile(string filePath)
+        {
+            return SaveAsync(_allReports.Cast<ModbusEventReport>(), filePath);
         }
 
         private async Task SaveAsync(IEnumerable<ModbusEventReport> reports, string filePath)
@@ -214,7 +220,7 @@ namespace IxvoNix.ViewModels.Events.Controllers
                     await writer.WriteAsync(encodedData, 0, encodedData.Length);
                     await writer.FlushAsync();
                 }
-                Reporter.Status(Core.APPLICATION_STATUS.TASK_COMPLETED_PROPERLY, $"{UserMessages.EventsWrittenToFile} {filePath}");
+                Reporter.Status(Core.APPLICATION_STATUS.NORMAL, $"{UserMessages.EventsWrittenToFile} {filePath}");
             }
             catch (System.Exception e)
             {
@@ -261,7 +267,7 @@ namespace IxvoNix.ViewModels.Events.Controllers
         private async Task<EventsIndexes> GetEventsIndexesFromSector(DeviceConnection conn, FunctionSector sector)
         {
             // Reads 4 registers from the start of the sector.
-            var request = ModbusFrameFactory.Create(null, conn.DeviceInterfaceAddress, ModbusAccess.ReadOnly, sector.StartAddress, 4);
+            var request = ModbusFrameFactory.Create(null, conn.DeviceInterfaceAddress, ModbusAccess.ReadRegister, sector.StartAddress, 4);
             // Up to 3 attempts; a null response is turned into an exception.
             var response = await conn.ExchangeReadAsync(request, REQUEST_TYPE.READ, CancellationToken.None, 3) ?? throw new System.ArgumentException("Could not get events indexes from device.");
 
@@ -269,9 +275,9 @@ namespace IxvoNix.ViewModels.Events.Controllers
             // order.
             return new EventsIndexes()
             {
-                Capacity = response.ToUInt16(4, Endianness.ModbusReverse),
-                WriteIndex = response.ToUInt16(8, Endianness.ModbusReverse),
-                ReadIndex = response.ToUInt16(10, Endianness.ModbusReverse)
+                Capacity = response.ToUInt16(4, Endianness.BigEndian),
+                WriteIndex = response.ToUInt16(8, Endianness.BigEndian),
+                ReadIndex = response.ToUInt16(10, Endianness.BigEndian)
             };
         }
     }

@@ -7,9 +7,8 @@ using System.Threading;
 using Common.Library;
 using IxvoNix.ViewModels.Interfaces;
 
-using Enums = IxvoNix.Connect.Enums;
+using IxvoNix.Connect.Enums;
 using IxvoNix.Connect;
-using IxvoNix.Connect.Packet;
 using IxvoNix.Core;
 using IxvoNix.Core.DataIO.Connection;
 using IxvoNix.ViewModels.Command.Base;
@@ -19,7 +18,6 @@ using IxvoNix.Core.ConcreteModels.MLG;
 using IxvoNix.Core.Data;
 using IxvoNix.ViewModels.Concrete.Modules.MLG;
 using IxvoNix.ViewModels.Events.EventReports;
-using IxvoNix.ViewModels.Events.Info;
 using IxvoNix.ViewModels.Events.Interfaces;
 using IxvoNix.ViewModels.Events.Filters;
 
@@ -164,12 +162,12 @@ namespace IxvoNix.ViewModels.Events.Controllers
 			var cts = new CancellationTokenSource();
 
 			// no data payload
-			var frame = connection.CreateFrame(null, Enums.QUESTION_TYPE.Q_ALL_EVENTS_COUNTERS);
+			var frame = connection.CreateFrame(null, QUESTION_TYPE.LP_COUNTER);
 			var buffer = await connection.ExchangeReadAsync(
 				frame,
-				REQUEST_TYPE.ReadEstablished,
+				REQUEST_TYPE.READ,
 				cts.Token,
-				maxRetryLimit: 3);
+				numberOfTries: 3);
 
 			// With no reply, a zeroed 32-byte buffer stands in so the reads below stay in range.
 			// Both counts then come out as zero.
@@ -207,9 +205,15 @@ namespace IxvoNix.ViewModels.Events.Controllers
 				return;
 			}
 
-			System.Threading.Tasks.Task.Run(() =>
-				SaveAsync(_allReports.Cast<TALMERENEventReport>(), filePath)
-			);
+			System.Threading.Tasks.Task.Run(() => SaveEventsToFile(filePath));
+		}
+
+		/// <summary>
+		/// Writes every received report, whatever the filter shows, to filePath as CSV.
+		/// </summary>
+		public System.Threading.Tasks.Task SaveEventsToFile(string filePath)
+		{
+			return SaveAsync(_allReports.Cast<TALMERENEventReport>(), filePath);
 		}
 
 		protected override void ToggleObservingEvents(bool targetState)
@@ -255,12 +259,12 @@ namespace IxvoNix.ViewModels.Events.Controllers
 					await writer.FlushAsync();
 				}
 
-				Reporter.Status(APPLICATION_STATUS.Success,
+				Reporter.Status(APPLICATION_STATUS.NORMAL,
 					$"{UserMessages.EventsWrittenToFile} {filePath}");
 			}
 			catch (Exception ex)
 			{
-				Reporter.Status(APPLICATION_STATUS.Error,
+				Reporter.Status(APPLICATION_STATUS.ERROR,
 					UserMessages.EventsWriteToFileFailed);
 				Reporter.LogError("Failed to save events reports to file", ex);
 			}
@@ -287,17 +291,17 @@ namespace IxvoNix.ViewModels.Events.Controllers
 			// A zero-filled 22-byte payload goes out with the reset-all-counters order.
 			byte[] data = new byte[22];
 
-			var frame = device.Connection.CreateFrame(data, Enums.ORDER_TYPE.O_ALL_EVENTS_COUNTERS);
+			var frame = device.Connection.CreateFrame(data, ORDER_TYPE.LP_ALL_WRITE);
 
 			if (await device.Connection.ExchangeWriteAsync(frame, TALMERENUtils.IsConfirmationFrame, cts.Token,
-				maxRetryLimit: 3))
+				numberOfTries: 3))
 			{
-				Reporter.Status(APPLICATION_STATUS.Success,
+				Reporter.Status(APPLICATION_STATUS.NORMAL,
 					UserMessages.ResetCounterSuccessfull);
 			}
 			else
 			{
-				Reporter.Status(APPLICATION_STATUS.Error,
+				Reporter.Status(APPLICATION_STATUS.ERROR,
 					UserMessages.ResetCounterFailed);
 			}
 		}
@@ -331,7 +335,7 @@ namespace IxvoNix.ViewModels.Events.Controllers
 					Endianness.Big);
 			}
 
-			var frame = connection.CreateFrame(data1, Enums.ORDER_TYPE.O_EVENTS_PORTS_COUNTERS);
+			var frame = connection.CreateFrame(data1, ORDER_TYPE.LP_1_WRITE);
 
 			byte[] data2 = new byte[22];
 
@@ -342,7 +346,7 @@ namespace IxvoNix.ViewModels.Events.Controllers
 					3,
 					Endianness.Big);
 
-			var frame2 = connection.CreateFrame(data2, Enums.ORDER_TYPE.O_EVENTS_MANAGER_BOARD_COUNTERS);
+			var frame2 = connection.CreateFrame(data2, ORDER_TYPE.LP_2_WRITE);
 
 			byte[] data3 = new byte[22];
 
@@ -353,7 +357,7 @@ namespace IxvoNix.ViewModels.Events.Controllers
 					5,
 					Endianness.Big);
 
-			var frame3 = connection.CreateFrame(data3, Enums.ORDER_TYPE.O_EVENTS_POWERSUPPLY_COUNTERS);
+			var frame3 = connection.CreateFrame(data3, ORDER_TYPE.LP_3_WRITE);
 
 			bool success = true;
 
@@ -375,7 +379,7 @@ namespace IxvoNix.ViewModels.Events.Controllers
 
 			if (success)
 			{
-				Reporter.Status(APPLICATION_STATUS.Success,
+				Reporter.Status(APPLICATION_STATUS.NORMAL,
 					UserMessages.EventsCountersWriteSuccessfull);
 			}
 			else
@@ -401,12 +405,12 @@ namespace IxvoNix.ViewModels.Events.Controllers
 
 
 			// no data payload
-			var frame = connection.CreateFrame(null, Enums.QUESTION_TYPE.Q_ALL_EVENTS_COUNTERS);
+			var frame = connection.CreateFrame(null, QUESTION_TYPE.LP_COUNTER);
 			var buffer = await connection.ExchangeReadAsync(
 				frame,
-				REQUEST_TYPE.ReadEstablished,
+				REQUEST_TYPE.READ,
 				cts.Token,
-				maxRetryLimit: 3);
+				numberOfTries: 3);
 
 
 			if (buffer != null)
@@ -423,7 +427,7 @@ namespace IxvoNix.ViewModels.Events.Controllers
 					);
 				}
 
-				Reporter.Status(APPLICATION_STATUS.Success,
+				Reporter.Status(APPLICATION_STATUS.NORMAL,
 					UserMessages.EventsCountersRefreshSuccessfull);
 			}
 			else

@@ -478,7 +478,7 @@ namespace IxvoNix.ViewModels.Events.Interpreters
 
                 // Writes the code, as byte-pair-reversed register words, to the event table and
                 // reads back up to 125 registers from the same address in one exchange.
-                var request = ModbusFrameFactory.Create(ModbusUtils.ReverseByPairs(BitConverter.GetBytes(code)), _model.Connection.DeviceInterfaceAddress, ModbusAccess.WRITE_MULTIPLE, MODBUSTABLE_ST_EVENTS, RX_BUFFER_SIZE, MODBUSTABLE_ST_EVENTS, 2);
+                var request = ModbusFrameFactory.Create(ModbusUtils.ReverseByPairs(BitConverter.GetBytes(code)), _model.Connection.DeviceInterfaceAddress, ModbusAccess.ReadWriteRegister, MODBUSTABLE_ST_EVENTS, RX_BUFFER_SIZE, MODBUSTABLE_ST_EVENTS, 2);
                 // Blocks on the asynchronous exchange with no cancellation; the caller's thread
                 // waits for the device.
                 byte[] result = _model.Connection.ExchangeReadAsync(request, REQUEST_TYPE.READ, CancellationToken.None).Result;

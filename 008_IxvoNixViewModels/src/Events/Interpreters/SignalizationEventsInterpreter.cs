@@ -1,6 +1,5 @@
 using IxvoNix.Core.ConcreteModels;
 using IxvoNix.Core.ConcreteModels.MLG;
-using IxvoNix.Core.SpecificationModels.Menu.Events;
 using IxvoNix.ViewModels.Concrete.Modules.MLG;
 using IxvoNix.ViewModels.Events.EventReports;
 using IxvoNix.ViewModels.Events.Interpreters.Base;
@@ -22,7 +21,7 @@ namespace IxvoNix.ViewModels.Events.Interpreters
             }
         }
 
-        protected override (string eventSrc, string eventDescription) FindEventSourceAndDescription(TALMERENEventReport report)
+        protected override (string source, string description) FindEventSourceAndDescription(TALMERENEventReport report)
         {
             if (_concreteConfObj.IsSingleProcessor && report.Fun == 6)
             {

@@ -10,7 +10,6 @@ using IxvoNix.Core.ConcreteModels.MLG;
 using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Enums;
 using IxvoNix.Core.Data.ModbusDataObjects;
 using IxvoNix.Core.DataIO;
-using IxvoNix.Core.Measurments.StreamIdentifiers.SubTypes;
 using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Buffers.Interfaces;
 using IxvoNix.ViewModels.Concrete.Modules.MLG;
@@ -27,7 +26,7 @@ namespace IxvoNix.ViewModels.Events.Observers
     /// index so each poll fetches only the records added since. After more than MAX_BUFFER_FAULTS
     /// empty reads it marks itself and the device as faulted.
     /// </summary>
-    public class ModbusEventsObserver : IComponent, IEventsObserver, IObserver
+    public class ModbusEventsObserver : IComponent, IEventsObserver, Buffers.IObserver
     {
         #region CONSTANTS
 
@@ -157,9 +156,9 @@ namespace IxvoNix.ViewModels.Events.Observers
             _eventsController = parent.EventsController;
             _sourcesDictionary = new Dictionary<EVENTS_SOURCE, FunctionSector>
             {
-                [EVENTS_SOURCE.EVENT_BUFFER] = sectors[0],
-                [EVENTS_SOURCE.EXCITEMENT_BUFFER] = sectors[1],
-                [EVENTS_SOURCE.ARP] = sectors[2],
+                [EVENTS_SOURCE.GENERAL_EVENTS] = sectors[0],
+                [EVENTS_SOURCE.SYSTEM_EVENTS] = sectors[1],
+                [EVENTS_SOURCE.EXCITEMENTS] = sectors[2],
             };
 
             _eventTranslator = new CZAZNTEventReportTranslator();
@@ -203,7 +202,7 @@ namespace IxvoNix.ViewModels.Events.Observers
                 _faults++;
                 if (_faults > MAX_BUFFER_FAULTS)
                 {
-                    ConfObj.ChangeState(DEVICE_STATE.FAULTED);
+                    ConfObj.ChangeState(DEVICE_STATE.ERROR);
                     _isFaulted = true;
                 }
 
@@ -231,7 +230,7 @@ namespace IxvoNix.ViewModels.Events.Observers
                 if (_eventsBufferControlIndex < 0)
                 {
                     // first run of the observer since its start
-                    eventsToFetch = _currentSource !=EVENTS_SOURCE.ARP 
+                    eventsToFetch = _currentSource !=EVENTS_SOURCE.EXCITEMENTS 
                         ? NUMBER_OF_EVENTS_IN_SINGLE_BATCH * 3 
                         : NUMBER_OF_EVENTS_IN_SINGLE_BATCH;
                 }
@@ -283,9 +282,9 @@ namespace IxvoNix.ViewModels.Events.Observers
             var eventsSector = _sourcesDictionary[_currentSource];
             var interfaceAddress = ConfObj.Connection.DeviceInterfaceAddress;
             var readFrame = ModbusFrameFactory.Create(null,
-                interfaceAddress, ModbusAccess.READ, eventsSector.StartAddress, INDEXES_REGISTERS_COUNT);
+                interfaceAddress, ModbusAccess.ReadRegister, eventsSector.StartAddress, INDEXES_REGISTERS_COUNT);
 
-            var exchangeResponse = await ConfObj.Connection.ExchangeReadAsync(readFrame, REQUEST_TYPE.DATA_UPDATE, ct)
+            var exchangeResponse = await ConfObj.Connection.ExchangeReadAsync(readFrame, REQUEST_TYPE.READ, ct)
                 ?? throw new ArgumentNullException("Did not receive data with events indexes.");
             
             return new EventsIndexes
@@ -358,11 +357,11 @@ namespace IxvoNix.ViewModels.Events.Observers
 
             // ARP reads 3 records of 32 registers per request, the other sectors 12 records of 8.
             // Either way that is 96 registers of record data.
-            var fetchBatchSize = _currentSource == EVENTS_SOURCE.ARP
+            var fetchBatchSize = _currentSource == EVENTS_SOURCE.EXCITEMENTS
                 ? NUMBER_OF_EXCITEMENT_EVENTS_IN_SINGLE_BATCH
                 : NUMBER_OF_EVENTS_IN_SINGLE_BATCH;
 
-            var singleEventSize = _currentSource == EVENTS_SOURCE.ARP
+            var singleEventSize = _currentSource == EVENTS_SOURCE.EXCITEMENTS
                 ? SINGLE_EXCITEMENT_EVENT_DATA_REGISTERS_COUNT
                 : SINGLE_EVENT_DATA_REGISTERS_COUNT;
             var eventsSector = _sourcesDictionary[_currentSource];
@@ -378,10 +377,10 @@ namespace IxvoNix.ViewModels.Events.Observers
                 // The position bytes go with register start + 3, the register the read index is
                 // taken from. 120 registers are read from the sector start.
                 var readFrame = ModbusFrameFactory.Create(pos,
-                    ConfObj.Connection.DeviceInterfaceAddress, ModbusAccess.READ_1,
+                    ConfObj.Connection.DeviceInterfaceAddress, ModbusAccess.ReadWriteRegister,
                     eventsSector.StartAddress, EVENTS_SECTOR_REGISTERS_COUNT, eventsSector.StartAddress + 3, 0x0001);
 
-                var exchangeResponse = ConfObj.Connection.ExchangeReadAsync(readFrame, REQUEST_TYPE.DATA_UPDATE, ct).Result;
+                var exchangeResponse = ConfObj.Connection.ExchangeReadAsync(readFrame, REQUEST_TYPE.READ, ct).Result;
                 // A missing response stops reading and keeps what was gathered so far. No fault is
                 // counted here.
                 if (exchangeResponse == null)

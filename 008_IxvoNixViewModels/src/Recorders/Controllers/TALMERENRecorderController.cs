@@ -39,6 +39,7 @@ namespace IxvoNix.ViewModels.Recorders.Controllers
         private const int RECORDER_MANUAL_START_ORDER = 147;
         private const int RECORDER_WRITE_POINTER_RESET_ORDER = 146;
         private const int RECORDER_WRITE_POINTER_RESET_ORDER_NUM = 255;
+        private const int REQ_TALMEREN_SECTOR_DATA = 0x0E;
 
         public IList<Recording> RecorderFiles
         {
@@ -110,15 +111,15 @@ namespace IxvoNix.ViewModels.Recorders.Controllers
 
             _confObj = viewModel.ConfObj;
             _viewModel = viewModel;
-            RecorderFiles = Array.Empty<CZAZNTRecording>();
+            RecorderFiles = Array.Empty<TALMERENRecording>();
             DownloadRecordingsInfoCommand = new AsyncRelayCommand(DownloadRecordingsInfo);
             RemoveLastRecorderFileCommand = new AsyncRelayCommand(RemoveLastRecorderFile);
-            DownloadLastRecordingCommand = new AsyncRelayCommand(DownloadLastRecording);
+            DownloadLastRecordingCommand = new AsyncRelayCommand(() => DownloadLastRecording());
             ResetWriteSectorPointerCommand = new AsyncRelayCommand(ResetWriteSectorPointer);
             StartRecorderManuallyCommand = new AsyncRelayCommand(StartRecorderManually);
             CancelCurrentTaskCommand = new RelayCommand(CancelCurrentTask);
             DownloadSectorDataCommand = new ParameterizedAsyncRelayCommand<int>(DownloadSectorData);
-            DownloadSelectedRecorderFileCommand = new ParameterizedAsyncRelayCommand<Recording>(DownloadSelectedRecorderFile);
+            DownloadSelectedRecorderFileCommand = new ParameterizedAsyncRelayCommand<Recording>(x => DownloadSelectedRecorderFile(x));
             DownloadSelectedSignalCommand = new ParameterizedAsyncRelayCommand<TALMERENSignal>(DownloadSelectedSignal);
         }
 
@@ -146,7 +147,7 @@ namespace IxvoNix.ViewModels.Recorders.Controllers
                 }
                 else
                 {
-                    Reporter.Status(APPLICATION_STATUS.APP_STATUS_NORMAL,
+                    Reporter.Status(APPLICATION_STATUS.NORMAL,
                         UserMessages.RecorderTriggerSuccessfull);
                 }
             }
@@ -174,7 +175,7 @@ namespace IxvoNix.ViewModels.Recorders.Controllers
                 }
                 else
                 {
-                    Reporter.Status(APPLICATION_STATUS.APP_STATUS_NORMAL,
+                    Reporter.Status(APPLICATION_STATUS.NORMAL,
                         UserMessages.ResetPointerSuccessfull);
                 }
             }
@@ -201,11 +202,15 @@ namespace IxvoNix.ViewModels.Recorders.Controllers
             }
         }
 
-        private async Task DownloadLastRecording()
+        /// <summary>
+        /// Writes the newest recording as COMTRADE to filePath, or to the file chosen in the save
+        /// dialog when filePath is null.
+        /// </summary>
+        public async Task DownloadLastRecording(string filePath = null)
         {
             try
             {
-                Reporter.Status(APPLICATION_STATUS.APP_STATUS_PROGRESS, UserMessages.LastRecordDownloadInProgress);
+                Reporter.Status(APPLICATION_STATUS.BUSY, UserMessages.LastRecordDownloadInProgress);
 
                 IsTaskRunning = true;
                 _currentTaskCts = new CancellationTokenSource();
@@ -231,15 +236,14 @@ namespace IxvoNix.ViewModels.Recorders.Controllers
                         // command stops only the info phase above and not this download.
                         await InternalDownloadSelectedRecording(stream, selectedRecording, progress, CancellationToken.None);
 
-                        string filePath = null;
-                        if (FileDialogService.SaveRecording(ref filePath))
+                        if (filePath != null || FileDialogService.SaveRecording(out filePath))
                         {
                             await InternalWriteDownloadedRecordingToComtradeFiles(selectedRecording, stream, filePath);
                         }
                     }
                 }
 
-                Reporter.Status(APPLICATION_STATUS.APP_STATUS_NORMAL, UserMessages.LastRecordDownloadSuccessfull);
+                Reporter.Status(APPLICATION_STATUS.NORMAL, UserMessages.LastRecordDownloadSuccessfull);
             }
             catch (OperationCanceledException)
             {
@@ -291,7 +295,7 @@ namespace IxvoNix.ViewModels.Recorders.Controllers
         {
             try
             {
-                Reporter.Status(APPLICATION_STATUS.APP_STATUS_PROGRESS, UserMessages.RecordingsInfoDownloadInProgress);
+                Reporter.Status(APPLICATION_STATUS.BUSY, UserMessages.RecordingsInfoDownloadInProgress);
 
                 IsTaskRunning = true;
                 _viewModelTop.ToggleBlockObservers(true);
@@ -320,7 +324,7 @@ namespace IxvoNix.ViewModels.Recorders.Controllers
                         RecorderFiles = GroupSignalsByTime(savedRecordings).ToArray();
                         SelectedRecording = RecorderFiles.FirstOrDefault();
 
-                        Reporter.Status(APPLICATION_STATUS.APP_STATUS_NORMAL, UserMessages.RecordingsInfoDownloadSuccessfull);
+                        Reporter.Status(APPLICATION_STATUS.NORMAL, UserMessages.RecordingsInfoDownloadSuccessfull);
                     }
                 }
                 else
@@ -343,7 +347,11 @@ namespace IxvoNix.ViewModels.Recorders.Controllers
             }
         }
 
-        private async Task DownloadSelectedRecorderFile(Recording input)
+        /// <summary>
+        /// Writes input as COMTRADE to filePath, or to the file chosen in the save dialog when
+        /// filePath is null.
+        /// </summary>
+        public async Task DownloadSelectedRecorderFile(Recording input, string filePath = null)
         {
             try
             {
@@ -359,8 +367,7 @@ namespace IxvoNix.ViewModels.Recorders.Controllers
                 {
                     await InternalDownloadSelectedRecording(stream, selectedRecording, progress, _currentTaskCts.Token);
 
-                    string filePath = null;
-                    if (FileDialogService.SaveRecording(ref filePath))
+                    if (filePath != null || FileDialogService.SaveRecording(out filePath))
                     {
                         await InternalWriteDownloadedRecordingToComtradeFiles(input, stream, filePath);
                     }
@@ -586,7 +593,7 @@ namespace IxvoNix.ViewModels.Recorders.Controllers
             {
                 // The number of sectors to read depends on the source module. The ZSZ module uses
                 // 2048 sectors and the others use 1024, regardless of SectorsCount.
-                int sectorsCount = (signal.Source == SourceModule.ZSZ_Module) ? SECTORS_IN_ZSZ_SET : SECTORS_IN_STANDARD_SET;
+                int sectorsCount = (signal.Source == SourceModule.CZAZSZ) ? SECTORS_IN_ZSZ_SET : SECTORS_IN_STANDARD_SET;
 
                 if (!await ReadRecordingData(stream, (int)signal.StartSector, sectorsCount, progress, ct))
                 {
@@ -603,7 +610,7 @@ namespace IxvoNix.ViewModels.Recorders.Controllers
         {
             // This single request frame is reused for every chunk. Only the byte at
             // COMMAND_NUM_POSITION is overwritten with the chunk number, 0..3.
-            byte[] infoSectorAsk = _confObj.Connection.CreateFrame(null, QUESTION_TYPE.REQ_TALMEREN_SECTOR_DATA, 0, 0);
+            byte[] infoSectorAsk = _confObj.Connection.CreateFrame(null, (QUESTION_TYPE)REQ_TALMEREN_SECTOR_DATA, 0, 0);
 
             for (int sector = 0; sector < sectorsToFetch; sector++)
             {
@@ -623,7 +630,7 @@ namespace IxvoNix.ViewModels.Recorders.Controllers
                         // takes effect within one frame exchange and leaves the stream partly
                         // filled.
                         ct.ThrowIfCancellationRequested();
-                        byte[] res = await _confObj.Connection.ExchangeReadAsync(infoSectorAsk, REQUEST_TYPE.READ_MODULE);
+                        byte[] res = await _confObj.Connection.ExchangeReadAsync(infoSectorAsk, REQUEST_TYPE.READ);
 
                         //If we received frame with data that is longer then one data frames size, proceed
                         if (res != null && res.Length > DATA_BYTES_IN_FRAME)
@@ -661,8 +668,8 @@ namespace IxvoNix.ViewModels.Recorders.Controllers
                  await _confObj.Connection.ExchangeWriteAsync(ask, TALMERENUtils.IsConfirmationFrame);
             if (recorderManualStart)
             {
-                byte[] readRes = _confObj.Connection.CreateFrame(null, QUESTION_TYPE.REQ_TALMEREN_SECTOR_DATA, 0, 0);
-                byte[] res = await _confObj.Connection.ExchangeReadAsync(readRes, REQUEST_TYPE.READ_MODULE);
+                byte[] readRes = _confObj.Connection.CreateFrame(null, (QUESTION_TYPE)REQ_TALMEREN_SECTOR_DATA, 0, 0);
+                byte[] res = await _confObj.Connection.ExchangeReadAsync(readRes, REQUEST_TYPE.READ);
 
                 if (res != null)
                 {

@@ -331,16 +331,16 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ARNT
             result[42][1] = (byte)trafType;
             result[42][2] = (byte)(TransformerMeasurementSettings[0].Delta / 10);
             result[42][3] = (byte)(TransformerMeasurementSettings[1].Delta / 10);
-            result[42].InsertUInt16((ushort)(TransformerMeasurementSettings[0].VoltageBigger / 10), 7);
-            result[42].InsertUInt16((ushort)(TransformerMeasurementSettings[0].VoltageSmaller / 10), 9);
-            result[42].InsertUInt16((ushort)TransformerMeasurementSettings[0].CurrentBigger, 11);
-            result[42].InsertUInt16((ushort)(TransformerMeasurementSettings[1].VoltageBigger / 10), 13);
+            result[42].InsertUInt16((ushort)(TransformerMeasurementSettings[0].VoltageBigger / 10), 7, Endianness.Little);
+            result[42].InsertUInt16((ushort)(TransformerMeasurementSettings[0].VoltageSmaller / 10), 9, Endianness.Little);
+            result[42].InsertUInt16((ushort)TransformerMeasurementSettings[0].CurrentBigger, 11, Endianness.Little);
+            result[42].InsertUInt16((ushort)(TransformerMeasurementSettings[1].VoltageBigger / 10), 13, Endianness.Little);
             // Split by hand because the value crosses from page 42 into page 43; InsertUInt16
             // writes two adjacent bytes of one page only.
             var tttt = BitConverter.GetBytes((ushort)(TransformerMeasurementSettings[1].VoltageSmaller / 10));
             result[42][15] = tttt[0];
             result[43][1] = tttt[1];
-            result[43].InsertUInt16((ushort)TransformerMeasurementSettings[1].CurrentBigger, 2);
+            result[43].InsertUInt16((ushort)TransformerMeasurementSettings[1].CurrentBigger, 2, Endianness.Little);
             result[43][4] = (byte)(DelayFromVoltageDecrease * 10);
             result[43][5] = (byte)(DelayFromVoltageIncrease * 10);
             result[43][6] = (byte)(DelayFromCurrentIncrease * 10);

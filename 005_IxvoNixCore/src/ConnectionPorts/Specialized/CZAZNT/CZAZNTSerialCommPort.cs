@@ -117,16 +117,16 @@ namespace IxvoNix.Core.ConnectionPorts.Specialized.CZAZNT
             byte[] packedConfigRaw = BitConverter.GetBytes(databitsVal |
                 parityVal | stopCharVal | readOnlyFlagVal);
 
-            // The packed word is written high byte first, mirroring the read of offset 5.
-            raw[5] = packedConfigRaw[1];
-            raw[6] = packedConfigRaw[0];
+            // The packed word is written low byte first, mirroring the little-endian read of offset 5.
+            raw[5] = packedConfigRaw[0];
+            raw[6] = packedConfigRaw[1];
 
             raw[8] = (byte)Protocol;
             raw[10] = DevicePhysicalAddress;
             // A timeout above 65535 is truncated by the cast.
             byte[] timeoutRaw = BitConverter.GetBytes((UInt16)Timeout);
-            raw[11] = timeoutRaw[1];
-            raw[12] = timeoutRaw[0];
+            raw[11] = timeoutRaw[0];
+            raw[12] = timeoutRaw[1];
 
             return raw;
         }

@@ -59,7 +59,7 @@ namespace IxvoNix.ViewModels.Buffers.Components.Specific
 
                 var awRequest = ConstructAsk((byte)(i + askOffset));
 
-                var data = await ConfObj.Connection.ExchangeReadAsync(awRequest, Core.DataIO.REQUEST_TYPE.STATUS_REQUEST, ct);
+                var data = await ConfObj.Connection.ExchangeReadAsync(awRequest, Core.DataIO.REQUEST_TYPE.READ, ct);
 
                 // One missing page discards all pages read so far; callers get null, never a
                 // partial list.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Common.Library;
-using IxvoNix.Core.DatabaseAccess;
 using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Buffers.Interfaces;
 using IxvoNix.ViewModels.Buffers.Strategies.Devices.Base;

@@ -1,5 +1,4 @@
 using Common.Library;
-using Common.Library.TraceLog;
 using IxvoNix.Core.ConcreteModels.MLG.ASD2;
 using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Buffers.Interfaces;

@@ -6,7 +6,6 @@ using IxvoNix.Core;
 using IxvoNix.Core.ConcreteModels.MLG;
 using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Enums;
 using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Modules;
-using IxvoNix.Core.DatabaseAccess;
 using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Buffers.Interfaces;
 using IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT;
@@ -151,9 +150,10 @@ namespace IxvoNix.ViewModels.Buffers.Strategies.MLG
             // 16-bit masks.
             for (var i = 0; i < viewModel.Leds.Length; i++)
             {
-                BitUtils.ToggleBit(ref tempByte, (int)LED_COLOR.GREEN, BitUtils.IsBitSet(greenStates, i));
-                BitUtils.ToggleBit(ref tempByte, (int)LED_COLOR.YELLOW, BitUtils.IsBitSet(yellowStates, i));
-                BitUtils.ToggleBit(ref tempByte, (int)LED_COLOR.RED, BitUtils.IsBitSet(redStates, i));
+                // CZAZNT_COLOR is an RGB mask (green bit 1, red bit 2), so yellow lights both.
+                var isYellow = BitUtils.IsBitSet(yellowStates, i);
+                BitUtils.ToggleBit(ref tempByte, 1, isYellow || BitUtils.IsBitSet(greenStates, i));
+                BitUtils.ToggleBit(ref tempByte, 2, isYellow || BitUtils.IsBitSet(redStates, i));
 
                 viewModel.Leds[i].CurrentColor = (CZAZNT_COLOR)tempByte;
                 viewModel.Leds[i].IsFlashing = BitUtils.IsBitSet(flashingStates, i);
@@ -176,7 +176,7 @@ namespace IxvoNix.ViewModels.Buffers.Strategies.MLG
                 // Every 2-bit value must be a defined CZAZNT_COUPLER_STATE, otherwise the mapping
                 // throws and the remaining handlers do not run.
                 item.State = RempaCouplerStateToNodeState(actualCouplerState);
-                item.IsOpen = actualCouplerState != CZAZNT_COUPLER_STATE.COUPLED;
+                item.IsOpen = actualCouplerState != CZAZNT_COUPLER_STATE.CLOSED;
             });
 
             //Creating 9 control signals - 5 solid state relays and 4 coupler ones; Setting up their states
@@ -350,13 +350,13 @@ namespace IxvoNix.ViewModels.Buffers.Strategies.MLG
         {
             switch (couplerState)
             {
-                case CZAZNT_COUPLER_STATE.MAPPING_ERROR:
+                case CZAZNT_COUPLER_STATE.INVALID_STATE:
                     return NODE_STATE.MAPPING_ERROR;
                 case CZAZNT_COUPLER_STATE.OPENED:
                     return NODE_STATE.OPEN;
-                case CZAZNT_COUPLER_STATE.COUPLED:
+                case CZAZNT_COUPLER_STATE.CLOSED:
                     return NODE_STATE.CLOSE;
-                case CZAZNT_COUPLER_STATE.UNKNOWN:
+                case CZAZNT_COUPLER_STATE.DISCREPANCY:
                     return NODE_STATE.ERROR;
                 default:
                     throw new ArgumentOutOfRangeException($"Invalid coupler state value");

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using IxvoNix.Core.DatabaseAccess;
 using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Buffers.Interfaces;
 using IxvoNix.ViewModels.Concrete.Modules.MLG.OTS;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using IxvoNix.Core.DatabaseAccess;
 using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Buffers.Interfaces;
 using IxvoNix.ViewModels.Concrete.Modules.MLG;

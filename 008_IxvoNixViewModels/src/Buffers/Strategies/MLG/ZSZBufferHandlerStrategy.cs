@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Common.Library;
 using IxvoNix.Core.ConcreteModels.MLG.ZSZ;
-using IxvoNix.Core.DatabaseAccess;
 using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Buffers.Interfaces;
 using IxvoNix.ViewModels.Concrete.Modules.MLG;

@@ -1,5 +1,4 @@
 using Common.Library;
-using Common.Library.TraceLog;
 using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Buffers.Interfaces;
 using IxvoNix.ViewModels.Concrete.Modules.MAN;

@@ -38,10 +38,10 @@ namespace IxvoNix.ViewModels.Buffers.Strategies.Modules
             // EXECUTED whatever the status is.
             if (coerced)
             {
-                return state == false ? ZSZMWYExcitementState.COERCED_TO_0 : ZSZMWYExcitementState.COERCED_TO_1;
+                return state == false ? ZSZMWYExcitementState.ManualOpen : ZSZMWYExcitementState.ManualClose;
             }
 
-            return ZSZMWYExcitementState.EXECUTED;
+            return ZSZMWYExcitementState.Neutral;
         }
     }
 }

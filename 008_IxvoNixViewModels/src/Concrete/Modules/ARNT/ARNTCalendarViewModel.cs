@@ -6,8 +6,10 @@ using System.Threading.Tasks;
 using Common.Library;
 using IxvoNix.Core;
 using IxvoNix.Core.ConcreteModels.MLG.ARNT;
+using IxvoNix.Core.Data;
+using CalendarModels = IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarModels;
+using CalendarStrategies = IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarStrategies;
 using IxvoNix.ViewModels.Base;
-using IxvoNix.ViewModels.Command;
 using IxvoNix.ViewModels.Command.Base;
 using IxvoNix.ViewModels.Concrete.Modules.MLG;
 namespace IxvoNix.ViewModels.Concrete.Modules.ARNT
@@ -216,7 +218,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.ARNT
             if (CurrentGroup is null)
             {
                 Reporter.LogError($"Error while trying to add new entry to calendar in ARNTCalendarViewModel, CurrentGroup was null");
-                Reporter.StatusError(Data.UserMessages.AddEntryToCalendarFailedTryBankChange);
+                Reporter.StatusError(UserMessages.AddEntryToCalendarFailedTryBankChange);
                 return;
             }
 
@@ -225,13 +227,13 @@ namespace IxvoNix.ViewModels.Concrete.Modules.ARNT
             //Check for duplicate time and prototype match
             if (CurrentGroup.CheckForDuplicates(newEntry))
             {
-                Reporter.StatusError(Data.UserMessages.CalendarEntryForTimeAlreadyExists);
+                Reporter.StatusError(UserMessages.CalendarEntryForTimeAlreadyExists);
                 return;
             }
 
             if (newEntry.TargetVoltage <= 0)
             {
-                Reporter.StatusError(Data.UserMessages.VoltageMustBeGreaterThanZero);
+                Reporter.StatusError(UserMessages.VoltageMustBeGreaterThanZero);
                 return;
             }
 
@@ -239,7 +241,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.ARNT
             // rejected, so the count never goes past 900 through this method.
             if (RepresentedCalendar.Entries.Count >= 900)
             {
-                Reporter.StatusError(Data.UserMessages.EntriesLimitExceeded);
+                Reporter.StatusError(UserMessages.EntriesLimitExceeded);
                 return;
             }
 
@@ -260,7 +262,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.ARNT
                 CurrentParentGroup.Entries.Add(newEntry);
             }
 
-            Reporter.Status(APPLICATION_STATUS.OK, Data.UserMessages.CalendarEntryAdded);
+            Reporter.Status(APPLICATION_STATUS.NORMAL, UserMessages.CalendarEntryAdded);
         }
 
         /// <summary>
@@ -276,11 +278,11 @@ namespace IxvoNix.ViewModels.Concrete.Modules.ARNT
 
             if (entries.Count > 1)
             {
-                Reporter.Status(APPLICATION_STATUS.OK, Data.UserMessages.CalendarEntriesRemoved);
+                Reporter.Status(APPLICATION_STATUS.NORMAL, UserMessages.CalendarEntriesRemoved);
             }
             else
             {
-                Reporter.Status(APPLICATION_STATUS.OK, Data.UserMessages.CalendarEntryRemoved);
+                Reporter.Status(APPLICATION_STATUS.NORMAL, UserMessages.CalendarEntryRemoved);
             }
 
         }
@@ -311,7 +313,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.ARNT
         /// defaults to 1 and month to January, so groups that ignore those fields still get valid
         /// values.
         /// </summary>
-        private CalendarEntry GetPrototype(int bank = 0, int day = 1, CalendarEnums.MONTH month = CalendarEnums.MONTH.January)
+        private CalendarEntry GetPrototype(int bank = 0, int day = 1, CalendarEnums.MONTH month = CalendarEnums.MONTH.JANUARY)
         {
             return new CalendarEntry
             {
@@ -370,7 +372,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.ARNT
         /// </summary>
         private void UpdateOnNewData()
         {
-            if (RepresentedCalendar.CalendarType == CalendarEnums.CALENDAR_TYPE.DailyByBanks && ViewMode == CalendarEnums.VIEW_MODE.Banks)
+            if (RepresentedCalendar.CalendarType == CalendarEnums.CALENDAR_TYPE.DAILY && ViewMode == CalendarEnums.VIEW_MODE.Banks)
             {
                 ViewMode = CalendarEnums.VIEW_MODE.Daily;
             }
@@ -390,23 +392,23 @@ namespace IxvoNix.ViewModels.Concrete.Modules.ARNT
             {
                 default:
                     return;
-                case CalendarEnums.CALENDAR_TYPE.Value:
+                case CalendarEnums.CALENDAR_TYPE.VALUE:
                     ToValue();
                     return;
 
-                case CalendarEnums.CALENDAR_TYPE.DailyByBanks:
+                case CalendarEnums.CALENDAR_TYPE.DAILY:
                     ToDaily();
                     return;
 
-                case CalendarEnums.CALENDAR_TYPE.MonthByBanks:
+                case CalendarEnums.CALENDAR_TYPE.MONTHLY:
                     ToMonthly();
                     return;
 
-                case CalendarEnums.CALENDAR_TYPE.WeekdayByBanks:
+                case CalendarEnums.CALENDAR_TYPE.WEEKLY:
                     ToWeekly();
                     return;
 
-                case CalendarEnums.CALENDAR_TYPE.YearByBanks:
+                case CalendarEnums.CALENDAR_TYPE.YEARLY:
                     ToYearly();
                     return;
 
@@ -484,7 +486,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.ARNT
                     // The value calendar keeps exactly one entry per bank, six in all. It takes
                     // the first stored entry for each bank and makes a new one when a bank has
                     // none. Any extra entries for a bank are dropped when Entries is replaced.
-                    var entry = RepresentedCalendar.Entries.FirstOrDefault(x => x.Bank == i) ?? new CalendarEntry(bank:i);
+                    var entry = RepresentedCalendar.Entries.FirstOrDefault(x => x.Bank == i) ?? new CalendarEntry(i);
                     localEntries.Add(entry);
 
                     localGroups.Add(new CalendarModels.CalendarEntriesGroup

@@ -7,7 +7,6 @@ using IxvoNix.ViewModels.Buffers.Components;
 using IxvoNix.ViewModels.Buffers.Controllers;
 using IxvoNix.ViewModels.Buffers.Strategies.Modules;
 using IxvoNix.ViewModels.Interfaces;
-using IxvoNix.ViewModels.Rendering;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,10 +1,5 @@
-using Common.Library;
-using IxvoNix.Core.Addresses.ModbusMaps.MAN;
 using IxvoNix.Core.ConcreteModels.MAN;
 using IxvoNix.ViewModels.Base;
-using IxvoNix.ViewModels.Buffers.Components;
-using IxvoNix.ViewModels.Buffers.Controllers;
-using IxvoNix.ViewModels.Buffers.Strategies.Tracks;
 using IxvoNix.ViewModels.Interfaces;
 
 namespace IxvoNix.ViewModels.Concrete.Modules.MAN

@@ -1,18 +1,12 @@
 using IxvoNix.Core;
 using IxvoNix.Core.ConcreteModels.MGA;
-using IxvoNix.ViewModels;
 using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Buffers;
 using IxvoNix.ViewModels.Buffers.Controllers;
-using IxvoNix.ViewModels.Buffers.Helpers;
 using IxvoNix.ViewModels.Buffers.Strategies;
-using IxvoNix.ViewModels.Buffers.Strategies.BufferCommandTemplates;
 using IxvoNix.ViewModels.Interfaces;
-using System;
 using System.Collections.Generic;
 using System.Windows.Data;
-using Common.Library;
-using System.Windows.Controls;
 
 namespace IxvoNix.ViewModels.Concrete.Modules.MGA
 {

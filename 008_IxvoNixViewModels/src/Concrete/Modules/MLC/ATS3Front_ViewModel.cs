@@ -1,9 +1,7 @@
 using Common.Library;
-using IxvoNix.Connect.Enums;
 using IxvoNix.Core;
 using IxvoNix.Core.ConcreteModels.MLC;
 using IxvoNix.Core.ConcreteModels.MLC.Concrete;
-using IxvoNix.Core.DataIO.Connection;
 using IxvoNix.ViewModels.Buffers;
 using IxvoNix.ViewModels.Buffers.Controllers;
 using IxvoNix.ViewModels.Buffers.Strategies;
@@ -55,8 +53,8 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLC
             DisplayFunctionButton.Empty,
             DisplayFunctionButton.Empty,
             DisplayFunctionButton.Empty,
-            new DisplayFunctionButton(BUTTON_FUNCTION.TestLeds, "Test LED"),
-            new DisplayFunctionButton(BUTTON_FUNCTION.ClearLeds, "Kasowanie LED", BUTTON_COLOR.RED),
+            new DisplayFunctionButton(BUTTON_FUNCTION.TEST_LEDS, "Test LED"),
+            new DisplayFunctionButton(BUTTON_FUNCTION.CLEAR_LEDS, "Kasowanie LED", BUTTON_COLOR.RED),
         };
 
         /// <summary>
@@ -71,17 +69,17 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLC
 
                 switch (functionButton.Function)
                 {
-                    case BUTTON_FUNCTION.TestLeds:
+                    case BUTTON_FUNCTION.TEST_LEDS:
                         // Here the bits differ from the base layout: test is bit 1 and clear is
                         // bit 0 of byte 4.
                         BitUtils.SetBit(ref data[4], 1);
                         break;
-                    case BUTTON_FUNCTION.ClearLeds:
+                    case BUTTON_FUNCTION.CLEAR_LEDS:
                         BitUtils.SetBit(ref data[4], 0);
                         break;
                 }
 
-                byte[] orderFrame = ConfObj.Connection.CreateFrame(data, (byte)ORDER_TYPE.FUNCTIONAL_BUTTONS, 0, 0);
+                byte[] orderFrame = ConfObj.Connection.CreateFrame(data, FRONT_BUTTONS_ORDER, 0, 0);
                 await SendSimpleRequest(ConfObj, orderFrame);
             }
             else

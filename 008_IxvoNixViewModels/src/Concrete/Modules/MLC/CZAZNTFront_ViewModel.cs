@@ -1,21 +1,7 @@
 namespace IxvoNix.ViewModels.Concrete.Modules.MLC
 {
-    using System.Linq;
-    using System.Runtime.CompilerServices;
     using IxvoNix.Core;
-    using IxvoNix.Core.ConcreteModels.MGA;
-    using IxvoNix.Core.ConcreteModels.MLC;
-    using IxvoNix.Core.ConcreteModels.MLG;
-    using IxvoNix.Connect;
-    using IxvoNix.Connect.Packets;
-    using Common.Library;
-    using IxvoNix.ViewModels;
     using IxvoNix.ViewModels.Base;
-    using IxvoNix.ViewModels.Buffers;
-    using IxvoNix.ViewModels.Buffers.Controllers;
-    using IxvoNix.ViewModels.Buffers.Helpers;
-    using IxvoNix.ViewModels.Buffers.Strategies;
-    using IxvoNix.ViewModels.Interfaces;
 
     /// <summary>
     /// ViewModel dedicated to the operations done from the CZAZNT panel

@@ -96,7 +96,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLC
 
             if(CurrentLED.RepresentedLED.GetType().IsAssignableFrom(typeof(SafeObservableCollection<TrackBase>)))
             {
-                ((SafeObservableCollection<TrackBase>)(CurrentLED.RepresentedLED as IUsesTrackDuplication).GetTrackDuplications()).CollectionChanged += TrackSignalDuplications_CollectionChanged;
+                (CurrentLED.RepresentedLED as IUsesTrackDuplication).TrackSignalDuplications.CollectionChanged += TrackSignalDuplications_CollectionChanged;
             }
 
             AddTrackCommand = new ParameterizedRelayCommand<TrackBase>(AddTrack);
@@ -114,7 +114,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLC
         {
             if (e.Action == NotifyCollectionChangedAction.Remove)
             {
-                foreach (var track in e.OldItems.Cast<TrackBase>().ToList())
+                foreach (var track in e.OldItems.Cast<TrackDuplication>().Select(FindTrack).Where(x => x != null).ToList())
                 {
                     if (!TrackList.Contains(track))
                     {
@@ -123,6 +123,22 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLC
                 }
                 Search();
             }
+        }
+
+        /// <summary>
+        /// The device track a duplication names, by module address and track address; null when
+        /// the module is not in the configuration.
+        /// </summary>
+        private TrackBase FindTrack(TrackDuplication duplication)
+        {
+            var modules = Device.Children.OfType<IHasTracks>().ToList();
+            if (Device is IHasTracks deviceTracks)
+            {
+                modules.Add(deviceTracks);
+            }
+
+            return modules.SelectMany(x => x.GetTracks())
+                          .FirstOrDefault(x => x.Address == duplication.Address && (x.Parent?.Address ?? 0) == duplication.ParentAddress);
         }
 
         private void SwitchRepresentedLED(int value)
@@ -177,9 +193,10 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLC
             });
 
             // A track already duplicated on this LED is not added again.
-            if ((CurrentLED.RepresentedLED as IUsesTrackDuplication).GetTrackDuplications().ToList().Exists(x => x == trackToAdd)) return;
+            var duplications = (CurrentLED.RepresentedLED as IUsesTrackDuplication).TrackSignalDuplications;
+            if (duplications.Any(x => x.Address == trackToAdd.Address && x.ParentAddress == (trackToAdd.Parent?.Address ?? 0))) return;
 
-            (CurrentLED.RepresentedLED as IUsesTrackDuplication).GetTrackDuplications().Add(trackToAdd);
+            duplications.Add(TrackDuplication.CreateFromTrack(trackToAdd));
         }
     }
 }

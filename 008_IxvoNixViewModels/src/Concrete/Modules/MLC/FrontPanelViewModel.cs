@@ -3,8 +3,6 @@ using IxvoNix.Connect.Enums;
 using IxvoNix.Core;
 using IxvoNix.Core.ConcreteModels.MLC;
 using IxvoNix.Core.DataIO;
-using IxvoNix.Core.DataIO.Connection;
-using IxvoNix.ViewModels.Command;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -16,6 +14,12 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLC
         /// </summary>
         public class FrontPanelViewModel : Base.ModuleBaseViewModel
         {
+            /// <summary>
+            /// Order carrying pressed front buttons: the buttons are forced like module inputs, so
+            /// the induce order is used (the sources name the order but give no code for it).
+            /// </summary>
+            protected const ORDER_TYPE FRONT_BUTTONS_ORDER = ORDER_TYPE.INDUCE;
+
             private LEDDisplayViewModel ledDisplayVM;
             public LEDDisplayViewModel LEDDisplayVM
             {
@@ -40,16 +44,16 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLC
             /// </summary>
             protected virtual List<DisplayFunctionButton> GetButtonLayout() => new List<DisplayFunctionButton>()
             {
-                new DisplayFunctionButton(BUTTON_FUNCTION.Function1, "Przycisk funkcyjny 1"),
-                new DisplayFunctionButton(BUTTON_FUNCTION.Function2, "Przycisk funkcyjny 2"),
-                new DisplayFunctionButton(BUTTON_FUNCTION.Function3, "Przycisk funkcyjny 3"),
-                new DisplayFunctionButton(BUTTON_FUNCTION.Function4, "Przycisk funkcyjny 4"),
-                new DisplayFunctionButton(BUTTON_FUNCTION.Function5, "Przycisk funkcyjny 5"),
-                new DisplayFunctionButton(BUTTON_FUNCTION.Function6, "Przycisk funkcyjny 6"),
-                new DisplayFunctionButton(BUTTON_FUNCTION.AlarmsOFFAndON, "Wyłączenie/Włączenie alarmów"),
-                new DisplayFunctionButton(BUTTON_FUNCTION.ClearAlarms, "Kasowanie alarmów", BUTTON_COLOR.RED),
-                new DisplayFunctionButton(BUTTON_FUNCTION.TestLeds, "Test LED"),
-                new DisplayFunctionButton(BUTTON_FUNCTION.ClearLeds, "Kasowanie LED", BUTTON_COLOR.RED),
+                new DisplayFunctionButton(BUTTON_FUNCTION.F1, "Przycisk funkcyjny 1"),
+                new DisplayFunctionButton(BUTTON_FUNCTION.F2, "Przycisk funkcyjny 2"),
+                new DisplayFunctionButton(BUTTON_FUNCTION.F3, "Przycisk funkcyjny 3"),
+                new DisplayFunctionButton(BUTTON_FUNCTION.F4, "Przycisk funkcyjny 4"),
+                new DisplayFunctionButton(BUTTON_FUNCTION.F5, "Przycisk funkcyjny 5"),
+                new DisplayFunctionButton(BUTTON_FUNCTION.F6, "Przycisk funkcyjny 6"),
+                new DisplayFunctionButton(BUTTON_FUNCTION.ON_OFF_ALARMS, "Wyłączenie/Włączenie alarmów"),
+                new DisplayFunctionButton(BUTTON_FUNCTION.CLEAR_ALARMS, "Kasowanie alarmów", BUTTON_COLOR.RED),
+                new DisplayFunctionButton(BUTTON_FUNCTION.TEST_LEDS, "Test LED"),
+                new DisplayFunctionButton(BUTTON_FUNCTION.CLEAR_LEDS, "Kasowanie LED", BUTTON_COLOR.RED),
             };
 
             protected virtual async Task ProceedWithFunctionRequest(DisplayFunctionButton functionButton)
@@ -66,40 +70,40 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLC
 
                     switch (functionButton.Function)
                     {
-                        case BUTTON_FUNCTION.Function1:
+                        case BUTTON_FUNCTION.F1:
                             BitUtils.SetBit(ref data[4], 0);
                             break;
-                        case BUTTON_FUNCTION.Function2:
+                        case BUTTON_FUNCTION.F2:
                             BitUtils.SetBit(ref data[4], 1);
                             break;
-                        case BUTTON_FUNCTION.Function3:
+                        case BUTTON_FUNCTION.F3:
                             BitUtils.SetBit(ref data[4], 2);
                             break;
-                        case BUTTON_FUNCTION.Function4:
+                        case BUTTON_FUNCTION.F4:
                             BitUtils.SetBit(ref data[4], 3);
                             break;
-                        case BUTTON_FUNCTION.Function5:
+                        case BUTTON_FUNCTION.F5:
                             BitUtils.SetBit(ref data[4], 4);
                             break;
-                        case BUTTON_FUNCTION.Function6:
+                        case BUTTON_FUNCTION.F6:
                             BitUtils.SetBit(ref data[4], 5);
                             break;
-                        case BUTTON_FUNCTION.AlarmsOFFAndON:
+                        case BUTTON_FUNCTION.ON_OFF_ALARMS:
                             BitUtils.SetBit(ref data[4], 6);
                             break;
-                        case BUTTON_FUNCTION.ClearAlarms:
+                        case BUTTON_FUNCTION.CLEAR_ALARMS:
                             BitUtils.SetBit(ref data[4], 7);
                             break;
-                        case BUTTON_FUNCTION.TestLeds:
+                        case BUTTON_FUNCTION.TEST_LEDS:
                             BitUtils.SetBit(ref data[5], 0);
                             break;
-                        case BUTTON_FUNCTION.ClearLeds:
+                        case BUTTON_FUNCTION.CLEAR_LEDS:
                             BitUtils.SetBit(ref data[5], 1);
                             break;
                     }
 
 
-                    byte[] orderFrame = ConfObj.Connection.CreateFrame(data, (byte)ORDER_TYPE.FRONT_BUTTONS, 0, 0);
+                    byte[] orderFrame = ConfObj.Connection.CreateFrame(data, FRONT_BUTTONS_ORDER, 0, 0);
 
                     // Enum values 0..5 are treated as pressed-then-released buttons; this relies
                     // on the enum numbering, so reordering BUTTON_FUNCTION changes which buttons
@@ -107,7 +111,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLC
                     if ((int)functionButton.Function <= 5)
                     {
                         // toggle feature
-                        offOrderFrame = ConfObj.Connection.CreateFrame(new byte[22], (byte)ORDER_TYPE.FRONT_BUTTONS, 0, 0);
+                        offOrderFrame = ConfObj.Connection.CreateFrame(new byte[22], FRONT_BUTTONS_ORDER, 0, 0);
                         await SendToggableRequest(ConfObj, orderFrame, offOrderFrame);
                     }
                     else
@@ -137,12 +141,12 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLC
             {
                 // The release is only sent if the press produced a reply; a null reply leaves the
                 // button without an explicit release.
-                if (await confObj.Connection.ExchangeReadAsync(onOrderFrame, REQUEST_TYPE.FUNCTION_BUTTONS_REQUEST, new System.Threading.CancellationToken()) != null)
+                if (await confObj.Connection.ExchangeReadAsync(onOrderFrame, REQUEST_TYPE.WRITE, new System.Threading.CancellationToken()) != null)
                 {
                     // Holds the button for 2.5 s; Thread.Sleep blocks the calling thread for that
                     // whole time instead of yielding.
                     System.Threading.Thread.Sleep(2500);
-                    await confObj.Connection.ExchangeReadAsync(offOrderFrame, REQUEST_TYPE.FUNCTION_BUTTONS_REQUEST, new System.Threading.CancellationToken());
+                    await confObj.Connection.ExchangeReadAsync(offOrderFrame, REQUEST_TYPE.WRITE, new System.Threading.CancellationToken());
                 }
             }
         }

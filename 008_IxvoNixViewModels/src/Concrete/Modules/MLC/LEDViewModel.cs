@@ -1,7 +1,5 @@
-using IxvoNix.Core;
 using IxvoNix.Core.ConcreteModels.MLC;
 using IxvoNix.ViewModels.Base;
-using System.Runtime.CompilerServices;
 
 namespace IxvoNix.ViewModels.Concrete.Modules.MLC
 {

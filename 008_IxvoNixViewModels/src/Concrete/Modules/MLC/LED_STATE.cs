@@ -1,10 +1,3 @@
-using IxvoNix.Core.AsyncTasks;
-using IxvoNix.Core.ConcreteModels.MLC;
-using IxvoNix.Core.ConcreteModels.MLG;
-using IxvoNix.Core.Data;
-using IxvoNix.Core.DataIO.Connection;
-using IxvoNix.Core.Tests;
-using IxvoNix.ViewModels.Command.Base;
 
 namespace IxvoNix.ViewModels.Concrete.Modules.MLC
 {

@@ -3,11 +3,9 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLC
     using IxvoNix.Core;
     using IxvoNix.Core.ConcreteModels.MLC;
     using IxvoNix.Core.ConcreteModels.MLG;
-    using Command.Base;
-    using Common.Library;
+    using global::Common.Library;
     using System;
     using System.Collections.Generic;
-    using System.ComponentModel;
     using System.Linq;
     using Core.ConcreteModels;
     using Interfaces;
@@ -34,7 +32,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLC
             // Definitions come from the parent display when it manages logic points; the database
             // for the device type is read only when it does not.
             _allDefinitions = (managingParent?.LogicPointDefinitionsOutputs.ToArray()
-                ?? IxvoNixDatabaseConnection.ReadLogicPoints(conf.Type.Name, LOGIC_POINT_TYPE.LED).ToArray());
+                ?? IxvoNixDatabaseConnection.ReadLogicPoints(conf.Type.Name, LOGIC_POINT_TYPE.OUTPUT).ToArray());
 
             // FirstOrDefault returns null when no group holds this LED, and the next lines would
             // then throw.

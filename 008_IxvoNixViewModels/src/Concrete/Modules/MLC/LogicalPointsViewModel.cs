@@ -78,8 +78,8 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLC
             Name = $"LED {CurrentLedIndex + 1}";
             
             // Definitions are requested by the type name of the LED display's parent object, for
-            // the TRACK logic point type.
-            logicPointDefinitions = LogicPointDatabaseConnection.instance.RequestLogicPointList(ParentConfigurationObject.GetType().Name, LOGIC_POINT_TYPE.TRACK);
+            // the OUTPUT logic point type (the points that drive tracks and LEDs).
+            logicPointDefinitions = LogicPointDatabaseConnection.instance.RequestLogicPointList(ParentConfigurationObject.GetType().Name, LOGIC_POINT_TYPE.OUTPUT);
 
 
             SearchResults = new SafeObservableCollection<LogicPointDefinition>(logicPointDefinitions);

@@ -1,14 +1,10 @@
 using Common.Library;
-using IxvoNix.Connect.Enums;
-using IxvoNix.Connect.Packets;
 using IxvoNix.Core;
-using IxvoNix.Core.ConcreteModels.MGA;
 using IxvoNix.Core.ConcreteModels.MLC;
 using IxvoNix.ViewModels.Buffers;
 using IxvoNix.ViewModels.Buffers.Controllers;
 using IxvoNix.ViewModels.Buffers.Strategies;
 using IxvoNix.ViewModels.Interfaces;
-using System;
 using System.Threading.Tasks;
 
 namespace IxvoNix.ViewModels.Concrete.Modules.MLC
@@ -46,8 +42,8 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLC
                 DisplayFunctionButton.Empty,
                 DisplayFunctionButton.Empty,
                 DisplayFunctionButton.Empty,
-                new DisplayFunctionButton(BUTTON_FUNCTION.TEST_LED, "Test LED", BUTTON_COLOR.GRAY, true),
-                new DisplayFunctionButton(BUTTON_FUNCTION.KASOWANIE, "Kasowanie LED", BUTTON_COLOR.BLUE, true),
+                new DisplayFunctionButton(BUTTON_FUNCTION.TEST_LEDS, "Test LED", BUTTON_COLOR.GRAY, true),
+                new DisplayFunctionButton(BUTTON_FUNCTION.CLEAR_LEDS, "Kasowanie LED", BUTTON_COLOR.BLUE, true),
             };
         }
 
@@ -66,19 +62,19 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLC
 
                 switch(functionButton.Function)
                 {
-                    case BUTTON_FUNCTION.TEST_LED:
+                    case BUTTON_FUNCTION.TEST_LEDS:
                         // Bit 1 of byte 4 requests the LED test.
                         BitUtils.SetBit(ref msgContent[4], 1);
                         break;
 
-                    case BUTTON_FUNCTION.KASOWANIE:
+                    case BUTTON_FUNCTION.CLEAR_LEDS:
                         // Bit 0 of byte 4 requests the LED reset; any other button function sends
                         // a frame with both bits clear.
                         BitUtils.SetBit(ref msgContent[4], 0);
                         break;
                 }
 
-                var msg = ConfObj.Connection.CreateFrame(msgContent, ORDER_TYPE.FRONT, 0, 0);
+                var msg = ConfObj.Connection.CreateFrame(msgContent, FRONT_BUTTONS_ORDER, 0, 0);
                 await SendSimpleRequest(ConfObj, msg);
             }
             else

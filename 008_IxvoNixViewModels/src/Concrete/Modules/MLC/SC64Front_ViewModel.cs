@@ -1,6 +1,4 @@
 using IxvoNix.Core;
-using IxvoNix.Core.ConcreteModels.MGA;
-using IxvoNix.Core.ConcreteModels.MLC;
 using IxvoNix.ViewModels.Buffers;
 using IxvoNix.ViewModels.Buffers.Controllers;
 using IxvoNix.ViewModels.Buffers.Strategies;

@@ -1,44 +1,31 @@
+using Common.Library;
+using IxvoNix.Connect.Enums;
 using IxvoNix.Core.ConcreteModels.MLG.ARNT;
+using IxvoNix.Core.Data;
+using CalendarReadStrategies = IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarReadStrategies;
+using CalendarTasks = IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarTasks;
 using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Buffers;
 using IxvoNix.ViewModels.Buffers.Components;
 using IxvoNix.ViewModels.Buffers.Controllers;
-using IxvoNix.ViewModels.Buffers.Interfaces;
 using IxvoNix.ViewModels.Buffers.Strategies.Devices;
 using IxvoNix.ViewModels.Cases;
-using IxvoNix.ViewModels.Command;
 using IxvoNix.ViewModels.Command.Base;
 using IxvoNix.ViewModels.Concrete.Modules.ARNT;
-using IxvoNix.ViewModels.Concrete.Modules.MAI;
 using IxvoNix.ViewModels.Concrete.Modules.MAI.NAD;
-using IxvoNix.ViewModels.Concrete.Modules.MLC;
-using IxvoNix.ViewModels.Concrete.Modules.MLC.BlocksViewModels;
-using IxvoNix.ViewModels.Concrete.Modules.MLG;
-using IxvoNix.ViewModels.Concrete.Modules.SOLVATIX;
-using IxvoNix.ViewModels.Connections;
 using IxvoNix.ViewModels.Constants;
 using IxvoNix.ViewModels.Constants.IndexMaps;
 using IxvoNix.ViewModels.Events.Controllers;
 using IxvoNix.ViewModels.Events.Interfaces;
 using IxvoNix.ViewModels.Interfaces;
-using IxvoNix.ViewModels.LogicPoints;
 using IxvoNix.ViewModels.LogicPoints.Controllers;
 using IxvoNix.ViewModels.LogicPoints.Interfaces;
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using IxvoNix.ViewModels.Concrete.Modules.MLG.ATS3;
-using IxvoNix.Core.ConcreteModels.MLG.ATS3;
 using IxvoNix.ViewModels.Buffers.Strategies;
-using IxvoNix.Core.ConcreteModels.MLC.Concrete;
-using IxvoNix.ViewModels.Concrete.Modules.MWE;
-using IxvoNix.ViewModels.Concrete.Modules.MAI.RegRo;
 using IxvoNix.Core;
-using IxvoNix.Core.ConcreteModels.Enums;
-using IxvoNix.Core.DataIO.Excel;
-using IxvoNix.Core.ConnectionPorts.Standard;
 
 namespace IxvoNix.ViewModels.Concrete.Modules.MLG
 {
@@ -114,6 +101,53 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG
             ChangeRegulationTimeRightCommand = new RelayCommand(ChangeRegulationTimeRight);
             ChangeRegulationTimeLeftCommand = new RelayCommand(ChangeRegulationTimeLeft);
             WriteChangeHookNumberCommand = new ParameterizedAsyncRelayCommand<int>(WriteChangeHookNumber);
+        }
+
+        /// <summary>
+        /// Byte of the first buffer page that holds the tap (hook) number, as ARNTBufferHandlerStrategy
+        /// reads it; the change order carries the new number at the same byte.
+        /// </summary>
+        private const int HOOK_NUMBER_POSITION = 5;
+
+        /// <summary>
+        /// Tells the device the current tap number with a BUFFERS order on page 0. Observers are
+        /// paused for the exchange; on confirmation HookNumber shows the new value at once.
+        /// </summary>
+        private async Task WriteChangeHookNumber(int hookNumber)
+        {
+            if (hookNumber < byte.MinValue || hookNumber > byte.MaxValue)
+            {
+                Reporter.StatusError(UserMessages.OrderWriteFailed);
+                return;
+            }
+
+            if (!await ConfObj.CanWrite())
+            {
+                return;
+            }
+
+            try
+            {
+                ToggleBlockObservers(true);
+
+                var data = new byte[22];
+                data[HOOK_NUMBER_POSITION] = (byte)hookNumber;
+                var order = ConfObj.Connection.CreateFrame(data, ORDER_TYPE.BUFFERS, 0, 0);
+
+                if (await ConfObj.Connection.ExchangeWriteAsync(order, TALMERENUtils.IsConfirmationFrame))
+                {
+                    HookNumber = hookNumber;
+                    Reporter.Status(APPLICATION_STATUS.NORMAL, UserMessages.OrderWriteSuccessfull);
+                }
+                else
+                {
+                    Reporter.Status(APPLICATION_STATUS.ERROR, UserMessages.OrderWriteFailed);
+                }
+            }
+            finally
+            {
+                ToggleBlockObservers(false);
+            }
         }
 
         /// <summary>

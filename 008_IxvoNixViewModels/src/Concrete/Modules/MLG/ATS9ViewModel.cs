@@ -1,31 +1,17 @@
-using IxvoNix.Core.ConcreteModels.Enums;
 using IxvoNix.Core.ConcreteModels.MAI;
-using IxvoNix.Core.ConcreteModels.MLG;
-using IxvoNix.Core.ConcreteModels.MLG.ATS9;
-using IxvoNix.Core.DataIO.Excel;
-using IxvoNix.Core.Exporters.MLG;
 using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Buffers;
 using IxvoNix.ViewModels.Buffers.Components;
 using IxvoNix.ViewModels.Buffers.Controllers;
-using IxvoNix.ViewModels.Buffers.Interfaces;
 using IxvoNix.ViewModels.Cases;
-using IxvoNix.ViewModels.Command;
 using IxvoNix.ViewModels.Command.Base;
 using IxvoNix.ViewModels.Concrete.Modules.MAI;
-using IxvoNix.ViewModels.Concrete.Modules.MAI.NAD;
-using IxvoNix.ViewModels.Concrete.Modules.SOLVATIX;
-using IxvoNix.ViewModels.Concrete.Modules.SOLVATIX.IO;
-using IxvoNix.ViewModels.Connections;
 using IxvoNix.ViewModels.Constants;
-using IxvoNix.ViewModels.Constants.IndexMaps;
 using IxvoNix.ViewModels.Events.Controllers;
 using IxvoNix.ViewModels.Events.Interfaces;
 using IxvoNix.ViewModels.Interfaces;
-using IxvoNix.ViewModels.LogicPoints;
 using IxvoNix.ViewModels.LogicPoints.Controllers;
 using IxvoNix.ViewModels.LogicPoints.Interfaces;
-using System.Windows;
 
 namespace IxvoNix.ViewModels.Concrete.Modules.MLG
 {

@@ -6,16 +6,12 @@ using IxvoNix.ViewModels.Interfaces;
 using IxvoNix.Core;
 using IxvoNix.ViewModels.Buffers;
 using IxvoNix.ViewModels.Events;
-using Common.Library;
 using IxvoNix.ViewModels.Concrete.Modules.MLG.AWZ;
-using IxvoNix.Core.ConcreteModels.MLG.AWZ;
-using IxvoNix.Core.ConcreteModels;
 using IxvoNix.ViewModels.Buffers.Controllers;
 using IxvoNix.ViewModels.Events.Controllers;
 using IxvoNix.ViewModels.Buffers.Strategies.MLG;
 using IxvoNix.ViewModels.Events.Interfaces;
 using IxvoNix.ViewModels.Events.Interpreters;
-using IxvoNix.ViewModels.Base;
 
 namespace IxvoNix.ViewModels.Concrete.Modules.MLG
 {

@@ -1,14 +1,8 @@
 using System.Collections.ObjectModel;
 using System.Linq;
 
-using IxvoNix.ViewModels.Interfaces;
 
 using IxvoNix.Core;
-using IxvoNix.ViewModels.Buffers;
-using Common.Library;
-using IxvoNix.ViewModels.Concrete.Modules.MLG.AWZ;
-using IxvoNix.Core.ConcreteModels.MLG.AWZ;
-using IxvoNix.Core.ConcreteModels;
 using IxvoNix.Core.ConcreteModels.MLG;
 using IxvoNix.Core.DataIO.Excel;
 
@@ -52,8 +46,8 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG
 		/// </summary>
 		public LogicPointsMLGViewModel(ConfigurationObject representedObj) : base(representedObj)
 		{
-			var inputs = IxvoNixDatabaseConnection.ReadLogicPoints(representedObj.GetType().Name, LOGIC_POINT_TYPE.Input).ToList();
-			var outputs = IxvoNixDatabaseConnection.ReadLogicPoints(representedObj.GetType().Name, LOGIC_POINT_TYPE.Output).ToList();
+			var inputs = IxvoNixDatabaseConnection.ReadLogicPoints(representedObj.GetType().Name, LOGIC_POINT_TYPE.INPUT).ToList();
+			var outputs = IxvoNixDatabaseConnection.ReadLogicPoints(representedObj.GetType().Name, LOGIC_POINT_TYPE.OUTPUT).ToList();
 			LogicPointDefinitionsInputs = new ObservableCollection<LogicPointDefinition>(inputs);
 			LogicPointDefinitionsOutputs = new ObservableCollection<LogicPointDefinition>(outputs);
 		}

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -100,7 +99,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG
 				{
 					// A clone is added, so the device never shares an instance with the search
 					// list.
-					var pointToAdd = point.Clone<LogicPointDefinition>();
+					var pointToAdd = point.Clone();
 					_parent.LogicPointDefinitions.Add(pointToAdd);
 				}
 			}

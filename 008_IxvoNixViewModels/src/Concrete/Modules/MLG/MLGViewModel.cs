@@ -1,17 +1,13 @@
 using Common.Library;
-using Microsoft.Win32;
-using IxvoNix.Connect;
 using IxvoNix.Connect.Enums;
 using IxvoNix.Connect.Protocols.TALMERENProtocol;
 using IxvoNix.Core;
 using IxvoNix.Core.ConcreteModels.MLG;
 using IxvoNix.Core.Data;
 using IxvoNix.Core.DataIO;
-using IxvoNix.Core.DataIO.ConnectionManagement;
 using IxvoNix.Core.DataIO.IOTasks;
-using IxvoNix.Core.StatusReporter.Interfaces;
 using IxvoNix.ViewModels.Base;
-using IxvoNix.ViewModels.Command;
+using IxvoNix.ViewModels.Buffers;
 using IxvoNix.ViewModels.Command.Base;
 using IxvoNix.ViewModels.Data.Changelog;
 using IxvoNix.ViewModels.Interfaces;
@@ -35,6 +31,17 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG
     /// </summary>
     public class MLGViewModel : ModuleBaseViewModel, IManager
     {
+		/// <summary>
+		/// Order asking the device to build a new presence list: the PRESENCE question code 0x08
+		/// with the order bit 0x80 set, as the other order codes pair with their questions.
+		/// </summary>
+		private const byte PRESENCE_LIST_ORDER = 0x88;
+
+		/// <summary>
+		/// Token the MLG device view models are registered under with the view-model factory.
+		/// </summary>
+		public const string MLG_TO_STRING = "MLG";
+
 		private SafeObservableCollection<ConfigurationObject> presenceList = new SafeObservableCollection<ConfigurationObject>();
 
 		public SafeObservableCollection<ConfigurationObject> PresenceList
@@ -113,14 +120,14 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG
             if (await obj.CanWrite())
             {
 				// The order carries a 22-byte all-zero payload.
-				var orderFrame = obj.Connection.CreateFrame(new byte[22], ORDER_TYPE.RESET_SC16_REQUEST, 0, 0);
+				var orderFrame = obj.Connection.CreateFrame(new byte[22], ORDER_TYPE.RESET, 0, 0);
                 
                 // Both the target module and this controller must be writable; if only the module
                 // is, nothing is sent and no status is reported.
                 if (await ConfObj.CanWrite())
                 {
                     //czekaj na odpowiedź potwierdzajacą przyjęcie żądania
-                    var result = await obj.Connection.ExchangeReadAsync(orderFrame, IxvoNix.Core.DataIO.REQUEST_TYPE.CONFIRMATION_REQUEST);
+                    var result = await obj.Connection.ExchangeReadAsync(orderFrame, IxvoNix.Core.DataIO.REQUEST_TYPE.WRITE);
                     // Checks the 15 bytes from index 7 of the reply, so the reply must be at least
                     // 22 bytes long or the segment constructor throws.
                     var confirm = new ArraySegment<byte>(result, 7, 15);
@@ -129,17 +136,17 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG
                     // as failure.
                     if(confirm.All(d => d == 0xE3) || confirm.All(d => d == 0xE1))
                     {
-                        Reporter.Status(APPLICATION_STATUS.OK, UserMessages.ModuleResetSuccessfull);
+                        Reporter.Status(APPLICATION_STATUS.NORMAL, UserMessages.ModuleResetSuccessfull);
                     }
                     else
                     {
-                        Reporter.Status(APPLICATION_STATUS.FAIL, UserMessages.ModuleResetFailed);
+                        Reporter.Status(APPLICATION_STATUS.ERROR, UserMessages.ModuleResetFailed);
                     }
                 }
             }
             else
             {
-                Reporter.Status(APPLICATION_STATUS.FAIL, "Brak połączenia z urządzeniem");
+                Reporter.Status(APPLICATION_STATUS.ERROR, "Brak połączenia z urządzeniem");
             }
         }
 
@@ -155,23 +162,23 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG
 
             if (await device.CanWrite())
             {
-                var orderFrame = TALMERENFrameFactory.Create(new byte[22], worldWindowId, device.Connection.DeviceInterfaceAddress, device.Connection.FieldID, ORDER_TYPE.RESET_SC16_REQUEST, 0, 0);
-                var result = await device.Connection.ExchangeReadAsync(orderFrame, IxvoNix.Core.DataIO.REQUEST_TYPE.CONFIRMATION_REQUEST);
+                var orderFrame = TALMERENFrameFactory.Create(new byte[22], worldWindowId, device.Connection.DeviceInterfaceAddress, device.Connection.FieldID, ORDER_TYPE.RESET, 0, 0);
+                var result = await device.Connection.ExchangeReadAsync(orderFrame, IxvoNix.Core.DataIO.REQUEST_TYPE.WRITE);
                 
                 var confirm = new ArraySegment<byte>(result, 7, 15);
 
                 if (confirm.All(d => d == 0xE3) || confirm.All(d => d == 0xE1))
                 {
-                    Reporter.Status(APPLICATION_STATUS.OK, UserMessages.ModuleResetSuccessfull);
+                    Reporter.Status(APPLICATION_STATUS.NORMAL, UserMessages.ModuleResetSuccessfull);
                 }
                 else
                 {
-                    Reporter.Status(APPLICATION_STATUS.FAIL, UserMessages.ModuleResetFailed);
+                    Reporter.Status(APPLICATION_STATUS.ERROR, UserMessages.ModuleResetFailed);
                 }
             }
             else
             {
-                Reporter.Status(APPLICATION_STATUS.FAIL, "Brak połączenia z urządzeniem");
+                Reporter.Status(APPLICATION_STATUS.ERROR, "Brak połączenia z urządzeniem");
             }
         }
 
@@ -195,15 +202,15 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG
                 // The list is cleared before the exchange, so it stays empty even if the request
                 // fails.
                 this.PresenceList.Clear();
-                var prezenceListRequest = this.ConfObj.Connection.CreateFrame(null, ORDER_TYPE.PRESENCE_LIST_REQUEST, 0, 0);
+                var prezenceListRequest = this.ConfObj.Connection.CreateFrame(null, (ORDER_TYPE)PRESENCE_LIST_ORDER, 0, 0);
              
                 if (await this.ConfObj.Connection.ExchangeWriteAsync(prezenceListRequest, TALMERENUtils.IsConfirmationFrame))
                 {
-                    Reporter.Status(APPLICATION_STATUS.OK, UserMessages.PresenceListCreationSuccessfull);
+                    Reporter.Status(APPLICATION_STATUS.NORMAL, UserMessages.PresenceListCreationSuccessfull);
                 }
                 else
                 {
-                    Reporter.Status(APPLICATION_STATUS.FAIL, UserMessages.PresenceListCreationFailed);
+                    Reporter.Status(APPLICATION_STATUS.ERROR, UserMessages.PresenceListCreationFailed);
                 }
             }
             else
@@ -339,11 +346,11 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG
 						// only after a successful connect, so a failed toggle leaves them as they
 						// were.
 						ToggleBlockObservers(true);
-						Reporter.Status(APPLICATION_STATUS.OK, UserMessages.DisconnectWithDeviceSuccessfull);
+						Reporter.Status(APPLICATION_STATUS.NORMAL, UserMessages.DisconnectWithDeviceSuccessfull);
 					}
                     else
                     {
-                        Reporter.Status(APPLICATION_STATUS.FAIL, UserMessages.DisconnectWithDeviceFailed);
+                        Reporter.Status(APPLICATION_STATUS.ERROR, UserMessages.DisconnectWithDeviceFailed);
                     }
                 }
                 else
@@ -351,11 +358,11 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG
                     if (await this.ConfObj.Enable(true))
                     {
 						ToggleBlockObservers(false);
-						Reporter.Status(APPLICATION_STATUS.OK, UserMessages.ConnectWithDeviceSuccessfull);
+						Reporter.Status(APPLICATION_STATUS.NORMAL, UserMessages.ConnectWithDeviceSuccessfull);
                     }
                     else
                     {
-                        Reporter.Status(APPLICATION_STATUS.FAIL, UserMessages.ConnectWithDeviceFailed);
+                        Reporter.Status(APPLICATION_STATUS.ERROR, UserMessages.ConnectWithDeviceFailed);
                     }
                 }
             }
@@ -374,20 +381,20 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG
             try
             {
                 MLGBase mlgbase = ConfObj as MLGBase;
-                Reporter.Status(APPLICATION_STATUS.STARTED, UserMessages.ExportIecPointsInProgress);
+                Reporter.Status(APPLICATION_STATUS.BUSY, UserMessages.ExportIecPointsInProgress);
                 // A cancelled save dialog leaves the STARTED status in place with no closing
                 // status.
                 if (FileDialogService.SaveIecPoints(ConfObj.Name, out string filePath))
                 {
                     CreateBaseFileOnPath(filePath);
                     ExportIECPointsToExcelOnFilepath(filePath, mlgbase);
-                    Reporter.Status(APPLICATION_STATUS.OK, UserMessages.ExportIecPointsFinished);
+                    Reporter.Status(APPLICATION_STATUS.NORMAL, UserMessages.ExportIecPointsFinished);
 
                 }
             }
             catch (Exception ex)
             {
-                Reporter.Status(APPLICATION_STATUS.FAIL, UserMessages.ExportIecPointsFailed);
+                Reporter.Status(APPLICATION_STATUS.ERROR, UserMessages.ExportIecPointsFailed);
                 Reporter.LogError("Error while trying to export iec codes to excel", ex);
             }
         }
@@ -437,18 +444,18 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG
         /// Applies the block state to this view model's observers and, recursively, to every child
         /// manager.
         /// </summary>
-        public void ToggleBlockObservers(bool observersBlocked)
+        public void ToggleBlockObservers(bool blocked)
         {
             foreach (var observer in this.GetComponents<IObserver>())
             {
-                observer.ToggleBlock(observersBlocked);
+                observer.ToggleBlock(blocked);
             }
 
             foreach (var child in Children)
             {
                 if (child is IManager mngr)
                 {
-                    mngr.ToggleBlockObservers(observersBlocked);
+                    mngr.ToggleBlockObservers(blocked);
                 }
             }
         }

@@ -6,7 +6,6 @@ using IxvoNix.Core.Data;
 using IxvoNix.ViewModels.Buffers;
 using IxvoNix.ViewModels.Buffers.Controllers;
 using IxvoNix.ViewModels.Buffers.Strategies.Devices;
-using IxvoNix.ViewModels.Data.Changelog;
 using IxvoNix.ViewModels.Events;
 using IxvoNix.ViewModels.Events.Controllers;
 using IxvoNix.ViewModels.Events.Interfaces;
@@ -23,6 +22,12 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG
     /// </summary>
     public class PSN3DViewModel : MLGViewModel, IManagesBuffers, IManagesEvents
     {
+        /// <summary>
+        /// The unblocking order works like pressing the device's unblocking button, so it is sent as
+        /// an induce order; its command number names the kind of unblocking.
+        /// </summary>
+        private const ORDER_TYPE DEBLOCKAGE_ORDER = ORDER_TYPE.INDUCE;
+
         private readonly PSN3D_MLG _concreteConfObj;
         public BuffersController BuffersController { get; }
         public IBuffersObserver BuffersObserver { get; }
@@ -31,7 +36,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG
 
         public NamedBinding<bool>[] Flags { get; }
 
-        public IxvoNix.ViewModels.Command.AsyncRelayCommand SendToggleDeblockageOrderCommand { get; }
+        public AsyncRelayCommand SendToggleDeblockageOrderCommand { get; }
 
         public PSN3DViewModel(ConfigurationObject representedObj) : base(representedObj)
         {
@@ -66,7 +71,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG
             EventsObserver = new TALMERENEventsObserver(this);
             this.AddComponent(EventsObserver);
 
-            SendToggleDeblockageOrderCommand = new Command.AsyncRelayCommand(this.SendToggleDeblockageOrder);
+            SendToggleDeblockageOrderCommand = new AsyncRelayCommand(this.SendToggleDeblockageOrder);
         }
 
         /// <summary>
@@ -79,14 +84,14 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG
             {
                 if (await _concreteConfObj.CanWrite())
                 {
-                    byte[] toggle_deb_frame = _concreteConfObj.Connection.CreateFrame(null, ORDER_TYPE.DEBLOCKAGE_ORDER, (byte)DEBLOCKAGE_TYPE.SWITCH_MANUAL, 00);
+                    byte[] toggle_deb_frame = _concreteConfObj.Connection.CreateFrame(null, DEBLOCKAGE_ORDER, (byte)DEBLOCKAGE_TYPE.SWITCH_MANUAL, 00);
                     if (await _concreteConfObj.Connection.ExchangeWriteAsync(toggle_deb_frame, TALMERENUtils.IsConfirmationFrame))
                     {
-                        Reporter.Status( APPLICATION_STATUS.OK,UserMessages.OrderWriteSuccessfull);
+                        Reporter.Status( APPLICATION_STATUS.NORMAL,UserMessages.OrderWriteSuccessfull);
                     }
                     else
                     {
-                        Reporter.Status(APPLICATION_STATUS.FAIL, UserMessages.OrderWriteFailed);
+                        Reporter.Status(APPLICATION_STATUS.ERROR, UserMessages.OrderWriteFailed);
                     }
                 }
                 else

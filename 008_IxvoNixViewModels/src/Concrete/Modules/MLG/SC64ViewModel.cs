@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 
 using IxvoNix.Core.ConcreteModels.MLG.Concrete;
-using IxvoNix.ViewModels.Base;
-using IxvoNix.ViewModels.Misc;
 using IxvoNix.ViewModels.Buffers;
 using IxvoNix.ViewModels.Buffers.Controllers;
 using IxvoNix.ViewModels.Buffers.Strategies.Devices.Base;
@@ -15,7 +13,6 @@ using IxvoNix.ViewModels.Events.Controllers;
 using IxvoNix.ViewModels.Events.Interfaces;
 using IxvoNix.ViewModels.Events.Interpreters;
 using IxvoNix.ViewModels.Cases;
-using IxvoNix.ViewModels.Concrete.Modules.MLG.Base;
 
 
 namespace IxvoNix.ViewModels.Concrete.Modules.MLG

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Media;
 
 using IxvoNix.Core.ConcreteModels.MLG.AWZ;
 using IxvoNix.ViewModels.Base;
-using IxvoNix.ViewModels.Buffers;
 using IxvoNix.ViewModels.Concrete.Modules.MLG.AWZ;
 using Common.Library;
 
@@ -217,19 +214,19 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG
 			// here.
 			switch (color)
 			{
-				case DisplayColor.White:
+				case DisplayColor.Biały:
 					return Brushes.White;
-				case DisplayColor.LightBlue:
+				case DisplayColor.Błękitny:
 					return Brushes.SkyBlue;
-				case DisplayColor.Red:
+				case DisplayColor.Czerwony:
 					return Brushes.Red;
-				case DisplayColor.Pink:
+				case DisplayColor.Fioletowy:
 					return Brushes.Violet;
-				case DisplayColor.Blue:
+				case DisplayColor.Niebieski:
 					return Brushes.Blue;
-				case DisplayColor.Green:
+				case DisplayColor.Zielony:
 					return Brushes.Green;
-				case DisplayColor.Yellow:
+				case DisplayColor.Żółty:
 					return Brushes.Yellow;
 				default:
 					throw new ArgumentException();

@@ -280,7 +280,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG
                 return;
             }
 
-            Reporter.Log(LOG_ENTRY_TYPE.WARNING, "Duplication point not found in neither input duplications nor output duplications");
+            Reporter.Log(LOG_ENTRY_TYPE.INFO, "Duplication point not found in neither input duplications nor output duplications");
         }
         #endregion
 
@@ -343,9 +343,9 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG
 
             // The device commands hand the whole configuration object to the data service and run
             // asynchronously.
-            this.ReadFlashCommand   = new AsyncRelayCommand(() => DataIO.Service.ReadFlash(this.ConfObj));
-            this.WriteConfigCommand = new AsyncRelayCommand(() => DataIO.Service.WriteConfig(this.ConfObj));
-            this.WriteTextCommand   = new AsyncRelayCommand(() => DataIO.Service.WriteTexts(this.ConfObj));
+            this.ReadFlashCommand   = new AsyncRelayCommand(() => IxvoNix.Core.DataIO.Service.ReadFlash(this.ConfObj));
+            this.WriteConfigCommand = new AsyncRelayCommand(() => IxvoNix.Core.DataIO.Service.WriteConfig(this.ConfObj));
+            this.WriteTextCommand   = new AsyncRelayCommand(() => IxvoNix.Core.DataIO.Service.WriteTexts(this.ConfObj));
         }
         #endregion
 
@@ -383,7 +383,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG
         {
             if (await this.ConfObj.CanFetch())
             {
-                Reporter.Log(this, LOG_ENTRY_TYPE.INFORMATION, "Reading existing presence list");
+                Reporter.Log(this, LOG_ENTRY_TYPE.INFO, "Reading existing presence list");
                 // Requires an MLGBase; any other type throws.
                 MLGBase logicalTree                    = this.ConfObj as MLGBase ?? throw new ArgumentException();
                 // The token source is never cancelled, so the fetch cannot be aborted from here.
@@ -391,7 +391,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG
                 CancellationToken cancelToken          = cancelTokenSrc.Token;
 
                 var fetchResult = await logicalTree.TreeFetcherStrategy.FetchLogicalTreeAsync(logicalTree.Connection, cancelToken, Reporter.Instance);
-                Reporter.Log(null, LOG_ENTRY_TYPE.INFORMATION, $"Found {fetchResult.Children.Count} modules");
+                Reporter.Log(null, LOG_ENTRY_TYPE.INFO, $"Found {fetchResult.Children.Count} modules");
 
                 // The list is built from ConfObj.Children, not from the fetch result, which only
                 // supplies the logged count.

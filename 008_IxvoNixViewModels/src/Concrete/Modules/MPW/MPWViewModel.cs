@@ -5,7 +5,6 @@ using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Buffers;
 using IxvoNix.ViewModels.Buffers.Controllers;
 using IxvoNix.ViewModels.Buffers.Strategies;
-using IxvoNix.ViewModels.Command;
 using IxvoNix.ViewModels.Interfaces;
 using System;
 using System.Collections.Generic;
@@ -155,7 +154,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MPW
 			// Track number N sets bit N-1 of byte reqPos; the frame is otherwise all zero.
 			ToggleBit(ref ask[reqPos], trackNum - 1, true);
 
-			return ConfObj.Connection.CreateFrame(ask, ORDER_TYPE._DEFAULT);
+			return ConfObj.Connection.CreateFrame(ask, ORDER_TYPE.INDUCE);
 		}
 
 		private byte[] CreateVirtualAsk(int reqPos, int trackNum)
@@ -171,7 +170,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MPW
 			var ask = new byte[ConfObj.MaxFrameSize];
 			ToggleBit(ref ask[bitPosition], trackNum - 1, true);
 
-			return ConfObj.Connection.CreateFrame(ask, ORDER_TYPE._DEFAULT);
+			return ConfObj.Connection.CreateFrame(ask, ORDER_TYPE.INDUCE_BUILTIN);
 		}
 
 		/// <summary>

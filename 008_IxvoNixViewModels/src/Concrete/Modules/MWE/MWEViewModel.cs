@@ -6,7 +6,6 @@ using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Buffers;
 using IxvoNix.ViewModels.Buffers.Controllers;
 using IxvoNix.ViewModels.Buffers.Strategies;
-using IxvoNix.ViewModels.Command;
 using IxvoNix.ViewModels.Interfaces;
 using System;
 using System.Collections.Generic;
@@ -171,7 +170,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MWE
 			// Track numbers start at 1, so track N sets bit N-1 of byte reqPos.
 			ToggleBit(ref ask[reqPos], trackNum - 1, true);
 
-			return ConfObj.Connection.CreateFrame(ask, ORDER_TYPE._DEFAULT);
+			return ConfObj.Connection.CreateFrame(ask, ORDER_TYPE.INDUCE);
 		}
 
 		private byte[] CreateVirtualAsk(int reqPos, int trackNum)
@@ -190,8 +189,8 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MWE
 			var ask = new byte[ConfObj.MaxFrameSize];
 			ToggleBit(ref ask[bitPosition], trackNum - 1, true);
 
-			// Unlike SOLVATIX, the virtual frame keeps the default target.
-			return ConfObj.Connection.CreateFrame(ask, ORDER_TYPE._DEFAULT);
+			// A module built into the controller takes the built-in variant of the induce order.
+			return ConfObj.Connection.CreateFrame(ask, ORDER_TYPE.INDUCE_BUILTIN);
 		}
 
 		/// <summary>

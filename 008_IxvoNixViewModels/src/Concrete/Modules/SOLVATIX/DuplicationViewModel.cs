@@ -1,8 +1,7 @@
 namespace IxvoNix.ViewModels.Concrete.Modules.SOLVATIX
 {
     using Base;
-    using Command.Base;
-    using Common.Library;
+    using global::Common.Library;
     using Core;
     using Core.ConcreteModels;
     using Core.ConcreteModels.MLC;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using IxvoNix.Core;
 using IxvoNix.Core.ConcreteModels.MLG;
 using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Command.Base;
@@ -91,8 +90,8 @@ namespace IxvoNix.ViewModels.Concrete.Modules.SOLVATIX
 
             var top = ParentViewModel.ConfObj.GetHierarchyTop();
             // Definitions are requested by the type name of the top of the configuration
-            // hierarchy, for the TRACK logic point type only.
-            logicPointDefinitions = LogicPointDatabaseConnection.instance.RequestLogicPointList(top.GetType().Name, LOGIC_POINT_TYPE.TRACK);
+            // hierarchy, for the OUTPUT logic point type (the points that drive tracks) only.
+            logicPointDefinitions = LogicPointDatabaseConnection.instance.RequestLogicPointList(top.GetType().Name, LOGIC_POINT_TYPE.OUTPUT);
 
             // This must be set before switchRepresentedTrack, because setting Name runs Search,
             // and Search throws when SearchResults is null.

@@ -1,14 +1,11 @@
 namespace IxvoNix.ViewModels.Concrete.Modules.SOLVATIX
 {
     using Base;
-    using Command.Base;
-    using Common.Library;
-    using Core;
+    using global::Common.Library;
     using Core.ConcreteModels;
     using Core.ConcreteModels.MLG;
     using Core.Interfaces;
     using Interfaces;
-    using System;
     using System.Collections.Generic;
     using System.Linq;
 
@@ -74,7 +71,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.SOLVATIX
             // step moves only relative to that.
             _currentTrackIndex = duplicationsMangers.ToList().FindIndex(x => x == current);
             // Only input-type points defined for the parent's type can be duplicated.
-            _logicPointDefinitions = IxvoNixDatabaseConnection.ReadLogicPoints(current.Parent.ParentType.Name, LOGIC_POINT_TYPE.In).ToList();
+            _logicPointDefinitions = IxvoNixDatabaseConnection.ReadLogicPoints(current.Parent.ParentType.Name, LOGIC_POINT_TYPE.INPUT).ToList();
 
             CurrentDefinitions = new SafeObservableCollection<LogicPointDefinition>(_logicPointDefinitions);
 

@@ -5,7 +5,6 @@ using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Buffers;
 using IxvoNix.ViewModels.Buffers.Controllers;
 using IxvoNix.ViewModels.Buffers.Strategies;
-using IxvoNix.ViewModels.Command;
 using IxvoNix.ViewModels.Interfaces;
 using System;
 using System.Collections.Generic;
@@ -146,7 +145,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.SOLVATIX
 			// gives bit index -1.
 			ToggleBit(ref ask[reqPos], trackNum - 1, true);
 
-			return ConfObj.Connection.CreateFrame(ask, ORDER_TYPE._DEFAULT);
+			return ConfObj.Connection.CreateFrame(ask, ORDER_TYPE.INDUCE);
 		}
 
 		private byte[] CreateVirtualAsk(int reqPos, int trackNum)
@@ -164,9 +163,9 @@ namespace IxvoNix.ViewModels.Concrete.Modules.SOLVATIX
 			var ask = new byte[ConfObj.MaxFrameSize];
 			ToggleBit(ref ask[bitPosition], trackNum - 1, true);
 
-			// Only the virtual SOLVATIX frame is addressed to the shared controller rather than to the
-			// module itself.
-			return ConfObj.Connection.CreateFrame(ask, ORDER_TYPE._DEFAULT, ORDER_DATA_TARGET.IxvoNix_CONTROLLER);
+			// A module built into the controller takes the built-in variant of the induce order, which
+			// the shared controller handles.
+			return ConfObj.Connection.CreateFrame(ask, ORDER_TYPE.INDUCE_BUILTIN);
 		}
 
 

@@ -9,8 +9,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Collections.Generic;
 using IxvoNix.Connect.Structs;
-using IxvoNix.ViewModels.Helpers;
-using IxvoNix.Connect.Utilities;
 using System.Management;
 using System.IO.Ports;
 using System.Windows.Data;
@@ -158,10 +156,10 @@ namespace IxvoNix.ViewModels.Concrete.Service.Console
             PreparePortsCollection();
             // Picks the last port the system reports, or null when no serial port exists.
             ConnectionPort = CurrentlyAvailablePorts.LastOrDefault();
-            Bitrate = BITRATE.BR_115200;
-            DataBits = DATA_BITS.DB_BITS_8;
-            StopBits = STOP_BITS.ONE_STOP_BIT;
-            Parity = PARITY.NO_PARITY;
+            Bitrate = BITRATE.B115200;
+            DataBits = DATA_BITS.EIGHT;
+            StopBits = STOP_BITS.ONE;
+            Parity = PARITY.NONE;
 
             UseEthernetConnection = false;
             // IPAddress.Parse reads "01" as the octet 1, so the default target is 192.168.12.1.

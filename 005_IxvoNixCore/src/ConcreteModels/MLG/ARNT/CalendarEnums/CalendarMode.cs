@@ -1,7 +1,12 @@
 using System.ComponentModel;
 
-namespace IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarEnums
+namespace IxvoNix.Core.ConcreteModels.MLG.ARNT
 {
+    /// <summary>
+    /// The calendar enums, nested so that "using static ...ARNT.CalendarEnums" reaches them.
+    /// </summary>
+    public static partial class CalendarEnums
+    {
     /// <summary>
     /// Calendar period type. VALUE is labelled as no time change.
     /// </summary>
@@ -18,6 +23,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarEnums
         [Description("Roczny")]
         YEARLY
     }
+    }
 }
 namespace IxvoNix.Core.ConcreteModels.MLG.ARNT
 {
@@ -32,23 +38,30 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ARNT
         ANALOG,
     }
 }
-namespace IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarEnums
+namespace IxvoNix.Core.ConcreteModels.MLG.ARNT
 {
+    public static partial class CalendarEnums
+    {
     /// <summary>
-    /// Which coil measurement is used. The labels SN1 and SN2 map to TWO and THREE.
+    /// Which coil measurement is used; the value is the entry's top two bits on the device.
     /// </summary>
     public enum COIL_MEASUREMENT_TYPE
     {
         [Description("SN1")]
-        TWO,
+        SN1,
         [Description("SN2")]
-        THREE,
+        SN2,
         [Description("Wyższy")]
-        HIGH
+        HIGH_VOLTAGE,
+        [Description("Indukcyjność")]
+        Inductance
+    }
     }
 }
-namespace IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarEnums
+namespace IxvoNix.Core.ConcreteModels.MLG.ARNT
 {
+    public static partial class CalendarEnums
+    {
     /// <summary>
     /// Which view displays the calendar data.
     /// </summary>
@@ -59,11 +72,18 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarEnums
         [Description("Kalendarz")]
         CALENDAR,
         [Description("Wykres")]
-        CHART
+        CHART,
+        [Description("Banki")]
+        Banks,
+        [Description("Dzienny")]
+        Daily
+    }
     }
 }
-namespace IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarEnums
+namespace IxvoNix.Core.ConcreteModels.MLG.ARNT
 {
+    public static partial class CalendarEnums
+    {
     /// <summary>
     /// Starts at 0, so JANUARY is 0, whereas DateTime.Month runs from 1 to 12. Conversion must add
     /// or subtract 1.
@@ -95,9 +115,12 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarEnums
         [Description("Grudzień")]
         DECEMBER,
     }
+    }
 }
-namespace IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarEnums
+namespace IxvoNix.Core.ConcreteModels.MLG.ARNT
 {
+    public static partial class CalendarEnums
+    {
     /// <summary>
     /// Runs from 1 (Monday) to 7 (Sunday), whereas System.DayOfWeek has Sunday as 0. Cast with
     /// care.
@@ -118,5 +141,6 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarEnums
         SATURDAY = 6,
         [Description("Niedziela")]
         SUNDAY = 7,
+    }
     }
 }

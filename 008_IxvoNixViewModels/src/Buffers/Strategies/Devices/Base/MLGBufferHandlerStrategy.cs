@@ -48,12 +48,12 @@ namespace IxvoNix.ViewModels.Buffers.Strategies.Devices.Base
 				if (isChildAttached)
 				{
 					// Logs only on the transition, so repeated polls do not flood the log.
-					if (deviceChild.State != DEVICE_STATE.FAULTY)
+					if (deviceChild.State != DEVICE_STATE.ERROR)
 					{
 						Reporter.LogError($"Presence list errors from device, module {i} set as faulty, in program {deviceChild.Name}");
 					}
 
-					deviceChild.ChangeState(DEVICE_STATE.FAULTY);
+					deviceChild.ChangeState(DEVICE_STATE.ERROR);
 				}
 			}
 		}

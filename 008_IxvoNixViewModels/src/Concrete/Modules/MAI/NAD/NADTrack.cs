@@ -1,4 +1,3 @@
-using IxvoNix.Core.ConcreteModels;
 
 namespace IxvoNix.ViewModels.Concrete.Modules.MAI.NAD
 {

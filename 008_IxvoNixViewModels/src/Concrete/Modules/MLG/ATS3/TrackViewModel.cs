@@ -1,8 +1,5 @@
-using System.Runtime.CompilerServices;
 using IxvoNix.Core.ConcreteModels;
-using IxvoNix.Core.Helpers;
 using IxvoNix.ViewModels.Base;
-using IxvoNix.Core.ConcreteModels.MLG.SC16;
 using IxvoNix.ViewModels.Interfaces;
 
 namespace IxvoNix.ViewModels.Concrete.Modules.MLG.ATS3

@@ -1,29 +1,23 @@
-using Common.Library;
 using IxvoNix.Core;
-using IxvoNix.Core.ConcreteModels.MLG;
 using IxvoNix.Core.ConcreteModels.MLG.MPW;
-using IxvoNix.Core.ConcreteModels.MLG.SC16;
 using IxvoNix.ViewModels.Buffers;
 using IxvoNix.ViewModels.Buffers.Components;
 using IxvoNix.ViewModels.Buffers.Controllers;
 using IxvoNix.ViewModels.Buffers.Strategies.Devices;
 using IxvoNix.ViewModels.Cases;
 using IxvoNix.ViewModels.Command.Base;
-using IxvoNix.ViewModels.Concrete.Modules.MLG.WS_1UI;
 using IxvoNix.ViewModels.Events;
 using IxvoNix.ViewModels.Events.Controllers;
 using IxvoNix.ViewModels.Events.Interfaces;
 using IxvoNix.ViewModels.Events.Interpreters;
 using IxvoNix.ViewModels.Interfaces;
-using IxvoNix.ViewModels.LogicPoints;
 using IxvoNix.ViewModels.LogicPoints.Controllers;
 using IxvoNix.ViewModels.LogicPoints.Interfaces;
-using System;
 using System.Linq;
 
 namespace IxvoNix.ViewModels.Concrete.Modules.MLG.MPW
 {
-    public class MPW_MLGViewModel : LogicPointsMLGViewModel, IManagesBuffers, IManagesEvents, IProvidesIECPoints
+    public class MPW_MLGViewModel : LogicPointsMLGViewModel, IManagesBuffers, IManagesEvents, IManagesLogicPoints, IProvidesIECPoints
     {
         private MPW_MLG _concreteConfObj;
 

@@ -4,7 +4,6 @@ using IxvoNix.ViewModels.Buffers;
 using IxvoNix.ViewModels.Buffers.Controllers;
 using IxvoNix.ViewModels.Buffers.Strategies.Devices;
 using IxvoNix.ViewModels.Interfaces;
-using System;
 using System.Linq;
 
 namespace IxvoNix.ViewModels.Concrete.Modules.MLG.WS_1UI

@@ -4,7 +4,6 @@ using Common.Library;
 using IxvoNix.Core;
 using IxvoNix.Core.ConcreteModels.MLG;
 using IxvoNix.Core.ConcreteModels.MLG.ZSZ;
-using IxvoNix.Core.Data;
 using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Command.Base;
 using IxvoNix.ViewModels.Misc;
@@ -152,7 +151,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG.ZSZ
             // The definitions are read once per process for all fields. The order in which they
             // come back decides which bit each binding gets.
             _definitions = IxvoNixDatabaseConnection
-                .ReadLogicPoints("ZSZ_MLG", LOGIC_POINT_TYPE.LOGIC_FIELD)
+                .ReadLogicPoints("ZSZ_MLG", LOGIC_POINT_TYPE.ZSZ_FIELD)
                 .ToArray();
         }
 
@@ -196,7 +195,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG.ZSZ
 
             var state = IsOpen
                 ? NODE_STATE.OPEN
-                : NODE_STATE.CLOSED;
+                : NODE_STATE.CLOSE;
 
             // Ustawienie flagi rozbieżności stanów (sygnału błędu na schemacie)
             if (LPBindings[CB_PROJ_ERR_POS].State ?? false)

@@ -3,13 +3,11 @@ using System.Linq;
 using Common.Library;
 using IxvoNix.Core.ConcreteModels.MLG.ZSZ;
 using IxvoNix.ViewModels.Base;
-using IxvoNix.ViewModels.Schematics;
-using IxvoNix.ViewModels.Schematics.Interfaces;
 
 namespace IxvoNix.ViewModels.Concrete.Modules.MLG.ZSZ
 {
     #region Schemat dwubocznego członu ZSZ
-    public class SchematicViewModel : ViewModelBase
+    public class ZSZSchematicViewModel : ViewModelBase
     {
         public bool IsSwitch
         {
@@ -135,7 +133,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG.ZSZ
         /// Konstruktor parametryczny.
         /// </summary>
         /// <param name="viewModel">Model widoku zawierający wszystkie pola.</param>
-        public SchematicViewModel(ZSZViewModel viewModel)
+        public ZSZSchematicViewModel(ZSZViewModel viewModel)
         {
             AllFieldsOfRepresented = viewModel.Fields.ToList();
             ConfObj = viewModel.ConfObj as ZSZ_MLG;

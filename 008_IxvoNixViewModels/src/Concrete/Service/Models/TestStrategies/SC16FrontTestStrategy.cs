@@ -3,12 +3,10 @@ using IxvoNix.Core;
 using IxvoNix.Core.ConcreteModels;
 using IxvoNix.Core.ConcreteModels.MLC.Concrete;
 using System;
-using IxvoNix.Core.Utilities.Extensions;
 using IxvoNix.ViewModels.Concrete.Modules.MLC;
 using System.Linq;
 using IxvoNix.Core.ConcreteModels.MWE;
 using Common.Library;
-using IxvoNix.ViewModels.Base.Type_Collections;
 
 namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies
 {
@@ -34,9 +32,9 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies
             // The minimum snapshot is taken before the write so the read-back is compared with
             // exactly what was sent.
             SC16Front_Model minimumConfig = FrontObject.DeepClone();
-            FrontObject.ChangeState(DEVICE_STATE.WRITE);
-            minimumConfig.ChangeState(DEVICE_STATE.READ);
-            minimumConfig.ChangeAccessLevel(ACCESS_LEVEL.MANUFACTURER);
+            FrontObject.ChangeState(DEVICE_STATE.CONNECTED);
+            minimumConfig.ChangeState(DEVICE_STATE.IN_SYNC);
+            minimumConfig.ChangeAccessLevel(ACCESS_LEVEL.PRODUCENT);
             await WriteConfigurationDataAsync(FrontObject);
             await FetchConfigurationDataAsync(FrontObject);
             result &= DeepCompareParameters(FrontObject, minimumConfig);
@@ -76,9 +74,9 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies
             }
             // Max config
             SC16Front_Model maximumConfig = FrontObject.DeepClone();
-            FrontObject.ChangeState(DEVICE_STATE.WRITE);
-            maximumConfig.ChangeState(DEVICE_STATE.READ);
-            maximumConfig.ChangeAccessLevel(ACCESS_LEVEL.MANUFACTURER);
+            FrontObject.ChangeState(DEVICE_STATE.CONNECTED);
+            maximumConfig.ChangeState(DEVICE_STATE.IN_SYNC);
+            maximumConfig.ChangeAccessLevel(ACCESS_LEVEL.PRODUCENT);
 
 
             await WriteConfigurationDataAsync(FrontObject);
@@ -95,7 +93,7 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies
                     // LED.
                     if(FrontObject.LEDGroups[i].LEDs[j].TrackSignalDuplications.Count != maximumConfig.LEDGroups[i].LEDs[j].TrackSignalDuplications.Count)
                     {
-                        Reporter.Log(this, LOG_ENTRY_TYPE.WARNING, "Track duplications count different");
+                        Reporter.Log(this, LOG_ENTRY_TYPE.INFO, "Track duplications count different");
                         result = false;
                         continue;
                     }
@@ -103,7 +101,7 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies
                     {
                         if(FrontObject.LEDGroups[i].LEDs[j].TrackSignalDuplications[k].Address != maximumConfig.LEDGroups[i].LEDs[j].TrackSignalDuplications[k].Address)
                         {
-                            Reporter.Log(this, LOG_ENTRY_TYPE.WARNING, "Track duplications addresses different");
+                            Reporter.Log(this, LOG_ENTRY_TYPE.INFO, "Track duplications addresses different");
                             result = false;
                         }
                     }
@@ -124,7 +122,7 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies
             // settings.
             CopyParameters(startConfig, FrontObject);
 
-            FrontObject.ChangeState(DEVICE_STATE.WRITE);
+            FrontObject.ChangeState(DEVICE_STATE.CONNECTED);
             await WriteConfigurationDataAsync(FrontObject);
             await FetchConfigurationDataAsync(FrontObject);
 

@@ -72,9 +72,9 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies
             Reporter.Log(this, Reporter.TYPE.STATUS, "Writing minimum configuration");
             var minimalConfiguraation = (SC16_MLG)Common.Library.Cloner.DeepClone(sc16_mlg);
 
-            sc16_mlg.ChangeState(DEVICE_STATE.CONFIGURATION);
-            minimalConfiguraation.ChangeState(DEVICE_STATE.OPERATION);
-            minimalConfiguraation.ChangeAccessLevel(ACCESS_LEVEL._0);
+            sc16_mlg.ChangeState(DEVICE_STATE.CONNECTED);
+            minimalConfiguraation.ChangeState(DEVICE_STATE.IN_SYNC);
+            minimalConfiguraation.ChangeAccessLevel(ACCESS_LEVEL.CONFIGURATION_LEVEL_1);
 
             WriteConfigurationData(sc16_mlg);
             FetchConfigurationData(sc16_mlg);

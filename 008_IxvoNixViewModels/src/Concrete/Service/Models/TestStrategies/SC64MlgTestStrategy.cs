@@ -1,7 +1,5 @@
-using IxvoNix.Core.Utilities.Extensions;
 using IxvoNix.Core;
 using IxvoNix.Core.ConcreteModels.MLG.SC16;
-using IxvoNix.ViewModels.Base.Type_Collections;
 using IxvoNix.ViewModels.Concrete.Modules.MLC;
 using IxvoNix.ViewModels.Concrete.Modules.MLG;
 using System;
@@ -41,9 +39,9 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies
             // what is sent; in READ state at manufacturer level it is the reference for
             // comparison.
             var MinConfig = startConfigObject.DeepClone();
-            startConfigObject.ChangeState(DEVICE_STATE.WRITE);
-            MinConfig.ChangeState(DEVICE_STATE.READ);
-            MinConfig.ChangeAccessLevel(ACCESS_LEVEL.MANUFACTURER);
+            startConfigObject.ChangeState(DEVICE_STATE.CONNECTED);
+            MinConfig.ChangeState(DEVICE_STATE.IN_SYNC);
+            MinConfig.ChangeAccessLevel(ACCESS_LEVEL.PRODUCENT);
 
 
             //3.a.Write minimum configuration to the device
@@ -66,9 +64,9 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies
             startConfigObject.IsCloneEnabled[0].Prop = false;
             startConfigObject.IsCloneEnabled[1].Prop = true;
             var MaxConfig = startConfigObject.DeepClone();
-            startConfigObject.ChangeState(DEVICE_STATE.WRITE);
-            MaxConfig.ChangeState(DEVICE_STATE.READ);
-            MaxConfig.ChangeAccessLevel(ACCESS_LEVEL.MANUFACTURER);
+            startConfigObject.ChangeState(DEVICE_STATE.CONNECTED);
+            MaxConfig.ChangeState(DEVICE_STATE.IN_SYNC);
+            MaxConfig.ChangeAccessLevel(ACCESS_LEVEL.PRODUCENT);
 
             await WriteConfigurationDataAsync(startConfigObject);
             await FetchConfigurationDataAsync(startConfigObject);
@@ -83,7 +81,7 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies
             CopyParameters(initialObjectClone, startConfigObject);
 
             //5. Write the configuration to the device
-            startConfigObject.ChangeState(DEVICE_STATE.WRITE);
+            startConfigObject.ChangeState(DEVICE_STATE.CONNECTED);
 
             await WriteConfigurationDataAsync(startConfigObject);
 

@@ -1,6 +1,5 @@
 using IxvoNix.Core.DataIO;
 using IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.StandardModules;
-using IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.WYE;
 using IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.ZSZ;
 using System.Collections.Generic;
 using System.Linq;

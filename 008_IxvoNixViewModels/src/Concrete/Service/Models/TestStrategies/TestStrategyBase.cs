@@ -30,7 +30,7 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies
         /// </summary>
         protected virtual void ConstructMinConfiguration(Object minObj)
         {
-            Reporter.Log((Object)this, Core.LOG_ENTRY_TYPE.NORMAL, "Constructing minimum configuration");
+            Reporter.Log((Object)this, Core.LOG_ENTRY_TYPE.INFO, "Constructing minimum configuration");
 
             Type parentType = minObj.GetType();
 
@@ -76,7 +76,7 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies
         /// </summary>
         protected virtual void ConstructMaxConfiguration(Object maxObj)
         {
-            Reporter.Log((Object)this, Core.LOG_ENTRY_TYPE.NORMAL, "Constructing maximum configuration");
+            Reporter.Log((Object)this, Core.LOG_ENTRY_TYPE.INFO, "Constructing maximum configuration");
 
             Type parentType = maxObj.GetType();
 
@@ -167,7 +167,7 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies
 
                 var success = Compare(object_1_value, object_2_value);
 
-                Reporter.Log((Object)this, success ? Core.LOG_ENTRY_TYPE.NORMAL : Core.LOG_ENTRY_TYPE.ERROR,
+                Reporter.Log((Object)this, success ? Core.LOG_ENTRY_TYPE.INFO : Core.LOG_ENTRY_TYPE.ERROR,
                        $"Comparing {param.Name} in {param.DeclaringType} , Fetched value: {object_1_value}  Set value: {object_2_value}");
 
                 result &= success;
@@ -272,13 +272,13 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies
         /// </summary>
         protected virtual async Task FetchConfigurationDataAsync(ConfigurationObject confObj)
         {
-            Reporter.Log((Object)this, Core.LOG_ENTRY_TYPE.NORMAL, "Fetching configuration");
+            Reporter.Log((Object)this, Core.LOG_ENTRY_TYPE.INFO, "Fetching configuration");
             await Tasks.FetchConfiguration(confObj, new ProgressObserver(), CancellationToken.None);
         }
 
         protected virtual async Task WriteConfigurationDataAsync(ConfigurationObject confObj)
         {
-            Reporter.Log((Object)this, Core.LOG_ENTRY_TYPE.NORMAL, "Writing configuration");
+            Reporter.Log((Object)this, Core.LOG_ENTRY_TYPE.INFO, "Writing configuration");
             await Tasks.WriteConfiguration(confObj, new Core.DataIO.Progress.ProgressObserver(), CancellationToken.None);
         }
     }

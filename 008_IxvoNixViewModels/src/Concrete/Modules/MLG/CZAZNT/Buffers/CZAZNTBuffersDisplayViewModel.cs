@@ -2,21 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using IxvoNix.Connect.OTK.Methods;
 using IxvoNix.Core;
 using IxvoNix.Core.ConcreteModels.MLG;
-using IxvoNix.Core.ConcreteModels.MLG.CZAZNT;
 using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Enums;
 using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models;
 using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.HelperModels;
 using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Concrete.Modules.MAN;
-using IxvoNix.ViewModels.Concrete.Modules.MLG;
-using IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT;
 using IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.Modules;
-using IxvoNix.ViewModels.Concrete.SystemViews;
-using IxvoNix.ViewModels.Interfaces;
-using IxvoNix.ViewModels.Interfaces.MLG.CZAZNT;
 
 namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.Buffers
 {

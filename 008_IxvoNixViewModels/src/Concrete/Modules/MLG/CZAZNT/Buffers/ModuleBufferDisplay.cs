@@ -1,6 +1,3 @@
-using IxvoNix.Core.Attributes;
-using IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.Modules;
-using IxvoNix.ViewModels.Interfaces;
 
 namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.Buffers
 {

@@ -1,6 +1,4 @@
-using System;
 using IxvoNix.Core;
-using IxvoNix.Core.Helpers;
 using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.HelperModels;
 
 namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.Buffers

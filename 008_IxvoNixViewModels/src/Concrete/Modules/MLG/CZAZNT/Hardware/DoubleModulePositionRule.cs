@@ -1,4 +1,3 @@
-using IxvoNix.Core.ConcreteModels.MLG;
 using System.Linq;
 
 namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.Hardware

@@ -1,5 +1,4 @@
 using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Modules;
-using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Modules.Tracks;
 using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Buffers;
 using IxvoNix.ViewModels.Buffers.Components;
@@ -7,7 +6,6 @@ using IxvoNix.ViewModels.Buffers.Controllers;
 using IxvoNix.ViewModels.Buffers.Strategies.Modules;
 using IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.Modules.TrackViewModels;
 using IxvoNix.ViewModels.Interfaces;
-using System;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,4 +1,3 @@
-using IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.Modules.TrackViewModels;
 
 namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.Modules
 {

@@ -1,6 +1,4 @@
 using IxvoNix.Core;
-using IxvoNix.Core.ConcreteModels.TrackBases;
-using IxvoNix.Core.Data.DirectStructures;
 using IxvoNix.Core.Data.ModbusDataObjects;
 using IxvoNix.Connect.Protocols.ModbusProtocol;
 using IxvoNix.ViewModels.Base;
@@ -8,15 +6,12 @@ using IxvoNix.ViewModels.Buffers;
 using IxvoNix.ViewModels.Buffers.Components;
 using IxvoNix.ViewModels.Buffers.Controllers;
 using IxvoNix.ViewModels.Buffers.Strategies.Modules;
-using IxvoNix.ViewModels.Command;
 using IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.Modules.TrackViewModels;
 using IxvoNix.ViewModels.Interfaces;
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Modules;
-using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Modules.Tracks;
 
 namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.Modules
 {
@@ -40,9 +35,9 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.Modules
             AddComponent(BuffersObserver);
 
             List<MemorySector> sectors = new List<MemorySector>();
-            sectors.Add(new MemorySector(0x800, 0x81F, ModbusAccess.RW)); //2048, 2079
-            sectors.Add(new MemorySector(0x820, 0x83F, ModbusAccess.RW)); //2080, 2111
-            sectors.Add(new MemorySector(0x85C, 0x85F, ModbusAccess.RW)); //2140, 2143
+            sectors.Add(new MemorySector(0x800, 0x81F, ModbusAccess.ReadWriteRegister)); //2048, 2079
+            sectors.Add(new MemorySector(0x820, 0x83F, ModbusAccess.ReadWriteRegister)); //2080, 2111
+            sectors.Add(new MemorySector(0x85C, 0x85F, ModbusAccess.ReadWriteRegister)); //2140, 2143
             
      
 
@@ -117,9 +112,9 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.Modules
         /// </summary>
         private const int BITS_START_ADDRESS = 0x8200;
 
-        public IxvoNix.ViewModels.Command.ParameterizedAsyncRelayCommand<byte> SendSetCommand { get; }
+        public ParameterizedAsyncRelayCommand<byte> SendSetCommand { get; }
 
-        public IxvoNix.ViewModels.Command.ParameterizedAsyncRelayCommand<byte> SendUnsetCommand { get; }
+        public ParameterizedAsyncRelayCommand<byte> SendUnsetCommand { get; }
 
         /// <summary>
         /// First throws if no track has this address.

@@ -1,6 +1,5 @@
 using IxvoNix.Core;
 using IxvoNix.Core.ConcreteModels.MLG;
-using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models;
 using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules;
 using IxvoNix.Core.DataIO.FileHandlers;
 using IxvoNix.Core.DataIO.FileHandlers.SafetyModules;

@@ -8,7 +8,6 @@ using IxvoNix.Core.DataIO.FileHandlers.SafetyModules;
 using IxvoNix.Core.DataIO.IOStrategies;
 using IxvoNix.Core.DataIO.Requests.Modbus;
 using IxvoNix.ViewModels.Base;
-using IxvoNix.ViewModels.Command;
 using IxvoNix.ViewModels.Command.Base;
 using System;
 using System.Collections.Generic;
@@ -119,14 +118,14 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.SafetyModules
                 CancellationTokenSource ctSource = new CancellationTokenSource();
                 // Reading has a one-second limit in total.
                 ctSource.CancelAfter(TimeSpan.FromSeconds(1));
-                Reporter.Status(APPLICATION_STATUS.READING_DATA_FROM_SERVER, UserMessages.AutomationConfigurationReadInProgress);
+                Reporter.Status(APPLICATION_STATUS.BUSY, UserMessages.AutomationConfigurationReadInProgress);
                 if (await InternalUpdateAutomationConfig(targetModule, ctSource.Token))
                 {
-                    Reporter.Status(APPLICATION_STATUS.IDLE, string.Format(UserMessages.AutomationConfigurationReadSuccessfullInterpolation, targetModule.Ident));
+                    Reporter.Status(APPLICATION_STATUS.NORMAL, string.Format(UserMessages.AutomationConfigurationReadSuccessfullInterpolation, targetModule.Ident));
                 }
                 else
                 {
-                    Reporter.Status(APPLICATION_STATUS.GENERIC_FAILURE_DURING_READING_DATA_FROM_SERVER, UserMessages.AutomationConfigurationReadFailed);
+                    Reporter.Status(APPLICATION_STATUS.ERROR, UserMessages.AutomationConfigurationReadFailed);
                 }
             }
         }
@@ -141,17 +140,17 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.SafetyModules
                     Reporter.StatusError(UserMessages.CannotWriteAutomationConfiguration);
                     return;
                 }
-                Reporter.Status(APPLICATION_STATUS.READING_DATA_FROM_SERVER, UserMessages.AutomationConfigurationWriteInProgress);
+                Reporter.Status(APPLICATION_STATUS.BUSY, UserMessages.AutomationConfigurationWriteInProgress);
                 CancellationTokenSource cts = new CancellationTokenSource();
                 // One two-second token covers both the write and the read back.
                 cts.CancelAfter(TimeSpan.FromSeconds(2));
                 if (await InternalWriteAutomationConfig(targetModule, cts.Token))
                 {
-                    Reporter.Status(APPLICATION_STATUS.IDLE, UserMessages.AutomationConfigurationWriteSuccessfull);
+                    Reporter.Status(APPLICATION_STATUS.NORMAL, UserMessages.AutomationConfigurationWriteSuccessfull);
                 }
                 else
                 {
-                    Reporter.Status(APPLICATION_STATUS.GENERIC_FAILURE_DURING_READING_DATA_FROM_SERVER, UserMessages.AutomationConfigurationWriteFailed);
+                    Reporter.Status(APPLICATION_STATUS.ERROR, UserMessages.AutomationConfigurationWriteFailed);
                 }
                 // Read back whether the write succeeded or failed, so the module shows what the
                 // device holds. If the token has already run out, this read fails quietly.

@@ -2,7 +2,6 @@ using Common.Library;
 using IxvoNix.Core;
 using IxvoNix.Core.ConcreteModels.MLG;
 using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules;
-using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.HelperModels;
 using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.Interfaces;
 using IxvoNix.Core.Data;
 using IxvoNix.Core.Data.ModbusDataObjects;
@@ -12,7 +11,6 @@ using IxvoNix.Core.DataIO.FileHandlers.SafetyModules;
 using IxvoNix.Core.DataIO.IOStrategies;
 using IxvoNix.Core.DataIO.Requests.Modbus;
 using IxvoNix.ViewModels.Base;
-using IxvoNix.ViewModels.Command;
 using IxvoNix.ViewModels.Command.Base;
 using System;
 using System.Collections.Generic;
@@ -133,7 +131,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.SafetyModules
                 if (configuration != null)
                 {
                     Current.Translate(configuration.Basis);
-                    Reporter.Status(APPLICATION_STATUS.READY, UserMessages.SafetyConfigurationResetToDefaulSuccessfull);
+                    Reporter.Status(APPLICATION_STATUS.NORMAL, UserMessages.SafetyConfigurationResetToDefaulSuccessfull);
                     return;
                 }
             }
@@ -152,7 +150,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.SafetyModules
                 if (configuration != null)
                 {
                     Current.Translate(configuration.Basis);
-                    Reporter.Status(APPLICATION_STATUS.READY, UserMessages.SafetyConfigurationResetToDefaulSuccessfull);
+                    Reporter.Status(APPLICATION_STATUS.NORMAL, UserMessages.SafetyConfigurationResetToDefaulSuccessfull);
 
                     return;
                 }
@@ -233,7 +231,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.SafetyModules
                 clone.FunctionIndex = 0xFFFF;
 
                 Current = clone;
-                Reporter.Status(APPLICATION_STATUS.READY, UserMessages.SafetyLevelAdded);
+                Reporter.Status(APPLICATION_STATUS.NORMAL, UserMessages.SafetyLevelAdded);
             }
         }
 
@@ -253,7 +251,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.SafetyModules
                 RemoveAllSafetyModuleLevels(this.Current);
 
                 Current = index < collection.Count ? collection[index] : collection.LastOrDefault();
-                Reporter.Status(APPLICATION_STATUS.READY, UserMessages.SafetyModuleRemoved);
+                Reporter.Status(APPLICATION_STATUS.NORMAL, UserMessages.SafetyModuleRemoved);
             }
         }
 
@@ -354,7 +352,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.SafetyModules
 
                 if (res)
                 {
-                    Reporter.Status(APPLICATION_STATUS.READY, string.Format(UserMessages.SafetyConfigurationReadSuccessfullInterpolation, targetModule.Ident));
+                    Reporter.Status(APPLICATION_STATUS.NORMAL, string.Format(UserMessages.SafetyConfigurationReadSuccessfullInterpolation, targetModule.Ident));
                 }
                 else
                 {
@@ -385,7 +383,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.SafetyModules
 
                 if (res)
                 {
-                    Reporter.Status(APPLICATION_STATUS.READY, UserMessages.SafetyConfigurationWriteSuccessfull);
+                    Reporter.Status(APPLICATION_STATUS.NORMAL, UserMessages.SafetyConfigurationWriteSuccessfull);
                 }
                 else
                 {
@@ -416,7 +414,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.SafetyModules
                     // function at that index and nothing is translated.
                     if (data[0].ToUInt16(2, Endianness.BigEndian) == targetModule.FunctionIdentificator)
                     {
-                        targetModule.Translate(Common.Library.ModbusUtils.ToTalmerenFormat(data[0], 22));
+                        targetModule.Translate(global::Common.Library.ModbusUtils.ToTalmerenFormat(data[0], 22));
                         return true;
                     }
                 }
@@ -540,7 +538,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.SafetyModules
 
             Current = previous;
 
-            Reporter.Status(APPLICATION_STATUS.READY, UserMessages.SafetyLevelRemoved);
+            Reporter.Status(APPLICATION_STATUS.NORMAL, UserMessages.SafetyLevelRemoved);
         }
 
         private void RemoveLastLevel(SafetyModuleBase levelToRemove)
@@ -548,7 +546,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.SafetyModules
             var previous = levelToRemove.Previous;
             previous.Next = null;
             Current = previous;
-            Reporter.Status(APPLICATION_STATUS.READY, UserMessages.SafetyLevelRemoved);
+            Reporter.Status(APPLICATION_STATUS.NORMAL, UserMessages.SafetyLevelRemoved);
         }
 
 
@@ -592,7 +590,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.SafetyModules
 
             this.Current = next;
 
-            Reporter.Status(APPLICATION_STATUS.READY, UserMessages.SafetyLevelRemoved);
+            Reporter.Status(APPLICATION_STATUS.NORMAL, UserMessages.SafetyLevelRemoved);
         }
 
         private SafetyModuleBase FindPrototypeAndCloneIt(SafetyModuleBase moduleTypeToAdd)
@@ -642,7 +640,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.SafetyModules
                 // reported as a type mismatch.
                 if (this.Current?.GetLastInChain()?.AddLevel(moduleToAdd) == true)
                 {
-                    Reporter.Status(APPLICATION_STATUS.READY, UserMessages.SafetyLevelAdded);
+                    Reporter.Status(APPLICATION_STATUS.NORMAL, UserMessages.SafetyLevelAdded);
                 }
                 else
                 {
@@ -653,7 +651,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.SafetyModules
             }
 
             this.parentConfObj.SafetyModules.Add(moduleToAdd);
-            Reporter.Status(APPLICATION_STATUS.READY, UserMessages.SafetyModuleAdded);
+            Reporter.Status(APPLICATION_STATUS.NORMAL, UserMessages.SafetyModuleAdded);
         }
 
         #endregion

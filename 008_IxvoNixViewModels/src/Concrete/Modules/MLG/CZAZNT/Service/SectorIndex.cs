@@ -1,17 +1,16 @@
-using IxvoNix.Core.ConcreteModels.MLG;
 
 namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.Service
 {
     /// <summary>
     /// Mapped from a database row, each column bound by the name given in its attribute.
     /// </summary>
-    [Common.Library.Attributes.DatabaseObject]
+    [global::Common.Library.Attributes.DatabaseObject]
     public class SectorIndex
     {
-        [Common.Library.Attributes.DatabaseColumn("Index")]
+        [global::Common.Library.Attributes.DatabaseColumn("Index")]
         public string Index { get; set; }
 
-        [Common.Library.Attributes.DatabaseColumn("Name")]
+        [global::Common.Library.Attributes.DatabaseColumn("Name")]
         public string Name { get; set; }
     }
 }

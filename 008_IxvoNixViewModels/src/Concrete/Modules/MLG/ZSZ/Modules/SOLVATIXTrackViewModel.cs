@@ -1,7 +1,6 @@
 using IxvoNix.Core.ConcreteModels;
 using IxvoNix.Core.ConcreteModels.Enums;
 using IxvoNix.Core.ConcreteModels.MLG.ZSZ.Modules.Tracks;
-using IxvoNix.Core.Data;
 using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Interfaces;
 

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -10,7 +9,6 @@ using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Buffers;
 using IxvoNix.ViewModels.Buffers.Controllers;
 using IxvoNix.ViewModels.Buffers.Strategies.Modules;
-using IxvoNix.ViewModels.Command;
 using IxvoNix.ViewModels.Interfaces;
 
 namespace IxvoNix.ViewModels.Concrete.Modules.MLG.ZSZ.Modules

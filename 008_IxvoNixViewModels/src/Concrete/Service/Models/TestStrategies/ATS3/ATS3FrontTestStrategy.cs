@@ -41,10 +41,10 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.ATS3
 
             // The configuration is written while disabled; the read-back is expected to report
             // enabled with user access.
-            FrontObject.ChangeState(DEVICE_STATE.DISSABLED);
+            FrontObject.ChangeState(DEVICE_STATE.CONNECTED);
 
-            minimumConfig.ChangeState(DEVICE_STATE.ENABLED);
-            minimumConfig.ChangeAccessLevel(IxvoNix.Core.ACCESS_LEVEL.USER);
+            minimumConfig.ChangeState(DEVICE_STATE.IN_SYNC);
+            minimumConfig.ChangeAccessLevel(IxvoNix.Core.ACCESS_LEVEL.CONFIGURATION_LEVEL_1);
 
 
             await WriteConfigurationDataAsync(FrontObject);
@@ -92,10 +92,10 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.ATS3
 
             ATS3Front_Model maximumConfig = Cloner.DeepClone(FrontObject);
 
-            FrontObject.ChangeState(DEVICE_STATE.DISSABLED);
+            FrontObject.ChangeState(DEVICE_STATE.CONNECTED);
 
-            maximumConfig.ChangeState(DEVICE_STATE.ENABLED);
-            maximumConfig.ChangeAccessLevel(IxvoNix.Core.ACCESS_LEVEL.USER);
+            maximumConfig.ChangeState(DEVICE_STATE.IN_SYNC);
+            maximumConfig.ChangeAccessLevel(IxvoNix.Core.ACCESS_LEVEL.CONFIGURATION_LEVEL_1);
 
 
             await WriteConfigurationDataAsync(FrontObject);
@@ -142,14 +142,14 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.ATS3
             // compared.
             CopyParameters(startConfig, FrontObject);
 
-            FrontObject.ChangeState(DEVICE_STATE.DISSABLED);
+            FrontObject.ChangeState(DEVICE_STATE.CONNECTED);
 
             await WriteConfigurationDataAsync(FrontObject);
             await FetchConfigurationDataAsync(FrontObject);
 
             if (result)
             {
-                Reporter.Status(IxvoNix.Core.APPLICATION_STATUS.OK, "Test successfull");
+                Reporter.Status(IxvoNix.Core.APPLICATION_STATUS.NORMAL, "Test successfull");
             }
             else
             {

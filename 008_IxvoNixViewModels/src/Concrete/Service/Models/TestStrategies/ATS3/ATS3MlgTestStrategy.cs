@@ -55,10 +55,10 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.ATS3
 
             // Written disabled; the expected copy carries enabled state and user access as read
             // back from the device.
-            ATSObject.ChangeState(DEVICE_STATE.DISSABLED);
+            ATSObject.ChangeState(DEVICE_STATE.CONNECTED);
 
-            minimumConfig.ChangeState(DEVICE_STATE.ENABLED);
-            minimumConfig.ChangeAccessLevel(IxvoNix.Core.ACCESS_LEVEL.USER);
+            minimumConfig.ChangeState(DEVICE_STATE.IN_SYNC);
+            minimumConfig.ChangeAccessLevel(IxvoNix.Core.ACCESS_LEVEL.CONFIGURATION_LEVEL_1);
 
 
             await WriteConfigurationDataAsync(ATSObject);
@@ -88,17 +88,17 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.ATS3
             ATSObject.LogicVersion = 0;
 
             // The maximum logic uses the default logic points stored in the database for ATS3_MLG.
-            var defaultLogicPoints = IxvoNixDatabaseConnection.ReadLogicPoints("ATS3_MLG", LOGIC_POINT_TYPE.LOGIC);
+            var defaultLogicPoints = IxvoNixDatabaseConnection.ReadLogicPoints("ATS3_MLG", LOGIC_POINT_TYPE.INPUT);
             ATSObject.LogicPointDefinitions = new SafeObservableCollection<LogicPointDefinition>(defaultLogicPoints);
 
             Reporter.Log(this, LOG_ENTRY_TYPE.INFO, "Writing maximum configuration");
 
             ATS3_MLG maximumConfig = Cloner.DeepClone(ATSObject);
 
-            ATSObject.ChangeState(DEVICE_STATE.DISSABLED);
+            ATSObject.ChangeState(DEVICE_STATE.CONNECTED);
 
-            maximumConfig.ChangeState(DEVICE_STATE.ENABLED);
-            maximumConfig.ChangeAccessLevel(IxvoNix.Core.ACCESS_LEVEL.USER);
+            maximumConfig.ChangeState(DEVICE_STATE.IN_SYNC);
+            maximumConfig.ChangeAccessLevel(IxvoNix.Core.ACCESS_LEVEL.CONFIGURATION_LEVEL_1);
 
             await WriteConfigurationDataAsync(ATSObject);
             await FetchConfigurationDataAsync(ATSObject);
@@ -113,14 +113,14 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.ATS3
             // back.
             CopyParameters(startConfig, ATSObject);
 
-            ATSObject.ChangeState(DEVICE_STATE.DISSABLED);
+            ATSObject.ChangeState(DEVICE_STATE.CONNECTED);
 
             await WriteConfigurationDataAsync(ATSObject);
             await FetchConfigurationDataAsync(ATSObject);
 
             if (result)
             {
-                Reporter.Status(IxvoNix.Core.APPLICATION_STATUS.OK, "Test successfull");
+                Reporter.Status(IxvoNix.Core.APPLICATION_STATUS.NORMAL, "Test successfull");
             }
             else
             {

@@ -41,9 +41,9 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.SC64
 
             //Write Minimum configuration
             var minimumConfig = Cloner.DeepClone(FrontObject);
-            FrontObject.ChangeState(DEVICE_STATE.EXPERT);
-            minimumConfig.ChangeState(DEVICE_STATE.OPERATIONAL);
-            minimumConfig.ChangeAccessLevel(ACCESS_LEVEL.NORMAL);
+            FrontObject.ChangeState(DEVICE_STATE.CONNECTED);
+            minimumConfig.ChangeState(DEVICE_STATE.IN_SYNC);
+            minimumConfig.ChangeAccessLevel(ACCESS_LEVEL.CONFIGURATION_LEVEL_1);
             //WRITE CONFIG
             await WriteConfigurationDataAsync(FrontObject);
             await FetchConfigurationDataAsync(FrontObject);
@@ -89,9 +89,9 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.SC64
 
             //Write config
             var maximumConfig = Cloner.DeepClone(FrontObject);
-            FrontObject.ChangeState(DEVICE_STATE.EXPERT);
-            maximumConfig.ChangeState(DEVICE_STATE.OPERATIONAL);
-            maximumConfig.ChangeAccessLevel(ACCESS_LEVEL.NORMAL);
+            FrontObject.ChangeState(DEVICE_STATE.CONNECTED);
+            maximumConfig.ChangeState(DEVICE_STATE.IN_SYNC);
+            maximumConfig.ChangeAccessLevel(ACCESS_LEVEL.CONFIGURATION_LEVEL_1);
             await WriteConfigurationDataAsync(FrontObject);
             await FetchConfigurationDataAsync(FrontObject);
 
@@ -107,7 +107,7 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.SC64
                     if (FrontObject.LEDGroups[ledGroupIndex].LEDs[ledIndex].TrackSignalDuplications.Count !=
                         maximumConfig.LEDGroups[ledGroupIndex].LEDs[ledIndex].TrackSignalDuplications.Count)
                     {
-                        Reporter.Log(this, LOG_ENTRY_TYPE.WARNING, "Track duplications count different", null);
+                        Reporter.Log(this, LOG_ENTRY_TYPE.INFO, "Track duplications count different", null);
                         result = false;
                         // On a count mismatch the address loop is skipped, since indexing by the
                         // shorter list would misalign entries.
@@ -120,7 +120,7 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.SC64
                         if (FrontObject.LEDGroups[ledGroupIndex].LEDs[ledIndex].TrackSignalDuplications[dupIndex].Address !=
                             maximumConfig.LEDGroups[ledGroupIndex].LEDs[ledIndex].TrackSignalDuplications[dupIndex].Address)
                         {
-                            Reporter.Log(this, LOG_ENTRY_TYPE.WARNING, "Track duplications addresses different", null);
+                            Reporter.Log(this, LOG_ENTRY_TYPE.INFO, "Track duplications addresses different", null);
                             result = false;
                         }
                     }
@@ -144,18 +144,18 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.SC64
             //Write Starting configuration
             CopyParameters(startConfig, FrontObject);
             // The live object goes back to expert state for the restore write.
-            FrontObject.ChangeState(Core.DEVICE_STATE.EXPERT);
+            FrontObject.ChangeState(Core.DEVICE_STATE.CONNECTED);
 
             await WriteConfigurationDataAsync(FrontObject);
             await FetchConfigurationDataAsync(FrontObject);
 
             if (result)
             {
-                Reporter.Status(APPLICATION_STATUS.PASS, "Test successfull");
+                Reporter.Status(APPLICATION_STATUS.NORMAL, "Test successfull");
             }
             else
             {
-                Reporter.Status(APPLICATION_STATUS.FAIL, "Test failed");
+                Reporter.Status(APPLICATION_STATUS.ERROR, "Test failed");
             }
             Reporter.Log(this, LOG_ENTRY_TYPE.INFO, "********************************* MWE Test finished *************************************", null);
             return result;

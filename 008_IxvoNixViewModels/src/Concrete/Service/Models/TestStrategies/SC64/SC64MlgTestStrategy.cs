@@ -44,11 +44,11 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.SC64
             // comparing against this clone checks the device round trip.
             SC64_MLG minimumConfig = Cloner.DeepClone(SCObject);
 
-            SCObject.ChangeState(DEVICE_STATE.ACTIVE);
+            SCObject.ChangeState(DEVICE_STATE.CONNECTED);
             // The expected copy is set to the state and access level a read leaves behind, so
             // those fields do not cause a mismatch.
-            minimumConfig.ChangeState(DEVICE_STATE.REQ_FOR_READ);
-            minimumConfig.ChangeAccessLevel(ACCESS_LEVEL.BASIC);
+            minimumConfig.ChangeState(DEVICE_STATE.IN_SYNC);
+            minimumConfig.ChangeAccessLevel(ACCESS_LEVEL.CONFIGURATION_LEVEL_1);
 
             await WriteConfigurationDataAsync(SCObject);
             await FetchConfigurationDataAsync(SCObject);
@@ -62,9 +62,9 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.SC64
             Reporter.Log(LOG_ENTRY_TYPE.INFO, "Writing maximum configuration");
             SC64_MLG maximumConfig = Cloner.DeepClone(SCObject);
 
-            SCObject.ChangeState(DEVICE_STATE.ACTIVE);
-            maximumConfig.ChangeState(DEVICE_STATE.REQ_FOR_READ);
-            maximumConfig.ChangeAccessLevel(ACCESS_LEVEL.BASIC);
+            SCObject.ChangeState(DEVICE_STATE.CONNECTED);
+            maximumConfig.ChangeState(DEVICE_STATE.IN_SYNC);
+            maximumConfig.ChangeAccessLevel(ACCESS_LEVEL.CONFIGURATION_LEVEL_1);
 
             await WriteConfigurationDataAsync(SCObject);
             await FetchConfigurationDataAsync(SCObject);
@@ -74,7 +74,7 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.SC64
             Reporter.Log(this, LOG_ENTRY_TYPE.INFO, "Writing starting configuration");
             CopyParameters(startConfig, SCObject);
 
-            SCObject.ChangeState(DEVICE_STATE.ACTIVE);
+            SCObject.ChangeState(DEVICE_STATE.CONNECTED);
 
             // The restore is written whether or not the comparisons passed, and its read-back is
             // not compared.
@@ -83,11 +83,11 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.SC64
 
             if (result)
             {
-                Reporter.Status(APPLICATION_STATUS.READY, "Test successfull");
+                Reporter.Status(APPLICATION_STATUS.NORMAL, "Test successfull");
             }
             else
             {
-                Reporter.Status(APPLICATION_STATUS.FAIL, "Test failed");
+                Reporter.Status(APPLICATION_STATUS.ERROR, "Test failed");
             }
             Reporter.Log(this, LOG_ENTRY_TYPE.INFO, "********************************* SC16 Test finished *************************************");
 

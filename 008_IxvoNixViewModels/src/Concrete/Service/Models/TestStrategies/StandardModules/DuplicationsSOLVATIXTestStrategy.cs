@@ -31,7 +31,7 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.StandardModu
             {
                 throw new ArgumentException("Test target does not use signal duplication");
             }
-            Reporter.Log(this, LOG_ENTRY_TYPE.NORMAL, "********************************* SOLVATIX Test Start *************************************");
+            Reporter.Log(this, LOG_ENTRY_TYPE.INFO, "********************************* SOLVATIX Test Start *************************************");
             var SOLVATIXObject = SOLVATIXViewModel.ConfObj as Core.ConcreteModels.SOLVATIX.SOLVATIX_Model;
             var startConfig = SOLVATIXObject.DeepClone();
             bool result = true;
@@ -52,8 +52,8 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.StandardModu
             }
             var minimumConfig = SOLVATIXObject.DeepClone();
 
-            SOLVATIXObject.ChangeState(DEVICE_STATE.ENGINEERING);
-            minimumConfig.ChangeState(DEVICE_STATE.SETTINGS);
+            SOLVATIXObject.ChangeState(DEVICE_STATE.CONNECTED);
+            minimumConfig.ChangeState(DEVICE_STATE.IN_SYNC);
             minimumConfig.ChangeAccessLevel(ACCESS_LEVEL.SERVICE);
             await WriteConfigurationDataAsync(SOLVATIXObject);
             await FetchConfigurationDataAsync(SOLVATIXObject);
@@ -88,32 +88,32 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.StandardModu
 
             var maximumConfig = SOLVATIXObject.DeepClone();
 
-            SOLVATIXObject.ChangeState(DEVICE_STATE.ENGINEERING);
-            maximumConfig.ChangeState(DEVICE_STATE.SETTINGS);
+            SOLVATIXObject.ChangeState(DEVICE_STATE.CONNECTED);
+            maximumConfig.ChangeState(DEVICE_STATE.IN_SYNC);
             maximumConfig.ChangeAccessLevel(ACCESS_LEVEL.SERVICE);
             await WriteConfigurationDataAsync(SOLVATIXObject);
             await FetchConfigurationDataAsync(SOLVATIXObject);
 
             result &= DeepCompareParameters(SOLVATIXObject, maximumConfig);
 
-            Reporter.Log(this, LOG_ENTRY_TYPE.NORMAL, "Writing starting configuration");
+            Reporter.Log(this, LOG_ENTRY_TYPE.INFO, "Writing starting configuration");
             // startConfig has no connection attached, but CopyParameters moves only values onto
             // the live, connected SOLVATIXObject.
             CopyParameters(startConfig, SOLVATIXObject);
-            SOLVATIXObject.ChangeState(DEVICE_STATE.ENGINEERING);
+            SOLVATIXObject.ChangeState(DEVICE_STATE.CONNECTED);
             await WriteConfigurationDataAsync(SOLVATIXObject);
             await FetchConfigurationDataAsync(SOLVATIXObject);
 
             if (result)
             {
-                Reporter.Status(APPLICATION_STATUS.READY, "Test successfull");
+                Reporter.Status(APPLICATION_STATUS.NORMAL, "Test successfull");
             }
             else
             {
                 Reporter.Status(APPLICATION_STATUS.ERROR, "Test failed");
             }
 
-            Reporter.Log(this, LOG_ENTRY_TYPE.NORMAL, "********************************* MWE Test finished *************************************");
+            Reporter.Log(this, LOG_ENTRY_TYPE.INFO, "********************************* MWE Test finished *************************************");
 
 
             return result;

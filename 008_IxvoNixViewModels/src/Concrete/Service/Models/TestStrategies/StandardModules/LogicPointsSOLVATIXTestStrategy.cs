@@ -57,11 +57,11 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.StandardModu
             var minimumConfig = Cloner.DeepClone(SOLVATIXObject);
             // The live object is put in expert state before writing; the expected clone gets
             // operational state and normal access, which is what it should match after the fetch.
-            SOLVATIXObject.ChangeState(DEVICE_STATE.EXPERT);
+            SOLVATIXObject.ChangeState(DEVICE_STATE.CONNECTED);
             // The clone is taken after the logical points are built, so the expected values
             // include them.
-            minimumConfig.ChangeState(DEVICE_STATE.OPERATIONAL);
-            minimumConfig.ChangeAccessLevel(ACCESS_LEVEL.NORMAL);
+            minimumConfig.ChangeState(DEVICE_STATE.IN_SYNC);
+            minimumConfig.ChangeAccessLevel(ACCESS_LEVEL.CONFIGURATION_LEVEL_1);
             //WRITE CONFIG
             await WriteConfigurationDataAsync(SOLVATIXObject);
             // Fetching overwrites the in-memory object with what the device returned, so the
@@ -91,9 +91,9 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.StandardModu
             ConstructMaxConfiguration(SOLVATIXObject);
             //Write Maximum configuration
             var maximumConfig = Cloner.DeepClone(SOLVATIXObject);
-            SOLVATIXObject.ChangeState(DEVICE_STATE.EXPERT);
-            maximumConfig.ChangeState(DEVICE_STATE.OPERATIONAL);
-            maximumConfig.ChangeAccessLevel(ACCESS_LEVEL.NORMAL);
+            SOLVATIXObject.ChangeState(DEVICE_STATE.CONNECTED);
+            maximumConfig.ChangeState(DEVICE_STATE.IN_SYNC);
+            maximumConfig.ChangeAccessLevel(ACCESS_LEVEL.CONFIGURATION_LEVEL_1);
             await WriteConfigurationDataAsync(SOLVATIXObject);
             await FetchConfigurationDataAsync(SOLVATIXObject);
 
@@ -103,16 +103,16 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.StandardModu
             Reporter.Log(this, LOG_ENTRY_TYPE.INFO, "Writing starting configuration", null);
             //Write Starting configuration
             CopyParameters(startConfig, SOLVATIXObject);
-            SOLVATIXObject.ChangeState(Core.DEVICE_STATE.EXPERT);
+            SOLVATIXObject.ChangeState(Core.DEVICE_STATE.CONNECTED);
             await WriteConfigurationDataAsync(SOLVATIXObject);
             await FetchConfigurationDataAsync(SOLVATIXObject);
             if (result)
             {
-                Reporter.Status(APPLICATION_STATUS.PASS, "Test successfull");
+                Reporter.Status(APPLICATION_STATUS.NORMAL, "Test successfull");
             }
             else
             {
-                Reporter.Status(APPLICATION_STATUS.FAIL, "Test failed");
+                Reporter.Status(APPLICATION_STATUS.ERROR, "Test failed");
             }
             // The banner text says MWE although this strategy tests SOLVATIX.
             Reporter.Log(this, LOG_ENTRY_TYPE.INFO, "********************************* MWE Test finished *************************************", null);

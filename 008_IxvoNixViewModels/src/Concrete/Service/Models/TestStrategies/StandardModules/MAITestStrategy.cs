@@ -47,9 +47,9 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.StandardModu
             var minimumConfig = Cloner.DeepClone(MAIObject);
             // The live object is written in expert state; the expected clone is given operational
             // state and normal access to match what the fetch is compared against.
-            MAIObject.ChangeState(DEVICE_STATE.EXPERT);
-            minimumConfig.ChangeState(DEVICE_STATE.OPERATIONAL);
-            minimumConfig.ChangeAccessLevel(ACCESS_LEVEL.NORMAL);
+            MAIObject.ChangeState(DEVICE_STATE.CONNECTED);
+            minimumConfig.ChangeState(DEVICE_STATE.IN_SYNC);
+            minimumConfig.ChangeAccessLevel(ACCESS_LEVEL.CONFIGURATION_LEVEL_1);
             //WRITE & FETCH CONFIG
             await WriteConfigurationDataAsync(MAIObject);
             await FetchConfigurationDataAsync(MAIObject);
@@ -84,9 +84,9 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.StandardModu
                     sa.Prop = true;
                 }
             }
-            MAIObject.ChangeState(DEVICE_STATE.EXPERT);
-            maximumConfig.ChangeState(DEVICE_STATE.OPERATIONAL);
-            maximumConfig.ChangeAccessLevel(ACCESS_LEVEL.NORMAL);
+            MAIObject.ChangeState(DEVICE_STATE.CONNECTED);
+            maximumConfig.ChangeState(DEVICE_STATE.IN_SYNC);
+            maximumConfig.ChangeAccessLevel(ACCESS_LEVEL.CONFIGURATION_LEVEL_1);
             await WriteConfigurationDataAsync(MAIObject);
             await FetchConfigurationDataAsync(MAIObject);
 
@@ -105,17 +105,17 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.StandardModu
             Reporter.Log(this, LOG_ENTRY_TYPE.INFO, "Writing starting configuration", null);
             //Write Starting configuration
             CopyParameters(startConfig, MAIObject);
-            MAIObject.ChangeState(Core.DEVICE_STATE.EXPERT);
+            MAIObject.ChangeState(Core.DEVICE_STATE.CONNECTED);
             await WriteConfigurationDataAsync(MAIObject);
             await FetchConfigurationDataAsync(MAIObject);
 
             if (result)
             {
-                Reporter.Status(APPLICATION_STATUS.PASS, "Test successfull");
+                Reporter.Status(APPLICATION_STATUS.NORMAL, "Test successfull");
             }
             else
             {
-                Reporter.Status(APPLICATION_STATUS.FAIL, "Test failed");
+                Reporter.Status(APPLICATION_STATUS.ERROR, "Test failed");
             }
             Reporter.Log(this, LOG_ENTRY_TYPE.INFO, "********************************* MWE Test finished *************************************", null);
             return result;

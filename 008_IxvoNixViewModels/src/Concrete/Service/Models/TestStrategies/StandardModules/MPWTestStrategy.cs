@@ -37,9 +37,9 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.StandardModu
             var minimumConfig = Cloner.DeepClone(MPWObject);
             // Only the live object is switched to expert state before writing; the clone is set to
             // operational state and normal access to match what is read back.
-            MPWObject.ChangeState(DEVICE_STATE.EXPERT);
-            minimumConfig.ChangeState(DEVICE_STATE.OPERATIONAL);
-            minimumConfig.ChangeAccessLevel(ACCESS_LEVEL.NORMAL);
+            MPWObject.ChangeState(DEVICE_STATE.CONNECTED);
+            minimumConfig.ChangeState(DEVICE_STATE.IN_SYNC);
+            minimumConfig.ChangeAccessLevel(ACCESS_LEVEL.CONFIGURATION_LEVEL_1);
             //WRITE CONFIG
             await WriteConfigurationDataAsync(MPWObject);
             // The fetch replaces local values with device values, so the comparison reflects what
@@ -57,9 +57,9 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.StandardModu
 
             //Write Maximum configuration
             var maximumConfig = Cloner.DeepClone(MPWObject);
-            MPWObject.ChangeState(DEVICE_STATE.EXPERT);
-            maximumConfig.ChangeState(DEVICE_STATE.OPERATIONAL);
-            maximumConfig.ChangeAccessLevel(ACCESS_LEVEL.NORMAL);
+            MPWObject.ChangeState(DEVICE_STATE.CONNECTED);
+            maximumConfig.ChangeState(DEVICE_STATE.IN_SYNC);
+            maximumConfig.ChangeAccessLevel(ACCESS_LEVEL.CONFIGURATION_LEVEL_1);
             //WRITE & FETCH CONFIG
             await WriteConfigurationDataAsync(MPWObject);
             await FetchConfigurationDataAsync(MPWObject);
@@ -70,17 +70,17 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.StandardModu
 
             //Write Starting configuration
             CopyParameters(startConfig, MPWObject);
-            MPWObject.ChangeState(Core.DEVICE_STATE.EXPERT);
+            MPWObject.ChangeState(Core.DEVICE_STATE.CONNECTED);
             await WriteConfigurationDataAsync(MPWObject);
             await FetchConfigurationDataAsync(MPWObject);
 
             if(result)
             {
-                Reporter.Status(APPLICATION_STATUS.PASS, "Test successfull");
+                Reporter.Status(APPLICATION_STATUS.NORMAL, "Test successfull");
             }
             else
             {
-                Reporter.Status(APPLICATION_STATUS.FAIL, "Test failed");
+                Reporter.Status(APPLICATION_STATUS.ERROR, "Test failed");
             }
             Reporter.Log(this, LOG_ENTRY_TYPE.INFO, "********************************* MWE Test finished *************************************", null);
             return result;

@@ -37,9 +37,9 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.StandardModu
             var minimumConfig = Cloner.DeepClone(MWEObject);
             // The live object goes into expert state for the write; the clone is set to
             // operational state and normal access to match the read-back object.
-            MWEObject.ChangeState(DEVICE_STATE.EXPERT);
-            minimumConfig.ChangeState(DEVICE_STATE.OPERATIONAL);
-            minimumConfig.ChangeAccessLevel(ACCESS_LEVEL.NORMAL);
+            MWEObject.ChangeState(DEVICE_STATE.CONNECTED);
+            minimumConfig.ChangeState(DEVICE_STATE.IN_SYNC);
+            minimumConfig.ChangeAccessLevel(ACCESS_LEVEL.CONFIGURATION_LEVEL_1);
             //WRITE CONFIG
             await WriteConfigurationDataAsync(MWEObject);
             // After this fetch the object holds device values, which is what makes the comparison
@@ -57,9 +57,9 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.StandardModu
 
             //Write Maximum configuration
             var maximumConfig = Cloner.DeepClone(MWEObject);
-            MWEObject.ChangeState(DEVICE_STATE.EXPERT);
-            maximumConfig.ChangeState(DEVICE_STATE.OPERATIONAL);
-            maximumConfig.ChangeAccessLevel(ACCESS_LEVEL.NORMAL);
+            MWEObject.ChangeState(DEVICE_STATE.CONNECTED);
+            maximumConfig.ChangeState(DEVICE_STATE.IN_SYNC);
+            maximumConfig.ChangeAccessLevel(ACCESS_LEVEL.CONFIGURATION_LEVEL_1);
             //WRITE & FETCH CONFIG
             await WriteConfigurationDataAsync(MWEObject);
             await FetchConfigurationDataAsync(MWEObject);
@@ -70,17 +70,17 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.StandardModu
 
             //Write Starting configuration
             CopyParameters(startConfig, MWEObject);
-            MWEObject.ChangeState(Core.DEVICE_STATE.EXPERT);
+            MWEObject.ChangeState(Core.DEVICE_STATE.CONNECTED);
             await WriteConfigurationDataAsync(MWEObject);
             await FetchConfigurationDataAsync(MWEObject);
 
             if(result)
             {
-                Reporter.Status(APPLICATION_STATUS.PASS, "Test successfull");
+                Reporter.Status(APPLICATION_STATUS.NORMAL, "Test successfull");
             }
             else
             {
-                Reporter.Status(APPLICATION_STATUS.FAIL, "Test failed");
+                Reporter.Status(APPLICATION_STATUS.ERROR, "Test failed");
             }
             Reporter.Log(LOG_ENTRY_TYPE.INFO, "********************************* MWE Test finished *************************************", null);
             return result;

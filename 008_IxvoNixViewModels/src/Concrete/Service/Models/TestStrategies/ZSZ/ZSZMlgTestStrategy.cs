@@ -22,7 +22,7 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.ZSZ
             {
                 throw new ArgumentException("Test target is not of type ZSZ");
             }
-            Reporter.Log(this, LOG_ENTRY_TYPE.NORMAL, "********************************* ZSZ Test Start *************************************");
+            Reporter.Log(this, LOG_ENTRY_TYPE.INFO, "********************************* ZSZ Test Start *************************************");
 
             var ZSZObject = ZSZViewModel.ConfObj as Core.ConcreteModels.MLG.ZSZ.ZSZ_MLG;
             // The clone is taken before any change so that the original settings can be restored.
@@ -31,43 +31,43 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.ZSZ
             startConfig.ChangeConnection(ZSZObject.Connection);
             bool result = true;
 
-            Reporter.Log(this, LOG_ENTRY_TYPE.NORMAL, "Constructing minimum configuration");
+            Reporter.Log(this, LOG_ENTRY_TYPE.INFO, "Constructing minimum configuration");
             ConstructMinConfiguration(ZSZObject);
 
-            Reporter.Log(this, LOG_ENTRY_TYPE.NORMAL, "Writing minimum configuration");
+            Reporter.Log(this, LOG_ENTRY_TYPE.INFO, "Writing minimum configuration");
             // The expected configuration is snapshotted before the write. The fetch then
             // overwrites ZSZObject with what the device actually holds.
             var minimumConfig = ZSZObject.DeepClone();
 
             // The live object goes to ENGINEERING for the write. The expected copy gets SETTINGS
             // and SERVICE, presumably the values the device reports back on a fetch.
-            ZSZObject.ChangeState(DEVICE_STATE.ENGINEERING);
-            minimumConfig.ChangeState(DEVICE_STATE.SETTINGS);
+            ZSZObject.ChangeState(DEVICE_STATE.CONNECTED);
+            minimumConfig.ChangeState(DEVICE_STATE.IN_SYNC);
             minimumConfig.ChangeAccessLevel(ACCESS_LEVEL.SERVICE);
             await WriteConfigurationDataAsync(ZSZObject);
             await FetchConfigurationDataAsync(ZSZObject);
 
             result &= DeepCompareParameters(ZSZObject, minimumConfig);
 
-            Reporter.Log(this, LOG_ENTRY_TYPE.NORMAL, "Constructing maximum configuration");
+            Reporter.Log(this, LOG_ENTRY_TYPE.INFO, "Constructing maximum configuration");
             ConstructMaxConfiguration(ZSZObject);
 
-            Reporter.Log(this, LOG_ENTRY_TYPE.NORMAL, "Writing maximum configuration");
+            Reporter.Log(this, LOG_ENTRY_TYPE.INFO, "Writing maximum configuration");
             var maximumConfig = ZSZObject.DeepClone();
 
-            ZSZObject.ChangeState(DEVICE_STATE.ENGINEERING);
-            maximumConfig.ChangeState(DEVICE_STATE.SETTINGS);
+            ZSZObject.ChangeState(DEVICE_STATE.CONNECTED);
+            maximumConfig.ChangeState(DEVICE_STATE.IN_SYNC);
             maximumConfig.ChangeAccessLevel(ACCESS_LEVEL.SERVICE);
             await WriteConfigurationDataAsync(ZSZObject);
             await FetchConfigurationDataAsync(ZSZObject);
 
             result &= DeepCompareParameters(ZSZObject, maximumConfig);
 
-            Reporter.Log(this, LOG_ENTRY_TYPE.NORMAL, "Writing starting configuration");
+            Reporter.Log(this, LOG_ENTRY_TYPE.INFO, "Writing starting configuration");
             // Only Parameter values are restored. State, access level and list lengths stay as
             // they are on the live object.
             CopyParameters(startConfig, ZSZObject);
-            ZSZObject.ChangeState(DEVICE_STATE.ENGINEERING);
+            ZSZObject.ChangeState(DEVICE_STATE.CONNECTED);
             await WriteConfigurationDataAsync(ZSZObject);
             await FetchConfigurationDataAsync(ZSZObject);
 
@@ -75,13 +75,13 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.ZSZ
             // and leaves the device in the test configuration.
             if (result)
             {
-                Reporter.Status(APPLICATION_STATUS.READY, "Test successfull");
+                Reporter.Status(APPLICATION_STATUS.NORMAL, "Test successfull");
             }
             else
             {
                 Reporter.Status(APPLICATION_STATUS.ERROR, "Test failed");
             }
-            Reporter.Log(LOG_ENTRY_TYPE.NORMAL, "********************************* SC16 Test finished *************************************");
+            Reporter.Log(LOG_ENTRY_TYPE.INFO, "********************************* SC16 Test finished *************************************");
 
 
             return result;

@@ -11,7 +11,6 @@ using IxvoNix.ViewModels.Command;
 using IxvoNix.ViewModels.Command.Base;
 using IxvoNix.ViewModels.Concrete.Modules.MWE;
 using IxvoNix.ViewModels.Concrete.Modules.SOLVATIX;
-using IxvoNix.ViewModels.Concrete.Modules.STM;
 using IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.SC64.GeneralTest.Services;
 using System;
 using System.Collections.Generic;
@@ -207,13 +206,13 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.SC64.General
             try
             {
                 var ConfObj = module.ConfObj;
-                var orderFrame = ConfObj.Connection.CreateFrame(null, QUESTION_TYPE.CHECK_COM_STATE, 0, 0);
+                var orderFrame = ConfObj.Connection.CreateFrame(null, QUESTION_TYPE.SERIAL, 0, 0);
 
                 var readBytes = await ConfObj.Connection.ExchangeReadAsync(
                     orderFrame,
-                    REQUEST_TYPE.QUALIFIED,
+                    REQUEST_TYPE.WHO_IS,
                     CancellationToken.None,
-                    requestRetryCount: 5
+                    numberOfTries: 5
                 );
 
                 return readBytes != null;

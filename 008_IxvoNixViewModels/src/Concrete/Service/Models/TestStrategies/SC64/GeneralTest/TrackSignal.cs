@@ -1,5 +1,4 @@
 using Common.Library;
-using IxvoNix.Connect.Messages.FromModule;
 using IxvoNix.Core;
 using IxvoNix.Core.ConcreteModels.MWE;
 using IxvoNix.ViewModels.Base;

@@ -59,7 +59,7 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.SC64.General
             {
                 BitUtils.ToggleBit(ref payload[position], adress - 1, true);
             }
-            return targetModule.Connection.CreateFrame(payload, ORDER_TYPE.LIGHT_SIGNALS_CHANGE);
+            return targetModule.Connection.CreateFrame(payload, ORDER_TYPE.INDUCE);
         }
 
         private byte[] CreateChangeRelayOrderFrame(ConfigurationObject targetModule, int position, TrackSignal track)
@@ -68,11 +68,11 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.SC64.General
             var trackAddress = track.SOLVATIXTrack.RepresentedTrack.Address;
             BitUtils.ToggleBit(ref payload[position], trackAddress - 1, true);
            
-            return targetModule.Connection.CreateFrame(payload, ORDER_TYPE.LIGHT_SIGNALS_CHANGE);
+            return targetModule.Connection.CreateFrame(payload, ORDER_TYPE.INDUCE);
         }
         private static IEnumerable<int> GetTargetTracksAddresses(TrackSignal[] signals)
         {
-            return signals.Select(x => x.SOLVATIXTrack.RepresentedTrack.Address);
+            return signals.Select(x => (int)x.SOLVATIXTrack.RepresentedTrack.Address);
         }
         private static ConfigurationObject GetTargetModule(TrackSignal[] signals)
         {

@@ -1,0 +1,94 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using Common.Library;
+using IxvoNix.Connect.Enums;
+using IxvoNix.Connect.Protocols.ModbusProtocol;
+using IxvoNix.Connect.Structs;
+using IxvoNix.Core;
+using IxvoNix.Core.ConcreteModels.MLG;
+using IxvoNix.Core.DataIO;
+using IxvoNix.Core.DataIO.Connection;
+using IxvoNix.Core.DataIO.IOTasks;
+using IxvoNix.Core.DataIO.Progress;
+using Xunit;
+
+namespace IxvoNix.Tests.Device
+{
+    /// <summary>
+    /// The stand-ins .ci/run starts with the device images: stubs/Device/data/czaznt.json (Modbus
+    /// TCP, unit 1) and arnt.json (TALMEREN, interface address 1, and Modbus over the same memory).
+    /// Connections are made as the connection provider makes them, then go through Core's tasks.
+    /// </summary>
+    internal static class DeviceImages
+    {
+        public const byte CZAZNT = 11;
+        public const byte ARNT = 31;
+
+        static DeviceImages()
+        {
+            // What EditorViewModel does at start: the database (made from Data/*.sql) and the
+            // device catalogue.
+            IxvoNixDatabaseConnection.Open();
+            ConfigurationObjectDatabase.Load();
+        }
+
+        public static int CzazntModbusPort => Port("IXVONIX_CZAZNT_MODBUS_PORT", 5022);
+
+        public static int ArntTalmerenPort => Port("IXVONIX_DEVICE_TALMEREN_PORT", 5021);
+
+        public static int ArntModbusPort => Port("IXVONIX_ARNT_MODBUS_PORT", 5023);
+
+        public static DeviceConnection Connection(PROTOCOL_TYPE protocol, int port, byte deviceType, byte address = 1, int timeout = 200)
+        {
+            var info = new EthernetConnectionInfo { Medium = MEDIUM_TYPE.ETHERNET, Protocol = protocol, Address = "127.0.0.1", Port = port, Timeout = timeout };
+            return new DeviceConnection(info) { DeviceInterfaceAddress = address, DeviceTypeID = deviceType };
+        }
+
+        public static DeviceConnection Czaznt() => Connection(PROTOCOL_TYPE.MODBUS_TCP, CzazntModbusPort, CZAZNT);
+
+        public static DeviceConnection Arnt() => Connection(PROTOCOL_TYPE.TALMEREN, ArntTalmerenPort, ARNT);
+
+        /// <summary>
+        /// ConnectionControlViewModel and DeviceConnector: start, ping, fetch the logical tree.
+        /// </summary>
+        public static async Task<T> ConnectAsync<T>(DeviceConnection connection) where T : MLGBase
+        {
+            Assert.True(await connection.IsConnected() || await connection.Start());
+            Assert.True(await Tasks.PingAsync(connection, CancellationToken.None));
+            return Assert.IsType<T>(await Tasks.FetchLogicalTreeAsync(connection, CancellationToken.None));
+        }
+
+        /// <summary>
+        /// ConfigurationIOViewModel: the device's configuration, then each module's.
+        /// </summary>
+        public static async Task<T> FetchAsync<T>(DeviceConnection connection) where T : MLGBase
+        {
+            var device = await ConnectAsync<T>(connection);
+            foreach (var target in device.Children.With(device))
+            {
+                await Tasks.FetchConfiguration(target, new ProgressObserver(), CancellationToken.None);
+                Assert.Equal(DEVICE_STATE.IN_SYNC, target.State);
+            }
+            return device;
+        }
+
+        /// <summary>
+        /// One holding register of a stand-in's memory, over Modbus.
+        /// </summary>
+        public static async Task<int> RegisterAsync(int port, int address)
+        {
+            var connection = Connection(PROTOCOL_TYPE.MODBUS_TCP, port, 0);
+            Assert.True(await connection.Start());
+            byte[] frame = await connection.ExchangeReadAsync(ModbusFrameFactory.Create(null, 1, ModbusAccess.ReadRegister, address, 1));
+            await connection.Close();
+            // Length, unit, function, byte count, then the register high byte first.
+            return frame[4] << 8 | frame[5];
+        }
+
+        private static int Port(string variable, int fallback)
+        {
+            return int.TryParse(Environment.GetEnvironmentVariable(variable), out int port) ? port : fallback;
+        }
+    }
+}

@@ -1,0 +1,224 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using ClosedXML.Excel;
+using Common.Library;
+using IxvoNix.Connect.Enums;
+using IxvoNix.Connect.Mediums;
+using IxvoNix.Core;
+using IxvoNix.Core.ConcreteModels.MAN;
+using IxvoNix.Core.ConcreteModels.MLG;
+using IxvoNix.Core.ConcreteModels.MLG.ARNT;
+using IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarTasks;
+using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Modules;
+using IxvoNix.Core.ConcreteModels.MWE;
+using IxvoNix.Core.ConcreteModels.MLC.Concrete;
+using IxvoNix.Core.ConcreteModels.NAD;
+using IxvoNix.Core.ConcreteModels.SOLVATIX;
+using IxvoNix.Core.DataIO;
+using IxvoNix.Core.DataIO.Connection;
+using IxvoNix.Core.DataIO.Excel;
+using IxvoNix.Core.DataIO.IOTasks;
+using IxvoNix.Core.DataIO.Progress;
+using IxvoNix.Core.DataIO.Scripts;
+using Xunit;
+
+namespace IxvoNix.Tests.Device
+{
+    /// <summary>
+    /// The device jobs of the view models, one layer down: the same Core classes against the
+    /// stand-in's device images.
+    /// </summary>
+    public class DeviceJobTests
+    {
+        [Fact]
+        public async Task ConnectingDiscoversTheDeviceAndItsModules()
+        {
+            // ConnectionProviderViewModel: a search connection from the settings (default address
+            // 127.0.0.1), scan the link, take the first device found, stop the scan. The CZAZ-NT
+            // (unit 1) is taken as from the recent connections: a Modbus scan asks units 247-254.
+            Settings.Load();
+            Settings.Properties.Timeout = 200;
+            Settings.Properties.MediumType = MEDIUM_TYPE.ETHERNET;
+            Settings.Properties.ProtocolType = PROTOCOL_TYPE.TALMEREN;
+            Settings.Properties.DestinationPort = DeviceImages.ArntTalmerenPort;
+            var search = DeviceConnectionFactory.Create();
+            Assert.True(await search.Start());
+            var stop = new CancellationTokenSource();
+            var found = new Found(stop);
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => Tasks.ScanForDevice(search, found, stop.Token));
+
+            Assert.Equal(1, found.Connection.DeviceInterfaceAddress);
+            Assert.Equal(DeviceImages.ARNT, found.Connection.DeviceTypeID);
+            var arnt = await DeviceImages.ConnectAsync<ARNT_MLG>(found.Connection);
+            var czaznt = await DeviceImages.ConnectAsync<CZAZNT_MLG>(DeviceImages.Czaznt());
+
+            Assert.Equal(new[] { typeof(CZAZNT_MAN_Model), typeof(CZAZNT_MWE_Model), typeof(CZAZNT_SOLVATIX_Model) }, czaznt.Children.Select(c => c.GetType()));
+            Assert.Equal(new[] { 7, 10, 11 }, czaznt.Children.Select(c => (int)c.Address));
+            Assert.Equal(new[] { typeof(MWE_Model), typeof(SOLVATIX_Model), typeof(NAD_Model), typeof(ARNTFront_Model) }, arnt.Children.Select(c => c.GetType()));
+            Assert.Equal(new[] { 1, 2, 3, 5 }, arnt.Children.Select(c => (int)c.Address));
+        }
+
+        private sealed class Found : IProgress<DeviceConnection>
+        {
+            private readonly CancellationTokenSource _stop;
+
+            public Found(CancellationTokenSource stop) => _stop = stop;
+
+            public DeviceConnection Connection { get; private set; }
+
+            public void Report(DeviceConnection value)
+            {
+                Connection = value;
+                _stop.Cancel();
+            }
+        }
+
+        [Fact]
+        public async Task ChangedSettingIsWrittenAndFetchedAgain()
+        {
+            var czaznt = await DeviceImages.FetchAsync<CZAZNT_MLG>(DeviceImages.Czaznt());
+            // The image's overcurrent function, named from the database (CZAZNT_SAFETY_MODULES).
+            Assert.Contains(czaznt.SafetyModules, m => m.Ident == "51");
+            byte address = (byte)(czaznt.Localization.DeviceCommunicationAddress % 200 + 1);
+            czaznt.Localization.DeviceCommunicationAddress = address;
+            await Tasks.WriteConfiguration(czaznt, new ProgressObserver(), CancellationToken.None);
+
+            var arnt = await DeviceImages.FetchAsync<ARNT_MLG>(DeviceImages.Arnt());
+            byte time = (byte)(arnt.RegulationTimeLeft % 200 + 1);
+            arnt.RegulationTimeLeft = time;
+            await Tasks.WriteConfiguration(arnt, new ProgressObserver(), CancellationToken.None);
+
+            Assert.Equal(DEVICE_STATE.IN_SYNC, czaznt.State);
+            Assert.Equal(DEVICE_STATE.IN_SYNC, arnt.State);
+            Assert.Equal(address, (await DeviceImages.FetchAsync<CZAZNT_MLG>(DeviceImages.Czaznt())).Localization.DeviceCommunicationAddress);
+            var arntAgain = await DeviceImages.FetchAsync<ARNT_MLG>(DeviceImages.Arnt());
+            Assert.Equal(time, arntAgain.RegulationTimeLeft);
+            // Settings beside it come back as they were (the image's 1050, little-endian in tens).
+            Assert.Equal(1050, arntAgain.TransformerMeasurementSettings[0].VoltageBigger);
+        }
+
+        [Fact]
+        public async Task ServiceOrdersReachTheDeviceAndItsModule()
+        {
+            var arnt = await DeviceImages.ConnectAsync<ARNT_MLG>(DeviceImages.Arnt());
+            var nad = arnt.Children.OfType<NAD_Model>().Single();
+            // The commit order needs configuration rights: the device's level-one password.
+            Assert.True(AccessControl.Instance.LogIn(arnt, "1111".ToSecureString()));
+            // Each order adds 1 to a counter on the unit's service page: device (field 0) at
+            // 0x0E0B, NAD (field 3) at 0x480B; reset in byte 0, write-flash in byte 2.
+            int deviceResets = await DeviceImages.RegisterAsync(DeviceImages.ArntModbusPort, 0x0E0B);
+            int deviceCommits = await DeviceImages.RegisterAsync(DeviceImages.ArntModbusPort, 0x0E0C);
+            int moduleResets = await DeviceImages.RegisterAsync(DeviceImages.ArntModbusPort, 0x480B);
+
+            await arnt.ServiceStrategy.Reset(arnt, CancellationToken.None);
+            await nad.ServiceStrategy.Reset(nad, CancellationToken.None);
+            await Service.WriteConfig(arnt);
+            AccessControl.Instance.LogOut();
+
+            Assert.Equal(deviceResets + 1, await DeviceImages.RegisterAsync(DeviceImages.ArntModbusPort, 0x0E0B));
+            Assert.Equal(deviceCommits + 1, await DeviceImages.RegisterAsync(DeviceImages.ArntModbusPort, 0x0E0C));
+            Assert.Equal(moduleResets + 1, await DeviceImages.RegisterAsync(DeviceImages.ArntModbusPort, 0x480B));
+        }
+
+        [Fact]
+        public async Task ClockSyncWritesTheComputedTime()
+        {
+            var czaznt = await DeviceImages.ConnectAsync<CZAZNT_MLG>(DeviceImages.Czaznt());
+            var arnt = await DeviceImages.ConnectAsync<ARNT_MLG>(DeviceImages.Arnt());
+            DateTime utc = DateTime.UtcNow, local = DateTime.Now;
+
+            // Modbus devices keep UTC, TALMEREN devices local time.
+            Assert.True(await czaznt.TimeStrategy.SetTimeAsync(czaznt, CancellationToken.None));
+            Assert.True(await arnt.TimeStrategy.SetTimeAsync(arnt, CancellationToken.None));
+            Assert.True(await czaznt.TimeStrategy.FetchTimeAsync(czaznt, CancellationToken.None));
+            Assert.True(await arnt.TimeStrategy.FetchTimeAsync(arnt, CancellationToken.None));
+
+            Assert.InRange(czaznt.Time, utc.AddSeconds(-1), DateTime.UtcNow.AddSeconds(1));
+            Assert.InRange(arnt.Time, local.AddSeconds(-1), DateTime.Now.AddSeconds(1));
+        }
+
+        [Fact]
+        public async Task CalendarEntriesAreWrittenAndReadBack()
+        {
+            var arnt = await DeviceImages.FetchAsync<ARNT_MLG>(DeviceImages.Arnt());
+            int voltage = 100 + arnt.Calendar.Entries.Count;
+            arnt.Calendar.Entries.Add(new CalendarEntry(0) { Time = new DateTime(2000, 1, 1, 12, 30, 0), TargetVoltage = voltage });
+            await WriteCalendarTask.Run(arnt, CancellationToken.None);
+
+            var read = await DeviceImages.ConnectAsync<ARNT_MLG>(DeviceImages.Arnt());
+            await FetchCalendarTask.Run(read, CancellationToken.None);
+
+            Assert.Equal(DEVICE_STATE.IN_SYNC, arnt.State);
+            Assert.Equal(arnt.Calendar.Entries.Count, read.Calendar.Entries.Count);
+            Assert.Contains(read.Calendar.Entries, e => e.TargetVoltage == voltage && e.Time.Hour == 12 && e.Time.Minute == 30);
+            // The image's entries stay: 06:00 -> 105, 18:00 -> 100.
+            Assert.Contains(read.Calendar.Entries, e => e.TargetVoltage == 105 && e.Time.Hour == 6);
+        }
+
+        [Fact]
+        public void ScriptRunsOverItsOwnMedium()
+        {
+            // A Modbus TCP read of the active set register (0x0014) as raw bytes; ?? takes any byte.
+            var script = Script.Parse($"OPEN: 127.0.0.1, {DeviceImages.CzazntModbusPort}\n"
+                + "OUT: 00-07-00-00-00-06-01-03-00-14-00-01 IN: 00-07-00-00-00-05-01-03-02-??-??\n"
+                + "OUT: 00-08-00-00-00-06-01-03-00-14-00-01 IN: 00-08-00-00-00-05-01-03-02-FF-FF\n");
+
+            string output = script.Run(MediumFactory.CreateMedium(DeviceConnection.CreateRequest(script.MediumInfo)));
+
+            var lines = output.Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal(4, lines.Length);
+            Assert.EndsWith(" OK", lines[1]);
+            Assert.EndsWith("expected 00-08-00-00-00-05-01-03-02-FF-FF", lines[3]);
+        }
+
+        [Fact]
+        public async Task IecPointsExportWritesTheWorkbook()
+        {
+            var arnt = await DeviceImages.FetchAsync<ARNT_MLG>(DeviceImages.Arnt());
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xlsx");
+            // The program copies its template (003's KODY_IEC_BASE.xlsx resource, not in the
+            // sources) to the file first: a sheet whose cells the exporter fills in.
+            using (var template = new XLWorkbook())
+            {
+                var sheet = template.AddWorksheet("KODY IEC_SSIN");
+                for (int row = 1; row <= 772; row++)
+                {
+                    for (int column = 1; column <= 25; column++)
+                    {
+                        sheet.Cell(row, column).Value = " ";
+                    }
+                }
+                template.SaveAs(path);
+            }
+
+            // MLGViewModel.ExportIECPointsToExcelOnFilepath.
+            using (var exporter = new IECPointsExporter(path))
+            {
+                exporter.Open();
+                exporter.WriteDeviceName(arnt.Name, arnt.Header);
+                exporter.WriteGeneralInfo(arnt.SerialNumber);
+                exporter.WriteCommunicationPortsInfo(arnt.CommPorts.ToArray());
+                exporter.ExportTracks(arnt);
+            }
+
+            using (var workbook = new XLWorkbook(path))
+            {
+                var sheet = workbook.Worksheet("KODY IEC_SSIN");
+                var mwe = arnt.Children.OfType<MWE_Model>().Single();
+                Assert.StartsWith("Urządzenie " + arnt.Name, sheet.Cell("B3").GetString());
+                Assert.Contains("Numer seryjny: 123456", sheet.Cell("B4").GetString());
+                Assert.Equal(arnt.CommPorts[0].Name, sheet.Cell("L4").GetString());
+                // First point: the MWE's first track, numbered 1, FUN = module address, INF = track.
+                Assert.Equal(1, sheet.Cell("B7").GetValue<int>());
+                Assert.Equal(mwe.Address, sheet.Cell("D7").GetValue<int>());
+                Assert.Equal(mwe.Tracks[0].Address, sheet.Cell("E7").GetValue<int>());
+                Assert.Equal("Wejscie 1", sheet.Cell("F7").GetString());
+                Assert.Equal("WE", sheet.Cell("G7").GetString());
+                Assert.Contains(sheet.Column("G").CellsUsed(), c => c.GetString() == "WY");
+            }
+        }
+    }
+}
