@@ -90,11 +90,14 @@ namespace IxvoNix.ViewModels.Concrete.Service
 
         private void ClearLogged()
         {
-            ConsoleText = string.Empty;
-            for (int i = 0; i < _lines.Count; i++)
+            lock (_lines)
             {
-                _lines.Dequeue();
-                _lines.Enqueue(string.Empty);
+                ConsoleText = string.Empty;
+                for (int i = 0; i < _lines.Count; i++)
+                {
+                    _lines.Dequeue();
+                    _lines.Enqueue(string.Empty);
+                }
             }
         }
 
@@ -155,9 +158,13 @@ namespace IxvoNix.ViewModels.Concrete.Service
                 return;
 
 
-            _lines.Dequeue();
-            _lines.Enqueue(text + "\r\n");
-            ConsoleText = _lines.Aggregate((sumString, line) => sumString = sumString + line);
+            // Frames are logged from every communicating thread at once.
+            lock (_lines)
+            {
+                _lines.Dequeue();
+                _lines.Enqueue(text + "\r\n");
+                ConsoleText = _lines.Aggregate((sumString, line) => sumString = sumString + line);
+            }
         }
 
         private bool UsePattern => !string.IsNullOrEmpty(_actualPattern);

@@ -436,11 +436,12 @@ namespace IxvoNix.ViewModels.Recorders.Controllers
 
         private IEnumerable<ModuleHeadersData> CreateModulesHeaders(ConfigurationObject confObj)
         {
-            // The fixed ZSZ channel headers always come first with address 0, followed by one
-            // header set per child that has tracks.
-            yield return CreateConstantHeadersDataForZSZ();
+            // A ZSZ's fixed channel headers come first with address 0, followed by one header set
+            // per module that has tracks: the ZSZ's children, or the NAD itself.
+            if (confObj is ZSZ_MLG)
+                yield return CreateConstantHeadersDataForZSZ();
 
-            foreach (var track in confObj.Children.OfType<IHasTracks>())
+            foreach (var track in confObj.Children.With(confObj).OfType<IHasTracks>())
             {
                 var headers = track.GetTracks()
                                   .Select(x => !string.IsNullOrEmpty(x.Header)

@@ -1,4 +1,3 @@
-using IxvoNix.Connect.Enums;
 using IxvoNix.Core;
 using IxvoNix.Core.ConcreteModels.MLG;
 using IxvoNix.Core.ConcreteModels.MLG.SC16;
@@ -7,22 +6,17 @@ using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Buffers;
 using IxvoNix.ViewModels.Buffers.Controllers;
 using IxvoNix.ViewModels.Buffers.Strategies;
-using IxvoNix.ViewModels.Buffers.Strategies.MLG;
 using IxvoNix.ViewModels.Cases;
-using IxvoNix.ViewModels.Command;
 using IxvoNix.ViewModels.Command.Base;
 using IxvoNix.ViewModels.Concrete.Modules.MLC;
-using IxvoNix.ViewModels.Concrete.Modules.MLG.SC16;
 using IxvoNix.ViewModels.Concrete.Modules.MWE;
 using IxvoNix.ViewModels.Concrete.Modules.SOLVATIX;
 using TrackViewModel = IxvoNix.ViewModels.Concrete.Modules.MLG.SC16.TrackViewModel;
-using IxvoNix.ViewModels.Data.Changelog;
 using IxvoNix.ViewModels.Events;
 using IxvoNix.ViewModels.Events.Controllers;
 using IxvoNix.ViewModels.Events.Interfaces;
 using IxvoNix.ViewModels.Events.Interpreters;
 using IxvoNix.ViewModels.Interfaces;
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -66,7 +60,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG
             // Created with 3, the same value that OnChildAdded forces on each child buffer
             // observer.
             this.BuffersObserver = new BufferObserver(this, 3);
-            this.BuffersObserver.Strategy = new SC16BufferHandlerStrategy();
+            this.BuffersObserver.Strategy = new Buffers.Strategies.MLG.SC16BufferHandlerStrategy();
             this.AddComponent(BuffersObserver);
 
             this.ExportToExcelCommand = new RelayCommand(this.ExportToIECExcel);

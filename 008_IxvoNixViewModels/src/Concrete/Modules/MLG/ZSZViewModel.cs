@@ -7,17 +7,12 @@ using System.Threading.Tasks;
 using IxvoNix.Core;
 using IxvoNix.Core.ConcreteModels;
 using IxvoNix.Core.ConcreteModels.MLG;
-using IxvoNix.Core.ConcreteModels.MLG.Concrete;
 using IxvoNix.Core.ConcreteModels.MLG.ZSZ;
-using IxvoNix.Core.ConcreteModels.MLG.ZSZ.Modules.Tracks;
 using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Buffers;
 using IxvoNix.ViewModels.Buffers.Controllers;
 using IxvoNix.ViewModels.Buffers.Strategies;
-using IxvoNix.ViewModels.Buffers.Strategies.MLG;
 using IxvoNix.ViewModels.Buffers.Strategies.Modules;
-using IxvoNix.ViewModels.Cases;
-using IxvoNix.ViewModels.Command;
 using IxvoNix.ViewModels.Command.Base;
 using IxvoNix.ViewModels.Concrete.Modules.MLG.ZSZ;
 using IxvoNix.ViewModels.Concrete.Modules.MLG.ZSZ.Modules;
@@ -35,7 +30,6 @@ using IxvoNix.ViewModels.LogicPoints.Observers;
 using IxvoNix.ViewModels.Misc;
 using IxvoNix.ViewModels.Recorders.Controllers;
 using IxvoNix.ViewModels.Recorders.Interfaces;
-using IxvoNix.ViewModels.Schematics.Concrete;
 
 using Common.Library;
 
@@ -157,7 +151,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG
 
             #region Buffer handler strategy initialization
 
-            this.BuffersObserver = new BufferObserver(this, 14) { Strategy = new ZSZBufferHandlerStrategy() };
+            this.BuffersObserver = new BufferObserver(this, 14) { Strategy = new Buffers.Strategies.MLG.ZSZBufferHandlerStrategy() };
             this.AddComponent(BuffersObserver);
             #endregion 
 
