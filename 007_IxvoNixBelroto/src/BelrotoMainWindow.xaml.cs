@@ -1,7 +1,6 @@
 using Microsoft.Win32;
-using Microsoft.Xaml.Behaviors.Core;
 using IxvoNix.Belroto.DataLineControl;
-using IxvoNix.Belroto.DataSets;
+using IxvoNix.Core.DataIO.Recordings;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -327,6 +326,11 @@ namespace IxvoNix.Belroto
         {
             if (e.ChangedButton == MouseButton.Left)
             {
+                // The canvas takes the keyboard focus for its arrow and Delete keys; with no plot
+                // shown there is nothing to measure.
+                MainChartCanvas.Focus();
+                if (SinusPlots.Items.Count == 0 && SquarePlots.Items.Count == 0)
+                    return;
                 Point position = e.GetPosition(MainChartCanvas);
 
                 if (position.X < LEFT_MARGIN || position.X > MainChartCanvas.ActualWidth - RIGHT_MARGIN)

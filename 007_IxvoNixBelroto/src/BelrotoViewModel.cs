@@ -2,10 +2,8 @@ using Common.Library;
 using OxyPlot;
 using OxyPlot.Axes;
 using IxvoNix.Core;
-using IxvoNix.Belroto.DataSets;
-using IxvoNix.Belroto.Packets;
+using IxvoNix.Core.DataIO.Recordings;
 using IxvoNix.Belroto.Plotters;
-using IxvoNix.Belroto.Recordings;
 using IxvoNix.Belroto.Strategies.CZAZSZ;
 using IxvoNix.Belroto.Strategies.Interfaces;
 using IxvoNix.Belroto.Utils;
@@ -341,11 +339,11 @@ namespace IxvoNix.Belroto
                         dialog.FileName,
                         ReportProgress))
                     {
-                        Reporter.Status(APPLICATION_STATUS.SUCCESS, "Zakończono zapisywanie pliku");
+                        Reporter.Status(APPLICATION_STATUS.NORMAL, "Zakończono zapisywanie pliku");
                     }
                     else
                     {
-                        Reporter.Status(APPLICATION_STATUS.FAILURE, "Zakończono zapisywanie pliku");
+                        Reporter.Status(APPLICATION_STATUS.ERROR, "Zakończono zapisywanie pliku");
                     }
                 }
             }
@@ -356,7 +354,7 @@ namespace IxvoNix.Belroto
         /// </summary>
         private void ReportProgress(int value)
         {
-            Reporter.Status(APPLICATION_STATUS.WORKING, $"Wykonano {value} %");
+            Reporter.Status(APPLICATION_STATUS.BUSY, $"Wykonano {value} %");
         }
 
         private async Task LoadDataFromSDCardAsync()
@@ -386,7 +384,7 @@ namespace IxvoNix.Belroto
                 // they were.
                 if (recording == null)
                 {
-                    Reporter.Status(APPLICATION_STATUS.FAILURE, "Nie udało się wczytać danych");
+                    Reporter.Status(APPLICATION_STATUS.ERROR, "Nie udało się wczytać danych");
                     return; 
                 }
                 // A file always gives a single recording, which then becomes the selection.
@@ -394,7 +392,7 @@ namespace IxvoNix.Belroto
                 System.Threading.Thread.Sleep(25);
                 // The setter also clears the plots of the previous recording.
                 SelectedRecording = Recordings[0];
-                Reporter.Status(APPLICATION_STATUS.SUCCESS, "Plik został wczytany poprawnie");
+                Reporter.Status(APPLICATION_STATUS.NORMAL, "Plik został wczytany poprawnie");
             }
         }
 

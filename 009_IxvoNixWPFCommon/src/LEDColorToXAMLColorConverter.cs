@@ -23,19 +23,19 @@ namespace IxvoNix.WPF.Common
                 // transparent.
                 switch ((IxvoNix.Core.ConcreteModels.MLC.LEDColor)value)
                 {
-                    case IxvoNix.Core.ConcreteModels.MLC.LEDColor.Blue:
+                    case IxvoNix.Core.ConcreteModels.MLC.LEDColor.BLUE:
                         return new SolidColorBrush(Color.FromRgb(0x2B,0x34,0xDC ));
-                    case IxvoNix.Core.ConcreteModels.MLC.LEDColor.Cyan:
+                    case IxvoNix.Core.ConcreteModels.MLC.LEDColor.CYAN:
                         return new SolidColorBrush(Color.FromRgb(0x00,0xF1,0xD2));
-                    case IxvoNix.Core.ConcreteModels.MLC.LEDColor.Green:
+                    case IxvoNix.Core.ConcreteModels.MLC.LEDColor.GREEN:
                         return new SolidColorBrush(Colors.Chartreuse);
-                    case IxvoNix.Core.ConcreteModels.MLC.LEDColor.Magenta:
+                    case IxvoNix.Core.ConcreteModels.MLC.LEDColor.MAGENTA:
                         return new SolidColorBrush(Colors.DarkOrchid);
-                    case IxvoNix.Core.ConcreteModels.MLC.LEDColor.Red:
+                    case IxvoNix.Core.ConcreteModels.MLC.LEDColor.RED:
                         return new SolidColorBrush(Colors.Red);
-                    case IxvoNix.Core.ConcreteModels.MLC.LEDColor.White:
+                    case IxvoNix.Core.ConcreteModels.MLC.LEDColor.WHITE:
                         return new SolidColorBrush(Colors.White);
-                    case IxvoNix.Core.ConcreteModels.MLC.LEDColor.Yellow:
+                    case IxvoNix.Core.ConcreteModels.MLC.LEDColor.YELLOW:
                         return new SolidColorBrush(Colors.Yellow);
                     default:
                         return new SolidColorBrush(Colors.Transparent);

@@ -1,4 +1,4 @@
-using IxvoNix.Core.Settings;
+using static IxvoNix.Core.Settings;
 using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Concrete.Modules.MLG;
 using IxvoNix.ViewModels.Concrete.Modules.MLG.MPW;
@@ -26,7 +26,7 @@ namespace IxvoNix.WPF.Common
                 var tmp = ((ModuleBaseViewModel)elementToCheck.ParentViewModel).Parent;
                 // Checked before the type tests, so a technician with full view always gets the
                 // default layout.
-                if (Properties.ShowFullView && Core.AccessControl.Check(Core.ACCESS_LEVEL.TECHNICIAN))
+                if (Properties.ShowFullView && Core.AccessControl.Check(Core.ACCESS_LEVEL.SERVICE))
                     return DefaultTemplate;
                 // These module types show logic points; SC64 and SC16 show signalization; every
                 // other type gets the default.

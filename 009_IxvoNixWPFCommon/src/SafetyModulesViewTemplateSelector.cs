@@ -1,4 +1,4 @@
-using IxvoNix.Core.ConcreteModels.LORLAVO.CZAZNT.Models.SafetyModules;
+using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules;
 using System;
 using System.Windows;
 using System.Windows.Controls;

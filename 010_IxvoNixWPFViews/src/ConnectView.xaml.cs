@@ -1,4 +1,3 @@
-using Common.Library.Wpf.ExtendedControls.Extensions;
 using IxvoNix.Connect.Enums;
 using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Concrete;

@@ -1,6 +1,3 @@
-using Common.Library.Wpf.BaseTypes.Extensions;
-using Common.Library.Wpf.CommonComponents.SimpleEditBox;
-using Common.Library.Wpf.ExtendedControls.Extensions;
 using IxvoNix.Core;
 using IxvoNix.ViewModels;
 using IxvoNix.ViewModels.Concrete.Service;

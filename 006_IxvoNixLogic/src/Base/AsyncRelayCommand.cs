@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using IxvoNix.Core;
 
 namespace IxvoNix.ViewModels.Command.Base
 {
@@ -42,9 +43,20 @@ namespace IxvoNix.ViewModels.Command.Base
             }
         }
 
+        /// <summary>
+        /// Runs from the view, where nobody awaits it: a failure or a cancellation is reported
+        /// instead of ending the program.
+        /// </summary>
         public async void Execute(object parameter = null)
         {
-            await ExecuteAsync();
+            try
+            {
+                await ExecuteAsync();
+            }
+            catch (Exception ex)
+            {
+                Reporter.LogError("Command failed.", ex);
+            }
         }
     }
 
@@ -86,9 +98,19 @@ namespace IxvoNix.ViewModels.Command.Base
             }
         }
 
+        /// <summary>
+        /// Runs from the view, as AsyncRelayCommand.Execute does.
+        /// </summary>
         public async void Execute(object parameter)
         {
-            await ExecuteAsync((T)parameter);
+            try
+            {
+                await ExecuteAsync((T)parameter);
+            }
+            catch (Exception ex)
+            {
+                Reporter.LogError("Command failed.", ex);
+            }
         }
     }
 }

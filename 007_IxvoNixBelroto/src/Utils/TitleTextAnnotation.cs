@@ -24,7 +24,7 @@ namespace IxvoNix.Belroto.Utils
             double y = PlotModel.PlotArea.Bottom - Y;
 
             var size = rc.MeasureText(Text, Font, FontSize, FontWeight);
-            rc.DrawRectangle(new OxyRect(x - 3, y - 3, size.Width + 6, size.Height + 6), OxyColors.White, OxyColors.LightGray, 1);
+            rc.DrawRectangle(new OxyRect(x - 3, y - 3, size.Width + 6, size.Height + 6), OxyColors.White, OxyColors.LightGray, 1, EdgeRenderingMode.Automatic);
             rc.DrawMultilineText(new ScreenPoint(x, y), Text, TextColor, Font, FontSize, FontWeight, 12);            
         }
 

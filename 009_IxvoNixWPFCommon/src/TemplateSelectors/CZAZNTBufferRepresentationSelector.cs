@@ -1,4 +1,4 @@
-using IxvoNix.ViewModels.Concrete.Modules.LORLAVO.CZAZNT.Buffers;
+using IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.Buffers;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -38,17 +38,17 @@ namespace IxvoNix.WPF.Common.TemplateSelectors
 
             switch (input.Type)
             {
-                case ConnectorType.RightToLeft_5: return Line_5_Template;
-                case ConnectorType.BottomToTop_10: return Line_10_Template;
-                case ConnectorType.RightToTop_3: return Square_3_Template;
-                case ConnectorType.RightToBottom_6: return Square_6_Template;
-                case ConnectorType.LeftToBottom_12: return Square_12_Template;
-                case ConnectorType.LeftToTop_9: return Square_9_Template;
-                case ConnectorType.BottomToRightTop_7: return Threeway_7_Template;
-                case ConnectorType.TopToLeftRight_14: return Threeway_14_Template;
-                case ConnectorType.BottomToLeftRight_13: return Threeway_13_Template;
-                case ConnectorType.TopToRightBottom_11: return Threeway_11_Template;
-                case ConnectorType.Crossroad_15: return Crossroad_15_Template;
+                case ConnectorType.Line_0_2: return Line_5_Template;
+                case ConnectorType.Line_1_3: return Line_10_Template;
+                case ConnectorType.Square_0_1: return Square_3_Template;
+                case ConnectorType.Square_1_2: return Square_6_Template;
+                case ConnectorType.Square_2_3: return Square_12_Template;
+                case ConnectorType.Square_3_0: return Square_9_Template;
+                case ConnectorType.Threeway_0_1_2: return Threeway_7_Template;
+                case ConnectorType.Threeway_1_2_3: return Threeway_14_Template;
+                case ConnectorType.Threeway_2_3_0: return Threeway_13_Template;
+                case ConnectorType.Threeway_3_0_1: return Threeway_11_Template;
+                case ConnectorType.Crossroad_0_1_2_3: return Crossroad_15_Template;
                 // Connector types not listed above are drawn with the Line_5 shape instead of
                 // failing.
                 default: return Line_5_Template;

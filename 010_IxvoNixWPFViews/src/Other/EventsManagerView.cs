@@ -8,7 +8,6 @@ using System.Windows.Input;
 using IxvoNix.ViewModels.Events;
 using IxvoNix.ViewModels.Events.Controllers;
 using IxvoNix.ViewModels.Events.EventReports;
-using Xceed.Wpf.Toolkit.Primitives;
 
 namespace IxvoNix.WPF.Views.Other
 {

@@ -5,9 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using IxvoNix.Belroto.DataSets;
-using IxvoNix.Belroto.Packets;
-using IxvoNix.Belroto.Recordings;
+using IxvoNix.Core.DataIO.Recordings;
 using IxvoNix.Belroto.Strategies.Models;
 
 namespace IxvoNix.Belroto.Strategies.Base
@@ -74,7 +72,7 @@ namespace IxvoNix.Belroto.Strategies.Base
                     string headerString = string.Format("{0},{1},{2}{3}", recording.StationName, recording.DeviceId, COMTRADE_VERSION, COMTRADE_LINE_TERMINATION);
                     await sw.WriteAsync(headerString);
                     Packet analogPacket = recording.Packets.FirstOrDefault(x => x.Type == DATA_TYPE.ANALOG);
-                    Packet digitalPacket = recording.Packets.FirstOrDefault(x => x.Type == DATA_TYPE.BINARY);
+                    Packet digitalPacket = recording.Packets.FirstOrDefault(x => x.Type == DATA_TYPE.BINARY) ?? new Packet(new DataSet[0]);
                     int totalNumberOfChannels = analogPacket.Sets.Count + digitalPacket.Sets.Count;
                     int numberOfAnalogChannels = analogPacket.Sets.Count;
                     int numberOfDigitalChannels = digitalPacket.Sets.Count;
@@ -222,6 +220,7 @@ namespace IxvoNix.Belroto.Strategies.Base
                 ushort digitalValues = default;
                 for (int i = 0; i < digitalStack.Count; i++)
                 {
+                    digitalValues = 0;
                     for (int z = 0; z < digitalStack[i].Length; z++)
                     {
                         // Bit position z % 16 places channel z of the group at the matching bit of
@@ -262,8 +261,7 @@ namespace IxvoNix.Belroto.Strategies.Base
 
             // The data file name is built from the configuration name with .DAT appended, whether
             // the configuration file ends in .CFG or .CFF.
-            string dataFilePath = Path.GetDirectoryName(configFilePath) + @"\" +
-             Path.GetFileNameWithoutExtension(configFilePath) + ".DAT";
+            string dataFilePath = Path.Combine(Path.GetDirectoryName(configFilePath), Path.GetFileNameWithoutExtension(configFilePath) + ".DAT");
             if (!File.Exists(dataFilePath))
             {
                 throw new ArgumentException($"Could not find corresponding DAT file");
@@ -324,7 +322,7 @@ namespace IxvoNix.Belroto.Strategies.Base
         private async Task<List<short[]>> LoadValues(string dataFilePath, ComtradeHeaderInfo loadedInfo, Action<int> progress)
         {
             // Any file type other than ASCII is read as binary.
-            return loadedInfo.FileType == ComtradeFileType.ASCII ? await ParseAsciiComtradeValues(dataFilePath, loadedInfo, progress) : await ParseBinaryComtradeValues(dataFilePath, loadedInfo, progress);
+            return loadedInfo.FileType == Enums.FILE_TYPE.ASCII ? await ParseAsciiComtradeValues(dataFilePath, loadedInfo, progress) : await ParseBinaryComtradeValues(dataFilePath, loadedInfo, progress);
         }
 
         /// <summary>
@@ -337,10 +335,10 @@ namespace IxvoNix.Belroto.Strategies.Base
         {            
             int numberOfSamples = loadedInfo.SampleRates.FirstOrDefault().NumberOfLastSample;
             // Each binary record is 4 bytes of sample number, 4 bytes of timestamp, 2 bytes per
-            // analog channel, and 2 bytes per complete group of 16 digital channels. The integer
-            // division drops a partial group. For example, 20 analog and 32 digital channels give
+            // analog channel, and 2 bytes per group of 16 digital channels, a partial group too (as
+            // the writer writes them). For example, 20 analog and 20 digital channels give
             // 8 + 40 + 4 = 52 bytes per sample.
-            int blockSize = 8 + loadedInfo.NumOfAnalogChannels * 2 + Convert.ToInt32(loadedInfo.NumOfDigitalChannels / 16) * 2;
+            int blockSize = 8 + loadedInfo.NumOfAnalogChannels * 2 + (loadedInfo.NumOfDigitalChannels + 15) / 16 * 2;
             var dataBuffer = new byte[blockSize];
             using (var reader = File.OpenRead(dataFilePath))
             {
@@ -367,9 +365,10 @@ namespace IxvoNix.Belroto.Strategies.Base
                     byte[] rawDataSectorAnalog = dataBuffer.Skip(8).Take(loadedInfo.NumOfAnalogChannels * 2).ToArray();
                     short[] parsedDataSectorAnalog = ParseAnalogBinaryComtradeData(rawDataSectorAnalog).ToArray();
                     // Everything after the analog words is read as digital data. Each byte yields
-                    // 8 states, bit 0 first, so one 16-bit word gives 16 channels.
+                    // 8 states, bit 0 first, so one 16-bit word gives 16 channels; the unused bits
+                    // of a partial group are dropped.
                     byte[] rawDataSectorDigital = dataBuffer.Skip(8 + loadedInfo.NumOfAnalogChannels * 2).ToArray();
-                    short[] parsedDataSectorDigital = ParseDigitalBinaryComtradeData(rawDataSectorDigital).ToArray();
+                    short[] parsedDataSectorDigital = ParseDigitalBinaryComtradeData(rawDataSectorDigital).Take(loadedInfo.NumOfDigitalChannels).ToArray();
                     short[] parsedDataSector = parsedDataSectorAnalog.Concat(parsedDataSectorDigital).ToArray();
                     // A record holding more values than the configuration declares is rejected. A
                     // record with fewer values leaves the remaining channels at zero for that
@@ -395,9 +394,10 @@ namespace IxvoNix.Belroto.Strategies.Base
         {
             for (int i = 0; i < rawDataSector.Length; i += 2)
             {
-                // Every 2 bytes form one signed analog value. Because the slice length is
-                // NumOfAnalogChannels * 2, an odd leftover byte never occurs here.
-                yield return Translator.ToInt16(rawDataSector, i);
+                // Every 2 bytes form one signed analog value, little-endian as the writer writes
+                // them. Because the slice length is NumOfAnalogChannels * 2, an odd leftover byte
+                // never occurs here.
+                yield return Translator.ToInt16(rawDataSector, i, Endianness.LittleEndian);
             }
         }
 

@@ -1,5 +1,5 @@
 using Common.Library;
-using IxvoNix.Belroto.Recordings;
+using IxvoNix.Core.DataIO.Recordings;
 using IxvoNix.Belroto.Strategies.Base;
 using IxvoNix.Belroto.Strategies.Models;
 using System;

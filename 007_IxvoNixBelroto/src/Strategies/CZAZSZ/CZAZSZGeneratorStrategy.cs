@@ -1,8 +1,6 @@
 using Common.Library;
 using IxvoNix.Core;
-using IxvoNix.Belroto.DataSets;
-using IxvoNix.Belroto.Packets;
-using IxvoNix.Belroto.Recordings;
+using IxvoNix.Core.DataIO.Recordings;
 using IxvoNix.Belroto.Strategies.Interfaces;
 using IxvoNix.Belroto.Strategies.Models;
 using IxvoNix.Belroto.Utils;
@@ -98,14 +96,14 @@ namespace IxvoNix.Belroto.Strategies.CZAZSZ
 
             for (int i = 0; i < count; i++)
             {
-                // The sine generator returns bytes; pairs are read as little-endian shorts, so the
-                // loop steps by 2.
-                var data = Generator.Sinus(Convert.ToUInt16(UInt16.MaxValue), rand.Next(20, 50),((rand.NextDouble() + 1) * 230), 8000);
+                // The sine generator returns bytes, two per sample, high byte first; pairs are read
+                // as big-endian shorts, so the loop steps by 2 and gives UInt16.MaxValue samples.
+                var data = Generator.Sinus(2u * UInt16.MaxValue, rand.Next(20, 50),((rand.NextDouble() + 1) * 230), 8000);
                 var list = new List<short>(UInt16.MaxValue);
 
                 for (int j = 0; j < data.Length; j+=2)
                 {
-                    list.Add(Common.Library.Translator.ToInt16(data, j, Endianness.LittleEndian));
+                    list.Add(Common.Library.Translator.ToInt16(data, j, Endianness.BigEndian));
                 }
 
                 yield return new AnalogDataSet
@@ -136,7 +134,7 @@ namespace IxvoNix.Belroto.Strategies.CZAZSZ
 
                 yield return new DigitalDataSet()
                 {
-                    Name = $"Sygnał analogowy {i + 1}",
+                    Name = $"Sygnał binarny {i + 1}",
                     RawValues = list.ToArray(),
                     Phase = "L1",
                     CicuitComponent = "",

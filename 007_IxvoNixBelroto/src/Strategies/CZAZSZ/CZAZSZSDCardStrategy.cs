@@ -1,10 +1,8 @@
 using Common.Library;
 using IxvoNix.Core;
-using IxvoNix.Belroto.DataSets;
+using IxvoNix.Core.DataIO.Recordings;
 using IxvoNix.Belroto.FileHandling;
 using IxvoNix.Belroto.Measurements;
-using IxvoNix.Belroto.Packets;
-using IxvoNix.Belroto.Recordings;
 using IxvoNix.Belroto.Strategies.Interfaces;
 using IxvoNix.Belroto.Strategies.Models;
 using IxvoNix.Belroto.Utils;
@@ -67,7 +65,7 @@ namespace IxvoNix.Belroto.Strategies.CZAZSZ
                 try
                 {
                     loadedInfos = await GatherInfos(reader);
-                    Reporter.Log(LOG_ENTRY_TYPE.Info, $"Gathered infos, count = {loadedInfos.Count}");
+                    Reporter.Log(LOG_ENTRY_TYPE.INFO, $"Gathered infos, count = {loadedInfos.Count}");
                 }
                 catch (Exception ex)
                 {
@@ -168,6 +166,7 @@ namespace IxvoNix.Belroto.Strategies.CZAZSZ
                         NumOfChannels = NUMBER_OF_ANALOG_CHANNELS,
                         StationName = string.Empty,
                     };
+                    loadedData.Add(lastRecording);
                 }
 
                 // The eight channels are read back to back from the measurement's sector; each
@@ -198,10 +197,6 @@ namespace IxvoNix.Belroto.Strategies.CZAZSZ
                     });
                 }
                 lastRecording.Packets.Add(new Packet(sets));
-
-                // A merged recording is added once per measurement, so the list can hold the same
-                // recording more than once.
-                loadedData.Add(lastRecording);
             }
 
             return loadedData;

@@ -1,5 +1,5 @@
 using Common.Library;
-using IxvoNix.Belroto.DataSets;
+using IxvoNix.Core.DataIO.Recordings;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -12,7 +12,7 @@ namespace IxvoNix.Belroto.Strategies.Models
     /// Configuration header of a COMTRADE file, filled in file order by Parse: station line,
     /// channel counts, channel lines, frequency, rates, times, file type, time multiplier.
     /// </summary>
-    public class ComtradeHeaderInfo
+    public class ComtradeHeaderInfo : ComtradeRecording
     {
         protected static readonly string CONFIG_HEADER_REGEX_PATTERN = @"^(?<StationName>.*?),(?<DeviceId>\d*?),(?<ComtradeRevYear>\d*).*";
         protected static readonly string CHANNELS_COUNT_REGEX_PATTERN = @"^(?<NumOfChannels>\d*?),(?<NumOfAnalogChannels>\d*?)A,(?<NumOfDigitalChannels>\d*?)D";
@@ -22,21 +22,8 @@ namespace IxvoNix.Belroto.Strategies.Models
         protected static readonly string TRIGGER_TIME_REGEX_PATTERN = @"(?<Day>\d{1,2})/(?<Month>\d{1,2})/(?<Year>\d{4}),(?<Hour>\d{1,2}):(?<Minute>\d{1,2}):(?<Second>[\d|.]*)$";
         private const string COMTRADE_LINE_TERMINATION = "\r\n";
 
-        public string StationName { get; set; }
-        public int DeviceId { get; set; }
         public int ComtradeRevYear { get; set; }
-        public int NumOfChannels { get; set; }
-        public int NumOfAnalogChannels { get; set; }
-        public int NumOfDigitalChannels { get; set; }
-        public AnalogDataSet[] AnalogChannels { get; set; }
-        public DigitalDataSet[] DigitalChannels { get; set; }
-        public double Frequency { get; set; }
-        public int NRates { get; set; }
-        public SampleRateInfo[] SampleRates { get; set; }
-        public DateTime StartTime { get; set; }
-        public DateTime TriggerTime { get; set; }
         public Enums.FILE_TYPE FileType { get; set; }
-        public double TimeMultiplier { get; set; }
 
         public static ComtradeHeaderInfo Parse(string headerFileContent)
         {

@@ -5,10 +5,6 @@ using System.Windows.Controls;
 
 using IxvoNix.Core;
 using IxvoNix.Core.ConcreteModels;
-using IxvoNix.Core.Domains.Interfaces;
-using Common.Library.Enums;
-using IxvoNix.ViewModels.Concrete;
-using IxvoNix.ViewModels.Interfaces.Modules;
 using IxvoNix.ViewModels.Concrete.Modules.MLC;
 
 namespace IxvoNix.WPF.Views.Modules.MLC
@@ -46,7 +42,11 @@ namespace IxvoNix.WPF.Views.Modules.MLC
             var dataGrid = (DataGrid)sender;
             var selected = dataGrid.SelectedItems;
 
-            ((IUsesTrackDuplication)ConcreteViewModel.CurrentLED.RepresentedLED).GetTrackDuplications().Concat(selected.Cast<TrackBase>());
+            // The selected tracks join the LED's duplications; AddTrack skips those already there.
+            foreach (var track in selected.OfType<TrackBase>().ToList())
+            {
+                ConcreteViewModel.AddTrackCommand.Execute(track);
+            }
         }
         private void DuplicationDataGrid_Loaded(object sender, RoutedEventArgs e)
         {
@@ -58,8 +58,8 @@ namespace IxvoNix.WPF.Views.Modules.MLC
                 
                 // Tracks match by their own Address and their parent's Address, not by reference,
                 // so separately created track objects still count as duplicates.
-                if (((IUsesTrackDuplication)led.RepresentedLED).GetTrackDuplications().Any(
-                    x => x.Address == item.Address && x.Parent.Address == item.Parent.Address))
+                if (((IUsesTrackDuplication)led.RepresentedLED).TrackSignalDuplications.Any(
+                    x => x.Address == item.Address && x.ParentAddress == item.Parent.Address))
                 {
                     DuplicationDataGrid.SelectedItems.Add(DuplicationDataGrid.Items[i]);
                 }

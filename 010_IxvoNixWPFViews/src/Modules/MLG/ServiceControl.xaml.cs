@@ -1,7 +1,5 @@
 namespace IxvoNix.WPF.Views.Modules.MLG
 {
-	using ICSharpCode.AvalonEdit;
-	using ICSharpCode.AvalonEdit.Search;
 	using IxvoNix.ViewModels;
 	using IxvoNix.ViewModels.Concrete.Modules.MLG;
 	using System;
@@ -90,7 +88,7 @@ namespace IxvoNix.WPF.Views.Modules.MLG
         {
 			// The reload command lives on the owning window's EditorViewModel. Without such a
 			// window the click does nothing.
-			var editorVM = Common.Library.VisualHelper.FindParent<Window>(sender as FrameworkElement)?.DataContext as EditorViewModel;
+			var editorVM = global::Common.Library.VisualHelper.FindParent<Window>(sender as FrameworkElement)?.DataContext as EditorViewModel;
 
 			if(editorVM != null)
             {

@@ -44,17 +44,22 @@ namespace IxvoNix.WPF.Views.Modules.SOLVATIX
 		{
 			IList selectedItems = ((DataGrid)sender).SelectedItems;
 
-			var ss = ((IUsesTrackDuplication)ConcreteViewModel.CurrentTrack).GetTrackDuplications().Concat(selectedItems.Cast<TrackBase>());
+			// The selected tracks join the current track's duplications; AddTrack skips those
+			// already there.
+			foreach (TrackDuplication selected in selectedItems.OfType<TrackDuplication>().ToList())
+			{
+				ConcreteViewModel.AddTrackDuplicationCommand.Execute(selected);
+			}
 		}
 
 		private void DuplicationDataGrid_Loaded(object sender, RoutedEventArgs e)
 		{
 			// Preselects rows already recorded as duplications of the current track. This needs
-			// the view model to be set and every row to be a TrackBase.
+			// the view model to be set and every row to be a TrackDuplication.
 			for (int i = 0; i < DuplicationDataGrid.Items.Count; i++)
 			{
-				TrackBase item = (TrackBase)DuplicationDataGrid.Items[i];
-				if (((IUsesTrackDuplication)ConcreteViewModel.CurrentTrack).GetTrackDuplications().Any(x => x.Address == item.Address && x.Parent.Address == item.Address))
+				TrackDuplication item = (TrackDuplication)DuplicationDataGrid.Items[i];
+				if (ConcreteViewModel.TracksDuplications.Any(x => x.Address == item.Address && x.ParentAddress == item.ParentAddress))
 				{
 					DuplicationDataGrid.SelectedItems.Add(DuplicationDataGrid.Items[i]);
 				}

@@ -4,11 +4,9 @@ using System.Windows.Controls;
 using IxvoNix.Core.ConcreteModels.MLG;
 using IxvoNix.Core.ConcreteModels.SOLVATIX;
 using IxvoNix.Core.Interfaces;
-using IxvoNix.Logic.ConcreteModuleLogics.MLG;
-using IxvoNix.Logic.ConcreteModuleLogics.SOLVATIX;
 using IxvoNix.ViewModels.Base;
 using IxvoNix.ViewModels.Concrete.Modules.MLG;
-using IxvoNix.ViewModels.Concrete.Modules.MPW;
+using MPWViewModel = IxvoNix.ViewModels.Concrete.Modules.MPW.MPWViewModel;
 using IxvoNix.ViewModels.Concrete.Modules.SOLVATIX;
 using IxvoNix.WPF.Views.Other;
 

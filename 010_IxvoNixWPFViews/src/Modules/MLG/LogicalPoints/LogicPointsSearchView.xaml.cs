@@ -5,7 +5,7 @@ namespace IxvoNix.WPF.Views.Modules.MLG.LogicalPoints
 	using System.Windows;
 	using System.Windows.Controls;
 	using System.Windows.Input;
-	using Common.Library;
+	using global::Common.Library;
 	using System.Linq;
 	using IxvoNix.Core.ConcreteModels.MLG;
 	public partial class LogicPointsSearchView : Window

@@ -52,30 +52,30 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT
                     // A value without a case keeps the currently shown tab.
                     switch (addedChoice.Value)
                     {
-                        case BUFFERS_TYPE.Ramp:
-                            // Tab names do not follow the enum names, for example Ramp shows Stan,
-                            // Peaks shows TrackBuffers and DigitalStates shows BitStates.
+                        case BUFFERS_TYPE.STATUS:
+                            // Tab names do not follow the enum names, for example STATUS shows
+                            // Stan, TRACKS shows TrackBuffers and BIT_STATES shows BitStates.
                             SwapSelectedItemToTarget(Stan);
                             break;
-                        case BUFFERS_TYPE.Peaks:
+                        case BUFFERS_TYPE.TRACKS:
                             SwapSelectedItemToTarget(TrackBuffers);
                             break;
-                        case BUFFERS_TYPE.Measurements:
+                        case BUFFERS_TYPE.MEASUREMENTS:
                             SwapSelectedItemToTarget(Measurements);
                             break;
-                        case BUFFERS_TYPE.Alarms:
+                        case BUFFERS_TYPE.ALARMS:
                             SwapSelectedItemToTarget(Alarms);
                             break;
-                        case BUFFERS_TYPE.AutomatikStatuses:
+                        case BUFFERS_TYPE.AUTOMATION_STATUSES:
                             SwapSelectedItemToTarget(AutomationStatuses);
                             break;
-                        case BUFFERS_TYPE.SafetyStatuses:
+                        case BUFFERS_TYPE.SAFETY_MODULES_STATUSES:
                             SwapSelectedItemToTarget(SafetyModulesStatuses);
                             break;
-                        case BUFFERS_TYPE.DigitalStates:
+                        case BUFFERS_TYPE.BIT_STATES:
                             SwapSelectedItemToTarget(BitStates);
                             break;
-                        case BUFFERS_TYPE.Service:
+                        case BUFFERS_TYPE.SERVICE:
                             SwapSelectedItemToTarget(Service);
                             break;
                     }

@@ -54,64 +54,64 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT
                     // Groups without a case leave the current tab shown.
                     switch (addedChoice.Value)
                     {
-                        case CONFIGURATION_GROUP.Basic:
+                        case CONFIGURATION_GROUP.BASIC:
                             SwapSelectedItemToTarget(BasicsTab);
                             break;
-                        case CONFIGURATION_GROUP.Field:
+                        case CONFIGURATION_GROUP.FIELD:
                             SwapSelectedItemToTarget(FieldTab);
                             break;
-                        case CONFIGURATION_GROUP.Safety:
+                        case CONFIGURATION_GROUP.SAFETY_MODULES:
                             SwapSelectedItemToTarget(SafetiesTab);
                             break;
-                        case CONFIGURATION_GROUP.Automation:
+                        case CONFIGURATION_GROUP.AUTOMATION:
                             SwapSelectedItemToTarget(AutomationTab);
                             break;
-                        case CONFIGURATION_GROUP.Communication:
+                        case CONFIGURATION_GROUP.COMMUNICATION:
                             SwapSelectedItemToTarget(CommunicationsTab);
                             break;
-                        case CONFIGURATION_GROUP.InternalInputs:
+                        case CONFIGURATION_GROUP.INTERNAL_INPUTS:
                             SwapSelectedItemToTarget(InternalInputsTab);
                             break;
-                        case CONFIGURATION_GROUP.InternalOutputs:
+                        case CONFIGURATION_GROUP.INTERNAL_OUTPUTS:
                             SwapSelectedItemToTarget(InternalOutputsTab);
                             break;
-                        case CONFIGURATION_GROUP.Recorders:
+                        case CONFIGURATION_GROUP.RECORDERS:
                             SwapSelectedItemToTarget(RecordersTab);
                             break;
-                        case CONFIGURATION_GROUP.Users:
+                        case CONFIGURATION_GROUP.USERS:
                             SwapSelectedItemToTarget(UsersTab);
                             break;
-                        case CONFIGURATION_GROUP.Timers:
+                        case CONFIGURATION_GROUP.TIMERS:
                             // Some tabs carry no "Tab" suffix, such as Timers, Alarms,
                             // Comparators, Generators, Confirmations, Control, Leds and Events.
                             // Their names must match the XAML as written.
                             SwapSelectedItemToTarget(Timers);
                             break;
-                        case CONFIGURATION_GROUP.Localization:
+                        case CONFIGURATION_GROUP.LOCALIZATION:
                             SwapSelectedItemToTarget(LocalizationTab);
                             break;
-                        case CONFIGURATION_GROUP.HardwareConfiguration:
+                        case CONFIGURATION_GROUP.HARDWARE:
                             SwapSelectedItemToTarget(HardwareConfigTab);
                             break;
-                        case CONFIGURATION_GROUP.Alarms:
+                        case CONFIGURATION_GROUP.ALARMS:
                             SwapSelectedItemToTarget(Alarms);
                             break;
-                        case CONFIGURATION_GROUP.Comparators:
+                        case CONFIGURATION_GROUP.COMPARATORS:
                             SwapSelectedItemToTarget(Comparators);
                             break;
-                        case CONFIGURATION_GROUP.Generators:
+                        case CONFIGURATION_GROUP.GENERATORS:
                             SwapSelectedItemToTarget(Generators);
                             break;
-                        case CONFIGURATION_GROUP.Confirmations:
+                        case CONFIGURATION_GROUP.CONFIRMATIONS:
                             SwapSelectedItemToTarget(Confirmations);
                             break;
-                        case CONFIGURATION_GROUP.Control:
+                        case CONFIGURATION_GROUP.CONTROL:
                             SwapSelectedItemToTarget(Control);
                             break;
-                        case CONFIGURATION_GROUP.Leds:
+                        case CONFIGURATION_GROUP.LEDS:
                             SwapSelectedItemToTarget(Leds);
                             break;
-                        case CONFIGURATION_GROUP.Events:
+                        case CONFIGURATION_GROUP.EVENTS:
                             SwapSelectedItemToTarget(Events);
                             break;
                     }

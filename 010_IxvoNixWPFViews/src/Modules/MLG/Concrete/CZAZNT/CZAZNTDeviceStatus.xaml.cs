@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT;
-using static IxvoNix.Core.ConcreteModels.MLG.CZAZNT.CZAZNTSystemStatus;
 
 namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT
 {

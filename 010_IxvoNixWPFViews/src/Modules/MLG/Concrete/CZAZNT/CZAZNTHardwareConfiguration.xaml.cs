@@ -5,7 +5,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.Hardware;
 using IxvoNix.Core.ConcreteModels.MLG;
-using static IxvoNix.Core.ConcreteModels.MLG.CZAZNT.CZAZNTSystemConfiguration;
+using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Enums;
 
 namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT
 {
@@ -35,8 +35,8 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT
                 {
                     // The execution values are compared by order: a 58TE execution also meets the
                     // 48TE threshold, so both extra slot grids are shown for it.
-                    Grid48TE.Visibility = _viewModel.Execution >= CZAZNTDeviceExecution.Execution_48TE_Platform ? Visibility.Visible : Visibility.Collapsed;
-                    Grid58TE.Visibility = _viewModel.Execution >= CZAZNTDeviceExecution.Execution_58TE_Platform ? Visibility.Visible : Visibility.Collapsed;
+                    Grid48TE.Visibility = _viewModel.Execution >= CZAZ_EXECUTION.CASE_48TE ? Visibility.Visible : Visibility.Collapsed;
+                    Grid58TE.Visibility = _viewModel.Execution >= CZAZ_EXECUTION.CASE_58TE ? Visibility.Visible : Visibility.Collapsed;
                 }
             }
         }
@@ -45,8 +45,8 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT
             // Only a configurator view model is accepted; any other value, including null when the
             // context is cleared, throws instead of leaving the handlers without a model.
             _viewModel = (e.NewValue as CZAZNTHardwareConfiguratorViewModel) ?? throw new ArgumentException("Invalid view model type");
-            Grid48TE.Visibility = _viewModel.Execution >= CZAZNTDeviceExecution.Execution_48TE_Platform ? Visibility.Visible : Visibility.Collapsed;
-            Grid58TE.Visibility = _viewModel.Execution >= CZAZNTDeviceExecution.Execution_58TE_Platform ? Visibility.Visible : Visibility.Collapsed;
+            Grid48TE.Visibility = _viewModel.Execution >= CZAZ_EXECUTION.CASE_48TE ? Visibility.Visible : Visibility.Collapsed;
+            Grid58TE.Visibility = _viewModel.Execution >= CZAZ_EXECUTION.CASE_58TE ? Visibility.Visible : Visibility.Collapsed;
         }
 
         private void Border_MouseEnter(object sender, MouseEventArgs e)

@@ -5,7 +5,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using IxvoNix.Core.ConcreteModels.MLG;
 using IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.Hardware;
-using static IxvoNix.Core.ConcreteModels.MLG.CZAZNT.CZAZNTSystemConfiguration;
+using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Enums;
 
 namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT
 {
@@ -32,8 +32,8 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT
             _viewModel = (e.NewValue as CZAZNTHardwareConfiguratorViewModel) ?? throw new ArgumentException("Invalid view model type");
             // The 58TE execution also satisfies the 48TE threshold here, so the larger platform
             // shows both extra grids.
-            Grid48TE.Visibility = _viewModel.Execution >= CZAZNTDeviceExecution.Execution_48TE_Platform ? Visibility.Visible : Visibility.Collapsed;
-            Grid58TE.Visibility= _viewModel.Execution >= CZAZNTDeviceExecution.Execution_58TE_Platform ? Visibility.Visible : Visibility.Collapsed;
+            Grid48TE.Visibility = _viewModel.Execution >= CZAZ_EXECUTION.CASE_48TE ? Visibility.Visible : Visibility.Collapsed;
+            Grid58TE.Visibility= _viewModel.Execution >= CZAZ_EXECUTION.CASE_58TE ? Visibility.Visible : Visibility.Collapsed;
         }
         private void OnCloseButtonClick(object sender, RoutedEventArgs e)
         {

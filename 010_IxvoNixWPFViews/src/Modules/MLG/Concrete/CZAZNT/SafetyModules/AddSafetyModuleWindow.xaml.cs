@@ -19,7 +19,7 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT.SafetyModules
         /// </summary>
         AddSafetyModuleViewModel _viewModel;
         /// <summary>
-        /// Holds either an AddableSafetyModuleBinding or an IDefaultConfigurationInfo, whichever
+        /// Holds either a SafetyModuleIdentificator or an IDefaultConfigurationInfo, whichever
         /// row was clicked last; null until a row is clicked.
         /// </summary>
         object _selectedConfigurationSource;
@@ -60,8 +60,6 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT.SafetyModules
                 }
             }
 
-            // A module row stores its AddableSafetyModuleBinding, not a SafetyModuleIdentificator,
-            // so this branch only fires if the binding type matches that type.
             if (_selectedConfigurationSource is SafetyModuleIdentificator safetyModuleIdentificator)
             {
                 if (_viewModel.Confirm(safetyModuleIdentificator))
@@ -89,15 +87,14 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT.SafetyModules
                 }
                 else
                 {
-                    _selectedConfigurationSource = addableModules;
+                    _selectedConfigurationSource = addableModules.Represented;
                 }
             }
         }
 
         /// <summary>
-        /// Version rows sit inside module rows, so this fires before the outer module handler and
-        /// e.Handled is left unset; the outer handler then overwrites the selection unless its
-        /// DataContext is not an AddableSafetyModuleBinding.
+        /// Version rows sit inside module rows, so this fires before the outer module handler;
+        /// e.Handled stops the outer handler from overwriting the chosen version.
         /// </summary>
         private void SafetyModuleVersion_MouseDown(object sender, MouseButtonEventArgs e)
         {
@@ -111,6 +108,8 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT.SafetyModules
                 {
                     _selectedConfigurationSource = sourceConfiguration;
                 }
+
+                e.Handled = true;
             }
         }
 

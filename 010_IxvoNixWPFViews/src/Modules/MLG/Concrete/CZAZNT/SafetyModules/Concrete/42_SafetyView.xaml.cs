@@ -1,4 +1,3 @@
-using IxvoNix.Logic.Helpers.ViewHelpers;
 using IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT.Other;
 using IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.SafetyModules;
 using System.Windows;

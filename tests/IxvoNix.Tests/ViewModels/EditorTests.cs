@@ -1,0 +1,105 @@
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Common.Library;
+using IxvoNix.Core;
+using IxvoNix.Core.ConcreteModels.MLG.ARNT;
+using IxvoNix.Core.ConcreteModels.MLG.SC16;
+using IxvoNix.Core.DataIO.IOTasks;
+using IxvoNix.Tests.Device;
+using IxvoNix.ViewModels.AccessControls;
+using IxvoNix.ViewModels.Concrete;
+using IxvoNix.ViewModels.Concrete.Modules.MLG;
+using IxvoNix.ViewModels.Delegates;
+using Xunit;
+
+namespace IxvoNix.Tests.ViewModels
+{
+    /// <summary>
+    /// The main window's jobs through the view models EditorViewModel wires, against the ARN-T
+    /// stand-in.
+    /// </summary>
+    public class EditorTests
+    {
+        [Fact]
+        public async Task ConnectedDeviceOpensInTheExplorerFetched()
+        {
+            var (editor, device) = await Editor.OpenArntAsync();
+
+            Assert.NotNull(editor.ConfigurationIoVm);
+            Assert.NotNull(editor.ConnectionControlViewModel);
+            Assert.NotNull(editor.ServiceViewModel);
+            Assert.NotNull(editor.ToolsMenuViewModel);
+            Assert.IsType<ARNTViewModel>(device);
+            Assert.Equal(4, device.Children.Count);
+        }
+
+        [Fact]
+        public async Task LoggedInUserWritesAndFetchesAndTheLogoutEndsIt()
+        {
+            var (editor, device) = await Editor.OpenArntAsync();
+            var panel = new StandardAccessControlPanelViewModel(device) { LevelPassword = "1111".ToSecureString() };
+            panel.SelectedLevel = panel.AvailableLevels[0];
+
+            panel.ChangeAccessLevelCommand.Execute(null);
+            Assert.Equal(ACCESS_LEVEL.CONFIGURATION_LEVEL_1, device.ConfObj.AccessLevel);
+            await editor.ConfigurationIoVm.WriteAllConfigurationsCommand.ExecuteAsync(device);
+            Assert.Equal(DEVICE_STATE.IN_SYNC, device.ConfObj.State);
+            await editor.ConfigurationIoVm.FetchAllConfigurationsCommand.ExecuteAsync(device);
+            Assert.Equal(DEVICE_STATE.IN_SYNC, device.ConfObj.State);
+
+            Reporter.StatusEventHandler cancel = (sender, status, text) => editor.ConfigurationIoVm.CancelAllOperationsCommand.Execute(null);
+            Reporter.Instance.NewStatus += cancel;
+            await Assert.ThrowsAnyAsync<System.OperationCanceledException>(() => editor.ConfigurationIoVm.FetchAllConfigurationsCommand.ExecuteAsync(device));
+            Reporter.Instance.NewStatus -= cancel;
+            Assert.NotEqual(DEVICE_STATE.IN_SYNC, device.ConfObj.State);
+
+            panel.LogoutFromAllCommand.Execute(null);
+            Assert.Equal(ACCESS_LEVEL.OBSERVER, device.ConfObj.AccessLevel);
+        }
+
+        [Fact]
+        public async Task ChangedPasswordReachesTheDevice()
+        {
+            var (editor, device) = await Editor.OpenArntAsync();
+            var panel = new StandardAccessControlPanelViewModel(device) { LevelPassword = "1111".ToSecureString() };
+            panel.SelectedLevel = panel.AvailableLevels[0];
+            panel.ChangeAccessLevelCommand.Execute(null);
+
+            async Task<string> Change(string from, string to)
+            {
+                new ChangePasswordViewModel(editor.ConfigurationExplorerViewModel) { SelectedConfig = device, OldPassword = from.ToSecureString(), NewPassword = to.ToSecureString(), CloseAction = () => { } }
+                    .PasswordChangeCommand.Execute(null);
+                await editor.ConfigurationIoVm.WriteAllConfigurationsCommand.ExecuteAsync(device);
+                var fetched = await DeviceImages.FetchAsync<ARNT_MLG>(DeviceImages.Arnt());
+                return fetched.LevelOnePassword;
+            }
+
+            Assert.Equal("2222", await Change("1111", "2222"));
+            Assert.Equal("1111", await Change("2222", "1111"));
+        }
+
+        [Fact]
+        public async Task ConfigurationIsSavedOpenedAndTheExplorerAddsAndRemoves()
+        {
+            var (editor, device) = await Editor.OpenArntAsync();
+            var explorer = editor.ConfigurationExplorerViewModel;
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
+            await editor.FileMenuViewModel.HandleRequestAsync(new FileOperationRequest(FILE_OPERATION.SAVE_AS, device, path));
+            await editor.FileMenuViewModel.HandleRequestAsync(new FileOperationRequest(FILE_OPERATION.LOAD_FROM_FILE, null, path));
+            Assert.Equal(2, explorer.CurrentConfigurations.Count);
+            Assert.Equal(device.Children.Select(c => c.ConfObj.GetType()), explorer.CurrentConfigurations[1].Children.Select(c => c.ConfObj.GetType()));
+
+            new AddDeviceViewModel(explorer.OnDeviceCreatorTypeSelected).ConfirmCommand.Execute(ConfigurationObjectDatabase.GetDevice(typeof(SC16_MLG)));
+            var added = explorer.CurrentConfigurations.Last();
+            explorer.CurrentlySelected = added;
+            explorer.OnModuleCreatorTypeSelected((ConfigurationObject)ConfigurationObjectDatabase.GetAvailableModules(added.ConfObj).First());
+            Assert.Single(added.Children);
+            explorer.RemoveObjectCommand.Execute(added.Children.First());
+            Assert.Empty(added.Children);
+            explorer.RemoveObjectCommand.Execute(added);
+            Assert.Equal(2, explorer.CurrentConfigurations.Count);
+        }
+    }
+}
