@@ -145,10 +145,9 @@ namespace IxvoNix.Belroto
 
 
             // DisplayData runs on a pool thread and changes these collections, so each one gets
-            // its own lock object for WPF bindings.
-            BindingOperations.EnableCollectionSynchronization(SinusPlots, new object());
-            BindingOperations.EnableCollectionSynchronization(SquarePlots, new object());
-            BindingOperations.EnableCollectionSynchronization(DisplayedSets, new object());
+            // its own lock object for WPF bindings (where WPF is loaded; a test host has none).
+            if (AppDomain.CurrentDomain.GetAssemblies().Any(a => a.GetName().Name == "PresentationFramework"))
+                EnableCollectionSynchronization();
             MainPlotController = new PlotController();
             // Left mouse button and the left and right arrow keys are unbound, so they no longer
             // act on any plot that uses this controller.
@@ -170,6 +169,13 @@ namespace IxvoNix.Belroto
             // one is preselected, or null when there are none.
             Drives = new SafeObservableCollection<DriveInfo>(DriveInfo.GetDrives().Where(isRemovable));
             CurrentlySelectedDrive = Drives.FirstOrDefault();
+        }
+
+        private void EnableCollectionSynchronization()
+        {
+            BindingOperations.EnableCollectionSynchronization(SinusPlots, new object());
+            BindingOperations.EnableCollectionSynchronization(SquarePlots, new object());
+            BindingOperations.EnableCollectionSynchronization(DisplayedSets, new object());
         }
 
         private void ChangeColor(DataSet set)
@@ -421,6 +427,8 @@ namespace IxvoNix.Belroto
         {
             SquarePlots.Clear();
             SinusPlots.Clear();
+            // The sets shown are no longer, so the tree shows them unticked when it comes back.
+            DisplayedSets.ForEach(p => p.set.IsDisplayed = false);
             DisplayedSets.Clear();
             PlotsListEmpty.Invoke(this, EventArgs.Empty);
         }

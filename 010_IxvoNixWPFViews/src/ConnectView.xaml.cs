@@ -41,12 +41,12 @@ namespace IxvoNix.WPF.Views
         {
             // Serial raises the timeout to at least 40 and Modbus TCP or GSM to at least 100; a
             // larger value the user typed is kept.
-            if(_vm.SelectedProtocol == PROTOCOL_TYPE.SERIAL)
+            if(_vm.SelectedProtocol == PROTOCOL_TYPE.MODBUS_RTU)
             {
                 if (TimeoutValueUpDown.Value < 40)
                     TimeoutValueUpDown.Value = 40;
             }
-            else if (_vm.SelectedProtocol == PROTOCOL_TYPE.MODBUS_TCP || _vm.SelectedProtocol == PROTOCOL_TYPE.GSM)
+            else if (_vm.SelectedProtocol == PROTOCOL_TYPE.MODBUS_TCP)
             {
                 if (TimeoutValueUpDown.Value < 100)
                     TimeoutValueUpDown.Value = 100;

@@ -30,7 +30,7 @@ namespace IxvoNix.WPF.Views
 			{
 				// Only the service account logs in here. On failure the window stays open and its
 				// border turns red.
-				if (AccessControl.Instance.LogInUser("service", PasswordBox.SecurePassword))
+				if (AccessControl.Instance.LogIn("service", PasswordBox.SecurePassword))
 				{
 					Close();
 				}

@@ -20,7 +20,7 @@ namespace IxvoNix.Belroto.Plotters
             var analog = set as AnalogDataSet;
             var model = new PlotModel { PlotMargins = new OxyThickness(38, double.NaN, 14, double.NaN) };
 
-            var timeAxis = new DateTimeAxis { Key = "TimeAxis", Position = AxisPosition.Bottom, StringFormat = "HH:mm:ss.fff" };
+            var timeAxis = new DateTimeAxis { Key = "TimeAxis", Position = AxisPosition.Bottom };
             timeAxis.AxisChanged += timeAxisChanged;
             model.Axes.Add(timeAxis);
             model.Axes.Add(analog != null
@@ -39,7 +39,7 @@ namespace IxvoNix.Belroto.Plotters
                 series.Points.Add(new DataPoint(start + i * step, value));
             }
             model.Series.Add(series);
-            model.Annotations.Add(new TitleTextAnnotation { Text = set.Name, X = 4, Y = 18 });
+            model.Annotations.Add(new TitleTextAnnotation { Text = set.Name, X = 4, Y = 18, TextColor = OxyColors.Black, FontSize = 11 });
             // Updated at once, so its axes know their series and ranges before a view first draws it.
             ((IPlotModel)model).Update(true);
             return model;

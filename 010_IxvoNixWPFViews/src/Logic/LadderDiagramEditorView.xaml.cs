@@ -103,7 +103,7 @@ namespace IxvoNix.WPF.Views.Logic
                         BorderThickness = new Thickness(0),
                         Margin = new Thickness(0),
                         Background = Brushes.Transparent,
-                        Tag = i % 2 > 0 ? DragDropElementType.Connector : DragDropElementType.FunctionBlock
+                        Tag = i % 2 > 0 ? DragDropElementType.Connector : DragDropElementType.LadderElement
                     };
                     cellContainer.MouseEnter += CellContainer_MouseEnter;
                     cellContainer.MouseLeave += CellContainer_MouseLeave;
@@ -141,7 +141,7 @@ namespace IxvoNix.WPF.Views.Logic
         {
             // A function block stretches its border across the columns and rows it uses. The high
             // z-index draws it above the neighbouring cells it overlaps.
-            if (e.NewValue is FunctionBlock functionBlock)
+            if (e.NewValue is IxvoNix.Logic.Ladder.Elements.FunctionBlock functionBlock)
             {
                 ContentPresenter presenter = sender as ContentPresenter;
                 Border border = VisualTreeHelper.GetParent(presenter) as Border;
@@ -307,7 +307,7 @@ namespace IxvoNix.WPF.Views.Logic
         private void CellContainer_DragLeave(object sender, DragEventArgs e)
         {
             Border cell = sender as Border;
-            ChangeCellState(cell, CellState.None);
+            ChangeCellState(cell, CellState.Neutral);
         }
 
         private void CellContainer_DragEnter(object sender, DragEventArgs e)
@@ -319,21 +319,21 @@ namespace IxvoNix.WPF.Views.Logic
                 // a cell whose tag matches their type.
                 DragDropElementType cellType = (DragDropElementType)cell.Tag;
 
-                if (element.Type == DragDropElementType.FunctionBlock || element.Type == cellType)
-                    ChangeCellState(cell, CellState.Active);
+                if (element.Type == DragDropElementType.LadderElement || element.Type == cellType)
+                    ChangeCellState(cell, CellState.DragOverAllowed);
                 else
-                    ChangeCellState(cell, CellState.NotAllowed);
+                    ChangeCellState(cell, CellState.DragOverDisallowed);
             }
         }
 
         private void CellContainer_MouseLeave(object sender, MouseEventArgs e)
         {
-            ChangeCellState(sender as Border, CellState.None);
+            ChangeCellState(sender as Border, CellState.Neutral);
         }
 
         private void CellContainer_MouseEnter(object sender, MouseEventArgs e)
         {
-            ChangeCellState(sender as Border, CellState.InView);
+            ChangeCellState(sender as Border, CellState.MouseOver);
         }
 
         private void AvailableElementsList_PreviewMouseDown(object sender, MouseButtonEventArgs e)
@@ -351,17 +351,17 @@ namespace IxvoNix.WPF.Views.Logic
         {
             switch (state)
             {
-                case CellState.InView:
+                case CellState.MouseOver:
                     cell.BorderBrush = Brushes.Black;
                     cell.BorderThickness = new Thickness(1);
                     break;
 
-                case CellState.Active:
+                case CellState.DragOverAllowed:
                     cell.BorderBrush = Brushes.Green;
                     cell.BorderThickness = new Thickness(1);
                     break;
 
-                case CellState.NotAllowed:
+                case CellState.DragOverDisallowed:
                     cell.BorderBrush = Brushes.Red;
                     cell.BorderThickness = new Thickness(1);
                     break;

@@ -46,7 +46,7 @@ namespace IxvoNix.WPF.Views.Other
             // Strictly greater than ADMINISTRATOR, so administrators themselves cannot add rows by
             // hand. Read once at construction; a later change of access level is not applied.
             DuplicationDataGrid.CanUserAddRows = AccessControl.GetCurrentAccessLevel() >
-                ACCESS_LEVEL.ADMINISTRATOR;
+                ACCESS_LEVEL.ADMIN;
 
             this.Loaded += DuplicationView_Loaded;
         }

@@ -35,7 +35,7 @@ namespace IxvoNix.WPF.Views.Other
             // Strictly greater than ADMINISTRATOR; the level is read once, when the window is
             // built.
             LogicPointsGrid.CanUserAddRows = AccessControl.GetCurrentAccessLevel() >
-                                             ACCESS_LEVEL.ADMINISTRATOR;
+                                             ACCESS_LEVEL.ADMIN;
         }
 
         private void LogicalPointsView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)

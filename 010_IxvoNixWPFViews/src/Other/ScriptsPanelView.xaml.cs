@@ -44,16 +44,16 @@ namespace IxvoNix.WPF.Views.Other
                 // leaves the buttons as they are.
                 switch (_vm.ScriptState)
                 {
-                    case Core.DataIO.Scripts.SCRIPT_EXECUTION_STATE.STARTED:
+                    case Core.DataIO.Scripts.SCRIPT_EXECUTION_STATE.NO_SCRIPT:
                         ChangeButtonsSettings(false, false, false, false);
                         break;
-                    case Core.DataIO.Scripts.SCRIPT_EXECUTION_STATE.PRESTARTED:
+                    case Core.DataIO.Scripts.SCRIPT_EXECUTION_STATE.NOT_STARTED:
                         ChangeButtonsSettings(true, false, false, true);
                         break;
                     case Core.DataIO.Scripts.SCRIPT_EXECUTION_STATE.PAUSED:
                         ChangeButtonsSettings(true, true, false, true);
                         break;
-                    case Core.DataIO.Scripts.SCRIPT_EXECUTION_STATE.RESUMED:
+                    case Core.DataIO.Scripts.SCRIPT_EXECUTION_STATE.RUNNING:
                         ChangeButtonsSettings(false, true, true, false);
                         break;
                     case Core.DataIO.Scripts.SCRIPT_EXECUTION_STATE.STOPPED:
@@ -65,7 +65,7 @@ namespace IxvoNix.WPF.Views.Other
             {
                 // Runs on whatever thread raised the event, with no dispatcher hop. The chooser is
                 // locked only when the script carries its own MediumInfo.
-                ConnectionChooserCombobox.IsEnabled = _vm.CurrentScript.MediumInfo == null;
+                ConnectionChooserCombobox.IsEnabled = _vm.CurrentScript?.MediumInfo == null;
             }
         }
 

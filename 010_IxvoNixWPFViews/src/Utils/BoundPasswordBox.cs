@@ -48,9 +48,9 @@ namespace IxvoNix.WPF.Views.Utils
             dp.SetValue(PasswordProperty, value);
         }
 
-        public static string GetSecurePassword(DependencyObject dp)
+        public static SecureString GetSecurePassword(DependencyObject dp)
         {
-            return (string)dp.GetValue(SecurePasswordProperty);
+            return (SecureString)dp.GetValue(SecurePasswordProperty);
         }
 
         public static void SetSecurePassword(DependencyObject dp, SecureString value)

@@ -39,6 +39,13 @@ namespace IxvoNix.Tests.Device
 
         public static int ArntModbusPort => Port("IXVONIX_ARNT_MODBUS_PORT", 5023);
 
+        /// <summary>
+        /// A second ARN-T for the view models' tests (their background polling keeps its own link).
+        /// </summary>
+        public static int ViewModelsArntTalmerenPort => Port("IXVONIX_VM_ARNT_TALMEREN_PORT", 5024);
+
+        public static int ViewModelsArntModbusPort => Port("IXVONIX_VM_ARNT_MODBUS_PORT", 5025);
+
         public static DeviceConnection Connection(PROTOCOL_TYPE protocol, int port, byte deviceType, byte address = 1, int timeout = 200)
         {
             var info = new EthernetConnectionInfo { Medium = MEDIUM_TYPE.ETHERNET, Protocol = protocol, Address = "127.0.0.1", Port = port, Timeout = timeout };

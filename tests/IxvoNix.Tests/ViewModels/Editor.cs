@@ -16,6 +16,18 @@ namespace IxvoNix.Tests.ViewModels
     /// </summary>
     internal static class Editor
     {
+        private static readonly System.Collections.Generic.List<EditorViewModel> _opened = new System.Collections.Generic.List<EditorViewModel>();
+
+        /// <summary>
+        /// Stops the buffer polling of every editor opened so far, so no test's device traffic
+        /// runs into the next test.
+        /// </summary>
+        public static void StopAll()
+        {
+            _opened.ForEach(editor => editor.BufferManagerVm.DeviceChanged(null, null));
+            _opened.Clear();
+        }
+
         public static async Task<bool> WaitFor(Func<bool> condition, int milliseconds = 20000)
         {
             var watch = Stopwatch.StartNew();
@@ -29,10 +41,11 @@ namespace IxvoNix.Tests.ViewModels
         public static async Task<(EditorViewModel editor, ModuleBaseViewModel device)> OpenArntAsync()
         {
             var editor = new EditorViewModel();
+            _opened.Add(editor);
             ViewModelDatabase.Load();
             Settings.Properties.AutoFetchEnabled = true;
 
-            editor.HandleConfigurationOpenRequest(DeviceImages.Arnt());
+            editor.HandleConfigurationOpenRequest(DeviceImages.Connection(global::IxvoNix.Connect.Enums.PROTOCOL_TYPE.TALMEREN, DeviceImages.ViewModelsArntTalmerenPort, DeviceImages.ARNT));
 
             var explorer = editor.ConfigurationExplorerViewModel;
             Assert.True(await WaitFor(() => explorer.CurrentConfigurations.Count == 1));

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -19,8 +20,10 @@ namespace IxvoNix.Tests.ViewModels
     /// The main window's jobs through the view models EditorViewModel wires, against the ARN-T
     /// stand-in.
     /// </summary>
-    public class EditorTests
+    public class EditorTests : IDisposable
     {
+        public void Dispose() => Editor.StopAll();
+
         [Fact]
         public async Task ConnectedDeviceOpensInTheExplorerFetched()
         {
@@ -71,7 +74,7 @@ namespace IxvoNix.Tests.ViewModels
                 new ChangePasswordViewModel(editor.ConfigurationExplorerViewModel) { SelectedConfig = device, OldPassword = from.ToSecureString(), NewPassword = to.ToSecureString(), CloseAction = () => { } }
                     .PasswordChangeCommand.Execute(null);
                 await editor.ConfigurationIoVm.WriteAllConfigurationsCommand.ExecuteAsync(device);
-                var fetched = await DeviceImages.FetchAsync<ARNT_MLG>(DeviceImages.Arnt());
+                var fetched = await DeviceImages.FetchAsync<ARNT_MLG>(DeviceImages.Connection(global::IxvoNix.Connect.Enums.PROTOCOL_TYPE.TALMEREN, DeviceImages.ViewModelsArntTalmerenPort, DeviceImages.ARNT));
                 return fetched.LevelOnePassword;
             }
 

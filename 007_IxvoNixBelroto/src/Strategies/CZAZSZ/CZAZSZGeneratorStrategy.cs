@@ -108,6 +108,9 @@ namespace IxvoNix.Belroto.Strategies.CZAZSZ
 
                 yield return new AnalogDataSet
                 {
+                    // COMTRADE numbers channels from 1 and needs P or S scaling in the line.
+                    Index = i + 1,
+                    Scaling = 'P',
                     Name = $"Sygnał analogowy {i + 1}",
                     Max = list.Max(),
                     Min = list.Min(),
@@ -138,7 +141,7 @@ namespace IxvoNix.Belroto.Strategies.CZAZSZ
                     RawValues = list.ToArray(),
                     Phase = "L1",
                     CicuitComponent = "",
-                    Index = i,
+                    Index = i + 1,
                     NormalState = false,
                 };
             }

@@ -179,7 +179,7 @@ namespace IxvoNix.Belroto.Strategies.Models
                 // Seconds keep a fraction; only whole milliseconds are kept, so "12.3456" gives 12
                 // s 345 ms.
                 var secondsPart = (int)Math.Truncate(seconds);
-                var millisecondsPart = (int)Math.Truncate((seconds - secondsPart) * 1000);
+                var millisecondsPart = (int)Math.Truncate(Math.Round((seconds - secondsPart) * 1000, 3));
                 this.StartTime = new DateTime(year, month, day, hour, minute, secondsPart, millisecondsPart);
             }
 
@@ -193,7 +193,7 @@ namespace IxvoNix.Belroto.Strategies.Models
                 var minute = int.Parse(triggerTimeMatch.Groups["Minute"].Value);
                 var seconds = double.Parse(triggerTimeMatch.Groups["Second"].Value, CultureInfo.InvariantCulture);
                 var secondsPart = (int)Math.Truncate(seconds);
-                var millisecondsPart = (int)Math.Truncate((seconds - secondsPart) * 1000);
+                var millisecondsPart = (int)Math.Truncate(Math.Round((seconds - secondsPart) * 1000, 3));
                 this.TriggerTime = new DateTime(year, month, day, hour, minute, secondsPart, millisecondsPart);
             }
         }

@@ -43,10 +43,10 @@ namespace IxvoNix.WPF.Views.Modules.MLC
             var selected = dataGrid.SelectedItems;
 
             // The selected tracks join the LED's duplications; AddTrack skips those already there.
-            foreach (var track in selected.OfType<TrackBase>().ToList())
-            {
-                ConcreteViewModel.AddTrackCommand.Execute(track);
-            }
+            // AddTrack takes the track out of the grid's list, so it runs after this selection
+            // change is over.
+            var tracks = selected.OfType<TrackBase>().ToList();
+            Dispatcher.BeginInvoke(new Action(() => tracks.ForEach(ConcreteViewModel.AddTrackCommand.Execute)));
         }
         private void DuplicationDataGrid_Loaded(object sender, RoutedEventArgs e)
         {

@@ -45,11 +45,10 @@ namespace IxvoNix.WPF.Views.Modules.SOLVATIX
 			IList selectedItems = ((DataGrid)sender).SelectedItems;
 
 			// The selected tracks join the current track's duplications; AddTrack skips those
-			// already there.
-			foreach (TrackDuplication selected in selectedItems.OfType<TrackDuplication>().ToList())
-			{
-				ConcreteViewModel.AddTrackDuplicationCommand.Execute(selected);
-			}
+			// already there. It takes them out of the grid's list, so it runs after this selection
+			// change is over.
+			var tracks = selectedItems.OfType<TrackDuplication>().ToList();
+			Dispatcher.BeginInvoke(new Action(() => tracks.ForEach(ConcreteViewModel.AddTrackDuplicationCommand.Execute)));
 		}
 
 		private void DuplicationDataGrid_Loaded(object sender, RoutedEventArgs e)

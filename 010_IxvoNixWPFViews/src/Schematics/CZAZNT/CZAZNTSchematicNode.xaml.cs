@@ -73,7 +73,7 @@ namespace IxvoNix.WPF.Views.Schematics.CZAZNT
 
         private ImageSource GetImageSource(bool isOpen, NODE_TYPE type)
         {
-            if (type == NODE_TYPE.BREAKER)
+            if (type == NODE_TYPE.CIRCUIT_BREAKER)
             {
                 if (isOpen == true) return new BitmapImage(new Uri("/Resources/Schematics/Icons/BreakerOpened.png", UriKind.Relative));
                 else return new BitmapImage(new Uri("/Resources/Schematics/Icons/BreakerClosed.png", UriKind.Relative));
@@ -90,11 +90,11 @@ namespace IxvoNix.WPF.Views.Schematics.CZAZNT
         {
             switch (state)
             {
-                case NODE_STATE.CLOSED:
+                case NODE_STATE.CLOSE:
                     return new SolidColorBrush(Color.FromRgb(51, 204, 51));
                 case NODE_STATE.OPEN:
                     return new SolidColorBrush(Color.FromRgb(248, 0, 0));
-                case NODE_STATE.BLOCKED:
+                case NODE_STATE.ERROR:
                     return new SolidColorBrush(Color.FromRgb(0, 128, 255));
                 // Any state other than closed, open or blocked falls back to grey.
                 default:

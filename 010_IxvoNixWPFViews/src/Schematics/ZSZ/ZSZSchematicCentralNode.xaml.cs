@@ -89,7 +89,7 @@ namespace IxvoNix.WPF.Views.Schematics.ZSZ
         /// </summary>
         private ImageSource GetImageSource(bool isOpen, IxvoNix.ViewModels.Schematics.Enums.NODE_TYPE type)
         {
-            if (type == IxvoNix.ViewModels.Schematics.Enums.NODE_TYPE.BREAKER)
+            if (type == IxvoNix.ViewModels.Schematics.Enums.NODE_TYPE.CIRCUIT_BREAKER)
             {
                 if (isOpen)
                 {
@@ -100,7 +100,7 @@ namespace IxvoNix.WPF.Views.Schematics.ZSZ
                     return (new BitmapImage(new Uri(@"/Resources/Schematics/Icons/BreakerClosedHorizontal.png", UriKind.Relative)));
                 }
             }
-            else if (type == IxvoNix.ViewModels.Schematics.Enums.NODE_TYPE.DIRECT_ISOLATOR)
+            else if (type == IxvoNix.ViewModels.Schematics.Enums.NODE_TYPE.ISOLATOR)
             {
                 if (isOpen)
                 {
@@ -123,16 +123,16 @@ namespace IxvoNix.WPF.Views.Schematics.ZSZ
         {
             switch (state)
             {
-                case IxvoNix.ViewModels.Schematics.Enums.NODE_STATE.OPENED:
+                case IxvoNix.ViewModels.Schematics.Enums.NODE_STATE.OPEN:
                     return (new SolidColorBrush(Color.FromRgb(51, 204, 51)));
 
-                case IxvoNix.ViewModels.Schematics.Enums.NODE_STATE.CLOSED:
+                case IxvoNix.ViewModels.Schematics.Enums.NODE_STATE.CLOSE:
                     return (new SolidColorBrush(Color.FromRgb(248, 0, 0)));
 
-                case IxvoNix.ViewModels.Schematics.Enums.NODE_STATE.FIBRILLATORY:
+                case IxvoNix.ViewModels.Schematics.Enums.NODE_STATE.TEST:
                     return (new SolidColorBrush(Color.FromRgb(0, 128, 255)));
 
-                case IxvoNix.ViewModels.Schematics.Enums.NODE_STATE.INTERMEDIATE:
+                case IxvoNix.ViewModels.Schematics.Enums.NODE_STATE.MAPPING_ERROR:
                     return (new SolidColorBrush(Color.FromRgb(255, 213, 0)));
 
                 case IxvoNix.ViewModels.Schematics.Enums.NODE_STATE.NONE:

@@ -85,7 +85,7 @@ namespace IxvoNix.WPF.Views.Schematics.ZSZ
         /// </summary>
         private ImageSource GetImageSource(bool isOpen, IxvoNix.ViewModels.Schematics.Enums.NODE_TYPE type)
         {
-            if (type == IxvoNix.ViewModels.Schematics.Enums.NODE_TYPE.BREAKER)
+            if (type == IxvoNix.ViewModels.Schematics.Enums.NODE_TYPE.CIRCUIT_BREAKER)
             {
                 if (isOpen)
                 {
@@ -96,7 +96,7 @@ namespace IxvoNix.WPF.Views.Schematics.ZSZ
                     return (new BitmapImage(new Uri(@"/Resources/Schematics/Icons/BreakerClosed.png", UriKind.Relative)));
                 }
             }
-            else if (type == IxvoNix.ViewModels.Schematics.Enums.NODE_TYPE.DIRECT_ISOLATOR)
+            else if (type == IxvoNix.ViewModels.Schematics.Enums.NODE_TYPE.ISOLATOR)
             {
                 if (isOpen)
                 {
@@ -111,23 +111,23 @@ namespace IxvoNix.WPF.Views.Schematics.ZSZ
             return null;
         }
         /// <summary>
-        /// Colour comes from State alone: OPENED (51, 204, 51), CLOSED (248, 0, 0), FIBRILLATORY
-        /// (0, 128, 255), INTERMEDIATE (255, 213, 0). Anything else is gray.
+        /// Colour comes from State alone: OPEN (51, 204, 51), CLOSE (248, 0, 0), TEST
+        /// (0, 128, 255), MAPPING_ERROR (255, 213, 0). Anything else is gray.
         /// </summary>
         private Brush GetBackgroundColor(IxvoNix.ViewModels.Schematics.Enums.NODE_STATE state)
         {
             switch (state)
             {
-                case IxvoNix.ViewModels.Schematics.Enums.NODE_STATE.OPENED:
+                case IxvoNix.ViewModels.Schematics.Enums.NODE_STATE.OPEN:
                     return (new SolidColorBrush(Color.FromRgb(51, 204, 51)));
 
-                case IxvoNix.ViewModels.Schematics.Enums.NODE_STATE.CLOSED:
+                case IxvoNix.ViewModels.Schematics.Enums.NODE_STATE.CLOSE:
                     return (new SolidColorBrush(Color.FromRgb(248, 0, 0)));
 
-                case IxvoNix.ViewModels.Schematics.Enums.NODE_STATE.FIBRILLATORY:
+                case IxvoNix.ViewModels.Schematics.Enums.NODE_STATE.TEST:
                     return (new SolidColorBrush(Color.FromRgb(0, 128, 255)));
 
-                case IxvoNix.ViewModels.Schematics.Enums.NODE_STATE.INTERMEDIATE:
+                case IxvoNix.ViewModels.Schematics.Enums.NODE_STATE.MAPPING_ERROR:
                     return (new SolidColorBrush(Color.FromRgb(255, 213, 0)));
 
                 case IxvoNix.ViewModels.Schematics.Enums.NODE_STATE.NONE:

@@ -264,8 +264,20 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.ARNT.CalendarViews
                 _currentEntries.CollectionChanged -= CurrentEntriesPropertyChanged;
             }
 
+            if (_currentGroup != null)
+            {
+                _currentGroup.PropertyChanged -= CurrentGroupPropertyChanged;
+            }
+
             _currentGroup = entry;
             _currentEntries = entry?.Entries;
+
+            if (_currentGroup != null)
+            {
+                // A whole new Entries collection on the group arrives here, not as a collection
+                // change.
+                _currentGroup.PropertyChanged += CurrentGroupPropertyChanged;
+            }
 
             if (_currentEntries != null)
             {

@@ -1,4 +1,4 @@
-using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models;
+using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules;
 using IxvoNix.Core.DataIO.FileHandlers;
 using IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.SafetyModules;
 

@@ -68,7 +68,7 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.ZSZ.Modules
             var owner = (DataContext as SOLVATIXTrackViewModel)?.RepresentedTrack;
             // Candidates come from every manager of the track's parent, and owner is null if
             // DataContext is not an SOLVATIXTrackViewModel.
-            var otherManagers = owner.Parent.GetLogicPointManagers().ToList();
+            var otherManagers = _parentConfObj.GetLogicPointManagers().ToList();
             var view = new LogicalPointsView
             {
                 DataContext = new SOLVATIXTrackLogicalPointsViewModel(owner, otherManagers)
