@@ -1,4 +1,4 @@
-// Stand-in for the web services (stubs/WebServices): one HTTP service on 127.0.0.1 answering the phone app's endpoints from JSON files and storing feedback posts; not the real services.
+// Stand-in for the web services (stubs/WebServices): one HTTP service on 127.0.0.1 answering the phone app's endpoints and GitHub's release API from JSON files and storing feedback posts; not the real services.
 using System;
 using System.IO;
 using System.Linq;
@@ -122,6 +122,12 @@ namespace IxvoNix.WebServicesStub
                 else if (request.HttpMethod == "POST" && endpoint == "SaveFeedbackPost")
                 {
                     text = Store(new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd(), out status);
+                }
+                else if (request.HttpMethod == "GET" && Read("releases").AsObject().TryGetPropertyValue(request.Url.AbsolutePath.TrimStart('/'), out JsonNode release))
+                {
+                    // GitHub's API as the update check and the tools ask it: the release (or license)
+                    // JSON stored under the request's path.
+                    text = release.ToJsonString();
                 }
                 else
                 {

@@ -189,8 +189,8 @@ namespace IxvoNix.Core.Updater
             headersCollection.Add("Accept-Encoding", "gzip, deflate, br");
             headersCollection.Add("Accept-Language", "pl,en-US;q=0.7,en;q=0.3");
             headersCollection.Add("Connection", "keep-alive");
-            // The Host value must match the host in REMOTE_REPO_URL.
-            headersCollection.Add("Host", "api.github.com");
+            // The Host value must match the host of the address asked.
+            headersCollection.Add("Host", new Uri(GitHubApiAddress.Of(REMOTE_REPO_URL)).Authority);
             headersCollection.Add("User-Agent", "Mozilla/5.0 (Windows NT 6.1; Win64; x64; rv:71.0) Gecko/20100101 Firefox/71.0");
 
             return;
@@ -202,7 +202,7 @@ namespace IxvoNix.Core.Updater
             try
             {
                 // A non-OK status is not an exception here; CompareVersions checks it.
-                return await client.GetAsync(REMOTE_REPO_URL);
+                return await client.GetAsync(GitHubApiAddress.Of(REMOTE_REPO_URL));
             }
             catch (HttpRequestException)
             {

@@ -5,6 +5,7 @@ using IxvoNix.Core.Data;
 using IxvoNix.ViewModels.Command;
 using IxvoNix.ViewModels.Command.Base;
 using IxvoNix.ViewModels.Concrete.Service;
+using IxvoNix.Core.Updater;
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -23,7 +24,7 @@ namespace IxvoNix.ViewModels.Concrete
         private const string TOOLS_FOLDER_NAME = "Tools";
 
         // Wiznet config tool information
-        private const string WIZNET_REPOSITORY_ADDRESS = "https://api.github.com/repos/Wiznet/WIZnet-S2E-Tool-GUI/releases/latest";
+        internal const string WIZNET_REPOSITORY_ADDRESS = "https://api.github.com/repos/Wiznet/WIZnet-S2E-Tool-GUI/releases/latest";
         private const string WIZNET_LICENSE_ADDRESS = "https://api.github.com/repos/Wiznet/WIZnet-S2E-Tool/license";
         private const int TIMEOUT_SECONDS = 10;
         private const string EXECUTABLE_FILE_NAME = "WiznetConfigTool.exe";
@@ -161,7 +162,7 @@ namespace IxvoNix.ViewModels.Concrete
             }
         }
 
-        private static async Task<JObject> GetRepositoryInformationPacket(Uri repoUrl)
+        internal static async Task<JObject> GetRepositoryInformationPacket(Uri repoUrl)
         {
             var httpClientHandler = new HttpClientHandler()
             {
@@ -171,7 +172,7 @@ namespace IxvoNix.ViewModels.Concrete
             {
                 client.Timeout = TimeSpan.FromSeconds(TIMEOUT_SECONDS);
                 InsertHeaders(client.DefaultRequestHeaders);
-                ServicePointManager.SecurityProtocol |= SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls12;
+                ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls12;
 
                 var response = await TryGetDataFromServer(client, repoUrl);
                 if (response == null) throw new ArgumentException("Could not get valid data from API");
@@ -187,11 +188,11 @@ namespace IxvoNix.ViewModels.Concrete
             headersCollection.Add("Accept-Encoding", "gzip, deflate, br");
             headersCollection.Add("Accept-Language", "pl,en-US;q=0.7,en;q=0.3");
             headersCollection.Add("Connection", "keep-alive");
-            headersCollection.Add("Host", "api.github.com");
+            headersCollection.Add("Host", new Uri(GitHubApiAddress.Of(WIZNET_REPOSITORY_ADDRESS)).Authority);
             headersCollection.Add("User-Agent", "Mozilla/5.0 (Windows NT 6.1; Win64; x64; rv:71.0) Gecko/20100101 Firefox/71.0");
         }
 
-        private static Uri FindExecutableAssetUrl(JObject json_content)
+        internal static Uri FindExecutableAssetUrl(JObject json_content)
         {
             var items = json_content.GetValue("assets").ToObject(typeof(JArray));
             var arr = items as JArray;
@@ -229,7 +230,7 @@ namespace IxvoNix.ViewModels.Concrete
         {
             try
             {
-                return await client.GetAsync(repoUrl);
+                return await client.GetAsync(GitHubApiAddress.Of(repoUrl.ToString()));
             }
             catch (HttpRequestException)
             {

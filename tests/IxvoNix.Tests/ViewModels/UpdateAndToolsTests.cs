@@ -1,0 +1,39 @@
+using System;
+using System.Threading.Tasks;
+using IxvoNix.Core.Updater;
+using IxvoNix.ViewModels.Concrete;
+using Xunit;
+
+namespace IxvoNix.Tests.ViewModels
+{
+    /// <summary>
+    /// The update check and the tools' download against GitHub's release API as the web-services
+    /// stand-in serves it; the setting points them at it.
+    /// </summary>
+    public class UpdateAndToolsTests : IDisposable
+    {
+        private static readonly string WebServices = Environment.GetEnvironmentVariable("IXVONIX_WEBSERVICES_URL") ?? "http://127.0.0.1:5080/";
+
+        public void Dispose() => Environment.SetEnvironmentVariable(GitHubApiAddress.SETTING, null);
+
+        [Theory]
+        [InlineData("newer/", true)]
+        [InlineData("older/", false)]
+        public async Task UpdateCheckComparesTheLatestReleaseWithThisVersion(string server, bool newer)
+        {
+            Environment.SetEnvironmentVariable(GitHubApiAddress.SETTING, WebServices + server);
+
+            Assert.Equal(newer, await new UpdateChecker().CheckUpdate());
+        }
+
+        [Fact]
+        public async Task ToolDownloadTakesTheExecutableOfTheLatestRelease()
+        {
+            Environment.SetEnvironmentVariable(GitHubApiAddress.SETTING, WebServices);
+
+            var release = await ToolsViewModel.GetRepositoryInformationPacket(new Uri(ToolsViewModel.WIZNET_REPOSITORY_ADDRESS));
+
+            Assert.Equal("https://github.com/Wiznet/WIZnet-S2E-Tool-GUI/releases/download/V1.5.6/WIZnet-S2E-Tool-GUI.exe", ToolsViewModel.FindExecutableAssetUrl(release).ToString());
+        }
+    }
+}
