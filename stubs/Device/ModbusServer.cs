@@ -17,7 +17,7 @@ namespace IxvoNix.DeviceStub
     /// device identification. Other functions get exception 01; bad quantities 03; addresses that
     /// are not in the memory 02; a window read whose selector picks no page 04 (DeviceMemory).
     /// </summary>
-    internal sealed class ModbusServer
+    internal sealed class ModbusServer : TcpServer
     {
         private const byte IllegalFunction = 0x01;
         private const byte IllegalDataAddress = 0x02;
@@ -26,124 +26,61 @@ namespace IxvoNix.DeviceStub
         // client reports it as "no data" (ModbusProtocol.ResolveResponseType).
 
         private readonly DeviceMemory _memory;
-        private readonly TcpListener _listener;
-        private readonly bool _verbose;
 
-        public ModbusServer(DeviceMemory memory, int port, bool verbose)
+        public ModbusServer(DeviceMemory memory, int port, bool verbose) : base("modbus", port, verbose)
         {
             _memory = memory;
-            _verbose = verbose;
-            _listener = new TcpListener(IPAddress.Loopback, port);
         }
 
-        public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
-
-        public void Start()
+        protected override async Task ServeStreamAsync(NetworkStream stream, string peer)
         {
-            _listener.Start();
-            _ = AcceptLoopAsync();
-        }
-
-        private async Task AcceptLoopAsync()
-        {
+            var header = new byte[7];
             while (true)
             {
-                TcpClient client;
-                try
+                if (!await ReadExactAsync(stream, header))
                 {
-                    client = await _listener.AcceptTcpClientAsync();
+                    break;
                 }
-                catch (Exception ex)
+                int protocol = (header[2] << 8) | header[3];
+                int length = (header[4] << 8) | header[5];
+                if (length < 2 || length > 254)
                 {
-                    Console.Error.WriteLine("[modbus] accept failed: " + ex.Message);
+                    Console.Error.WriteLine("[modbus] " + peer + ": bad MBAP length " + length + ", closing");
+                    break;
+                }
+                var pdu = new byte[length - 1];
+                if (!await ReadExactAsync(stream, pdu))
+                {
+                    break;
+                }
+                byte unit = header[6];
+                if (protocol != 0)
+                {
+                    Console.Error.WriteLine("[modbus] " + peer + ": protocol id " + protocol + " is not Modbus, ignored");
                     continue;
                 }
-                client.NoDelay = true;
-                _ = Task.Run(() => ServeAsync(client));
-            }
-        }
-
-        private async Task ServeAsync(TcpClient client)
-        {
-            string peer = client.Client.RemoteEndPoint?.ToString();
-            Log("connection from " + peer);
-            try
-            {
-                using (client)
+                if (!_memory.AcceptsUnit(unit))
                 {
-                    NetworkStream stream = client.GetStream();
-                    var header = new byte[7];
-                    while (true)
-                    {
-                        if (!await ReadExactAsync(stream, header))
-                        {
-                            break;
-                        }
-                        int protocol = (header[2] << 8) | header[3];
-                        int length = (header[4] << 8) | header[5];
-                        if (length < 2 || length > 254)
-                        {
-                            Console.Error.WriteLine("[modbus] " + peer + ": bad MBAP length " + length + ", closing");
-                            break;
-                        }
-                        var pdu = new byte[length - 1];
-                        if (!await ReadExactAsync(stream, pdu))
-                        {
-                            break;
-                        }
-                        byte unit = header[6];
-                        if (protocol != 0)
-                        {
-                            Console.Error.WriteLine("[modbus] " + peer + ": protocol id " + protocol + " is not Modbus, ignored");
-                            continue;
-                        }
-                        if (!_memory.AcceptsUnit(unit))
-                        {
-                            Console.Error.WriteLine("[modbus] " + peer + ": request for unit " + unit + " ignored (device answers unit " + _memory.UnitId + ")");
-                            continue;
-                        }
-
-                        byte[] reply;
-                        lock (_memory.Sync)
-                        {
-                            reply = Execute(pdu);
-                        }
-
-                        var adu = new byte[7 + reply.Length];
-                        adu[0] = header[0];
-                        adu[1] = header[1];
-                        adu[4] = (byte)((reply.Length + 1) >> 8);
-                        adu[5] = (byte)(reply.Length + 1);
-                        adu[6] = unit;
-                        Array.Copy(reply, 0, adu, 7, reply.Length);
-                        Log("unit " + unit + " REQ " + Hex(pdu) + " RES " + Hex(reply));
-                        await stream.WriteAsync(adu, 0, adu.Length);
-                    }
+                    Console.Error.WriteLine("[modbus] " + peer + ": request for unit " + unit + " ignored (device answers unit " + _memory.UnitId + ")");
+                    continue;
                 }
-            }
-            catch (IOException)
-            {
-                // The client went away.
-            }
-            catch (ObjectDisposedException)
-            {
-            }
-            Log("connection from " + peer + " closed");
-        }
 
-        private static async Task<bool> ReadExactAsync(Stream stream, byte[] buffer)
-        {
-            int read = 0;
-            while (read < buffer.Length)
-            {
-                int n = await stream.ReadAsync(buffer, read, buffer.Length - read);
-                if (n <= 0)
+                byte[] reply;
+                lock (_memory.Sync)
                 {
-                    return false;
+                    reply = Execute(pdu);
                 }
-                read += n;
+
+                var adu = new byte[7 + reply.Length];
+                adu[0] = header[0];
+                adu[1] = header[1];
+                adu[4] = (byte)((reply.Length + 1) >> 8);
+                adu[5] = (byte)(reply.Length + 1);
+                adu[6] = unit;
+                Array.Copy(reply, 0, adu, 7, reply.Length);
+                Log("unit " + unit + " REQ " + Hex(pdu) + " RES " + Hex(reply));
+                await stream.WriteAsync(adu, 0, adu.Length);
             }
-            return true;
         }
 
         /// <summary>Runs one request PDU against the memory and returns the reply PDU.</summary>
@@ -434,14 +371,6 @@ namespace IxvoNix.DeviceStub
         private static string Hex(byte[] data)
         {
             return data.Length <= 32 ? BitConverter.ToString(data) : BitConverter.ToString(data, 0, 32) + "...(" + data.Length + " bytes)";
-        }
-
-        private void Log(string message)
-        {
-            if (_verbose)
-            {
-                Console.Error.WriteLine("[modbus] " + message);
-            }
         }
     }
 }

@@ -17,7 +17,7 @@ namespace IxvoNix.DeviceStub
     /// frame (bad length pair, checksum or end byte) gets no reply, as a device drops line noise.
     /// Any number of connections, any number of frames per connection.
     /// </summary>
-    internal sealed class TalmerenServer
+    internal sealed class TalmerenServer : TcpServer
     {
         private const byte FrameStart = 0x68;
         private const byte End = 0x16;
@@ -30,111 +30,63 @@ namespace IxvoNix.DeviceStub
 
         private readonly DeviceMemory _memory;
         private readonly TalmerenMap _map;
-        private readonly TcpListener _listener;
-        private readonly bool _verbose;
 
-        public TalmerenServer(DeviceMemory memory, int port, bool verbose)
+        public TalmerenServer(DeviceMemory memory, int port, bool verbose) : base("talmeren", port, verbose)
         {
             _memory = memory;
             _map = memory.Talmeren ?? throw new ArgumentException("the data file has no \"talmeren\" section");
-            _verbose = verbose;
-            _listener = new TcpListener(IPAddress.Loopback, port);
         }
 
-        public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
-
-        public void Start()
+        protected override async Task ServeStreamAsync(NetworkStream stream, string peer)
         {
-            _listener.Start();
-            _ = AcceptLoopAsync();
-        }
-
-        private async Task AcceptLoopAsync()
-        {
+            var one = new byte[1];
+            var head = new byte[3];
             while (true)
             {
-                TcpClient client;
-                try
+                // Skip to a start byte, then expect L L 0x68.
+                if (!await ReadExactAsync(stream, one))
                 {
-                    client = await _listener.AcceptTcpClientAsync();
+                    break;
                 }
-                catch (Exception ex)
+                if (one[0] != FrameStart)
                 {
-                    Console.Error.WriteLine("[talmeren] accept failed: " + ex.Message);
                     continue;
                 }
-                client.NoDelay = true;
-                _ = Task.Run(() => ServeAsync(client));
-            }
-        }
-
-        private async Task ServeAsync(TcpClient client)
-        {
-            string peer = client.Client.RemoteEndPoint?.ToString();
-            Log("connection from " + peer);
-            try
-            {
-                using (client)
+                if (!await ReadExactAsync(stream, head))
                 {
-                    NetworkStream stream = client.GetStream();
-                    var one = new byte[1];
-                    var head = new byte[3];
-                    while (true)
-                    {
-                        // Skip to a start byte, then expect L L 0x68.
-                        if (!await ReadExactAsync(stream, one))
-                        {
-                            break;
-                        }
-                        if (one[0] != FrameStart)
-                        {
-                            continue;
-                        }
-                        if (!await ReadExactAsync(stream, head))
-                        {
-                            break;
-                        }
-                        if (head[0] != head[1] || head[2] != FrameStart)
-                        {
-                            Console.Error.WriteLine("[talmeren] " + peer + ": bad frame head " + Hex(head) + ", ignored");
-                            continue;
-                        }
-                        var payload = new byte[head[0]];
-                        var tail = new byte[2];
-                        if (!await ReadExactAsync(stream, payload) || !await ReadExactAsync(stream, tail))
-                        {
-                            break;
-                        }
-                        if (tail[1] != End || tail[0] != Sum(payload))
-                        {
-                            Console.Error.WriteLine("[talmeren] " + peer + ": bad checksum or end byte in " + Hex(payload) + ", ignored");
-                            continue;
-                        }
-
-                        byte[] reply;
-                        lock (_memory.Sync)
-                        {
-                            reply = Execute(payload);
-                        }
-                        if (reply == null)
-                        {
-                            Log("REQ " + Hex(payload) + " not for this device, no reply");
-                            continue;
-                        }
-                        Log("REQ " + Hex(payload) + " RES " + Hex(reply));
-                        byte[] frame = BuildFrame(reply);
-                        await stream.WriteAsync(frame, 0, frame.Length);
-                    }
+                    break;
                 }
+                if (head[0] != head[1] || head[2] != FrameStart)
+                {
+                    Console.Error.WriteLine("[talmeren] " + peer + ": bad frame head " + Hex(head) + ", ignored");
+                    continue;
+                }
+                var payload = new byte[head[0]];
+                var tail = new byte[2];
+                if (!await ReadExactAsync(stream, payload) || !await ReadExactAsync(stream, tail))
+                {
+                    break;
+                }
+                if (tail[1] != End || tail[0] != Sum(payload))
+                {
+                    Console.Error.WriteLine("[talmeren] " + peer + ": bad checksum or end byte in " + Hex(payload) + ", ignored");
+                    continue;
+                }
+
+                byte[] reply;
+                lock (_memory.Sync)
+                {
+                    reply = Execute(payload);
+                }
+                if (reply == null)
+                {
+                    Log("REQ " + Hex(payload) + " not for this device, no reply");
+                    continue;
+                }
+                Log("REQ " + Hex(payload) + " RES " + Hex(reply));
+                byte[] frame = BuildFrame(reply);
+                await stream.WriteAsync(frame, 0, frame.Length);
             }
-            catch (IOException)
-            {
-                // The client went away.
-            }
-            catch (ObjectDisposedException)
-            {
-            }
-            Log("connection from " + peer + " closed");
         }
 
         /// <summary>Runs one request payload against the memory; returns the reply payload, or null for no reply.</summary>
@@ -282,32 +234,9 @@ namespace IxvoNix.DeviceStub
             return sum;
         }
 
-        private static async Task<bool> ReadExactAsync(Stream stream, byte[] buffer)
-        {
-            int read = 0;
-            while (read < buffer.Length)
-            {
-                int n = await stream.ReadAsync(buffer, read, buffer.Length - read);
-                if (n <= 0)
-                {
-                    return false;
-                }
-                read += n;
-            }
-            return true;
-        }
-
         private static string Hex(byte[] data)
         {
             return data.Length <= 32 ? BitConverter.ToString(data) : BitConverter.ToString(data, 0, 32) + "...(" + data.Length + " bytes)";
-        }
-
-        private void Log(string message)
-        {
-            if (_verbose)
-            {
-                Console.Error.WriteLine("[talmeren] " + message);
-            }
         }
     }
 }
