@@ -49,7 +49,7 @@ namespace IxvoNix.Connect.Server
                         return;
                     }
 
-                    next = _tasks.OrderByDescending(GetRank).First();
+                    next = _tasks.MaxBy(GetRank);
                     _tasks.Remove(next);
                 }
 

@@ -8,60 +8,19 @@ namespace IxvoNix.ViewModels.Command.Base
     /// <summary>
     /// Command running an asynchronous action. It cannot execute again while a run is in progress.
     /// </summary>
-    public class AsyncRelayCommand : ICommand
+    public class AsyncRelayCommand : ParameterizedAsyncRelayCommand<object>
     {
-        private readonly Func<Task> _execute;
-        private readonly Func<bool> _canExecute;
-        private bool _isExecuting;
-
-        public event EventHandler CanExecuteChanged;
-
         public AsyncRelayCommand(Func<Task> execute, Func<bool> canExecute = null)
+            : base(execute == null ? throw new ArgumentNullException(nameof(execute)) : _ => execute(), canExecute == null ? null : _ => canExecute())
         {
-            _execute = execute ?? throw new ArgumentNullException(nameof(execute));
-            _canExecute = canExecute;
         }
 
-        public bool CanExecute(object parameter = null)
-        {
-            return !_isExecuting && (_canExecute?.Invoke() ?? true);
-        }
-
-        public async Task ExecuteAsync()
-        {
-            _isExecuting = true;
-            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
-
-            try
-            {
-                await _execute();
-            }
-            finally
-            {
-                _isExecuting = false;
-                CanExecuteChanged?.Invoke(this, EventArgs.Empty);
-            }
-        }
-
-        /// <summary>
-        /// Runs from the view, where nobody awaits it: a failure or a cancellation is reported
-        /// instead of ending the program.
-        /// </summary>
-        public async void Execute(object parameter = null)
-        {
-            try
-            {
-                await ExecuteAsync();
-            }
-            catch (Exception ex)
-            {
-                Reporter.LogError("Command failed.", ex);
-            }
-        }
+        public Task ExecuteAsync() => ExecuteAsync(null);
     }
 
     /// <summary>
-    /// Command running an asynchronous action on the command parameter cast to T.
+    /// Command running an asynchronous action on the command parameter cast to T. It cannot
+    /// execute again while a run is in progress.
     /// </summary>
     public class ParameterizedAsyncRelayCommand<T> : ICommand
     {
@@ -99,7 +58,8 @@ namespace IxvoNix.ViewModels.Command.Base
         }
 
         /// <summary>
-        /// Runs from the view, as AsyncRelayCommand.Execute does.
+        /// Runs from the view, where nobody awaits it: a failure or a cancellation is reported
+        /// instead of ending the program.
         /// </summary>
         public async void Execute(object parameter)
         {

@@ -13,11 +13,6 @@ namespace IxvoNix.ViewModels.Base
     {
         private readonly List<object> _components = new List<object>();
 
-        public void AddComponent(object component)
-        {
-            _components.Add(component);
-        }
-
         public void AddComponent<T>(T component)
         {
             _components.Add(component);

@@ -124,7 +124,7 @@ namespace IxvoNix.Core.ConcreteModels.MAN
             var result = Cloner.DeepClone(Basis);
 
             //Check, if this is not the first module of this type in the parent
-            bool isIkardOnlyModel = Parent?.FindChildrenOfType<CZAZNT_MAN_Model>().ToList().IndexOf(this) > 0;
+            bool isIkardOnlyModel = Parent?.FindChildrenOfType<CZAZNT_MAN_Model>().IndexOf(this) > 0;
 
             //Flags translation
             int dataShift = isIkardOnlyModel ? FLAGS_SECOND_CHILD_OFFSET : 0;
@@ -191,7 +191,7 @@ namespace IxvoNix.Core.ConcreteModels.MAN
             base.Translate(raw);
 
             //Check, if this is not the first module of this type in the parent
-            bool isIkardOnlyModel = Parent?.FindChildrenOfType<CZAZNT_MAN_Model>().ToList().IndexOf(this) > 0;
+            bool isIkardOnlyModel = Parent?.FindChildrenOfType<CZAZNT_MAN_Model>().IndexOf(this) > 0;
 
             //Flags translation
             int dataShift = isIkardOnlyModel ? FLAGS_SECOND_CHILD_OFFSET : 0;

@@ -82,6 +82,8 @@ namespace IxvoNix.Core.DataIO.Comtrade
             // rounding error adds up over the rows.
             var interval = (ulong)Math.Round((1 / sampleRate) * 1000 * 1000, 0);
             ulong timestamp = 0;
+            var analogChannels = recording.AnalogChannels;
+            var digitalChannels = recording.DigitalChannels;
 
             // The sample numbers start at 1 while the timestamps start at 0.
             for (int row = 0; row < numberOfSamples; row++)
@@ -97,11 +99,11 @@ namespace IxvoNix.Core.DataIO.Comtrade
                 {
                     for (int i = 0; i < recording.NumOfAnalogChannels - 1; ++i)
                     {
-                        sb.Append(StringUtils.PrintWithConstantLength((double)recording.AnalogChannels[i][row], 6) + VALUES_SEPRATOR);
+                        sb.Append(StringUtils.PrintWithConstantLength((double)analogChannels[i][row], 6) + VALUES_SEPRATOR);
                     }
 
                     // Last analog channle has different appending according to existence of digital channels
-                    sb.Append(StringUtils.PrintWithConstantLength((double)recording.AnalogChannels[recording.NumOfAnalogChannels - 1][row], 6) + (recording.NumOfDigitalChannels > 0 ? VALUES_SEPRATOR : string.Empty));
+                    sb.Append(StringUtils.PrintWithConstantLength((double)analogChannels[recording.NumOfAnalogChannels - 1][row], 6) + (recording.NumOfDigitalChannels > 0 ? VALUES_SEPRATOR : string.Empty));
                 }
 
                 // Insert digital data    
@@ -110,11 +112,11 @@ namespace IxvoNix.Core.DataIO.Comtrade
                     for (int i = 0; i < recording.NumOfDigitalChannels - 1; ++i)
                     {
                         // Any positive value is written as 1; zero or negative is written as 0.
-                        sb.Append(((int)((recording.DigitalChannels[i][row]) > 0 ? DIGITAL_HIGH_STATE_INT : DIGITAL_LOW_STATE_INT)) + VALUES_SEPRATOR);
+                        sb.Append(((int)((digitalChannels[i][row]) > 0 ? DIGITAL_HIGH_STATE_INT : DIGITAL_LOW_STATE_INT)) + VALUES_SEPRATOR);
                     }
 
                     // Last digital channel should not contain VALUES_SEPRATOR at the end
-                    sb.Append(((int)((recording.DigitalChannels[recording.NumOfDigitalChannels - 1][row]) > 0 ? DIGITAL_HIGH_STATE_INT : DIGITAL_LOW_STATE_INT)));
+                    sb.Append(((int)((digitalChannels[recording.NumOfDigitalChannels - 1][row]) > 0 ? DIGITAL_HIGH_STATE_INT : DIGITAL_LOW_STATE_INT)));
                 }
 
                 sb.Append(COMTRADE_LINE_TERMINATION);

@@ -16,8 +16,8 @@ namespace IxvoNix.Core.DataIO.Recordings
         public static readonly TimeSpan PRE_TRIGGER_TIME = TimeSpan.FromSeconds(2.2396875);
 
         public int Id { get; set; }
-        public DateTime Time { get; set; }
-        public DateTime DateAndTime { get; set; }
+        public DateTime Time { get => TriggerTime; set => TriggerTime = value; }
+        public DateTime DateAndTime { get => StartTime; set => StartTime = value; }
         public IList<TALMERENSignal> Signals { get; set; } = new List<TALMERENSignal>();
 
         /// <summary>
@@ -35,8 +35,6 @@ namespace IxvoNix.Core.DataIO.Recordings
             return new TALMERENRecording()
             {
                 Id = id,
-                Time = time,
-                DateAndTime = dateAndTime,
                 Signals = signalsList,
                 DeviceId = id,
                 TriggerTime = time,

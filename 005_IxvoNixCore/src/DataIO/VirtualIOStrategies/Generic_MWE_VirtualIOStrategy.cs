@@ -19,11 +19,14 @@ namespace IxvoNix.Core.DataIO.VirtualIOStrategies {
     public class Generic_MWE_VirtualIOStrategy : ModuleVirtualStrategy {
         #region Members
         private int NUMBER_OF_PAGES_TO_DOWNLOAD = 4;
+        /// <summary>The module model served, and the blank local pages after the fetched ones.</summary>
+        protected virtual Type ModelType => typeof(MWE_Model);
+        protected virtual int NumberOfTrailingPages => 18;
         #endregion
         #region Override
         public override async Task<List<byte[]>> ConstructConfiguration(VirtualDeviceConfigurationFetcher client, ConfigurationObject obj, IProgressObserver observer, CancellationToken ct) {
             if(client == null) throw new ArgumentNullException("client");
-            if(obj.Type != typeof(MWE_Model)) throw new ArgumentException("Given ConfigurationObject must be the type of SOLVATIX");
+            if(obj.Type != ModelType) throw new ArgumentException("Given ConfigurationObject must be the type of SOLVATIX");
 
             // Progress counts only the four fetched pages, not the zero-filled padding.
             observer.ResetToConfig(NUMBER_OF_PAGES_TO_DOWNLOAD);
@@ -47,9 +50,8 @@ namespace IxvoNix.Core.DataIO.VirtualIOStrategies {
                 observer.Increment(1);
             }
 
-            // Pads to 24 local pages (2 blank + 4 fetched + 18 blank) so the result has the full
-            // page count of the model.
-            for (int i = 0; i < 18; i++) {
+            // Pads to the full page count of the model (MWE: 2 blank + 4 fetched + 18 blank).
+            for (int i = 0; i < NumberOfTrailingPages; i++) {
                 data.Add(new byte[22]);
             }
 
@@ -57,7 +59,7 @@ namespace IxvoNix.Core.DataIO.VirtualIOStrategies {
         }
         public override async Task<bool> ConstructConfiguration(VirtualDeviceConfigurationWriter client, ConfigurationObject obj, IProgressObserver observer, CancellationToken ct) {
             if(client == null) throw new ArgumentNullException("client");
-            if (obj.Type != typeof(MWE_Model)) throw new ArgumentException("Given ConfigurationObject must be the type of SOLVATIX");
+            if (obj.Type != ModelType) throw new ArgumentException("Given ConfigurationObject must be the type of SOLVATIX");
 
             List<byte[]> newBytes = obj.Translate();
             List<PageInfo> infos = WriterUtils.GetChanges(obj, newBytes).ToList();

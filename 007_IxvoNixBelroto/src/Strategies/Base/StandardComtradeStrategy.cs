@@ -153,6 +153,8 @@ namespace IxvoNix.Belroto.Strategies.Base
             int numberOfDataToWrite = recording.SampleRates.FirstOrDefault().NumberOfLastSample;
             ulong microsecondsIncrement = (ulong)Math.Round(1.0 / recording.SampleRates.FirstOrDefault().SampleRate * 1000 * 1000, 0);
             ulong microsecondsTimestamp = 0;
+            var analogChannels = recording.AnalogChannels;
+            var digitalChannels = recording.DigitalChannels;
             for (int c = 0; c < numberOfDataToWrite; c++)
             {
                 await writer.WriteAsync(StringUtils.PrintWithConstantLength(c + 1, 6) + VALUES_SEPRATOR);
@@ -163,15 +165,15 @@ namespace IxvoNix.Belroto.Strategies.Base
                 // with a comma.
                 for (int z = 0; z < recording.NumOfAnalogChannels - 1; z++)
                 {
-                    await writer.WriteAsync(StringUtils.PrintWithConstantLength(recording.AnalogChannels[z][c], 6) + VALUES_SEPRATOR);
+                    await writer.WriteAsync(StringUtils.PrintWithConstantLength(analogChannels[z][c], 6) + VALUES_SEPRATOR);
                 }
-                await writer.WriteAsync(StringUtils.PrintWithConstantLength(recording.AnalogChannels[recording.NumOfAnalogChannels - 1][c], 6) + (recording.NumOfDigitalChannels > 0 ? VALUES_SEPRATOR : string.Empty));
+                await writer.WriteAsync(StringUtils.PrintWithConstantLength(analogChannels[recording.NumOfAnalogChannels - 1][c], 6) + (recording.NumOfDigitalChannels > 0 ? VALUES_SEPRATOR : string.Empty));
                 for (int z = 0; z < recording.NumOfDigitalChannels - 1; z++)
                 {
-                    await writer.WriteAsync($"{(recording.DigitalChannels[z][c] > 0 ? DIGITAL_HIGH_STATE_INT : DIGITAL_LOW_STATE_INT)}{VALUES_SEPRATOR}");
+                    await writer.WriteAsync($"{(digitalChannels[z][c] > 0 ? DIGITAL_HIGH_STATE_INT : DIGITAL_LOW_STATE_INT)}{VALUES_SEPRATOR}");
                 }
                 // Digital states are written as 1 for any value above zero and as 0 otherwise.
-                await writer.WriteAsync($"{(recording.DigitalChannels[recording.NumOfDigitalChannels - 1][c] > 0 ? DIGITAL_HIGH_STATE_INT : DIGITAL_LOW_STATE_INT)}");
+                await writer.WriteAsync($"{(digitalChannels[recording.NumOfDigitalChannels - 1][c] > 0 ? DIGITAL_HIGH_STATE_INT : DIGITAL_LOW_STATE_INT)}");
                 await writer.WriteAsync(COMTRADE_LINE_TERMINATION);
 
                 progressReportAction((int)(0.5f + 100f * c / numberOfDataToWrite));
@@ -202,6 +204,7 @@ namespace IxvoNix.Belroto.Strategies.Base
             // Digital channels are grouped 16 at a time, and each group is written as one 16-bit
             // word after the analog values of the sample.
             var digitalStack = recording.DigitalChannels.Split(16).ToList();
+            var analogChannels = recording.AnalogChannels;
             for (int c = 0; c < numberOfSamples; c++) 
             {
                 // X0 value
@@ -214,7 +217,7 @@ namespace IxvoNix.Belroto.Strategies.Base
                 microsecondsTimestamp += microsecondsIncrement;
                 for (int z = 0; z < recording.NumOfAnalogChannels; z++)
                 {
-                    analogDataBytes = BitConverter.GetBytes(recording.AnalogChannels[z].RawValues[c]);
+                    analogDataBytes = BitConverter.GetBytes(analogChannels[z].RawValues[c]);
                     await writer.BaseStream.WriteAsync(analogDataBytes, 0, analogDataBytes.Length);
                 }
                 ushort digitalValues = default;

@@ -29,8 +29,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules
         public static SafetyModuleBase Create(int id)
         {
             var info = SafetyModuleBase.GetInfo(id);
-            SafetyModuleBase module = CreateConcrete(id)
-                ?? (info != null ? new GenericSafetyModule(info) : new GenericSafetyModule(id));
+            SafetyModuleBase module = CreateConcrete(id) ?? new GenericSafetyModule(id);
 
             module.FunctionIdentificator = (ushort)id;
             if (info != null)
