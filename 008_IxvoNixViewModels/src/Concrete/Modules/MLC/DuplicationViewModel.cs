@@ -3,6 +3,7 @@ using IxvoNix.ViewModels.Command.Base;
 using Common.Library;
 using IxvoNix.Core;
 using IxvoNix.Core.ConcreteModels;
+using IxvoNix.Core.ConcreteModels.MLG;
 using System.Linq;
 using System.Collections.Specialized;
 using System;
@@ -114,7 +115,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLC
         {
             if (e.Action == NotifyCollectionChangedAction.Remove)
             {
-                foreach (var track in e.OldItems.Cast<TrackDuplication>().Select(FindTrack).Where(x => x != null).ToList())
+                foreach (var track in e.OldItems.Cast<TrackBase>().ToList())
                 {
                     if (!TrackList.Contains(track))
                     {
@@ -123,22 +124,6 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLC
                 }
                 Search();
             }
-        }
-
-        /// <summary>
-        /// The device track a duplication names, by module address and track address; null when
-        /// the module is not in the configuration.
-        /// </summary>
-        private TrackBase FindTrack(TrackDuplication duplication)
-        {
-            var modules = Device.Children.OfType<IHasTracks>().ToList();
-            if (Device is IHasTracks deviceTracks)
-            {
-                modules.Add(deviceTracks);
-            }
-
-            return modules.SelectMany(x => x.GetTracks())
-                          .FirstOrDefault(x => x.Address == duplication.Address && (x.Parent?.Address ?? 0) == duplication.ParentAddress);
         }
 
         private void SwitchRepresentedLED(int value)
@@ -194,9 +179,10 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLC
 
             // A track already duplicated on this LED is not added again.
             var duplications = (CurrentLED.RepresentedLED as IUsesTrackDuplication).TrackSignalDuplications;
-            if (duplications.Any(x => x.Address == trackToAdd.Address && x.ParentAddress == (trackToAdd.Parent?.Address ?? 0))) return;
+            var duplication = TrackDuplication.CreateFromTrack(trackToAdd);
+            if (duplications.Contains(duplication, new TrackDuplicationComparer())) return;
 
-            duplications.Add(TrackDuplication.CreateFromTrack(trackToAdd));
+            duplications.Add(duplication);
         }
     }
 }

@@ -21,6 +21,7 @@ using IxvoNix.ViewModels.Interfaces;
 using IxvoNix.ViewModels.Plc;
 using IxvoNix.ViewModels.Recorders.Controllers;
 using IxvoNix.ViewModels.Schematics.Concrete;
+using IxvoNix.ViewModels.Schematics.Concrete.Nodes;
 using IxvoNix.ViewModels.Schematics.Enums;
 
 namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT
@@ -50,7 +51,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT
         /// The switching devices of the field, in the order of their two-bit coupler states in the
         /// buffers: isolators 1-6, earthing switches 1-2, isolator-earthing switches 1-2, breaker.
         /// </summary>
-        public CZAZNTSwitchNode[] AvailableNodes { get; }
+        public ATSSchematicNode[] AvailableNodes { get; }
 
         public ConfigurationGroup[] ConfigurationGroups { get; }
 
@@ -125,12 +126,13 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT
                 : new SOLVATIXTrackViewModel(track) { ParentViewModel = this };
         }
 
-        private static CZAZNTSwitchNode[] CreateNodes()
+        private static ATSSchematicNode[] CreateNodes()
         {
-            var isolators = Enumerable.Range(1, 6).Select(i => new CZAZNTSwitchNode("Odłącznik " + i, NODE_TYPE.ISOLATOR));
-            var earthSwitches = Enumerable.Range(1, 2).Select(i => new CZAZNTSwitchNode("Uziemnik " + i, NODE_TYPE.EARTH_SWITCH));
-            var isolatorEarthSwitches = Enumerable.Range(1, 2).Select(i => new CZAZNTSwitchNode("Odłączniko-uziemnik " + i, NODE_TYPE.ISOLATOR_EARTH_SWITCH));
-            var breaker = new CZAZNTSwitchNode("Wyłącznik", NODE_TYPE.CIRCUIT_BREAKER);
+            ATSSchematicNode Node(string label, NODE_TYPE type) => new ATSSchematicNode(label) { Type = type, State = NODE_STATE.NONE, IsOpen = true };
+            var isolators = Enumerable.Range(1, 6).Select(i => Node("Odłącznik " + i, NODE_TYPE.ISOLATOR));
+            var earthSwitches = Enumerable.Range(1, 2).Select(i => Node("Uziemnik " + i, NODE_TYPE.EARTH_SWITCH));
+            var isolatorEarthSwitches = Enumerable.Range(1, 2).Select(i => Node("Odłączniko-uziemnik " + i, NODE_TYPE.ISOLATOR_EARTH_SWITCH));
+            var breaker = Node("Wyłącznik", NODE_TYPE.CIRCUIT_BREAKER);
 
             return isolators.Concat(earthSwitches).Concat(isolatorEarthSwitches).Append(breaker).ToArray();
         }
