@@ -136,12 +136,7 @@ namespace IxvoNix.DeviceStub
                         case "unitId":
                             if (section.Value.ValueKind != JsonValueKind.Null)
                             {
-                                int unit = section.Value.GetInt32();
-                                if (unit < 0 || unit > 255)
-                                {
-                                    throw new FormatException("unitId must be 0..255");
-                                }
-                                memory.UnitId = unit;
+                                memory.UnitId = ParseNumber(section.Value, 0, 0xFF, "unitId");
                             }
                             break;
                         case "holding":

@@ -367,10 +367,5 @@ namespace IxvoNix.DeviceStub
             data[offset] = (byte)(value >> 8);
             data[offset + 1] = (byte)value;
         }
-
-        private static string Hex(byte[] data)
-        {
-            return data.Length <= 32 ? BitConverter.ToString(data) : BitConverter.ToString(data, 0, 32) + "...(" + data.Length + " bytes)";
-        }
     }
 }

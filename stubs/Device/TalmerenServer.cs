@@ -233,10 +233,5 @@ namespace IxvoNix.DeviceStub
             }
             return sum;
         }
-
-        private static string Hex(byte[] data)
-        {
-            return data.Length <= 32 ? BitConverter.ToString(data) : BitConverter.ToString(data, 0, 32) + "...(" + data.Length + " bytes)";
-        }
     }
 }

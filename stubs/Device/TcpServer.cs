@@ -90,6 +90,11 @@ namespace IxvoNix.DeviceStub
             return true;
         }
 
+        protected static string Hex(byte[] data)
+        {
+            return data.Length <= 32 ? BitConverter.ToString(data) : BitConverter.ToString(data, 0, 32) + "...(" + data.Length + " bytes)";
+        }
+
         protected void Log(string message)
         {
             if (_verbose)

@@ -14,7 +14,7 @@ namespace IxvoNix.Tests
 
         public static int TftpPort => Port("IXVONIX_DEVICE_TFTP_PORT", 6969);
 
-        private static int Port(string variable, int fallback)
+        public static int Port(string variable, int fallback)
         {
             return int.TryParse(Environment.GetEnvironmentVariable(variable), out int port) ? port : fallback;
         }

@@ -1,4 +1,3 @@
-using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Common.Library;
@@ -33,28 +32,30 @@ namespace IxvoNix.Tests.Device
             ConfigurationObjectDatabase.Load();
         }
 
-        public static int CzazntModbusPort => Port("IXVONIX_CZAZNT_MODBUS_PORT", 5022);
+        public static int CzazntModbusPort => DeviceStandIn.Port("IXVONIX_CZAZNT_MODBUS_PORT", 5022);
 
-        public static int ArntTalmerenPort => Port("IXVONIX_DEVICE_TALMEREN_PORT", 5021);
+        public static int ArntTalmerenPort => DeviceStandIn.Port("IXVONIX_DEVICE_TALMEREN_PORT", 5021);
 
-        public static int ArntModbusPort => Port("IXVONIX_ARNT_MODBUS_PORT", 5023);
+        public static int ArntModbusPort => DeviceStandIn.Port("IXVONIX_ARNT_MODBUS_PORT", 5023);
 
         /// <summary>
         /// A second ARN-T for the view models' tests (their background polling keeps its own link).
         /// </summary>
-        public static int ViewModelsArntTalmerenPort => Port("IXVONIX_VM_ARNT_TALMEREN_PORT", 5024);
+        public static int ViewModelsArntTalmerenPort => DeviceStandIn.Port("IXVONIX_VM_ARNT_TALMEREN_PORT", 5024);
 
-        public static int ViewModelsArntModbusPort => Port("IXVONIX_VM_ARNT_MODBUS_PORT", 5025);
+        public static int ViewModelsArntModbusPort => DeviceStandIn.Port("IXVONIX_VM_ARNT_MODBUS_PORT", 5025);
 
         public static DeviceConnection Connection(PROTOCOL_TYPE protocol, int port, byte deviceType, byte address = 1, int timeout = 200)
         {
-            var info = new EthernetConnectionInfo { Medium = MEDIUM_TYPE.ETHERNET, Protocol = protocol, Address = "127.0.0.1", Port = port, Timeout = timeout };
+            var info = new EthernetConnectionInfo { Medium = MEDIUM_TYPE.ETHERNET, Protocol = protocol, Address = DeviceStandIn.Address, Port = port, Timeout = timeout };
             return new DeviceConnection(info) { DeviceInterfaceAddress = address, DeviceTypeID = deviceType };
         }
 
         public static DeviceConnection Czaznt() => Connection(PROTOCOL_TYPE.MODBUS_TCP, CzazntModbusPort, CZAZNT);
 
         public static DeviceConnection Arnt() => Connection(PROTOCOL_TYPE.TALMEREN, ArntTalmerenPort, ARNT);
+
+        public static DeviceConnection ViewModelsArnt() => Connection(PROTOCOL_TYPE.TALMEREN, ViewModelsArntTalmerenPort, ARNT);
 
         /// <summary>
         /// ConnectionControlViewModel and DeviceConnector: start, ping, fetch the logical tree.
@@ -91,11 +92,6 @@ namespace IxvoNix.Tests.Device
             await connection.Close();
             // Length, unit, function, byte count, then the register high byte first.
             return frame[4] << 8 | frame[5];
-        }
-
-        private static int Port(string variable, int fallback)
-        {
-            return int.TryParse(Environment.GetEnvironmentVariable(variable), out int port) ? port : fallback;
         }
     }
 }

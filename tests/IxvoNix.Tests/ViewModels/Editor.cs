@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
 using IxvoNix.Core;
+using IxvoNix.Core.DataIO.Connection;
 using IxvoNix.Tests.Device;
 using IxvoNix.ViewModels;
 using IxvoNix.ViewModels.Base;
@@ -38,19 +39,21 @@ namespace IxvoNix.Tests.ViewModels
             return condition();
         }
 
-        public static async Task<(EditorViewModel editor, ModuleBaseViewModel device)> OpenArntAsync()
+        public static Task<(EditorViewModel editor, ModuleBaseViewModel device)> OpenArntAsync() => OpenAsync(DeviceImages.ViewModelsArnt());
+
+        public static async Task<(EditorViewModel editor, ModuleBaseViewModel device)> OpenAsync(DeviceConnection connection, int milliseconds = 20000)
         {
             var editor = new EditorViewModel();
             _opened.Add(editor);
             ViewModelDatabase.Load();
             Settings.Properties.AutoFetchEnabled = true;
 
-            editor.HandleConfigurationOpenRequest(DeviceImages.Connection(global::IxvoNix.Connect.Enums.PROTOCOL_TYPE.TALMEREN, DeviceImages.ViewModelsArntTalmerenPort, DeviceImages.ARNT));
+            editor.HandleConfigurationOpenRequest(connection);
 
             var explorer = editor.ConfigurationExplorerViewModel;
             Assert.True(await WaitFor(() => explorer.CurrentConfigurations.Count == 1));
             var device = explorer.CurrentConfigurations.First();
-            Assert.True(await WaitFor(() => device.ConfObj.State == DEVICE_STATE.IN_SYNC), device.ConfObj.State.ToString());
+            Assert.True(await WaitFor(() => device.ConfObj.State == DEVICE_STATE.IN_SYNC, milliseconds), device.ConfObj.State.ToString());
             return (editor, device);
         }
     }

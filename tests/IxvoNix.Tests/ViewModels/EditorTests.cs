@@ -74,7 +74,7 @@ namespace IxvoNix.Tests.ViewModels
                 new ChangePasswordViewModel(editor.ConfigurationExplorerViewModel) { SelectedConfig = device, OldPassword = from.ToSecureString(), NewPassword = to.ToSecureString(), CloseAction = () => { } }
                     .PasswordChangeCommand.Execute(null);
                 await editor.ConfigurationIoVm.WriteAllConfigurationsCommand.ExecuteAsync(device);
-                var fetched = await DeviceImages.FetchAsync<ARNT_MLG>(DeviceImages.Connection(global::IxvoNix.Connect.Enums.PROTOCOL_TYPE.TALMEREN, DeviceImages.ViewModelsArntTalmerenPort, DeviceImages.ARNT));
+                var fetched = await DeviceImages.FetchAsync<ARNT_MLG>(DeviceImages.ViewModelsArnt());
                 return fetched.LevelOnePassword;
             }
 

@@ -21,13 +21,7 @@ namespace IxvoNix.Tests.ViewModels
         [Fact]
         public async Task ProgramIsWrittenToTheDeviceAndReadBackOverTftp()
         {
-            var editor = new EditorViewModel();
-            ViewModelDatabase.Load();
-            Settings.Properties.AutoFetchEnabled = true;
-            editor.HandleConfigurationOpenRequest(DeviceImages.Czaznt());
-            Assert.True(await Editor.WaitFor(() => editor.ConfigurationExplorerViewModel.CurrentConfigurations.Count == 1));
-            var device = editor.ConfigurationExplorerViewModel.CurrentConfigurations.First();
-            Assert.True(await Editor.WaitFor(() => device.ConfObj.State == DEVICE_STATE.IN_SYNC, 30000));
+            var (editor, device) = await Editor.OpenAsync(DeviceImages.Czaznt(), 30000);
             editor.BufferManagerVm.DeviceChanged(null, null);
             // The device's TFTP endpoint, as its Ethernet port configuration names it, pointed at
             // the stand-in's TFTP server on this machine.
