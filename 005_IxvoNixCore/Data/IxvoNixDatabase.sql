@@ -75,6 +75,27 @@ WITH RECURSIVE n(i) AS (SELECT 1 UNION ALL SELECT i + 1 FROM n WHERE i < 15)
 INSERT INTO ARNT_MLG_LOGIC_POINTS SELECT 1, i, 'LP' || i, 'Punkt logiczny ' || i, 8, i FROM n;
 INSERT INTO ATS3_MLG_LOGIC_POINTS SELECT Type, Number, Name, Description, Page, ByteOrder FROM ARNT_MLG_LOGIC_POINTS;
 INSERT INTO ATS9_MLG_LOGIC_POINTS SELECT Type, Number, Name, Description, Page, ByteOrder FROM ARNT_MLG_LOGIC_POINTS;
+-- LogicPointsMLGViewModel.cs reads the table of the ASD-2 page (ASD2ViewModel) by its type name:
+-- the same input points for the logic points search.
+CREATE TABLE ASD2_MLG_LOGIC_POINTS (Type INTEGER, Number INTEGER, Name TEXT, Description TEXT, Page INTEGER, ByteOrder INTEGER);
+INSERT INTO ASD2_MLG_LOGIC_POINTS SELECT Type, Number, Name, Description, Page, ByteOrder FROM ARNT_MLG_LOGIC_POINTS;
+
+-- CZAZNTMeasurementsDisplayViewModel.cs: the measurements of a CZAZ-NT page; Id is the float slot
+-- that CZAZNTBufferHandlerStrategy.cs reads in the measurement frames, rows of Source STATUS and
+-- COUNTER are always shown and the others can be chosen.
+CREATE TABLE CZAZNT_MEASUREMENTS (Id INTEGER PRIMARY KEY, Symbol TEXT, Text TEXT, Unit TEXT, Source TEXT);
+INSERT INTO CZAZNT_MEASUREMENTS VALUES
+ (0, 'IL1', 'Prąd fazy L1', 'A', 'POMIAR'),
+ (1, 'IL2', 'Prąd fazy L2', 'A', 'POMIAR'),
+ (2, 'IL3', 'Prąd fazy L3', 'A', 'POMIAR'),
+ (3, 'I0', 'Prąd zerowy', 'A', 'POMIAR'),
+ (4, 'UL1', 'Napięcie fazy L1', 'V', 'POMIAR'),
+ (5, 'UL2', 'Napięcie fazy L2', 'V', 'POMIAR'),
+ (6, 'UL3', 'Napięcie fazy L3', 'V', 'POMIAR'),
+ (7, 'U0', 'Napięcie zerowe', 'V', 'POMIAR'),
+ (8, 'f', 'Częstotliwość', 'Hz', 'POMIAR'),
+ (9, 'ST', 'Status zabezpieczeń', '', 'STATUS'),
+ (10, 'LZ', 'Licznik zadziałań', '', 'COUNTER');
 
 -- RecorderSignalsViewModel.cs: the recorder signal pool; ServiceDataContainer.cs: structure names
 -- of the service window ("Index" is read as text); OTS_MLG.cs: operators.

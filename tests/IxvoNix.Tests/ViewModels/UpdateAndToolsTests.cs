@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Threading.Tasks;
 using IxvoNix.Core.Updater;
 using IxvoNix.ViewModels.Concrete;
@@ -14,13 +15,21 @@ namespace IxvoNix.Tests.ViewModels
     {
         private static readonly string WebServices = Environment.GetEnvironmentVariable("IXVONIX_WEBSERVICES_URL") ?? "http://127.0.0.1:5080/";
 
-        public void Dispose() => Environment.SetEnvironmentVariable(GitHubApiAddress.SETTING, null);
+        private readonly Assembly _testHost = Assembly.GetEntryAssembly();
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable(GitHubApiAddress.SETTING, null);
+            Assembly.SetEntryAssembly(_testHost);
+        }
 
         [Theory]
         [InlineData("newer/", true)]
-        [InlineData("older/", false)]
-        public async Task UpdateCheckComparesTheLatestReleaseWithThisVersion(string server, bool newer)
+        [InlineData("current/", false)]
+        public async Task UpdateCheckComparesTheLatestReleaseWithTheProgramsVersion(string server, bool newer)
         {
+            // The check reads the version of the entry assembly, which is the program when it runs.
+            Assembly.SetEntryAssembly(Assembly.Load("IxvoNix"));
             Environment.SetEnvironmentVariable(GitHubApiAddress.SETTING, WebServices + server);
 
             Assert.Equal(newer, await new UpdateChecker().CheckUpdate());
