@@ -139,7 +139,8 @@ namespace Xamarin.Forms.Platform.StandIn
         /// <summary>The device runs in light mode (no night mode on the host).</summary>
         public OSAppTheme RequestedTheme => OSAppTheme.Light;
 
-        public void OpenUriAction(Uri uri) => throw new NotSupportedException();
+        /// <summary>Device.OpenUri: as on Android, the address goes to the host's other apps, as Launcher's do.</summary>
+        public void OpenUriAction(Uri uri) => IXVONIX.Launcher.OpenAsync(uri.AbsoluteUri);
         public void StartTimer(TimeSpan interval, Func<bool> callback) => throw new NotSupportedException();
         public Ticker CreateTicker() => throw new NotSupportedException();
         public string GetHash(string input) => throw new NotSupportedException();

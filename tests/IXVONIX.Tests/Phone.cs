@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using IXVONIX.Droid;
+using Newtonsoft.Json.Linq;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.StandIn;
@@ -32,7 +32,6 @@ namespace IXVONIX.Tests
         {
             Environment.SetEnvironmentVariable("IXVONIX_WEBSERVICES_URL", Services);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "ixvonix-phone-tests"));
-            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
             Platform = HostPlatform.Init();
             DependencyService.Register<Closingofapp, AndroidMethods>();
             DependencyService.Register<ISQLite, SQLite_Android>();
@@ -126,6 +125,30 @@ namespace IXVONIX.Tests
         public static void TapRow(ViewSchemesPage page, string schemeId)
         {
             page.FindByName<ListView>("DetailedList").NotifyRowTapped(Listed(page).FindIndex(s => s.SchemeID == schemeId), null);
+        }
+
+        /// <summary>The feedback form of S-2022-0107, opened from the scheme search's Give Feedback.</summary>
+        public static async Task<FeedbackPage> Feedback(MainPage main)
+        {
+            ViewSchemesPage list = await Search(main, "Eastvale", "Rural", "Birchpur", "Kheri");
+            await Platform.Run(() => TapRow(list, "S-2022-0107"));
+            await Answer("Give Feedback");
+            await Until(() => Shown(main) is FeedbackPage);
+            return (FeedbackPage)await Platform.Run(() => Shown(main));
+        }
+
+        /// <summary>Three stars from Asha, submitted on a fresh feedback form.</summary>
+        public static async Task SubmitThreeStars(MainPage main)
+        {
+            FeedbackPage page = await Feedback(main);
+            await Platform.Run(() => { Tap(page, "ratethree"); page.FindByName<Entry>("Name").Text = "Asha"; Tap(page, "Submit"); });
+        }
+
+        /// <summary>The post the service stored under the reference number its answer gives.</summary>
+        public static JObject Posted(Dialog answer)
+        {
+            Assert.StartsWith("Thank you for your feedback. Reference number: ", answer.Message);
+            return JObject.Parse(File.ReadAllText(Path.Combine(Store, "feedback-" + answer.Message.Split(' ').Last() + ".json")));
         }
     }
 }

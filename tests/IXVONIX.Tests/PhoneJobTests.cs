@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -75,11 +76,7 @@ namespace IXVONIX.Tests
         public async Task Feedback_checks_the_form_then_posts_rating_text_photo_and_location()
         {
             MainPage main = await Phone.Start();
-            ViewSchemesPage list = await Phone.Search(main, "Eastvale", "Rural", "Birchpur", "Kheri");
-            await Phone.Platform.Run(() => Phone.TapRow(list, "S-2022-0107"));
-            await Phone.Answer("Give Feedback");
-            await Phone.Until(() => Phone.Shown(main) is FeedbackPage);
-            var page = (FeedbackPage)await Phone.Platform.Run(() => Phone.Shown(main));
+            FeedbackPage page = await Phone.Feedback(main);
 
             await Phone.Platform.Run(() => Phone.Tap(page, "ratetwo"));
             await Phone.Platform.Run(() => Phone.Tap(page, "Submit"));
@@ -100,14 +97,57 @@ namespace IXVONIX.Tests
             await Phone.Until(() => page.FindByName<Image>("image").Source != null);
             await Phone.Platform.Run(() => Phone.Tap(page, "Submit"));
 
-            Dialog answer = await Phone.Answer("OK");
-            Assert.StartsWith("Thank you for your feedback. Reference number: ", answer.Message);
+            JObject post = Phone.Posted(await Phone.Answer("OK"));
             await Phone.Until(() => Phone.Shown(main) is ViewSchemesPage);
-            var post = JObject.Parse(File.ReadAllText(Path.Combine(Phone.Store, "feedback-" + answer.Message.Split(' ').Last() + ".json")));
             Assert.Equal(("S-2022-0107", "010102", "12-04-2022", 2, "Asha"), ((string)post["schemeID"], (string)post["AreaCode"], (string)post["SanctionDate"], (int)post["feedBackRating"], (string)post["user"]));
             Assert.Equal("Drain {east side} finished", (string)post["feedBackText"]);
             Assert.Equal((26.91, 75.78, 12.0, "y"), ((double)post["latitude"], (double)post["longitude"], (double)post["locAccuracy"], (string)post["UserLocation"]));
             Assert.Equal(File.ReadAllBytes(photo), Convert.FromBase64String((string)post["photo"]));
+        }
+
+        [Fact]
+        public async Task Feedback_with_location_off_posts_zero_coordinates_and_accuracy()
+        {
+            Geolocation.Fix = null;
+            await Phone.SubmitThreeStars(await Phone.Start());
+            await Phone.Answer("Settings");
+            JObject post = Phone.Posted(await Phone.Answer("OK"));
+            Assert.Equal((0.0, 0.0, 0.0), ((double)post["latitude"], (double)post["longitude"], (double)post["locAccuracy"]));
+        }
+
+        [Fact]
+        public async Task Feedback_on_a_comma_decimal_phone_posts_coordinates_with_a_dot()
+        {
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Geolocation.Fix = new Location(12.9716, 77.5946) { Accuracy = 7.5 };
+                await Phone.SubmitThreeStars(await Phone.Start());
+                JObject post = Phone.Posted(await Phone.Answer("OK"));
+                Assert.Equal((12.9716, 77.5946, 7.5), ((double)post["latitude"], (double)post["longitude"], (double)post["locAccuracy"]));
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = null;
+            }
+        }
+
+        [Fact]
+        public async Task Sync_replaces_the_stored_areas()
+        {
+            MainPage main = await Phone.Start();
+            await Phone.Platform.Run(() => ((IMenuItemController)main.FindByName<ToolbarItem>("Btn_Sync")).Activate());
+            await Phone.Until(() => Phone.Shown(main) is JansamikshaHome);
+            Assert.Equal(6, (await Phone.Platform.Run(Phone.Areas)).Count);
+        }
+
+        [Fact]
+        public async Task Guidelines_link_opens_the_planning_site()
+        {
+            MainPage main = await Phone.Start();
+            await Phone.Platform.Run(() => Phone.Tap(main.Master, "Guidelines"));
+            await Phone.Platform.Run(() => Phone.Tap(Phone.Shown(main), "hyperlinklab"));
+            Assert.Contains(new Uri("https://planning.example/ixvonix"), Phone.Opened);
         }
 
         [Fact]

@@ -49,11 +49,9 @@ namespace IXVONIX
 
                 if (location != null)
                 {
-                    // ToString uses the current culture, so the decimal separator follows device
-                    // settings.
-                    Latitude = location.Latitude.ToString();
-                    Longitude = location.Longitude.ToString();
-                    Accuracy = location.Accuracy.ToString();
+                    Latitude = location.Latitude.ToString(CultureInfo.InvariantCulture);
+                    Longitude = location.Longitude.ToString(CultureInfo.InvariantCulture);
+                    Accuracy = location.Accuracy?.ToString(CultureInfo.InvariantCulture);
                     DateTime.ParseExact(location.Timestamp.DateTime.ToString("dd-MM-yyyy HH:mm:ss"), "dd-MM-yyyy HH:mm:ss", CultureInfo.InvariantCulture);
 
                 }
@@ -63,9 +61,9 @@ namespace IXVONIX
 
                 if (location1 != null)
                 {
-                    Latitude = location1.Latitude.ToString();
-                    Longitude = location1.Longitude.ToString();
-                    Accuracy = location1.Accuracy.ToString();
+                    Latitude = location1.Latitude.ToString(CultureInfo.InvariantCulture);
+                    Longitude = location1.Longitude.ToString(CultureInfo.InvariantCulture);
+                    Accuracy = location1.Accuracy?.ToString(CultureInfo.InvariantCulture);
                     DateTime.ParseExact(location1.Timestamp.DateTime.ToString("dd-MM-yyyy HH:mm:ss"), "dd-MM-yyyy HH:mm:ss", CultureInfo.InvariantCulture);
 
                 }
@@ -79,6 +77,7 @@ namespace IXVONIX
                 System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
                 Latitude = "0.00";
                 Longitude = "0.00";
+                Accuracy = "0.00";
                 return 500;
             }
             catch (FeatureNotEnabledException fneEx)
@@ -94,6 +93,7 @@ namespace IXVONIX
                 }
                 Latitude = "0.00";
                 Longitude = "0.00";
+                Accuracy = "0.00";
                 return 500;
             }
             catch (PermissionException pEx)
@@ -109,13 +109,15 @@ namespace IXVONIX
                 }
                 Latitude = "0.00";
                 Longitude = "0.00";
+                Accuracy = "0.00";
                 return 500;
             }
             catch (Exception ex)
             {
-                // Any other failure still returns 200, with both coordinates set to "0.00".
+                // Any other failure still returns 200, with all three fields set to "0.00".
                 Latitude = "0.00";
                 Longitude = "0.00";
+                Accuracy = "0.00";
                 return 200;
 
             }

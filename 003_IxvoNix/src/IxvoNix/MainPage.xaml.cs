@@ -141,6 +141,7 @@ namespace IXVONIX
                     HttpResponseMessage responsed = await httpClient.GetAsync(ServiceAddress.Of("https://worksdata.example/ixvonix/IxvonixWebService.svc/GetIxvonixMasterList"));
                     string respondedstring = await responsed.Content.ReadAsStringAsync();
                     JArray parsed = JArray.Parse(respondedstring);
+                    ixvoNixDatabase.DeleteIXVONIXMenu();
                     IXVONIXModel ixvoNixModel = new IXVONIXModel();
                     foreach (var item in parsed)
                     {
