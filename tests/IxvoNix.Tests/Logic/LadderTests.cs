@@ -56,6 +56,21 @@ namespace IxvoNix.Tests.Logic
         }
 
         [Fact]
+        public void OneContactAndOneCoilCompileToTheBytesOfTheirInstructionList()
+        {
+            var editor = new LadderDiagramEditorViewModel(InstructionListTests.Signals);
+            Add(editor, new NormallyOpenContact(), 0, 1, "%I0.0");
+            Add(editor, new Coil(), 0, 3, "%Q0.0");
+            var list = new InstructionListEditorViewModel(InstructionListTests.Signals) { UserCode = "PROGRAM main\nLD %I0.0\nST %Q0.0\nEND_PROGRAM\n" };
+            string ladderPath = Path.GetTempFileName(), listPath = Path.GetTempFileName();
+
+            Assert.True(editor.WriteToFileBinary(ladderPath), string.Join("; ", editor.ConsoleMessages));
+            Assert.True(list.WriteToFileBinary(listPath));
+            // Past the 24-byte preamble (the hash of each editor's own source) the records are equal.
+            Assert.Equal(File.ReadAllBytes(listPath).Skip(24), File.ReadAllBytes(ladderPath).Skip(24));
+        }
+
+        [Fact]
         public void StoreFileOpensWithTheSameDiagramAndNamesItsContent()
         {
             var editor = Rung(LadderDiagramEditorViewModel.NUMBER_OF_ROWS - 1);

@@ -5,7 +5,8 @@ using System.Threading.Tasks;
 using Common.Library;
 using IxvoNix.Core;
 using IxvoNix.Core.ConcreteModels.MLG.ARNT;
-using IxvoNix.Core.ConcreteModels.MLG.SC16;
+using IxvoNix.Core.ConcreteModels.MLG;
+using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Modules;
 using IxvoNix.Core.DataIO.IOTasks;
 using IxvoNix.Tests.Device;
 using IxvoNix.ViewModels.AccessControls;
@@ -83,7 +84,7 @@ namespace IxvoNix.Tests.ViewModels
         }
 
         [Fact]
-        public async Task ConfigurationIsSavedOpenedAndTheExplorerAddsAndRemoves()
+        public async Task ConfigurationIsSavedOpenedAndTheExplorerAddsImportsAndRemoves()
         {
             var (editor, device) = await Editor.OpenArntAsync();
             var explorer = editor.ConfigurationExplorerViewModel;
@@ -94,12 +95,21 @@ namespace IxvoNix.Tests.ViewModels
             Assert.Equal(2, explorer.CurrentConfigurations.Count);
             Assert.Equal(device.Children.Select(c => c.ConfObj.GetType()), explorer.CurrentConfigurations[1].Children.Select(c => c.ConfObj.GetType()));
 
-            new AddDeviceViewModel(explorer.OnDeviceCreatorTypeSelected).ConfirmCommand.Execute(ConfigurationObjectDatabase.GetDevice(typeof(SC16_MLG)));
+            new AddDeviceViewModel(explorer.OnDeviceCreatorTypeSelected).ConfirmCommand.Execute(ConfigurationObjectDatabase.GetDevice(typeof(CZAZNT_MLG)));
             var added = explorer.CurrentConfigurations.Last();
             explorer.CurrentlySelected = added;
-            explorer.OnModuleCreatorTypeSelected((ConfigurationObject)ConfigurationObjectDatabase.GetAvailableModules(added.ConfObj).First());
-            Assert.Single(added.Children);
-            explorer.RemoveObjectCommand.Execute(added.Children.First());
+            explorer.OnModuleCreatorTypeSelected(ConfigurationObjectDatabase.GetAvailableModules(added.ConfObj).OfType<CZAZNT_MWE_Model>().First());
+            var module = Assert.Single(added.Children);
+
+            // The explorer's Importuj (IMPORT, with the path its file dialog gives) brings back the
+            // module's exported values and labels.
+            var track = ((CZAZNT_MWE_Model)module.ConfObj).Tracks[0];
+            (track.Header, track.VanishThreshold) = ("Pompa", 123);
+            await editor.FileMenuViewModel.HandleRequestAsync(new FileOperationRequest(FILE_OPERATION.EXPORT, module, path + ".module"));
+            (track.Header, track.VanishThreshold) = ("", 0);
+            await editor.FileMenuViewModel.HandleRequestAsync(new FileOperationRequest(FILE_OPERATION.IMPORT, module, path + ".module"));
+            Assert.Equal(("Pompa", (ushort)123), (track.Header, track.VanishThreshold));
+            explorer.RemoveObjectCommand.Execute(module);
             Assert.Empty(added.Children);
             explorer.RemoveObjectCommand.Execute(added);
             Assert.Equal(2, explorer.CurrentConfigurations.Count);

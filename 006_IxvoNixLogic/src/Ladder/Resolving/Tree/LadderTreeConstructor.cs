@@ -134,8 +134,9 @@ namespace IxvoNix.Logic.Ladder.Resolving.Tree
                 }
             }
 
-            // After reductions settle, what remains after the source should be one chain.
-            var elementsInTree = GetElementsFromGraph(rootOriginal, e => e.Type != EntryType.Source)
+            // After reductions settle, what remains should be the source followed by one chain; the
+            // source stays in the tree, where the rules take it as the start of the rung.
+            var elementsInTree = GetElementsFromGraph(rootOriginal, anyElement)
                     .Distinct()
                     .ToList();
 
@@ -384,8 +385,7 @@ namespace IxvoNix.Logic.Ladder.Resolving.Tree
 
         private readonly Func<IntermediateLadderTreeEntry, bool> isFunctionOrFunctionReductionVertex = (IntermediateLadderTreeEntry e) => e.Type == EntryType.FunctionReductionVertex || e.Type == EntryType.Function;
         private readonly Func<IntermediateLadderTreeEntry, bool> connectSerially = (IntermediateLadderTreeEntry e) => e.Preceeding.Count.TestRange(0, 1)
-                        && e.Following.Count.TestRange(0, 1)
-                        && !(e.Type == EntryType.Source);
+                        && e.Following.Count.TestRange(0, 1);
 
         /// <summary>
         /// Gets all elements in Graph

@@ -203,7 +203,9 @@ namespace IxvoNix.Core.DataIO.FileHandlers.Reading.Specific
 			var deviceConfiguration = DecryptAndDeserializeContent<ModbusConfigurationInfoObject>(data)
 				?? throw new ArgumentException("Could not deserialize configuration from file.");
 
-			ConfigurationObject module = this.ExtractConfigurationObjectFromInfo(deviceConfiguration, parent == null, parent?.Type)
+			// A module is built under a new device of the parent's type, as a whole device's modules
+			// are, since building its data can need its parent.
+			ConfigurationObject module = this.ExtractConfigurationObjectFromInfo(deviceConfiguration, parent == null, parent == null ? null : ConfigurationObjectDatabase.GetDevice(parent.Type))
 				?? throw new ArgumentException("Could not extract module from single configuration file.");
 			
 			TranslateAllBasises(module);
