@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using ClosedXML.Excel;
@@ -19,10 +20,10 @@ using IxvoNix.Core.ConcreteModels.NAD;
 using IxvoNix.Core.ConcreteModels.SOLVATIX;
 using IxvoNix.Core.DataIO;
 using IxvoNix.Core.DataIO.Connection;
-using IxvoNix.Core.DataIO.Excel;
 using IxvoNix.Core.DataIO.IOTasks;
 using IxvoNix.Core.DataIO.Progress;
 using IxvoNix.Core.DataIO.Scripts;
+using IxvoNix.ViewModels.Concrete.Modules.MLG;
 using Xunit;
 
 namespace IxvoNix.Tests.Device
@@ -179,29 +180,17 @@ namespace IxvoNix.Tests.Device
         {
             var arnt = await DeviceImages.FetchAsync<ARNT_MLG>(DeviceImages.Arnt());
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xlsx");
-            // The program copies its template (003's KODY_IEC_BASE.xlsx resource, not in the
-            // sources) to the file first: a sheet whose cells the exporter fills in.
-            using (var template = new XLWorkbook())
+            // The template is a resource of the entry assembly, the program when it runs; under the
+            // test host the program's build (.ci/run builds it first) is made the entry assembly.
+            var host = Assembly.GetEntryAssembly();
+            Assembly.SetEntryAssembly(Assembly.LoadFrom(Path.Combine(AppContext.BaseDirectory.Replace(Path.Combine("tests", "IxvoNix.Tests"), Path.Combine("003_IxvoNix", "Shell")), "IxvoNix.dll")));
+            try
             {
-                var sheet = template.AddWorksheet("KODY IEC_SSIN");
-                for (int row = 1; row <= 772; row++)
-                {
-                    for (int column = 1; column <= 25; column++)
-                    {
-                        sheet.Cell(row, column).Value = " ";
-                    }
-                }
-                template.SaveAs(path);
+                new IecExportPage(arnt).ExportTo(path);
             }
-
-            // MLGViewModel.ExportIECPointsToExcelOnFilepath.
-            using (var exporter = new IECPointsExporter(path))
+            finally
             {
-                exporter.Open();
-                exporter.WriteDeviceName(arnt.Name, arnt.Header);
-                exporter.WriteGeneralInfo(arnt.SerialNumber);
-                exporter.WriteCommunicationPortsInfo(arnt.CommPorts.ToArray());
-                exporter.ExportTracks(arnt);
+                Assembly.SetEntryAssembly(host);
             }
 
             using (var workbook = new XLWorkbook(path))
@@ -218,6 +207,21 @@ namespace IxvoNix.Tests.Device
                 Assert.Equal("Wejscie 1", sheet.Cell("F7").GetString());
                 Assert.Equal("WE", sheet.Cell("G7").GetString());
                 Assert.Contains(sheet.Column("G").CellsUsed(), c => c.GetString() == "WY");
+            }
+        }
+
+        /// <summary>
+        /// The ARN-T's page: ExportTo is what its ExportToExcelCommand runs once the save dialog
+        /// (WPF, which does not run here) has given the path.
+        /// </summary>
+        private sealed class IecExportPage : ARNTViewModel
+        {
+            public IecExportPage(ARNT_MLG device) : base(device) { }
+
+            public void ExportTo(string path)
+            {
+                CreateBaseFileOnPath(path);
+                ExportIECPointsToExcelOnFilepath(path, (MLGBase)ConfObj);
             }
         }
     }
