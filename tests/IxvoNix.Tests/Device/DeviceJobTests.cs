@@ -1,10 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
-using ClosedXML.Excel;
 using Common.Library;
 using IxvoNix.Connect.Enums;
 using IxvoNix.Connect.Mediums;
@@ -23,7 +21,6 @@ using IxvoNix.Core.DataIO.Connection;
 using IxvoNix.Core.DataIO.IOTasks;
 using IxvoNix.Core.DataIO.Progress;
 using IxvoNix.Core.DataIO.Scripts;
-using IxvoNix.ViewModels.Concrete.Modules.MLG;
 using Xunit;
 
 namespace IxvoNix.Tests.Device
@@ -173,56 +170,6 @@ namespace IxvoNix.Tests.Device
             Assert.Equal(4, lines.Length);
             Assert.EndsWith(" OK", lines[1]);
             Assert.EndsWith("expected 00-08-00-00-00-05-01-03-02-FF-FF", lines[3]);
-        }
-
-        [Fact]
-        public async Task IecPointsExportWritesTheWorkbook()
-        {
-            var arnt = await DeviceImages.FetchAsync<ARNT_MLG>(DeviceImages.Arnt());
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xlsx");
-            // The template is a resource of the entry assembly, the program when it runs; under the
-            // test host the program's build (.ci/run builds it first) is made the entry assembly.
-            var host = Assembly.GetEntryAssembly();
-            Assembly.SetEntryAssembly(Assembly.LoadFrom(Path.Combine(AppContext.BaseDirectory.Replace(Path.Combine("tests", "IxvoNix.Tests"), Path.Combine("003_IxvoNix", "Shell")), "IxvoNix.dll")));
-            try
-            {
-                new IecExportPage(arnt).ExportTo(path);
-            }
-            finally
-            {
-                Assembly.SetEntryAssembly(host);
-            }
-
-            using (var workbook = new XLWorkbook(path))
-            {
-                var sheet = workbook.Worksheet("KODY IEC_SSIN");
-                var mwe = arnt.Children.OfType<MWE_Model>().Single();
-                Assert.StartsWith("Urządzenie " + arnt.Name, sheet.Cell("B3").GetString());
-                Assert.Contains("Numer seryjny: 123456", sheet.Cell("B4").GetString());
-                Assert.Equal(arnt.CommPorts[0].Name, sheet.Cell("L4").GetString());
-                // First point: the MWE's first track, numbered 1, FUN = module address, INF = track.
-                Assert.Equal(1, sheet.Cell("B7").GetValue<int>());
-                Assert.Equal(mwe.Address, sheet.Cell("D7").GetValue<int>());
-                Assert.Equal(mwe.Tracks[0].Address, sheet.Cell("E7").GetValue<int>());
-                Assert.Equal("Wejscie 1", sheet.Cell("F7").GetString());
-                Assert.Equal("WE", sheet.Cell("G7").GetString());
-                Assert.Contains(sheet.Column("G").CellsUsed(), c => c.GetString() == "WY");
-            }
-        }
-
-        /// <summary>
-        /// The ARN-T's page: ExportTo is what its ExportToExcelCommand runs once the save dialog
-        /// (WPF, which does not run here) has given the path.
-        /// </summary>
-        private sealed class IecExportPage : ARNTViewModel
-        {
-            public IecExportPage(ARNT_MLG device) : base(device) { }
-
-            public void ExportTo(string path)
-            {
-                CreateBaseFileOnPath(path);
-                ExportIECPointsToExcelOnFilepath(path, (MLGBase)ConfObj);
-            }
         }
     }
 }

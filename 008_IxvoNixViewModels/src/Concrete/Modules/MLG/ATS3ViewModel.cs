@@ -130,6 +130,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG
         {
             using (var ex = new ATS3_IECPointsExporter(filePath))
             {
+                ex.Open();
                 ex.WriteDeviceName(device.Name, device.Header);
                 ex.WriteGeneralInfo(device.SerialNumber);
                 ex.WriteCommunicationPortsInfo(device.CommPorts.ToArray());

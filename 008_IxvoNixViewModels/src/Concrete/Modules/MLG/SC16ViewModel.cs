@@ -143,13 +143,13 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG
         }
 
         /// <summary>
-        /// The SC16 exporter is disposed by the using block even on error; unlike the base version,
-        /// no separate Open call is made.
+        /// The SC16 exporter is disposed by the using block even on error.
         /// </summary>
         protected override void ExportIECPointsToExcelOnFilepath(string filePath, MLGBase device)
         {
             using (SC16_IECPointsExporter exporter = new SC16_IECPointsExporter(filePath))
             {
+                exporter.Open();
                 //write device info
                 exporter.WriteDeviceName(device.Name, device.Header);
                 exporter.WriteGeneralInfo(device.SerialNumber);
