@@ -2,12 +2,12 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Common.Library;
 using IxvoNix.Core;
 using IxvoNix.Core.ConcreteModels.MWE;
 using IxvoNix.Core.ConcreteModels.NAD;
-using IxvoNix.Core.DataIO.Scripts;
 using IxvoNix.Tests.Device;
-using IxvoNix.ViewModels.Base;
+using IxvoNix.ViewModels.AccessControls;
 using IxvoNix.ViewModels.Concrete;
 using IxvoNix.ViewModels.Concrete.Modules.MLG;
 using IxvoNix.ViewModels.Concrete.Service;
@@ -77,41 +77,53 @@ namespace IxvoNix.Tests.ViewModels
         public async Task ServiceToolsReachTheDevice()
         {
             var (editor, device) = await Editor.OpenArntAsync();
-
-            // Memory read: every configuration page of the device.
-            ViewModelBase page = null;
-            editor.ServiceViewModel.ChangeViewModelRequest += (sender, e) => page = e;
+            var service = editor.ServiceViewModel;
+            var panel = new StandardAccessControlPanelViewModel(device) { LevelPassword = "1111".ToSecureString() };
+            panel.SelectedLevel = panel.AvailableLevels[0];
+            panel.ChangeAccessLevelCommand.Execute(null);
             editor.ConfigurationExplorerViewModel.CurrentlySelected = device;
-            editor.ServiceViewModel.ShowReadMemoryViewCommand.Execute(null);
-            var memory = Assert.IsType<MemoryReadViewModel>(page);
-            await memory.RequestFetchEverythingCommand.ExecuteAsync();
-            Assert.True(await Editor.WaitFor(() => memory.ConfigurationPages.Count == 256));
+            const int page47 = 0x1000 + 11 * 47;
 
-            // Console: a who-is frame out, the device's answer back.
-            var console = new ConsoleWindowViewModel(new[] { device.ConfObj.Connection }) { Data = "68-06-06-68-1F-01-00-09-00-00-29-16" };
-            await console.SendCommnd.ExecuteAsync();
-            Assert.Contains("MANUAL RES", console.ConsoleText);
-            console.ClosingCommand.Execute(null);
-
-            // A script sending the same frame over a medium of its own, to a peer that records it.
-            var peer = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            peer.Start();
-            var received = Task.Run(async () =>
+            async Task<MemoryReadViewModel> ReadMemory()
             {
-                using var client = await peer.AcceptTcpClientAsync();
-                var buffer = new byte[12];
-                int count = 0;
-                while (count < buffer.Length)
-                {
-                    count += await client.GetStream().ReadAsync(buffer, count, buffer.Length - count);
-                }
-                return BitConverter.ToString(buffer);
-            });
-            var scripts = new ScriptsViewModel { ScriptContentToParse = $"OPEN: 127.0.0.1, {((System.Net.IPEndPoint)peer.LocalEndpoint).Port}\r\nOUT: 68-06-06-68-1F-01-00-09-00-00-29-16\r\nDELAY 10\r\n" };
+                service.ShowReadMemoryViewCommand.Execute(null);
+                var memory = Assert.IsType<MemoryReadViewModel>(editor.NavigationViewModel.SelectedViewModel);
+                var shown = memory.ConfigurationPages;
+                await memory.RequestFetchEverythingCommand.ExecuteAsync();
+                Assert.True(await Editor.WaitFor(() => memory.ConfigurationPages != shown));
+                return memory;
+            }
+
+            // Memory write: the device's pages read, page 47 set to start with 56 78 and written.
+            var memory = await ReadMemory();
+            memory.ConfigurationPages[47].Data = new byte[] { 0x56, 0x78 }.Concat(new byte[20]).ToArray();
+            await memory.RequestWriteEverythingCommand.ExecuteAsync();
+            int value = 0;
+            for (int i = 0; i < 100 && value != 0x5678; i++)
+            {
+                await Task.Delay(100);
+                value = await DeviceImages.RegisterAsync(DeviceImages.ViewModelsArntModbusPort, page47);
+            }
+            Assert.Equal(0x5678, value);
+            // Memory read: a new page shows what the device now holds and the explorer does not.
+            Assert.Equal(0x56, (await ReadMemory()).ConfigurationPages[47].Data[0]);
+
+            // A script, on the device tests' ARN-T, orders 12 34 into page 47 and reads the answer.
+            service.OpenScriptsPanelCommand.Execute(null);
+            var scripts = Assert.IsType<ScriptsViewModel>(editor.NavigationViewModel.SelectedViewModel);
+            scripts.ScriptContentToParse = $"OPEN: {DeviceStandIn.Address}, {DeviceImages.ArntTalmerenPort}\r\n" +
+                $"OUT: 68-1A-1A-68-1F-01-00-84-2F-00-12-34{string.Concat(Enumerable.Repeat("-00", 18))}-19-16 IN: 68{string.Concat(Enumerable.Repeat("-??", 33))}\r\n";
             await scripts.StartScriptExecutionCommand.ExecuteAsync();
-            Assert.Equal(SCRIPT_EXECUTION_STATE.STOPPED, scripts.ScriptState);
-            Assert.Equal("68-06-06-68-1F-01-00-09-00-00-29-16", await received);
-            peer.Stop();
+            Assert.EndsWith("-16 OK" + Environment.NewLine, scripts.ScriptExectutionResult);
+            Assert.Equal(0x1234, await DeviceImages.RegisterAsync(DeviceImages.ArntModbusPort, page47));
+
+            // Console, on the explorer's links as the window opens it, with the polling stopped:
+            // a who-is frame out, the device's serial 12 34 56 back.
+            editor.BufferManagerVm.DeviceChanged(null, null);
+            var console = new ConsoleWindowViewModel(editor.ConfigurationExplorerViewModel.CurrentConfigurations.Select(x => x.ConfObj.Connection).Distinct()) { Data = "68-06-06-68-1F-01-00-09-00-00-29-16" };
+            await console.SendCommnd.ExecuteAsync();
+            Assert.Contains("MANUAL RES: 68-1C-1C-68-1F-01-00-09-00-00-00-1F-00-00-12-34-56-", console.ConsoleText);
+            console.ClosingCommand.Execute(null);
 
             // The input module's test strategy.
             var mwe = device.Children.First(c => c.ConfObj is MWE_Model);

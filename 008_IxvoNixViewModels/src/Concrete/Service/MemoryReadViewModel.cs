@@ -271,8 +271,8 @@ namespace IxvoNix.ViewModels.Concrete.Service
                 fetcherHelper.WriterStrategy = new MultiprocessorDeviceConfigurationWriter();
             }
 
-            fetcherHelper.ChangeAccessLevel(ACCESS_LEVEL.SERVICE);
             fetcherHelper.ChangeConnection(inputObject.Connection);
+            fetcherHelper.ChangeAccessLevel(ACCESS_LEVEL.SERVICE);
             fetcherHelper.ChangeState(DEVICE_STATE.NOT_IN_SYNC);
 
             return new ModuleBaseViewModel(fetcherHelper);
