@@ -25,6 +25,8 @@ namespace IxvoNix.Core.DataIO.IOTasks
         private const int CHECK_CONNECTION_TRIES = 5;
         private const int PING_TRIES = 3;
         private const int TALMEREN_DEVICE_TYPE_INDEX = 7;
+        // Byte 16 of the whole Modbus TCP reply, as the first scan read it: the frame starts after
+        // the reply's first five bytes, so this is the first byte of identification object 0.
         private const int MODBUS_DEVICE_TYPE_INDEX = 11;
         private const byte FIRST_MODBUS_SCAN_ADDRESS = 247;
 

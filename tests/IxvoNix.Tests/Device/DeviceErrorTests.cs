@@ -33,7 +33,7 @@ namespace IxvoNix.Tests.Device
             var outside = await fetcher.FetchSectorDataAsync(connection, new MemorySector("outside", 0x3000, 0x3001, ModbusAccess.ReadRegister), CancellationToken.None);
             // Exception 04 from a function window with no such page ("no data", 97-04): zeros.
             var missing = await fetcher.FetchSectorDataAsync(connection, new FunctionSector(0x2710, 6, 77, 0, 1, 0, "missing", readOnly: false, supportsSets: false, structureIndex: 0), CancellationToken.None);
-            var reply = await connection.AdvancedExchangeRead(ModbusFrameFactory.Create(null, 1, ModbusAccess.ReadRegister, readRegistryAddress: 0x3000, readRegistryCount: 1));
+            var reply = await connection.AdvancedExchangeRead(ModbusFrameFactory.Create(null, connection.DeviceInterfaceAddress, ModbusAccess.ReadRegister, readRegistryAddress: 0x3000, readRegistryCount: 1));
 
             Assert.Null(outside);
             Assert.Equal(new byte[12], Assert.Single(missing));

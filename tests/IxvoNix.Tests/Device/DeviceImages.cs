@@ -16,7 +16,7 @@ namespace IxvoNix.Tests.Device
 {
     /// <summary>
     /// The stand-ins .ci/run starts with the device images: stubs/Device/data/czaznt.json (Modbus
-    /// TCP, unit 1) and arnt.json (TALMEREN, interface address 1, and Modbus over the same memory).
+    /// TCP, unit 248) and arnt.json (TALMEREN, interface address 1, and Modbus over the same memory).
     /// Connections are made as the connection provider makes them, then go through Core's tasks.
     /// </summary>
     internal static class DeviceImages
@@ -51,7 +51,7 @@ namespace IxvoNix.Tests.Device
             return new DeviceConnection(info) { DeviceInterfaceAddress = address, DeviceTypeID = deviceType };
         }
 
-        public static DeviceConnection Czaznt() => Connection(PROTOCOL_TYPE.MODBUS_TCP, CzazntModbusPort, CZAZNT);
+        public static DeviceConnection Czaznt() => Connection(PROTOCOL_TYPE.MODBUS_TCP, CzazntModbusPort, CZAZNT, 248);
 
         public static DeviceConnection Arnt() => Connection(PROTOCOL_TYPE.TALMEREN, ArntTalmerenPort, ARNT);
 

@@ -36,7 +36,7 @@ namespace IxvoNix.Tests.Device
         {
             // ConnectionProviderViewModel: a search connection from the settings (default address
             // 127.0.0.1), scan the link, take the first device found, stop the scan. The CZAZ-NT
-            // (unit 1) is taken as from the recent connections: a Modbus scan asks units 247-254.
+            // (unit 248) is taken as from the recent connections.
             Settings.Load();
             Settings.Properties.Timeout = 200;
             Settings.Properties.MediumType = MEDIUM_TYPE.ETHERNET;
@@ -161,15 +161,15 @@ namespace IxvoNix.Tests.Device
         {
             // A Modbus TCP read of the active set register (0x0014) as raw bytes; ?? takes any byte.
             var script = Script.Parse($"OPEN: 127.0.0.1, {DeviceImages.CzazntModbusPort}\n"
-                + "OUT: 00-07-00-00-00-06-01-03-00-14-00-01 IN: 00-07-00-00-00-05-01-03-02-??-??\n"
-                + "OUT: 00-08-00-00-00-06-01-03-00-14-00-01 IN: 00-08-00-00-00-05-01-03-02-FF-FF\n");
+                + "OUT: 00-07-00-00-00-06-F8-03-00-14-00-01 IN: 00-07-00-00-00-05-F8-03-02-??-??\n"
+                + "OUT: 00-08-00-00-00-06-F8-03-00-14-00-01 IN: 00-08-00-00-00-05-F8-03-02-FF-FF\n");
 
             string output = script.Run(MediumFactory.CreateMedium(DeviceConnection.CreateRequest(script.MediumInfo)));
 
             var lines = output.Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
             Assert.Equal(4, lines.Length);
             Assert.EndsWith(" OK", lines[1]);
-            Assert.EndsWith("expected 00-08-00-00-00-05-01-03-02-FF-FF", lines[3]);
+            Assert.EndsWith("expected 00-08-00-00-00-05-F8-03-02-FF-FF", lines[3]);
         }
     }
 }

@@ -41,13 +41,18 @@ namespace IxvoNix.Tests.ViewModels
 
         public static Task<(EditorViewModel editor, ModuleBaseViewModel device)> OpenArntAsync() => OpenAsync(DeviceImages.ViewModelsArnt());
 
-        public static async Task<(EditorViewModel editor, ModuleBaseViewModel device)> OpenAsync(DeviceConnection connection, int milliseconds = 20000)
+        public static EditorViewModel Create()
         {
             var editor = new EditorViewModel();
             _opened.Add(editor);
             ViewModelDatabase.Load();
             Settings.Properties.AutoFetchEnabled = true;
+            return editor;
+        }
 
+        public static async Task<(EditorViewModel editor, ModuleBaseViewModel device)> OpenAsync(DeviceConnection connection, int milliseconds = 20000)
+        {
+            var editor = Create();
             editor.HandleConfigurationOpenRequest(connection);
 
             var explorer = editor.ConfigurationExplorerViewModel;

@@ -3,7 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Common.Library;
+using IxvoNix.Connect.Enums;
 using IxvoNix.Core;
+using IxvoNix.Core.ConcreteModels.MLG;
 using IxvoNix.Core.ConcreteModels.MLG.ARNT;
 using IxvoNix.Core.ConcreteModels.MLG;
 using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Modules;
@@ -36,6 +38,29 @@ namespace IxvoNix.Tests.ViewModels
             Assert.NotNull(editor.ToolsMenuViewModel);
             Assert.IsType<ARNTViewModel>(device);
             Assert.Equal(4, device.Children.Count);
+        }
+
+        [Fact]
+        public async Task ScannedModbusDeviceConnectsWithItsType()
+        {
+            // The connection window, as the user fills it in, scanning the CZAZ-NT stand-in.
+            var editor = Editor.Create();
+            editor.ConnectionControlViewModel.ChangeConnectionCommand.Execute(null);
+            var provider = Assert.IsType<ConnectionProviderViewModel>(editor.NavigationViewModel.SelectedViewModel);
+            provider.SelectedMedium = MEDIUM_TYPE.ETHERNET;
+            provider.SelectedProtocol = PROTOCOL_TYPE.MODBUS_TCP;
+            provider.TimeoutValue = 200;
+            provider.EthernetConnectionSettings.Address = DeviceStandIn.Address;
+            provider.EthernetConnectionSettings.Port = DeviceImages.CzazntModbusPort;
+
+            await provider.SearchPortCommand.ExecuteAsync();
+            Assert.True(await Editor.WaitFor(() => provider.SelectedDevice != null));
+            Assert.Equal(DeviceImages.CZAZNT, provider.SelectedDevice.DeviceTypeID);
+            await provider.ConnectToDeviceCommand.ExecuteAsync();
+
+            var explorer = editor.ConfigurationExplorerViewModel;
+            Assert.True(await Editor.WaitFor(() => explorer.CurrentConfigurations.Count == 1));
+            Assert.IsType<CZAZNT_MLG>(explorer.CurrentConfigurations[0].ConfObj);
         }
 
         [Fact]
