@@ -32,7 +32,9 @@ namespace IxvoNix.DeviceStub
     ///       "copy": [0, 0, 20],         order action (default): copy 20 order data bytes from
     ///                                   byte 0 to page byte 0 (clipped to the page)
     ///       "fill": [1, 20, 0],         order action: set 20 page bytes from byte 1 to 0
-    ///       "count": 0                  order action: add 1 to the big-endian UInt16 at page byte 0
+    ///       "count": 0,                 order action: add 1 to the big-endian UInt16 at page byte 0
+    ///       "confirm": [1, 15, "0xE1"]  optional: set 15 bytes of the order's confirmation from
+    ///                                   data byte 1 to 0xE1
     ///     } ],
     ///     "sectorSelect": { "order": "0x92", "command": 0, "units": [3] },
     ///                                   an order choosing the recorder sector: big-endian UInt32
@@ -44,7 +46,8 @@ namespace IxvoNix.DeviceStub
     ///
     /// A question is answered by the first area that matches (code, field, command, page in
     /// range) with the page's bytes; an order is applied by every area that matches and is
-    /// confirmed with 22 data bytes 0xD5 (TALMERENUtils.IsConfirmationFrame). Anything unmatched
+    /// confirmed with 22 data bytes 0xD5 (TALMERENUtils.IsConfirmationFrame), changed where an area
+    /// says "confirm". Anything unmatched
     /// gets 22 data bytes 0xE0, "declared value was not found" (TALMERENErrorHandler).
     /// </summary>
     internal sealed class TalmerenMap
@@ -115,6 +118,7 @@ namespace IxvoNix.DeviceStub
             public int[] Copy = { 0, 0, 20 };
             public int[] Fill;
             public int? Count;
+            public int[] Confirm;
 
             public int PageRegisters => (PageBytes + 1) / 2;
 
@@ -181,6 +185,9 @@ namespace IxvoNix.DeviceStub
                             break;
                         case "count":
                             area.Count = DeviceMemory.ParseNumber(p.Value, 0, 0xFF, at);
+                            break;
+                        case "confirm":
+                            area.Confirm = Numbers(p.Value, 3, at);
                             break;
                         default:
                             throw new FormatException(where + ": unknown entry \"" + p.Name + "\"");

@@ -12,7 +12,8 @@ namespace IxvoNix.DeviceStub
     /// may arrive in any number of pieces). A frame is 0x68 L L 0x68, L payload bytes, the payload
     /// byte sum mod 256, 0x16. Payload: deviceType, address, field, command, commandNumber,
     /// special, data. A reply echoes those six bytes and carries the data worked out from
-    /// DeviceMemory as TalmerenMap describes: a page (questions), 22 x 0xD5 (orders, once applied)
+    /// DeviceMemory as TalmerenMap describes: a page (questions), 22 x 0xD5 (orders, once applied;
+    /// an area's "confirm" changes some)
     /// or 22 x 0xE0 ("declared value was not found": unknown command, page or unit). A malformed
     /// frame (bad length pair, checksum or end byte) gets no reply, as a device drops line noise.
     /// Any number of connections, any number of frames per connection.
@@ -131,6 +132,7 @@ namespace IxvoNix.DeviceStub
             }
 
             bool ordered = false;
+            byte[] confirmation = Filled(Confirmation);
             foreach (TalmerenMap.Area area in _map.Areas)
             {
                 if (area.Order == code && area.Matches(field, command, out int page))
@@ -140,11 +142,15 @@ namespace IxvoNix.DeviceStub
                         return Reply(request, Filled(ValueNotFound));
                     }
                     ordered = true;
+                    if (area.Confirm != null)
+                    {
+                        Array.Fill(confirmation, (byte)area.Confirm[2], area.Confirm[0], area.Confirm[1]);
+                    }
                 }
             }
             if (ordered)
             {
-                return Reply(request, Filled(Confirmation));
+                return Reply(request, confirmation);
             }
             foreach (TalmerenMap.Area area in _map.Areas)
             {

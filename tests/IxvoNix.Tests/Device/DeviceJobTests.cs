@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -16,11 +17,14 @@ using IxvoNix.Core.ConcreteModels.MWE;
 using IxvoNix.Core.ConcreteModels.MLC.Concrete;
 using IxvoNix.Core.ConcreteModels.NAD;
 using IxvoNix.Core.ConcreteModels.SOLVATIX;
+using IxvoNix.Core.Data;
 using IxvoNix.Core.DataIO;
 using IxvoNix.Core.DataIO.Connection;
 using IxvoNix.Core.DataIO.IOTasks;
 using IxvoNix.Core.DataIO.Progress;
 using IxvoNix.Core.DataIO.Scripts;
+using IxvoNix.Tests.ViewModels;
+using IxvoNix.ViewModels.Concrete.Modules.MLG;
 using Xunit;
 
 namespace IxvoNix.Tests.Device
@@ -101,24 +105,33 @@ namespace IxvoNix.Tests.Device
         [Fact]
         public async Task ServiceOrdersReachTheDeviceAndItsModule()
         {
-            var arnt = await DeviceImages.ConnectAsync<ARNT_MLG>(DeviceImages.Arnt());
+            // ServiceControl's reset buttons (MLGViewModel) on the editor's ARN-T: the device, then its NAD.
+            var (_, device) = await Editor.OpenArntAsync();
+            var arnt = (ARNT_MLG)device.ConfObj;
             var nad = arnt.Children.OfType<NAD_Model>().Single();
-            // The commit order needs configuration rights: the device's level-one password.
+            // The orders need configuration rights: the device's level-one password.
             Assert.True(AccessControl.Instance.LogIn(arnt, "1111".ToSecureString()));
             // Each order adds 1 to a counter on the unit's service page: device (field 0) at
             // 0x0E0B, NAD (field 3) at 0x480B; reset in byte 0, write-flash in byte 2.
-            int deviceResets = await DeviceImages.RegisterAsync(DeviceImages.ArntModbusPort, 0x0E0B);
-            int deviceCommits = await DeviceImages.RegisterAsync(DeviceImages.ArntModbusPort, 0x0E0C);
-            int moduleResets = await DeviceImages.RegisterAsync(DeviceImages.ArntModbusPort, 0x480B);
+            int port = DeviceImages.ViewModelsArntModbusPort;
+            int deviceResets = await DeviceImages.RegisterAsync(port, 0x0E0B);
+            int deviceCommits = await DeviceImages.RegisterAsync(port, 0x0E0C);
+            int moduleResets = await DeviceImages.RegisterAsync(port, 0x480B);
+            var statuses = new List<string>();
+            Reporter.StatusEventHandler seen = (sender, status, text) => statuses.Add(text);
+            Reporter.Instance.NewStatus += seen;
 
-            await arnt.ServiceStrategy.Reset(arnt, CancellationToken.None);
-            await nad.ServiceStrategy.Reset(nad, CancellationToken.None);
+            await ((MLGViewModel)device).RequestResetModuleCommand.ExecuteAsync(arnt);
+            await ((MLGViewModel)device).RequestResetModuleCommand.ExecuteAsync(nad);
+            Reporter.Instance.NewStatus -= seen;
             await Service.WriteConfig(arnt);
             AccessControl.Instance.LogOut();
+            Editor.StopAll();
 
-            Assert.Equal(deviceResets + 1, await DeviceImages.RegisterAsync(DeviceImages.ArntModbusPort, 0x0E0B));
-            Assert.Equal(deviceCommits + 1, await DeviceImages.RegisterAsync(DeviceImages.ArntModbusPort, 0x0E0C));
-            Assert.Equal(moduleResets + 1, await DeviceImages.RegisterAsync(DeviceImages.ArntModbusPort, 0x480B));
+            Assert.Equal(2, statuses.Count(text => text == UserMessages.ModuleResetSuccessfull));
+            Assert.Equal(deviceResets + 1, await DeviceImages.RegisterAsync(port, 0x0E0B));
+            Assert.Equal(deviceCommits + 1, await DeviceImages.RegisterAsync(port, 0x0E0C));
+            Assert.Equal(moduleResets + 1, await DeviceImages.RegisterAsync(port, 0x480B));
         }
 
         [Fact]
