@@ -110,11 +110,9 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT
             RecorderController = new CZAZNTRecorderController(this);
             PlcController = new CZAZNTPlcController(this);
 
-            // The buffers of the device are read over Modbus; the observer is given no memory
-            // sectors because the sources name none for the CZAZ-NT buffer frames.
-            BuffersObserver = new ModbusBufferObserver(this);
-            BuffersObserver.Strategy = new CZAZNTBufferHandlerStrategy();
-            AddComponent(BuffersObserver);
+            // No buffers observer, as in the first commit: the sources name no register areas for
+            // the frames CZAZNTBufferHandlerStrategy reads, and an observer with no sectors reads
+            // nothing, so its faults would put the device in ERROR.
 
             InitializeAnalogModuleCommand = new ParameterizedAsyncRelayCommand<int>(InitializeAnalogModule);
         }
