@@ -85,6 +85,26 @@ namespace IxvoNix.Tests.ViewModels
         }
 
         [Fact]
+        public async Task CalendarBankIsChosenAndTakesAndDropsAnEntry()
+        {
+            var (_, device) = await Editor.OpenArntAsync();
+            var calendar = ((ARNTViewModel)device).Calendar;
+            var bank = calendar.ParentGroups[1];
+
+            calendar.SelectGroupCommand.Execute(bank);
+            calendar.CurrentEntry.Time = new DateTime(2000, 1, 1, 9, 0, 0);
+            calendar.CurrentEntry.TargetVoltage = 111;
+            calendar.AddNewEntryCommand.Execute(null);
+            var entry = Assert.Single(bank.Entries);
+            Assert.Equal((1, 111), (entry.Bank, entry.TargetVoltage));
+            Assert.Contains(entry, calendar.RepresentedCalendar.Entries);
+
+            calendar.DeleteEntryCommand.Execute(entry);
+            Assert.Empty(bank.Entries);
+            Assert.DoesNotContain(entry, calendar.RepresentedCalendar.Entries);
+        }
+
+        [Fact]
         public async Task LoggedInUserWritesAndFetchesAndTheLogoutEndsIt()
         {
             var (editor, device) = await Editor.OpenArntAsync();

@@ -455,7 +455,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.ARNT
         {
             foreach (var parent in ParentGroups)
             {
-                if (parent.Groups.Contains(group))
+                if (parent == group || parent.Groups.Contains(group))
                 {
                     return parent;
                 }
@@ -500,7 +500,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.ARNT
 
                 RepresentedCalendar.Entries = new SafeObservableCollection<CalendarEntry>(localEntries);
 
-                CurrentGroup = localGroups.First();
+                CurrentParentGroup = localGroups.First();
                 ParentGroups = new SafeObservableCollection<CalendarModels.CalendarEntriesGroup>(localGroups);
 
                 _calendarTypeChangeLatch = false;
@@ -524,7 +524,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.ARNT
                 localGroups.Add(gr);
             }
 
-            CurrentGroup = localGroups.First();
+            CurrentParentGroup = localGroups.First();
             ParentGroups = new SafeObservableCollection<CalendarModels.CalendarEntriesGroup>(localGroups);
         }
 
@@ -571,6 +571,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.ARNT
                 localGroups.Add(mainGroup);
             }
 
+            CurrentParentGroup = localGroups.First();
             ParentGroups = new SafeObservableCollection<CalendarModels.CalendarEntriesGroup>(localGroups);
         }
 
@@ -606,6 +607,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.ARNT
 
             monthlyGroup.Groups.First().Prev = monthlyGroup.Groups.Last();
             monthlyGroup.Groups.Last().Next = monthlyGroup.Groups.First();
+            CurrentParentGroup = monthlyGroup;
             ParentGroups = new SafeObservableCollection<CalendarModels.CalendarEntriesGroup>(new[] { monthlyGroup });
         }
 
@@ -666,6 +668,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.ARNT
             localGroups.First().Prev = localGroups.Last();
             localGroups.Last().Next = localGroups.First();
 
+            CurrentParentGroup = localGroups.First();
             ParentGroups = new SafeObservableCollection<CalendarModels.CalendarEntriesGroup>(localGroups);
         }
         #endregion

@@ -76,6 +76,8 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.ARNT.CalendarViews
             {
                 _viewModel = viewModel;
                 _viewModel.PropertyChanged += _viewModel_PropertyChanged;
+                AddRequest += (source, f) => _viewModel.AddNewEntryCommand.Execute(null);
+                DeleteRequest += (source, f) => _viewModel.DeleteEntryCommand.Execute(_viewModel.CurrentEntry);
 
                 SizeChanged += (source, f) => { ReloadChart(); };
 
