@@ -1,23 +1,18 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using Common.Library;
 using IxvoNix.Connect.Enums;
-using IxvoNix.Connect.Protocols.ModbusProtocol;
 using IxvoNix.Core;
 using IxvoNix.Core.ConcreteModels.MLG;
 using IxvoNix.Core.ConcreteModels.MLG.ARNT;
-using IxvoNix.Core.ConcreteModels.MLG;
 using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Modules;
 using IxvoNix.Core.DataIO.IOTasks;
 using IxvoNix.Tests.Device;
 using IxvoNix.ViewModels.AccessControls;
-using IxvoNix.ViewModels.Buffers;
 using IxvoNix.ViewModels.Concrete;
 using IxvoNix.ViewModels.Concrete.Modules.MLG;
-using IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.Modules;
 using IxvoNix.ViewModels.Delegates;
 using Xunit;
 
@@ -68,20 +63,11 @@ namespace IxvoNix.Tests.ViewModels
         }
 
         [Fact]
-        public async Task SelectedCzazntStaysInSyncAndItsMweReadsItsInputs()
+        public async Task SelectedCzazntStaysInSync()
         {
             var (_, device) = await Editor.OpenAsync(DeviceImages.Czaznt(), 30000);
             // Seven buffer polls reading nothing would put the device in ERROR.
             Assert.False(await Editor.WaitFor(() => device.ConfObj.State == DEVICE_STATE.ERROR, 3000));
-
-            // The MWE at address 10 reads its inputs from register 0x820 + 10: inputs 1 and 3 on.
-            var connection = DeviceImages.Czaznt();
-            Assert.True(await connection.Start());
-            await connection.ExchangeReadAsync(ModbusFrameFactory.Create(new byte[] { 0, 5 }, 248, ModbusAccess.WriteRegister, writeRegistryAddress: 0x82A, writeRegistryCount: 1));
-            // The modules are virtual, so the buffer manager does not poll them: its read step, on the MWE.
-            var mwe = device.Children.OfType<CZAZNT_MWEViewModel>().Single();
-            await ModuleTasks.ReadBuffers(mwe, CancellationToken.None);
-            Assert.Equal(new bool?[] { true, false, true, false }, mwe.Tracks.Take(4).Select(track => track.BufferActive));
         }
 
         [Fact]

@@ -29,15 +29,17 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.Modules
             // uses then throw.
             _concreteConfObj = ConfObj as CZAZNT_MWE_Model;
 
-            List<MemorySector> sectors = new List<MemorySector>();
-            sectors.Add(new MemorySector(0x800, 0x81F, ModbusAccess.ReadRegister, ModbusAccess.WriteRegister)); //2048, 2079
-            sectors.Add(new MemorySector(0x820, 0x83F, ModbusAccess.ReadRegister, ModbusAccess.WriteRegister)); //2080, 2111
-            sectors.Add(new MemorySector(0x85C, 0x85F, ModbusAccess.ReadRegister, ModbusAccess.WriteRegister)); //2140, 2143
-
-            BuffersObserver = new ModbusBufferObserver(this, sectors.ToArray());
+            BuffersObserver = new ModbusBufferObserver(this);
             BuffersObserver.Strategy = new CZAZNT_MWEBufferHandlerStrategy();
 
             AddComponent(BuffersObserver);
+
+            List<MemorySector> sectors = new List<MemorySector>();
+            sectors.Add(new MemorySector(0x800, 0x81F, ModbusAccess.ReadWriteRegister)); //2048, 2079
+            sectors.Add(new MemorySector(0x820, 0x83F, ModbusAccess.ReadWriteRegister)); //2080, 2111
+            sectors.Add(new MemorySector(0x85C, 0x85F, ModbusAccess.ReadWriteRegister)); //2140, 2143
+            
+     
 
             this.Tracks = new List<MWETrackViewModel>(this.CreateTrackViewModels());
 
