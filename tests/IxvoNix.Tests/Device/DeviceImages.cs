@@ -23,6 +23,7 @@ namespace IxvoNix.Tests.Device
     {
         public const byte CZAZNT = 11;
         public const byte ARNT = 31;
+        public const byte ZSZ = 33;
 
         static DeviceImages()
         {
@@ -45,6 +46,13 @@ namespace IxvoNix.Tests.Device
 
         public static int ViewModelsArntModbusPort => DeviceStandIn.Port("IXVONIX_VM_ARNT_MODBUS_PORT", 5025);
 
+        /// <summary>
+        /// The CZAZ-SZ of stubs/Device/data/zsz.json, over TALMEREN and Modbus on the same memory.
+        /// </summary>
+        public static int ZszTalmerenPort => DeviceStandIn.Port("IXVONIX_ZSZ_TALMEREN_PORT", 5026);
+
+        public static int ZszModbusPort => DeviceStandIn.Port("IXVONIX_ZSZ_MODBUS_PORT", 5027);
+
         public static DeviceConnection Connection(PROTOCOL_TYPE protocol, int port, byte deviceType, byte address = 1, int timeout = 200)
         {
             var info = new EthernetConnectionInfo { Medium = MEDIUM_TYPE.ETHERNET, Protocol = protocol, Address = DeviceStandIn.Address, Port = port, Timeout = timeout };
@@ -56,6 +64,8 @@ namespace IxvoNix.Tests.Device
         public static DeviceConnection Arnt() => Connection(PROTOCOL_TYPE.TALMEREN, ArntTalmerenPort, ARNT);
 
         public static DeviceConnection ViewModelsArnt() => Connection(PROTOCOL_TYPE.TALMEREN, ViewModelsArntTalmerenPort, ARNT);
+
+        public static DeviceConnection Zsz() => Connection(PROTOCOL_TYPE.TALMEREN, ZszTalmerenPort, ZSZ);
 
         /// <summary>
         /// ConnectionControlViewModel and DeviceConnector: start, ping, fetch the logical tree.

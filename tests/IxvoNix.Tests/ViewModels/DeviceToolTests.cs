@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Common.Library;
 using IxvoNix.Core;
 using IxvoNix.Core.ConcreteModels.MWE;
-using IxvoNix.Core.ConcreteModels.NAD;
 using IxvoNix.Tests.Device;
 using IxvoNix.ViewModels.AccessControls;
 using IxvoNix.ViewModels.Concrete;
@@ -59,18 +58,22 @@ namespace IxvoNix.Tests.ViewModels
         [Fact]
         public async Task RecordingIsListedDownloadedAndWrittenAsComtrade()
         {
-            var (_, device) = await Editor.OpenArntAsync();
-            var nad = device.Children.First(c => c.ConfObj is NAD_Model);
-            var recorder = new TALMERENRecorderController(nad);
+            var (_, device) = await Editor.OpenAsync(DeviceImages.Zsz());
+            var recorder = Assert.IsType<TALMERENRecorderController>(Assert.IsType<ZSZViewModel>(device).RecorderController);
             string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".CFG");
 
             await recorder.DownloadRecordingsInfoCommand.ExecuteAsync();
             Assert.Equal(2, recorder.RecorderFiles.Count);
             await recorder.DownloadSelectedRecorderFile(recorder.RecorderFiles[0], path);
-
-            var cfg = File.ReadAllLines(path);
-            Assert.Equal("08,08A,00D", cfg[1]);
+            Assert.Equal("16,16A,00D", File.ReadLines(path).ElementAt(1));
             Assert.Equal(32768, File.ReadLines(Path.ChangeExtension(path, ".DAT")).Count());
+
+            var panel = new StandardAccessControlPanelViewModel(device) { LevelPassword = "1111".ToSecureString() };
+            panel.SelectedLevel = panel.AvailableLevels[0];
+            panel.ChangeAccessLevelCommand.Execute(null);
+            int starts = await DeviceImages.RegisterAsync(DeviceImages.ZszModbusPort, 0x0E0B + 4);
+            await recorder.StartRecorderManuallyCommand.ExecuteAsync();
+            Assert.Equal(starts + 1, await DeviceImages.RegisterAsync(DeviceImages.ZszModbusPort, 0x0E0B + 4));
         }
 
         [Fact]
