@@ -17,6 +17,9 @@ namespace IxvoNix.DeviceStub
     ///     "units": { "0": 31, "3": 4 }, field number to device type byte; absent: any pair. A frame
     ///                                   naming a pair not listed gets an E0 reply; device type
     ///                                   0xFF (the scan's who-is) is taken for any unit's type.
+    ///     "worldWindow": 32,            the device type byte of the device's world window
+    ///                                   (WorldWindowToRealDeviceMap); a frame of that type to
+    ///                                   field 0 is served as one to the device itself.
     ///     "areas": [ {
     ///       "name": "configuration",    free text for the log
     ///       "question": "0x04",         optional: a question answered with the page
@@ -57,6 +60,9 @@ namespace IxvoNix.DeviceStub
         /// <summary>Field to device type; null when any pair is accepted.</summary>
         public Dictionary<int, int> Units { get; private set; }
 
+        /// <summary>The device type byte of the device's world window; null when it has none.</summary>
+        public int? WorldWindow { get; private set; }
+
         public List<Area> Areas { get; } = new List<Area>();
 
         public Area SectorSelect { get; private set; }
@@ -83,6 +89,9 @@ namespace IxvoNix.DeviceStub
                             map.Units[DeviceMemory.ParseKey(unit.Name, 0xFF, "talmeren/units")] =
                                 DeviceMemory.ParseNumber(unit.Value, 0, 0xFF, "talmeren/units/" + unit.Name);
                         }
+                        break;
+                    case "worldWindow":
+                        map.WorldWindow = DeviceMemory.ParseNumber(item.Value, 0, 0xFF, "talmeren/worldWindow");
                         break;
                     case "areas":
                         foreach (JsonElement area in item.Value.EnumerateArray())

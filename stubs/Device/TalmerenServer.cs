@@ -105,7 +105,9 @@ namespace IxvoNix.DeviceStub
             {
                 return null;
             }
-            if (_map.Units != null && (!_map.Units.TryGetValue(field, out int type) || (type != request[0] && request[0] != AnyDeviceType)))
+            // The device's world window (field 0) answers as the device.
+            bool worldWindow = field == 0 && request[0] == _map.WorldWindow;
+            if (_map.Units != null && !worldWindow && (!_map.Units.TryGetValue(field, out int type) || (type != request[0] && request[0] != AnyDeviceType)))
             {
                 return Reply(request, Filled(ValueNotFound));
             }

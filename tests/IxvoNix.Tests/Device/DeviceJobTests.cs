@@ -105,7 +105,8 @@ namespace IxvoNix.Tests.Device
         [Fact]
         public async Task ServiceOrdersReachTheDeviceAndItsModule()
         {
-            // ServiceControl's reset buttons (MLGViewModel) on the editor's ARN-T: the device, then its NAD.
+            // ServiceControl's reset buttons (MLGViewModel) on the editor's ARN-T: the device, its NAD,
+            // then its world window (the device's own reset counter).
             var (_, device) = await Editor.OpenArntAsync();
             var arnt = (ARNT_MLG)device.ConfObj;
             var nad = arnt.Children.OfType<NAD_Model>().Single();
@@ -123,13 +124,14 @@ namespace IxvoNix.Tests.Device
 
             await ((MLGViewModel)device).RequestResetModuleCommand.ExecuteAsync(arnt);
             await ((MLGViewModel)device).RequestResetModuleCommand.ExecuteAsync(nad);
+            await ((MLGViewModel)device).RequestResetWorldWindowCommand.ExecuteAsync();
             Reporter.Instance.NewStatus -= seen;
             await Service.WriteConfig(arnt);
             AccessControl.Instance.LogOut();
             Editor.StopAll();
 
-            Assert.Equal(2, statuses.Count(text => text == UserMessages.ModuleResetSuccessfull));
-            Assert.Equal(deviceResets + 1, await DeviceImages.RegisterAsync(port, 0x0E0B));
+            Assert.Equal(3, statuses.Count(text => text == UserMessages.ModuleResetSuccessfull));
+            Assert.Equal(deviceResets + 2, await DeviceImages.RegisterAsync(port, 0x0E0B));
             Assert.Equal(deviceCommits + 1, await DeviceImages.RegisterAsync(port, 0x0E0C));
             Assert.Equal(moduleResets + 1, await DeviceImages.RegisterAsync(port, 0x480B));
         }
