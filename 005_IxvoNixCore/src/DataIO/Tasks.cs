@@ -115,7 +115,8 @@ namespace IxvoNix.Core.DataIO.IOTasks
         /// </summary>
         public static async Task<MLGBase> FetchLogicalTreeAsync(DeviceConnection connection, CancellationToken ct)
         {
-            MLGBase prototype = connection == null ? null : ConfigurationObjectDatabase.GetDevicePrototype(connection.ResolvedID);
+            // An initialised copy: SC-16, ATS-3 and SC-64 set their tree fetcher in Initialize.
+            MLGBase prototype = connection == null ? null : ConfigurationObjectDatabase.GetDevice(connection.ResolvedID);
             if (prototype?.TreeFetcherStrategy == null)
             {
                 Reporter.StatusError("Błąd wewnętrzny aplikacji");

@@ -16,7 +16,8 @@ namespace IxvoNix.Tests.Device
 {
     /// <summary>
     /// The stand-ins .ci/run starts with the device images: stubs/Device/data/czaznt.json (Modbus
-    /// TCP, unit 248) and arnt.json (TALMEREN, interface address 1, and Modbus over the same memory).
+    /// TCP, unit 248), arnt.json, ats3.json and zsz.json (TALMEREN, interface address 1, and Modbus over the
+    /// same memory).
     /// Connections are made as the connection provider makes them, then go through Core's tasks.
     /// </summary>
     internal static class DeviceImages
@@ -24,6 +25,7 @@ namespace IxvoNix.Tests.Device
         public const byte CZAZNT = 11;
         public const byte ARNT = 31;
         public const byte ZSZ = 33;
+        public const byte ATS3 = 54;
 
         static DeviceImages()
         {
@@ -53,6 +55,13 @@ namespace IxvoNix.Tests.Device
 
         public static int ZszModbusPort => DeviceStandIn.Port("IXVONIX_ZSZ_MODBUS_PORT", 5027);
 
+        /// <summary>
+        /// An ATS-3 (ats3.json), for the service window's device test.
+        /// </summary>
+        public static int Ats3TalmerenPort => DeviceStandIn.Port("IXVONIX_ATS3_TALMEREN_PORT", 5028);
+
+        public static int Ats3ModbusPort => DeviceStandIn.Port("IXVONIX_ATS3_MODBUS_PORT", 5029);
+
         public static DeviceConnection Connection(PROTOCOL_TYPE protocol, int port, byte deviceType, byte address = 1, int timeout = 200)
         {
             var info = new EthernetConnectionInfo { Medium = MEDIUM_TYPE.ETHERNET, Protocol = protocol, Address = DeviceStandIn.Address, Port = port, Timeout = timeout };
@@ -62,6 +71,8 @@ namespace IxvoNix.Tests.Device
         public static DeviceConnection Czaznt() => Connection(PROTOCOL_TYPE.MODBUS_TCP, CzazntModbusPort, CZAZNT, 248);
 
         public static DeviceConnection Arnt() => Connection(PROTOCOL_TYPE.TALMEREN, ArntTalmerenPort, ARNT);
+
+        public static DeviceConnection Ats3() => Connection(PROTOCOL_TYPE.TALMEREN, Ats3TalmerenPort, ATS3);
 
         public static DeviceConnection ViewModelsArnt() => Connection(PROTOCOL_TYPE.TALMEREN, ViewModelsArntTalmerenPort, ARNT);
 

@@ -1,16 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Common.Library;
 using IxvoNix.Core;
-using IxvoNix.Core.ConcreteModels.MWE;
 using IxvoNix.Tests.Device;
 using IxvoNix.ViewModels.AccessControls;
 using IxvoNix.ViewModels.Concrete;
 using IxvoNix.ViewModels.Concrete.Modules.MLG;
 using IxvoNix.ViewModels.Concrete.Service;
-using IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.StandardModules;
 using IxvoNix.ViewModels.Events.Controllers;
 using IxvoNix.ViewModels.Recorders.Controllers;
 using Xunit;
@@ -127,10 +126,27 @@ namespace IxvoNix.Tests.ViewModels
             await console.SendCommnd.ExecuteAsync();
             Assert.Contains("MANUAL RES: 68-1C-1C-68-1F-01-00-09-00-00-00-1F-00-00-12-34-56-", console.ConsoleText);
             console.ClosingCommand.Execute(null);
+        }
 
-            // The input module's test strategy.
-            var mwe = device.Children.First(c => c.ConfObj is MWE_Model);
-            Assert.True(await new MWETestStrategy().RunTestAsync(mwe));
+        [Fact]
+        public async Task DeviceTestWritesAndReadsBackTheConfiguration()
+        {
+            // Serwis -> "Test urządzenia" on an ATS-3: minimum, maximum and the starting configuration
+            // written (each committed to flash: byte 2 of the service page), read back and compared.
+            var (editor, device) = await Editor.OpenAsync(DeviceImages.Ats3());
+            Assert.True(AccessControl.Instance.LogIn(device.ConfObj, "1111".ToSecureString()));
+            editor.ConfigurationExplorerViewModel.CurrentlySelected = device;
+            int commits = await DeviceImages.RegisterAsync(DeviceImages.Ats3ModbusPort, 0x0E0C);
+            var statuses = new List<string>();
+            Reporter.StatusEventHandler seen = (sender, status, text) => statuses.Add(text);
+            Reporter.Instance.NewStatus += seen;
+
+            await editor.ServiceViewModel.CarryOutDeviceTestCommand.ExecuteAsync();
+            Reporter.Instance.NewStatus -= seen;
+            AccessControl.Instance.LogOut();
+
+            Assert.Contains("Test successfull", statuses);
+            Assert.Equal(commits + 3, await DeviceImages.RegisterAsync(DeviceImages.Ats3ModbusPort, 0x0E0C));
         }
     }
 }

@@ -90,6 +90,9 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.ATS3
             // The maximum logic uses the default logic points stored in the database for ATS3_MLG.
             var defaultLogicPoints = IxvoNixDatabaseConnection.ReadLogicPoints("ATS3_MLG", LOGIC_POINT_TYPE.INPUT);
             ATSObject.LogicPointDefinitions = new SafeObservableCollection<LogicPointDefinition>(defaultLogicPoints);
+            // The database points have no bit (Bitpos 0), which the mask byte cannot hold (it reads
+            // back as 1): each is bound to the highest bit.
+            foreach (var point in ATSObject.LogicPointDefinitions) point.Bitpos = 8;
 
             Reporter.Log(this, LOG_ENTRY_TYPE.INFO, "Writing maximum configuration");
 
