@@ -187,15 +187,7 @@ namespace IxvoNix.Logic
                     // otherwise the upload is cancelled before anything reaches the device.
                     VerifyStoreAndBinaryHashes(binaryFileName, storeFileName);
 
-                    // The device keeps STORE_FILE_SIZE_BYTES of the store file, its true length
-                    // little-endian in the last 4 bytes, which TrimStoreFile cuts it back to.
-                    using (FileStream storeFileStream = File.Open(storeFileName, FileMode.Open, FileAccess.ReadWrite))
-                    {
-                        byte[] lengthBytes = new byte[4];
-                        ((uint)storeFileStream.Length).InsertUInt32(lengthBytes, 0, Endianness.Little);
-                        storeFileStream.Seek(STORE_FILE_SIZE_BYTES - lengthBytes.Length, SeekOrigin.Begin);
-                        storeFileStream.Write(lengthBytes, 0, lengthBytes.Length);
-                    }
+                    PadStoreFile(storeFileName);
 
                     bool binaryUploadSuccessfull = await _plcManager.PlcController.UploadAsync(binaryFileName, PlcFileType.Compiled);
                     // The store file type follows the current editor, so the device records which
@@ -279,6 +271,21 @@ namespace IxvoNix.Logic
                     _readPlcProgramOperationInProgress = false;
                 }
             });
+        }
+
+        /// <summary>
+        /// The device keeps STORE_FILE_SIZE_BYTES of the store file, its true length little-endian
+        /// in the last 4 bytes, which TrimStoreFile cuts it back to.
+        /// </summary>
+        void PadStoreFile(string storeFilePath)
+        {
+            using (FileStream storeFileStream = File.Open(storeFilePath, FileMode.Open, FileAccess.ReadWrite))
+            {
+                byte[] lengthBytes = new byte[4];
+                ((uint)storeFileStream.Length).InsertUInt32(lengthBytes, 0, Endianness.Little);
+                storeFileStream.Seek(STORE_FILE_SIZE_BYTES - lengthBytes.Length, SeekOrigin.Begin);
+                storeFileStream.Write(lengthBytes, 0, lengthBytes.Length);
+            }
         }
 
         /// <summary>

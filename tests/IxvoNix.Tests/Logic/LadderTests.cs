@@ -15,7 +15,7 @@ namespace IxvoNix.Tests.Logic
     /// </summary>
     public class LadderTests
     {
-        private static void Add(LadderDiagramEditorViewModel editor, LadderElement element, int row, int column, string signal = null)
+        internal static void Add(LadderDiagramEditorViewModel editor, LadderElement element, int row, int column, string signal = null)
         {
             Assert.True(editor.AddElementCommand.CanExecute(AddItemRequest.Create(element, row, column)));
             editor.AddElementCommand.Execute(AddItemRequest.Create(element, row, column));

@@ -2,14 +2,19 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Threading.Tasks;
 using IxvoNix.Core;
 using IxvoNix.Core.ConcreteModels.MLG;
 using IxvoNix.Core.ConnectionPorts.Specialized.CZAZNT;
 using IxvoNix.Core.Enums;
 using IxvoNix.Core.Interfaces;
+using IxvoNix.Logic;
+using IxvoNix.Logic.Enums;
+using IxvoNix.Logic.Ladder.Elements;
+using IxvoNix.Logic.ViewModels;
 using IxvoNix.Tests.Device;
-using IxvoNix.ViewModels;
+using IxvoNix.Tests.Logic;
 using Xunit;
 
 namespace IxvoNix.Tests.ViewModels
@@ -17,6 +22,25 @@ namespace IxvoNix.Tests.ViewModels
     public class PlcTests : IDisposable
     {
         public void Dispose() => Editor.StopAll();
+
+        /// <summary>
+        /// WriteToDeviceCommand's steps past its access check and confirmation box, which no test
+        /// passes: compile, store file padded to the device's size, both uploaded.
+        /// </summary>
+        private static async Task WriteAsync(LogicConfiguratorMainViewModel configurator, IManagesPlc plc, PlcFileType storeType)
+        {
+            string binary = Path.GetTempFileName(), store = Path.GetTempFileName();
+            Assert.True(configurator.CurrentEditor.WriteToFileBinary(binary), string.Join("; ", configurator.CurrentEditor.ConsoleMessages));
+            Assert.True(configurator.CurrentEditor.WriteToStoreFile(store));
+            typeof(LogicConfiguratorMainViewModel).GetMethod("PadStoreFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(configurator, new object[] { store });
+            Assert.True(await plc.PlcController.UploadAsync(binary, PlcFileType.Compiled));
+            Assert.True(await plc.PlcController.UploadAsync(store, storeType));
+        }
+
+        /// <summary>
+        /// The read ends in a message box, which cannot open here; the editor is filled before it.
+        /// </summary>
+        private static Task ReadAsync(LogicConfiguratorMainViewModel configurator) => Record.ExceptionAsync(configurator.ReadFromDeviceCommand.ExecuteAsync);
 
         [Fact]
         public async Task ProgramIsWrittenToTheDeviceAndReadBackOverTftp()
@@ -30,15 +54,31 @@ namespace IxvoNix.Tests.ViewModels
             var tftp = ethernet.Protocols.First(p => p.Name == "TFTP");
             tftp.Port = (ushort)DeviceStandIn.TftpPort;
             tftp.Enabled = true;
-            string program = Path.GetTempFileName();
-            File.WriteAllBytes(program, Enumerable.Range(0, 1500).Select(i => (byte)i).ToArray());
-
             var plc = Assert.IsAssignableFrom<IManagesPlc>(device);
-            Assert.True(plc.IsConnected);
-            Assert.True(await plc.PlcController.UploadAsync(program, PlcFileType.Compiled));
-            string read = await plc.PlcController.DownloadAsync(PlcFileType.Compiled);
+            Settings.Load();
+            // As MainWindow opens the logic configurator on the first configuration managing a PLC.
+            var configurator = new LogicConfiguratorMainViewModel(plc);
 
-            Assert.Equal(File.ReadAllBytes(program), File.ReadAllBytes(read));
+            configurator.EditorType = EditorType.InstructionList;
+            var list = (InstructionListEditorViewModel)configurator.CurrentEditor;
+            string program = "PROGRAM main\nLD %I1.2\nST %Q1.2\nEND_PROGRAM\n";
+            list.UserCode = program;
+            await WriteAsync(configurator, plc, PlcFileType.InstructionList);
+            list.UserCode = "";
+            await ReadAsync(configurator);
+            Assert.Equal(program, list.UserCode);
+
+            configurator.EditorType = EditorType.Ladder;
+            var ladder = (LadderDiagramEditorViewModel)configurator.CurrentEditor;
+            LadderTests.Add(ladder, new NormallyOpenContact(), 0, 1, "%I1.2");
+            LadderTests.Add(ladder, new Coil(), 0, 3, "%Q1.2");
+            await WriteAsync(configurator, plc, PlcFileType.LadderDiagram);
+            LadderTests.Add(ladder, new Coil(), 1, 3, "%Q1.2");
+            configurator.EditorType = EditorType.InstructionList;
+            await ReadAsync(configurator);
+            Assert.Same(ladder, configurator.CurrentEditor);
+            Assert.IsType<Coil>(ladder.Program[0][3].Content);
+            Assert.IsNotType<Coil>(ladder.Program[1][3].Content);
         }
     }
 }
