@@ -129,13 +129,19 @@ namespace IxvoNix.Tests.ViewModels
         }
 
         [Fact]
-        public async Task DeviceTestWritesAndReadsBackTheConfiguration()
+        public async Task FullViewAndDeviceTestRunOnTheSelectedModule()
         {
-            // Serwis -> "Test urządzenia" on an ATS-3: minimum, maximum and the starting configuration
-            // written (each committed to flash: byte 2 of the service page), read back and compared.
             var (editor, device) = await Editor.OpenAsync(DeviceImages.Ats3());
             Assert.True(AccessControl.Instance.LogIn(device.ConfObj, "1111".ToSecureString()));
             editor.ConfigurationExplorerViewModel.CurrentlySelected = device;
+
+            // Serwis -> "Pełny widok" after the memory page: the selected module's page again.
+            editor.ServiceViewModel.ShowReadMemoryViewCommand.Execute(null);
+            editor.ServiceViewModel.ShowFullViewCommand.Execute(null);
+            Assert.Same(device, Assert.IsType<SingleModuleConfigurationViewModel>(editor.NavigationViewModel.SelectedViewModel).Module);
+
+            // Serwis -> "Test urządzenia" on an ATS-3: minimum, maximum and the starting configuration
+            // written (each committed to flash: byte 2 of the service page), read back and compared.
             int commits = await DeviceImages.RegisterAsync(DeviceImages.Ats3ModbusPort, 0x0E0C);
             var statuses = new List<string>();
             Reporter.StatusEventHandler seen = (sender, status, text) => statuses.Add(text);

@@ -75,7 +75,9 @@ namespace IxvoNix.Tests.ViewModels
         {
             var (_, device) = await Editor.OpenArntAsync();
             var calendar = ((ARNTViewModel)device).Calendar;
+            // The daily calendar's second bank has no subgroups: it is chosen from its header.
             var bank = calendar.ParentGroups[1];
+            Assert.Empty(bank.Groups);
 
             calendar.SelectGroupCommand.Execute(bank);
             calendar.CurrentEntry.Time = new DateTime(2000, 1, 1, 9, 0, 0);
@@ -84,10 +86,17 @@ namespace IxvoNix.Tests.ViewModels
             var entry = Assert.Single(bank.Entries);
             Assert.Equal((1, 111), (entry.Bank, entry.TargetVoltage));
             Assert.Contains(entry, calendar.RepresentedCalendar.Entries);
+            Assert.True(AccessControl.Instance.LogIn(device.ConfObj, "1111".ToSecureString()));
+            await calendar.WriteCalendarConfigurationCommand.ExecuteAsync();
+            AccessControl.Instance.LogOut();
 
             calendar.DeleteEntryCommand.Execute(entry);
             Assert.Empty(bank.Entries);
             Assert.DoesNotContain(entry, calendar.RepresentedCalendar.Entries);
+            // The device's calendar memory still holds the written entry, and a read brings it back.
+            await calendar.FetchCalendarConfigurationCommand.ExecuteAsync();
+            entry = Assert.Single(calendar.ParentGroups[1].Entries);
+            Assert.Equal((1, 111, 9), (entry.Bank, entry.TargetVoltage, entry.Time.Hour));
         }
 
         [Fact]

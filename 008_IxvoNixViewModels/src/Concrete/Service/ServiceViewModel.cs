@@ -64,7 +64,7 @@ namespace IxvoNix.ViewModels.Concrete.Service
         private void ShowFullView()
         {
             ModuleBaseViewModel currentMLBViewModel = _configExpl.CurrentlySelected;
-            if (currentMLBViewModel is IHasTracks)
+            if (currentMLBViewModel?.ConfObj is IHasTracks)
                 _configExpl.ChangeSelectedConfigurationTo(currentMLBViewModel);
         }
 
