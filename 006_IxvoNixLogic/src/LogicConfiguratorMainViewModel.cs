@@ -254,7 +254,7 @@ namespace IxvoNix.Logic
 
                     // The editor is switched before the file is read, so the matching editor
                     // parses it and the type is saved to settings.
-                    ChangeEditor(typeFromBinaryFile);
+                    EditorType = typeFromBinaryFile;
                     CurrentEditor.ReadFromStoreFile(storeFilePath);
 
                     Reporter.Status();

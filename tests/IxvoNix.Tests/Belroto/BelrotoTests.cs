@@ -65,6 +65,9 @@ namespace IxvoNix.Tests.Belroto
                 Assert.Equal(recording.AnalogChannels[i].RawValues, loaded.AnalogChannels[i].RawValues);
             for (int i = 0; i < 4; i++)
                 Assert.Equal(recording.DigitalChannels[i].RawValues, loaded.DigitalChannels[i].RawValues);
+            // The CFG keeps the times to the microsecond.
+            Assert.Equal(recording.StartTime.Ticks / 10, loaded.StartTime.Ticks / 10);
+            Assert.Equal(recording.TriggerTime.Ticks / 10, loaded.TriggerTime.Ticks / 10);
         }
 
         [Fact]
@@ -75,7 +78,7 @@ namespace IxvoNix.Tests.Belroto
                 "Stacja,7,1999", "3,2A,1D",
                 "1,IL1,L1,,A,0.5,0,0,-100,100,1,1,P", "2,UL1,L1,,V,0.1,0,0,-1000,1000,100,1,S",
                 "1,Wyłącznik,,,0",
-                "50", "1", "1000,4", "04/05/2026,10:20:30.000000", "04/05/2026,10:20:30.002000", "ASCII", "1") + "\r\n");
+                "50", "1", "4000,4", "04/05/2026,10:20:30.000100", "04/05/2026,10:20:30.000600", "ASCII", "1") + "\r\n");
             File.WriteAllText(Path.Combine(_dir, "ascii.DAT"), "1,0,10,-100,0\r\n2,1000,20,-200,1\r\n3,2000,30,-300,1\r\n4,3000,40,-400,0\r\n");
 
             var recording = await new CZAZSZFileStrategy().LoadFromFile(cfg, _ => { });
@@ -87,7 +90,7 @@ namespace IxvoNix.Tests.Belroto
             Assert.Equal(0.1, recording.AnalogChannels[1].Multiplier);
             Assert.Equal("Wyłącznik", recording.DigitalChannels[0].Name);
             Assert.Equal(new short[] { 0, 1, 1, 0 }, recording.DigitalChannels[0].RawValues);
-            Assert.Equal(new DateTime(2026, 5, 4, 10, 20, 30, 2), recording.TriggerTime);
+            Assert.Equal(new DateTime(2026, 5, 4, 10, 20, 30, 0, 600), recording.TriggerTime);
             Assert.Equal(2, recording.TriggerAddress);
         }
 

@@ -25,10 +25,12 @@ namespace IxvoNix.Tests.ViewModels
 
         /// <summary>
         /// WriteToDeviceCommand's steps past its access check and confirmation box, which no test
-        /// passes: compile, store file padded to the device's size, both uploaded.
+        /// passes: compile, store file padded to the device's size, both uploaded, the store file
+        /// under the type of EditorType.
         /// </summary>
-        private static async Task WriteAsync(LogicConfiguratorMainViewModel configurator, IManagesPlc plc, PlcFileType storeType)
+        private static async Task WriteAsync(LogicConfiguratorMainViewModel configurator, IManagesPlc plc)
         {
+            var storeType = (PlcFileType)typeof(LogicConfiguratorMainViewModel).GetMethod("GetPlcFileTypeFromEditorType", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(configurator, new object[] { configurator.EditorType });
             string binary = Path.GetTempFileName(), store = Path.GetTempFileName();
             Assert.True(configurator.CurrentEditor.WriteToFileBinary(binary), string.Join("; ", configurator.CurrentEditor.ConsoleMessages));
             Assert.True(configurator.CurrentEditor.WriteToStoreFile(store));
@@ -63,7 +65,7 @@ namespace IxvoNix.Tests.ViewModels
             var list = (InstructionListEditorViewModel)configurator.CurrentEditor;
             string program = "PROGRAM main\nLD %I1.2\nST %Q1.2\nEND_PROGRAM\n";
             list.UserCode = program;
-            await WriteAsync(configurator, plc, PlcFileType.InstructionList);
+            await WriteAsync(configurator, plc);
             list.UserCode = "";
             await ReadAsync(configurator);
             Assert.Equal(program, list.UserCode);
@@ -72,13 +74,23 @@ namespace IxvoNix.Tests.ViewModels
             var ladder = (LadderDiagramEditorViewModel)configurator.CurrentEditor;
             LadderTests.Add(ladder, new NormallyOpenContact(), 0, 1, "%I1.2");
             LadderTests.Add(ladder, new Coil(), 0, 3, "%Q1.2");
-            await WriteAsync(configurator, plc, PlcFileType.LadderDiagram);
+            await WriteAsync(configurator, plc);
             LadderTests.Add(ladder, new Coil(), 1, 3, "%Q1.2");
             configurator.EditorType = EditorType.InstructionList;
             await ReadAsync(configurator);
             Assert.Same(ladder, configurator.CurrentEditor);
             Assert.IsType<Coil>(ladder.Program[0][3].Content);
             Assert.IsNotType<Coil>(ladder.Program[1][3].Content);
+
+            // The ladder read, changed and written again goes to the ladder's store file.
+            Assert.Equal(EditorType.Ladder, configurator.EditorType);
+            LadderTests.Add(ladder, new NormallyOpenContact(), 1, 1, "%I1.2");
+            LadderTests.Add(ladder, new Coil(), 1, 3, "%Q1.2");
+            await WriteAsync(configurator, plc);
+            LadderTests.Add(ladder, new Coil(), 2, 3, "%Q1.2");
+            await ReadAsync(configurator);
+            Assert.IsType<Coil>(ladder.Program[1][3].Content);
+            Assert.IsNotType<Coil>(ladder.Program[2][3].Content);
         }
     }
 }

@@ -176,11 +176,11 @@ namespace IxvoNix.Belroto.Strategies.Models
                 var hour = int.Parse(startTimeMatch.Groups["Hour"].Value);
                 var minute = int.Parse(startTimeMatch.Groups["Minute"].Value);
                 var seconds = double.Parse(startTimeMatch.Groups["Second"].Value, CultureInfo.InvariantCulture);
-                // Seconds keep a fraction; only whole milliseconds are kept, so "12.3456" gives 12
-                // s 345 ms.
+                // Seconds keep a fraction, kept to the microsecond the CFG holds, so "12.3456" gives
+                // 12 s 345 ms 600 µs.
                 var secondsPart = (int)Math.Truncate(seconds);
-                var millisecondsPart = (int)Math.Truncate(Math.Round((seconds - secondsPart) * 1000, 3));
-                this.StartTime = new DateTime(year, month, day, hour, minute, secondsPart, millisecondsPart);
+                var microsecondsPart = Math.Round((seconds - secondsPart) * 1000000);
+                this.StartTime = new DateTime(year, month, day, hour, minute, secondsPart).AddMicroseconds(microsecondsPart);
             }
 
             var triggerTimeMatch = Regex.Match(triggerTimeLine, TRIGGER_TIME_REGEX_PATTERN);
@@ -193,8 +193,8 @@ namespace IxvoNix.Belroto.Strategies.Models
                 var minute = int.Parse(triggerTimeMatch.Groups["Minute"].Value);
                 var seconds = double.Parse(triggerTimeMatch.Groups["Second"].Value, CultureInfo.InvariantCulture);
                 var secondsPart = (int)Math.Truncate(seconds);
-                var millisecondsPart = (int)Math.Truncate(Math.Round((seconds - secondsPart) * 1000, 3));
-                this.TriggerTime = new DateTime(year, month, day, hour, minute, secondsPart, millisecondsPart);
+                var microsecondsPart = Math.Round((seconds - secondsPart) * 1000000);
+                this.TriggerTime = new DateTime(year, month, day, hour, minute, secondsPart).AddMicroseconds(microsecondsPart);
             }
         }
     }
