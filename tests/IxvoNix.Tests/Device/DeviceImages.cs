@@ -17,7 +17,7 @@ namespace IxvoNix.Tests.Device
     /// <summary>
     /// The stand-ins .ci/run starts with the device images: stubs/Device/data/czaznt.json (Modbus
     /// TCP, unit 248), arnt.json, ats3.json and zsz.json (TALMEREN, interface address 1, and Modbus over the
-    /// same memory).
+    /// same memory), and mwe.json (a lone MWE over TALMEREN, interface address 1).
     /// Connections are made as the connection provider makes them, then go through Core's tasks.
     /// </summary>
     internal static class DeviceImages
@@ -61,6 +61,11 @@ namespace IxvoNix.Tests.Device
         public static int Ats3TalmerenPort => DeviceStandIn.Port("IXVONIX_ATS3_TALMEREN_PORT", 5028);
 
         public static int Ats3ModbusPort => DeviceStandIn.Port("IXVONIX_ATS3_MODBUS_PORT", 5029);
+
+        /// <summary>
+        /// A lone MWE attached directly (mwe.json), for the service window's module connection.
+        /// </summary>
+        public static int MweTalmerenPort => DeviceStandIn.Port("IXVONIX_MWE_TALMEREN_PORT", 5030);
 
         public static DeviceConnection Connection(PROTOCOL_TYPE protocol, int port, byte deviceType, byte address = 1, int timeout = 200)
         {

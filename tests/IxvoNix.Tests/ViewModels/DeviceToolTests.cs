@@ -4,11 +4,13 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Common.Library;
+using IxvoNix.Connect.Enums;
 using IxvoNix.Core;
 using IxvoNix.Tests.Device;
 using IxvoNix.ViewModels.AccessControls;
 using IxvoNix.ViewModels.Concrete;
 using IxvoNix.ViewModels.Concrete.Modules.MLG;
+using IxvoNix.ViewModels.Concrete.Modules.MWE;
 using IxvoNix.ViewModels.Concrete.Service;
 using IxvoNix.ViewModels.Events.Controllers;
 using IxvoNix.ViewModels.Recorders.Controllers;
@@ -153,6 +155,34 @@ namespace IxvoNix.Tests.ViewModels
 
             Assert.Contains("Test successfull", statuses);
             Assert.Equal(commits + 3, await DeviceImages.RegisterAsync(DeviceImages.Ats3ModbusPort, 0x0E0C));
+        }
+
+        [Fact]
+        public async Task DirectlyConnectedModuleOpensUnderItsDevice()
+        {
+            // Serwis -> "Połączenie z modułem" on the lone MWE (mwe.json): the link scanned, the MWE found at
+            // interface address 1 chosen while the scan runs.
+            var editor = Editor.Create();
+            editor.ServiceViewModel.OpenConnectWithModuleViewCommand.Execute(null);
+            var provider = Assert.IsType<ModuleConnectionViewModel>(editor.NavigationViewModel.SelectedViewModel).ConnectionProvider;
+            provider.SelectedMedium = MEDIUM_TYPE.ETHERNET;
+            provider.SelectedProtocol = PROTOCOL_TYPE.TALMEREN;
+            provider.TimeoutValue = 200;
+            provider.EthernetConnectionSettings.Address = DeviceStandIn.Address;
+            provider.EthernetConnectionSettings.Port = DeviceImages.MweTalmerenPort;
+            var search = provider.SearchPortCommand.ExecuteAsync();
+            Assert.True(await Editor.WaitFor(() => provider.SelectedDevice != null));
+            await provider.ConnectToDeviceCommand.ExecuteAsync();
+            await search;
+
+            // The device standing in front holds the MWE at its address, is selected and its page, with the
+            // MWE in the first slot of its cassette, is open.
+            var device = Assert.IsType<ATS9ViewModel>(Assert.Single(editor.ConfigurationExplorerViewModel.CurrentConfigurations));
+            var module = Assert.IsType<MWEViewModel>(Assert.Single(device.Children));
+            Assert.Equal((1, 1), (module.ConfObj.Address, module.ConfObj.Connection.FieldID));
+            Assert.Same(device, editor.ConfigurationExplorerViewModel.CurrentlySelected);
+            Assert.Same(device, Assert.IsType<SingleModuleConfigurationViewModel>(editor.NavigationViewModel.SelectedViewModel).Module);
+            Assert.Same(module, device.CaseViewModel.Cassettes[0].Modules[0]);
         }
     }
 }

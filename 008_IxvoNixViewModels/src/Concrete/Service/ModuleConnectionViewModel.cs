@@ -56,7 +56,10 @@ namespace IxvoNix.ViewModels.Concrete.Service
                 return false;
             }
 
+            // The module is addressed where the scan found it answering, as the tree fetchers address theirs.
+            module.Address = connection.DeviceInterfaceAddress;
             module.ChangeConnection(connection);
+            module.Connection.FieldID = module.Address;
             ModuleConnected?.Invoke(ConfigurationObjectDatabase.GetDevice(devicePrototype.GetType()), module);
             return true;
         }
