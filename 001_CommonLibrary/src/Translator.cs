@@ -141,9 +141,8 @@ namespace Common.Library
         }
 
         /// <summary>
-        /// The bytes are rearranged into big-endian order before BitConverter.ToSingle, so the
-        /// result assumes BitConverter reads big-endian. On a little-endian host the LittleEndian
-        /// and BigEndian cases therefore map to the opposite host order.
+        /// The bytes are rearranged into big-endian order before ToSingleFromBigEndian, which
+        /// converts them in the byte order of the host.
         /// </summary>
         public static float ToFloat(this IList<byte> data, int index, Endianness endianness = Endianness.BigEndian)
         {
@@ -153,13 +152,13 @@ namespace Common.Library
                 case Endianness.LittleEndian:
                     // Reversing here produces the big-endian byte sequence that the other cases
                     // also feed to BitConverter.
-                    return (BitConverter.ToSingle(new byte[] { data[index + 3], data[index + 2], data[index + 1], data[index] }, 0));
+                    return (ToSingleFromBigEndian(new byte[] { data[index + 3], data[index + 2], data[index + 1], data[index] }));
                 case Endianness.BigEndian:
-                    return (BitConverter.ToSingle(new byte[] { data[index], data[index + 1], data[index + 2], data[index + 3] }, 0));
+                    return (ToSingleFromBigEndian(new byte[] { data[index], data[index + 1], data[index + 2], data[index + 3] }));
                 case Endianness.MidBigEndian:
-                    return (BitConverter.ToSingle(new byte[] { data[index + 1], data[index], data[index + 3], data[index + 2] }, 0));
+                    return (ToSingleFromBigEndian(new byte[] { data[index + 1], data[index], data[index + 3], data[index + 2] }));
                 case Endianness.MidLittleEndian:
-                    return (BitConverter.ToSingle(new byte[] { data[index + 2], data[index + 3], data[index], data[index + 1] }, 0));
+                    return (ToSingleFromBigEndian(new byte[] { data[index + 2], data[index + 3], data[index], data[index + 1] }));
                 default:
                     throw new ArgumentException(String.Format("Endianness value of {0} is not supported for this method.", endianness));
             }
@@ -396,13 +395,17 @@ namespace Common.Library
         }
 
         /// <summary>
-        /// tempVal is in host byte order, and the cases place it as if tempVal[0] were the most
+        /// tempVal is put into big-endian order, and the cases place it with tempVal[0] as the most
         /// significant byte. This matches the ToFloat convention, so the two round-trip.
         /// </summary>
         public static void InsertFloat(this float value, IList<byte> data, int index, Endianness endianness = Endianness.BigEndian)
         {
             VerifyArgumentsValidity(data, index, 4);
             var tempVal = BitConverter.GetBytes(value);
+            if (BitConverter.IsLittleEndian)
+            {
+                Array.Reverse(tempVal);
+            }
             switch (endianness)
             {
                 case Endianness.LittleEndian:
@@ -444,6 +447,15 @@ namespace Common.Library
         public static void InsertUInt32(this IList<byte> data, uint value, int index, Endianness endianness = Endianness.BigEndian) => InsertUInt32(value, data, index, endianness);
 
         public static void InsertFloat(this IList<byte> data, float value, int index, Endianness endianness = Endianness.BigEndian) => InsertFloat(value, data, index, endianness);
+
+        private static float ToSingleFromBigEndian(byte[] bytes)
+        {
+            if (BitConverter.IsLittleEndian)
+            {
+                Array.Reverse(bytes);
+            }
+            return BitConverter.ToSingle(bytes, 0);
+        }
 
         /// <summary>
         /// Shared bounds check run before any byte is touched, so a failed call leaves data
