@@ -78,8 +78,9 @@ namespace IXVONIX
                 if (Connectivity.NetworkAccess == NetworkAccess.Internet)
                 {
                     // The version string must parse as a double. If it does not, the catch below
-                    // ends the check without telling the user. For example, installed "1.2"
-                    // becomes 1.2, and a server "1.3" is greater, so the user is prompted.
+                    // ends the check without telling the user. The versions are compared part by
+                    // part, so a server "1.10" is newer than an installed "1.9", and the user is
+                    // prompted.
                     double installedVersionNumber = double.Parse(VersionTracking.CurrentVersion);
                     double VersionNumber = installedVersionNumber;
                     HttpClient httpClient = new HttpClient();
@@ -100,7 +101,7 @@ namespace IXVONIX
                     if (parsed["message"]["status"].ToString() == "200" && respondedstring.Contains("Mandatory"))
                     {
                         VersionNumber = double.Parse(parsed["appVersionDetails"][0]["VersionNumber"].ToString());
-                        if (installedVersionNumber < VersionNumber)
+                        if (CompareVersions(VersionTracking.CurrentVersion, parsed["appVersionDetails"][0]["VersionNumber"].ToString()) < 0)
                         {
                             // Only "Y" makes the update mandatory. The alert offers a single
                             // button, and the link opens once it is dismissed. Any other value
@@ -127,6 +128,19 @@ namespace IXVONIX
                 }
             }
             catch { }
+        }
+
+        private static int CompareVersions(string a, string b)
+        {
+            string[] x = a.Split('.');
+            string[] y = b.Split('.');
+            for (int i = 0; i < Math.Max(x.Length, y.Length); i++)
+            {
+                int p = i < x.Length ? int.Parse(x[i]) : 0;
+                int q = i < y.Length ? int.Parse(y[i]) : 0;
+                if (p != q) return p.CompareTo(q);
+            }
+            return 0;
         }
 
         private async Task ListData()
