@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -155,6 +156,10 @@ namespace IxvoNix
                 Application.Current.Dispatcher.Invoke(() => { Application.Current.Shutdown(); });
             }
             catch (FileNotFoundException e)
+            {
+                Status(this, STATUS.ERROR, e.Message);
+            }
+            catch (Win32Exception e)
             {
                 Status(this, STATUS.ERROR, e.Message);
             }
