@@ -24,9 +24,10 @@ namespace IxvoNix.Connect.Comparers
             if (x == null || y == null)
                 return false;
 
-            // Equality is decided by hash alone, so two different endpoints whose XOR hashes
-            // collide compare equal.
-            return GetHashCode(x) == GetHashCode(y);
+            // Equality is decided by comparing protocol, address and port individually.
+            return object.Equals(x.Protocol, y.Protocol)
+                && object.Equals(x.Address, y.Address)
+                && object.Equals(x.Port, y.Port);
         }
 
         /// <summary>
