@@ -21,9 +21,9 @@ namespace IxvoNix.Connect.Comparers
             if (x == null || y == null)
                 return false;
 
-            // Equality is decided by hash alone, so a collision between different settings counts
-            // as equal.
-            return GetHashCode(x) == GetHashCode(y);
+            // Equality compares the same settings that are hashed.
+            return string.Equals(x.PortName, y.PortName) && x.BaudRate.Equals(y.BaudRate) &&
+                x.Parity.Equals(y.Parity) && x.Protocol.Equals(y.Protocol) && x.DataBits.Equals(y.DataBits);
         }
 
         /// <summary>
