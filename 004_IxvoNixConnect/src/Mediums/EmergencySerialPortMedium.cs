@@ -172,8 +172,8 @@ namespace IxvoNix.Connect.Mediums
             if (!_port.IsOpen)
                 throw new InvalidOperationException("Cannot read from port that is not opened");
 
-            // Reads until a negative byte value is returned. A TimeoutException discards
-            // everything collected so far and returns null.
+            // Reads until a negative byte value is returned or the read times out. On a timeout
+            // the bytes collected so far are returned, or null when none arrived.
             List<byte> result = new List<byte>(INITIAL_READ_BUFFER_SIZE);
             try
             {
@@ -186,7 +186,7 @@ namespace IxvoNix.Connect.Mediums
             }
             catch (TimeoutException)
             {
-                return null;
+                return result.Count > 0 ? result.ToArray() : null;
             }
             catch (Exception e)
             {
