@@ -126,7 +126,8 @@ namespace IxvoNix.Connect.Mediums
             if (request.Medium == MEDIUM_TYPE.EM_SERIALPORT)
             {
                 // The emergency type requires an EmergencySerialPortMedium. A regular medium with
-                // the same settings is not reused, and a second entry for the same port is added.
+                // the same settings is not reused; a separate emergency entry is kept for the port.
+                result = GetMediumWithSameParameters(_connectionMediums.OfType<EmergencySerialPortMedium>(), request);
                 if (result == null ||
                     !(result is EmergencySerialPortMedium))
 
