@@ -136,9 +136,12 @@ namespace IxvoNix.Connect.Mediums
             }  
             else if (_port != null)
             {
-                // The rebuilt stream gets only the five line settings; the 100 ms read timeout and
-                // the RTS and DTR flags set in the constructor are not reapplied.
+                // The rebuilt stream gets the five line settings plus the 100 ms read timeout and
+                // the RTS and DTR flags set in the constructor.
                 _port = new SerialPortStream(_port.PortName, _port.BaudRate, _port.DataBits, _port.Parity, _port.StopBits);
+                _port.ReadTimeout = 100;
+                _port.RtsEnable = true;
+                _port.DtrEnable = true;
                 Viable = true;
                 // The recursive call runs with Viable true, so it recurses at most once per call.
                 Open();
@@ -217,9 +220,9 @@ namespace IxvoNix.Connect.Mediums
             }
             catch (TimeoutException)
             {
-                // A timeout discards the bytes already collected, so this path returns null rather
-                // than a partial frame.
-                return null;
+                // A timeout ends the frame; the bytes already collected are returned, or null if
+                // none arrived.
+                return frame.Count > 0 ? frame.ToArray() : null;
             }
             catch (Exception  e)
             {
