@@ -39,14 +39,14 @@ namespace IxvoNix.Connect.Protocols.IEC103.Parser
             }
             if (frame[0] == HEADER_CHAR)
             {
-                // For example, a length byte of 20 gives 8 data bytes, taken from index 12 onward.
+                // For example, a length byte of 20 gives 12 data bytes, taken from index 12 onward.
                 int userDataLen = frame[1];
                 return new IECFrameInfo
                        {
                            IsFixedSize  = false,
                            FrameType    = (FRAME_TYPE)frame[6],
                            FunctionCode = FUNCTION_CODE.Ack,
-                           ActualData   = frame.Skip(12).Take(userDataLen - 12).ToArray(),
+                           ActualData   = frame.Skip(12).Take(userDataLen - 8).ToArray(),
                            RawData      = frame,
                            IsSlave      = false,
                        };
