@@ -1,6 +1,7 @@
 using IxvoNix.Connect.Protocols.Modbus;
 using IxvoNix.Connect.Protocols.Modbus.Handlers;
 using System;
+using System.Linq;
 using System.Text;
 
 namespace IxvoNix.Connect.Protocols.Modbus
@@ -75,9 +76,9 @@ namespace IxvoNix.Connect.Protocols.Modbus
             }
             byte[] waddr = BitConverter.GetBytes((short)writeRegistryAddress);
             byte[] wcount = BitConverter.GetBytes((short)writeRegistryCount);
-            // Only the byte count is sent; the data bytes are not added to the frame, and null
+            // The byte count is followed by the data bytes, and null
             // data throws here.
-            return new byte[] { address, (byte)ModbusAccess.ReadWriteRegister, addr[1], addr[0], count[1], count[0], waddr[1], waddr[0], wcount[1], wcount[0], Convert.ToByte(data.Length) };
+            return new byte[] { address, (byte)ModbusAccess.ReadWriteRegister, addr[1], addr[0], count[1], count[0], waddr[1], waddr[0], wcount[1], wcount[0], Convert.ToByte(data.Length) }.Concat(data).ToArray();
         }
     }
 }
