@@ -67,7 +67,12 @@ namespace IxvoNix.Connect.Protocols.Modbus
                 {
                     for (int i = 0; i < data_length; i++)
                     {
-                        frame.Add((byte)stream.ReadByte());
+                        int value = stream.ReadByte();
+                        if (value < 0)
+                        {
+                            throw new ModbusException("End of stream");
+                        }
+                        frame.Add((byte)value);
                     }
                 }
                 else
