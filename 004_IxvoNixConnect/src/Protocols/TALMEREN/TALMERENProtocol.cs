@@ -73,8 +73,15 @@ namespace IxvoNix.Connect.Protocols.TALMEREN
                 {
                     // Bytes before a 0x68 are dropped, so line noise ahead of a frame is skipped
                     // rather than failing the read.
-                    if (stream.ReadByte() == 0x68)
+                    var first = stream.ReadByte();
+                    if (first == -1)
                     {
+                        throw new IOException("End of stream reached");
+                    }
+                    if (first == 0x68)
+                    {
+                        idata.Clear();
+                        result.Clear();
                         idata.Add(0x68);
 
                         int lenFirst = stream.ReadByte();
