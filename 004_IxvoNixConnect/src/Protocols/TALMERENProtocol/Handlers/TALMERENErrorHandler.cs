@@ -26,7 +26,7 @@ namespace IxvoNix.Connect.Protocols.TALMERENProtocol.Handlers
         public override void Handle(byte[] data)
         {
             //obsługa jednej z wielu pozycji parametrów; Jeśli jeden z parametrów to odpowiedni EXX, zachodzi wyjątek
-            if (data.Skip(11).Take(data.Length - 13).All(x => x >= 0xE0 && x <= 0xE4))
+            if (data.Length > 13 && data.Skip(11).Take(data.Length - 13).All(x => x >= 0xE0 && x <= 0xE4))
             {
                 switch (data[11])
                 {
