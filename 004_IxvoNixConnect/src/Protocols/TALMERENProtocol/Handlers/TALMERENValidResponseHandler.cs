@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Linq;
 
 namespace IxvoNix.Connect.Protocols.TALMERENProtocol.Handlers
 {
@@ -33,9 +34,9 @@ namespace IxvoNix.Connect.Protocols.TALMERENProtocol.Handlers
             var requestFrame = new ArraySegment<byte>(requestData, 0, TALMEREN_ADDRESSING_LENGTH);
             var responseFrame = new ArraySegment<byte>(responseData, TALMEREN_PREAMBLE_LENGTH, TALMEREN_ADDRESSING_LENGTH);
 
-            // ArraySegment is not structural on its own; equality holds only if the comparer
-            // treats both segments as equal.
-            return StructuralComparisons.StructuralEqualityComparer.Equals(requestFrame, responseFrame);
+            // ArraySegment is not structural on its own, so both segments are copied to arrays,
+            // which the comparer compares element by element.
+            return StructuralComparisons.StructuralEqualityComparer.Equals(requestFrame.ToArray(), responseFrame.ToArray());
         }
     }
 }
