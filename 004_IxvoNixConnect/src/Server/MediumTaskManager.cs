@@ -117,6 +117,7 @@ namespace IxvoNix.Connect.Server
 			return new Result
 			{
 				Success = data != null && wrote,
+				Frame = data,
 				ResponseType = data != null ? RESPONSE_TYPE.RESPONSE_VALID : RESPONSE_TYPE.UNKNOWN
 			};
 		}
