@@ -57,7 +57,7 @@ namespace IxvoNix.Core
             string globalDomainName = IPGlobalProperties.GetIPGlobalProperties()?.DomainName;
             if ( globalDomainName != null && regex.IsMatch(globalDomainName) )
             {
-                ChangeUser(_userBank.Get(SERVICE_USERNAME));
+                ChangeUser(_userBank.GetDefault());
             }
             else
             {
@@ -89,6 +89,7 @@ namespace IxvoNix.Core
 
             if ( user.Password == null )
             {
+                ChangeUser(user);
                 return true;
             }
 
