@@ -53,7 +53,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models
             {
                 new MWETrack(parent, "X1Z-COZ", "COZ", 1) { Header = "Kontrola ciągłości w obwodzie załączającym (COZ)", IsFunctionConfigurable = false, ConnectorName = "X1Z" },
                 new MWETrack(parent, "X1Z-COW1", "COW1", 2) { Header = "Kontrola ciągłości w obwodzie wyłączającym (COW1)", IsFunctionConfigurable = false, ConnectorName = "X1Z" },
-                new MWETrack(parent, "X2Z-COW2", "COW2", 3) { Header = "Kontrola ciągłości w obwodzie wyłączającym (COW2)", IsFunctionConfigurable = false, ConnectorName = "X1Z"},
+                new MWETrack(parent, "X2Z-COW2", "COW2", 3) { Header = "Kontrola ciągłości w obwodzie wyłączającym (COW2)", IsFunctionConfigurable = false, ConnectorName = "X2Z"},
                 new MWETrack(parent, "X1Z-WE01", "WE01", 4) { Header = "Wejście konfigurowalne", ConnectorName = "X1Z"},
                 new MWETrack(parent, "X1Z-WE02", "WE02", 5) { Header = "Wejście konfigurowalne", ConnectorName = "X1Z"},
                 new MWETrack(parent, "X1Z-WE03", "WE03", 6) { Header = "Wejście konfigurowalne", ConnectorName = "X1Z"},
