@@ -107,6 +107,8 @@ namespace IxvoNix.Core.ConcreteModels.MAI_B
 
             // The high byte is the last byte of page 12 and the low byte is byte 1 of the next
             // page.
+            Tracks[7].BCalibration = BitConverter.ToUInt16(new byte[] { rawData[3][1], rawData[2][15] }, 0);
+            Tracks[7].ACalibration = BitConverter.ToUInt16(new byte[] { rawData[5][1], rawData[4][15] }, 0);
             Tracks[7].BParameter = BitConverter.ToUInt16(new byte[] { rawData[13][1], rawData[12][15] }, 0);
             Tracks[7].AParameter = BitConverter.ToUInt16(new byte[] { rawData[11][1], rawData[10][15] }, 0);
             Tracks[7].Ratio = BitConverter.ToUInt16(new byte[] { rawData[9][1], rawData[8][15] }, 0);
@@ -195,6 +197,11 @@ namespace IxvoNix.Core.ConcreteModels.MAI_B
                 rawData[7][2 + i] = (byte)Tracks[i].Range;
 
                 BitUtils.ToggleBit(ref rawData[7][10], i, Tracks[i].Symmetry);
+            }
+
+            if (Parent is MLGBase lastParent)
+            {
+                BitUtils.ToggleBit(ref rawData[1][1], 7, BitUtils.IsBitSet((byte)lastParent.DeviceBindingType, 1));
             }
 
             rawData[12][15]  = Convert.ToByte((Tracks[7].BParameter >> 8) & 0xFF);
