@@ -98,9 +98,9 @@ namespace IxvoNix.Core.ConcreteModels.MAN
 
         public CZAZNT_MAN_Model(string _header, int _ID, ConfigurationObject _parent = null) : base(_header, _ID, _parent)
         {
-            // Construction with a parent for which IsModbusDevice is true is rejected. A null
+            // Construction with a parent for which IsModbusDevice is false is rejected. A null
             // parent is accepted.
-            if (_parent != null && _parent.IsModbusDevice)
+            if (_parent != null && !_parent.IsModbusDevice)
                 throw new ArgumentException("MAC module is available only for modbus devices");
         }
 
