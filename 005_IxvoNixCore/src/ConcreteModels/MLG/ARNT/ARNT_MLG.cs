@@ -272,8 +272,9 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ARNT
                             def.Address = raw[i][j];
                             // Bitpos is the one-based index of the lowest set bit in the mask four
                             // pages below: x & -x isolates it, so a mask of 0x08 gives log2(8)+1 =
-                            // 4; a zero mask makes the log undefined.
-                            def.Bitpos = Convert.ToByte(Math.Log((raw[i + 4][j] & (-raw[i + 4][j])), 2) + 1);
+                            // 4; a zero mask has no set bit, so the definition's Bitpos is kept.
+                            if (raw[i + 4][j] != 0)
+                                def.Bitpos = Convert.ToByte(Math.Log((raw[i + 4][j] & (-raw[i + 4][j])), 2) + 1);
                             LogicPointDefinitions.Add(def);
                         }
                     }
