@@ -71,11 +71,12 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarReadStrategies
             {
                 ct.ThrowIfCancellationRequested();
                 // An entry whose first byte is 0xFF starts the next month, and after December
-                // parsing stops. The marker itself is still parsed and fails the range check.
+                // parsing stops. The marker itself is not parsed as an entry.
                 if (payloadList[i] == 0xFF) {
                     if(monthcounter<=0)break;
                     monthcounter++;
                     if (monthcounter > 12) break;
+                    continue;
                 }
 
                 var coilMeasType = payloadList[i] >> 6 & 0x3;
@@ -98,7 +99,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarReadStrategies
                     CoilMeasurementType = (COIL_MEASUREMENT_TYPE)coilMeasType,
                     TargetVoltage = targetvoltage,
                     TotalFiveMinutesSpans = totalminutes,
-                    Month = monthcounter
+                    Month = (MONTH)monthcounter
                 };
 
                 _calendar.Entries.Add(calendarEntry);
@@ -125,7 +126,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarReadStrategies
                 return true;        //w razie braku pozycji, zaliczamy zapis -- zakładając, że wszystko jest ok
             }
 
-            int firstMonth = calendar.Entries[0].Month;
+            int firstMonth = (int)calendar.Entries[0].Month;
 
             // Empty months before the first entry get 0xFF markers, so the month count matches
             // what ReadCalendar counts. Entries must be in month order.
@@ -137,10 +138,10 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarReadStrategies
             foreach (var calendarEntry in calendar.Entries)
             {
 
-                if (calendarEntry.Month > monthcounter)
+                if ((int)calendarEntry.Month > monthcounter)
                 {
                     payloadList.Add(new byte[] { 0xFF,0XFF,0XFF});
-                    monthcounter = calendarEntry.Month;
+                    monthcounter = (int)calendarEntry.Month;
                 }
 
                 var tempentry = new byte[3];
