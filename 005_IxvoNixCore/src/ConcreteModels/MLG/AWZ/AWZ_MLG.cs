@@ -660,10 +660,15 @@ namespace IxvoNix.Core.ConcreteModels.MLG.AWZ
             // spaces instead of old bytes.
             var temp = Enumerable.Repeat((byte)0x20, 16).ToArray();
 
-            // Only the first 16 characters are encoded, capped to the 16-byte field. A character
-            // that takes more than one UTF-8 byte can make the encoded result too large for the
-            // buffer, which throws.
-            Encoding.UTF8.GetBytes(Header, 0, (int)MathUtils.LimitToRange(Header.Length, 0, temp.Length), temp, 0);
+            // Only the first 16 characters are encoded, capped to the 16-byte field. When
+            // characters take more than one UTF-8 byte, fewer characters are encoded so the
+            // result fits the buffer.
+            int charCount = (int)MathUtils.LimitToRange(Header.Length, 0, temp.Length);
+
+            while (Encoding.UTF8.GetByteCount(Header.Substring(0, charCount)) > temp.Length)
+                charCount--;
+
+            Encoding.UTF8.GetBytes(Header, 0, charCount, temp, 0);
 
             Array.Copy(temp, 0, collection[collection.Count - 1], 1, 16);
 
