@@ -77,9 +77,9 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSa
             // Each float takes 4 bytes, so offsets 9 and 13 fill bytes 9 to 16 of block 2. Any new
             // field in the same block must start outside that span.
             MaximumVoltageDifferenceGreaterThanRef = Translator.ToFloat(raw[2], 9, Endianness.BigEndian);
-            // This writes the backing field directly, so SetProperty is skipped and no change
+            // This writes through the property, so SetProperty runs and a change
             // notification is raised for this value on load.
-            maximumVoltageDifferenceLowerThanRef = Translator.ToFloat(raw[2], 13, Endianness.BigEndian);
+            MaximumVoltageDifferenceLowerThanRef = Translator.ToFloat(raw[2], 13, Endianness.BigEndian);
             MaximumFrequecyDifferenceGreaterThanRef = Translator.ToFloat(raw[3], 1, Endianness.BigEndian);
             MaximumFrequecyDifferenceLowerThanRef = Translator.ToFloat(raw[3], 5, Endianness.BigEndian);
             MaximumPhaseDifference = Translator.ToFloat(raw[3], 9, Endianness.BigEndian);
