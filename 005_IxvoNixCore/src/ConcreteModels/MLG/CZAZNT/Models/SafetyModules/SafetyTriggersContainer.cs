@@ -13,7 +13,12 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules
     /// </summary>
     public class SafetyTriggersContainer : TriggersContainer, IUsesSafetyList, IBatchCheckable
     {
-        public SafetyTriggerMask[] SafetyMasks { get; private set; }
+        private SafetyTriggerMask[] safetyMasks;
+        public SafetyTriggerMask[] SafetyMasks
+        {
+            get => safetyMasks;
+            private set => SetProperty(ref safetyMasks, value);
+        }
 
         private bool useExcitements;
         [JsonIgnore]
@@ -81,7 +86,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules
             int hash = 19;
             
             foreach (var info in list)
-                hash = hash * 31 + info.Index.GetHashCode() + info.Identificator.GetHashCode();
+                hash = hash * 31 + (info == null ? 0 : info.Index.GetHashCode() + info.Identificator.GetHashCode());
 
             return hash;
         }
