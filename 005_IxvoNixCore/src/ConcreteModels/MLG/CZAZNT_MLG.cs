@@ -867,7 +867,11 @@ namespace IxvoNix.Core.ConcreteModels.MLG
 			for (int i = 0; i < ModulesNames.Length; i++)
 			{
 				byte[] buffer = new byte[BYTES_PER_MODULE_NAME];
-				Encoding.UTF8.GetBytes(ModulesNames[i].Prop ?? string.Empty, 0, MathUtils.LimitToRange(ModulesNames[i].Prop.Length, 0, BYTES_PER_MODULE_NAME - 1),
+				string name = ModulesNames[i].Prop ?? string.Empty;
+				int nameLength = MathUtils.LimitToRange(name.Length, 0, BYTES_PER_MODULE_NAME - 1);
+				while (Encoding.UTF8.GetByteCount(name.Substring(0, nameLength)) > BYTES_PER_MODULE_NAME - 1)
+					nameLength--;
+				Encoding.UTF8.GetBytes(name, 0, nameLength,
 					buffer, 0);
 				var output = ModbusUtils.ReverseByPairs(buffer);
 				for (int j = i * BYTES_PER_MODULE_NAME; j < (i + 1) * BYTES_PER_MODULE_NAME; j++)
@@ -895,14 +899,15 @@ namespace IxvoNix.Core.ConcreteModels.MLG
 				}
 				else
 				{
-					Array.Clear(result[index], 0, 22);
-					Array.Clear(result[index + 1], 0, 22);
+					Array.Clear(result[index], 1, NUMBER_OF_LEDS);
+					Array.Clear(result[index + 1], 1, NUMBER_OF_LEDS);
 				}
 			}
 
 			byte[] rawLabels = new byte[NUMBER_OF_LEDS * FULL_LABEL_LINES_LENGTH];
 			string labelString = Header + LABEL_STRINGS_SEPARATOR + ConfigurationVersionDescription + LABEL_STRINGS_SEPARATOR;
-			Encoding.UTF8.GetBytes(labelString, 0, labelString.Length, rawLabels, 0);
+			var headerBytes = Encoding.UTF8.GetBytes(labelString);
+			Array.Copy(headerBytes, rawLabels, Math.Min(rawLabels.Length, headerBytes.Length));
 			for (int i = 0; i < FULL_LABEL_LINES_LENGTH; i++)
 			{
 				Array.Copy(rawLabels, i * NUMBER_OF_LEDS, result[DEVICE_LABELS_HALFPAGE + i], 1, NUMBER_OF_LEDS);
@@ -950,7 +955,8 @@ namespace IxvoNix.Core.ConcreteModels.MLG
 			for (int i = 0; i < UserEventDefinitions.Length; i++)
 			{
 				labelString = UserEventDefinitions[i].Name + LABEL_STRINGS_SEPARATOR + UserEventDefinitions[i].Description + LABEL_STRINGS_SEPARATOR;
-				Encoding.UTF8.GetBytes(labelString, 0, labelString.Length, rawLabels, 0);
+				var labelBytes = Encoding.UTF8.GetBytes(labelString);
+				Array.Copy(labelBytes, rawLabels, Math.Min(rawLabels.Length, labelBytes.Length));
 				for (int j = 0; j < FULL_LABEL_LINES_LENGTH; j++)
 				{
 					Array.Copy(rawLabels, j * NUMBER_OF_LEDS, result[CONFIGURABLE_EVENTS_LABELS_HALFPAGE + i * FULL_LABEL_LINES_LENGTH + j], 1, NUMBER_OF_LEDS);
@@ -960,10 +966,11 @@ namespace IxvoNix.Core.ConcreteModels.MLG
 			for (int i = 0; i < UserDefinedSignals.Length; i++)
 			{
 				labelString = UserDefinedSignals[i].Name + LABEL_STRINGS_SEPARATOR + UserDefinedSignals[i].Description + LABEL_STRINGS_SEPARATOR;
-				// The encoded length is clamped to the 240-byte buffer. Bytes from an earlier,
+				// The encoded bytes are clamped to the 240-byte buffer. Bytes from an earlier,
 				// longer label are not cleared, but the trailing ';' marks where the current one
 				// ends.
-				Encoding.UTF8.GetBytes(labelString, 0, MathUtils.LimitToRange(labelString.Length, 0, rawLabels.Length), rawLabels, 0);
+				var labelBytes = Encoding.UTF8.GetBytes(labelString);
+				Array.Copy(labelBytes, rawLabels, Math.Min(rawLabels.Length, labelBytes.Length));
 				for (int j = 0; j < FULL_LABEL_LINES_LENGTH; j++)
 				{
 					Array.Copy(rawLabels, j * NUMBER_OF_LEDS, result[RECORDER_SIGNAL_LABELS_HALFPAGE + i * FULL_LABEL_LINES_LENGTH + j], 1, NUMBER_OF_LEDS);
