@@ -62,13 +62,14 @@ namespace IxvoNix.Core.ConcreteModels.MLG
         }
 
         /// <summary>
-        /// Every deserialized combo port comes back in ETHERNET mode, whatever ComboMode the JSON
-        /// held.
+        /// A deserialized combo port whose ComboMode is not a defined mode comes back in ETHERNET
+        /// mode.
         /// </summary>
         [System.Runtime.Serialization.OnDeserialized()]
         private void OnDeserialized(System.Runtime.Serialization.StreamingContext streamingContext)
         {
-            ComboMode = COMBOCOMMPORTMODE.ETHERNET;
+            if (!Enum.IsDefined(typeof(COMBOCOMMPORTMODE), ComboMode))
+                ComboMode = COMBOCOMMPORTMODE.ETHERNET;
         }
 
         /// <summary>
