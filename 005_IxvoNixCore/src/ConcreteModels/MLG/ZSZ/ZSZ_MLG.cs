@@ -868,8 +868,8 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ZSZ
             }
 
 
-            BitUtils.ToggleBit(ref result[iecConfigStart + 3][1 + 16], 7, false);
-            BitUtils.ToggleBit(ref result[iecConfigStart + 3][1 + 16], 7, false);
+            BitUtils.ToggleBit(ref result[iecConfigStart + 3][1 + 15], 7, false);
+            BitUtils.ToggleBit(ref result[iecConfigStart + 7][1 + 15], 7, false);
 
             #endregion
 
@@ -877,8 +877,13 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ZSZ
 
             for (int i = 0; i < AlarmConfigurations.Count; i++)
             {
-                // Only the slots an alarm actually has get written. Slots beyond its count keep
-                // whatever Basis held, and are not reset to 255.
+                // All 32 slots are first reset to 255, then the slots an alarm actually has get
+                // written.
+                for (int j = 0; j < 32; j++)
+                {
+                    result[48 + j / 16 + i * 2][1 + j % 16] = 255;
+                }
+
                 ForEach.Indexed(AlarmConfigurations[i].LogicalPointDuplications, (duplication, j) =>
                 {
                     result[48 + j / 16 + i * 2][1 + j % 16] = duplication.Number;
