@@ -118,7 +118,7 @@ namespace IxvoNix.Core.ConcreteModels.NAD
             // The clamp is written back to the property, so building pages can change what the
             // user sees.
             Tracks[i].AlarmLevels[j - 4].Prop = MathUtils.LimitToRange(Tracks[i].AlarmLevels[j - 4].Prop, 1, 200);
-            alarmLevel = Convert.ToUInt16(Tracks[i].AlarmLevels[j - 4].Prop / 100 * Tracks[i].PrimaryRatio * 10);
+            alarmLevel = Convert.ToUInt16(MathUtils.LimitToRange(Tracks[i].AlarmLevels[j - 4].Prop / 100 * Tracks[i].PrimaryRatio * 10, 0, 65535));
           }
           else
           {
