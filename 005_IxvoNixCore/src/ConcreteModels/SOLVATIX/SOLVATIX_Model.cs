@@ -295,7 +295,8 @@ namespace IxvoNix.Core.ConcreteModels.SOLVATIX
                     {
                         data[i + 6][j + 1] = 255;
                         data[i + 14][j + 1] = 0;
-                        BitUtils.ToggleBit(ref negationData[i * 2 + j / 8], j % 8, false);
+                        BitUtils.ToggleBit(ref negationData[i * 2 + j / 8], j % 8,
+                            j < this.Tracks[i].LogicalPointDuplications.Count && this.Tracks[i].LogicalPointDuplications[j].IsNegation);
                     }
                 }
             }
