@@ -33,6 +33,7 @@ namespace IxvoNix.Core.DataIO
                 await Awaiter.WaitWhile(IsTaskRunning, Delay_ms: 15, Timeout_ms: 1000);
             });
 
+            force_wait.ContinueWith(t => { }).Wait();
             if (force_wait.Status == TaskStatus.Faulted)
             {
                 Reporter.Log(this, Reporter.TYPE.ERROR, "Connection task:Wait, Port did not close in 1000 ms"); 
