@@ -31,11 +31,13 @@ namespace IxvoNix.Core.DataIO
             if (task?.task.Status != TaskStatus.Created)
             {
                 StartConnectionTask();
+                return;
             }
             if (task.medium?.IsViable() != true)
             {
                 Reporter.Log(null, Reporter.TYPE.ERROR, "Error while trying to open new connection task, medium was null, task: " + task.ToString());
                 task.medium?.Dispose();
+                return;
             }
 
             connectionTasks.Add(task);
