@@ -343,6 +343,7 @@ namespace IxvoNix.Core.DataIO.Excel
 
             _worksheetPart.Worksheet.Append(worksheetVars);
             _worksheetPart.Worksheet.Save();
+            _opened = false;
         }
 
         /// <summary>
@@ -497,8 +498,8 @@ namespace IxvoNix.Core.DataIO.Excel
 
         #region Dispose pattern
         /// <summary>
-        /// Dispose closes the exporter when it is open, which saves the sheet. Close doesn't reset
-        /// _opened, so a manual Close followed by Dispose saves twice.
+        /// Dispose closes the exporter when it is open, which saves the sheet. Close resets
+        /// _opened, so a manual Close followed by Dispose doesn't close again.
         /// </summary>
         public void Dispose()
         {
