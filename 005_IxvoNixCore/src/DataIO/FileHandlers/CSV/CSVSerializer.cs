@@ -91,7 +91,20 @@ namespace IxvoNix.Core.DataIO.FileHandlers.CSV
                         {
                             // Convert.ChangeType uses the current culture, so numbers and dates
                             // must be read under the same culture they were written with.
-                            value = Convert.ChangeType(serializedProperties[i], properties[i].PropertyType);
+                            Type targetType = Nullable.GetUnderlyingType(properties[i].PropertyType) ?? properties[i].PropertyType;
+                            string format = _orderedPropertiesToSerialize[i].Attr.Format;
+                            if (string.IsNullOrEmpty(serializedProperties[i]) && targetType != properties[i].PropertyType)
+                            {
+                                value = null;
+                            }
+                            else if (targetType == typeof(DateTime) && !string.IsNullOrWhiteSpace(format))
+                            {
+                                value = DateTime.ParseExact(serializedProperties[i], format, null);
+                            }
+                            else
+                            {
+                                value = Convert.ChangeType(serializedProperties[i], targetType);
+                            }
                         }
                         properties[i].SetValue(obj, value);
                     }
@@ -151,9 +164,8 @@ namespace IxvoNix.Core.DataIO.FileHandlers.CSV
                     }
                     serializedObject += serializedValue + SEPARATOR;
                 }
-                // Trimming removes every trailing separator, including ones that belong to empty
-                // trailing values; such a row then has fewer fields and deserializes as defaults.
-                serializedList += serializedObject.TrimEnd(SEPARATOR.ToCharArray()) + Environment.NewLine;
+                // Only the final separator is removed, so empty trailing values keep their fields.
+                serializedList += serializedObject.Substring(0, serializedObject.Length - SEPARATOR.Length) + Environment.NewLine;
             }
 
             return serializedList;
