@@ -95,7 +95,10 @@ namespace IxvoNix.Core.DataIO.FileHandlers
             // Parent links are set up before translation, since translating runs over the device's
             // children.
             device.ReassignParentStatus();
-            TranslateAllBasises(device);
+            if (!TranslateAllBasises(device))
+            {
+                return null;
+            }
 
             device.FilePath = sourceFile.FullName;
             return device;
