@@ -40,6 +40,7 @@ namespace IxvoNix.Core.DataIO.FileHandlers
             {
                 Reporter.Status(ex, Reporter.STATUS.ERROR, "Nie udało się wyeksportować konfiguracji");
                 Reporter.Log(ex, Reporter.TYPE.ERROR, "Error while trying to serialize object: \n" + ex.Message);
+                return;
             }
 
             // The hash covers only the JSON body, not the header line. The reader splits the
