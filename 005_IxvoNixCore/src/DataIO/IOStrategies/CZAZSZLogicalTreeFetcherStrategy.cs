@@ -224,7 +224,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies
             
 
             //Front modules - if they exist
-            for (int i = 15; i <= 16; i++)
+            for (int i = 16; i <= 17; i++)
             {
                 if (data[1][i] != 0xFF && data[1][i] != 0)
                 {
