@@ -35,7 +35,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies.DeviceSpecific
             {
                 ct.ThrowIfCancellationRequested();
                 byte[] frame = await GetConfigurationHalfBlock(obj, (byte)blockID, ct);
-                if (frame == null) break;
+                if (frame == null) throw new InvalidOperationException($"Configuration half block {blockID} could not be read.");
 
                 byte[] actualData = frame.GetActualData(maximumBits: 22, dataColumnIndex: 6);
                 dataFromRange.Add(actualData);
