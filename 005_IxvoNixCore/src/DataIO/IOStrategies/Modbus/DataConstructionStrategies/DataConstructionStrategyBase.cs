@@ -89,12 +89,14 @@ namespace IxvoNix.Core.DataIO.IOStrategies.Modbus.DataConstructionStrategies
 
         /// <summary>
         /// Writes only the sectors that changed, or every sector when connected. A failed write
-        /// stops the run only if the device no longer answers a ping; otherwise the loop goes on.
+        /// stops the run only if the device no longer answers a ping; otherwise the loop goes on
+        /// and false is returned at the end.
         /// </summary>
         public virtual async Task<bool> ConstructConfiguration(IModbusConfigurationWriter client, ConfigurationObject obj, IProgressObserver observer, int setNum, System.Threading.CancellationToken ct)
         {
             var requests = FindChangesAndCreateRequests(obj, ct).ToArray();
             observer.ResetToConfig(requests.Length);
+            var result = true;
 
             foreach (var request in requests)
             {
@@ -103,6 +105,7 @@ namespace IxvoNix.Core.DataIO.IOStrategies.Modbus.DataConstructionStrategies
                 if (isWriteSuccess == false)
                 {
                     Reporter.LogError($"Failed to write data to sector. Request: {request.Sector.Header}, {BitConverter.ToString(request.Data.ToArray())}");
+                    result = false;
 
                     bool isTransmitting = await Tasks.PingAsync(obj.Connection, System.Threading.CancellationToken.None);
                     if (isTransmitting == false)
@@ -110,17 +113,17 @@ namespace IxvoNix.Core.DataIO.IOStrategies.Modbus.DataConstructionStrategies
                 }
 
                 observer.Increment(1);
-                // The basis is updated even after a failed write, as long as the device still
-                // answers the ping.
-                InsertSectorBasis(obj, request.Data, request.SourceIndex);
+                // The basis is updated only after a successful write.
+                if (isWriteSuccess)
+                    InsertSectorBasis(obj, request.Data, request.SourceIndex);
             }
 
-            return true;
+            return result;
         }
 
         /// <summary>
-        /// Each sector's exception is swallowed; that sector is skipped but halfPageIndex has
-        /// already moved on only if GetSectorBasis finished.
+        /// Each sector's exception is caught; that sector is skipped, the result becomes false and
+        /// halfPageIndex is moved past the sector's half-pages.
         /// </summary>
         public virtual bool ConstructOfflineConfiguration(IModbusOfflineConfigurationWriter client, ConfigurationObject obj)
         {
@@ -145,6 +148,8 @@ namespace IxvoNix.Core.DataIO.IOStrategies.Modbus.DataConstructionStrategies
                     }
                     catch (Exception)
                     {
+                        halfPageIndex = dataIndex + (sector.RegistersCount * 2 + NUMBER_OF_LABELS_PER_MODULE - 1) / NUMBER_OF_LABELS_PER_MODULE;
+                        result = false;
                     }
                 }
             }
