@@ -209,6 +209,10 @@ namespace IxvoNix.Core.DataIO.IOStrategies
                 Array.Copy(response, 5, incomingData, 0, incomingData.Length);
                 writeResult &= CollectionUtils.SeqenceCompare(incomingData, writeData, 0, incomingData.Length);
             }
+            else
+            {
+                return false;
+            }
             return writeResult;
         }
 
