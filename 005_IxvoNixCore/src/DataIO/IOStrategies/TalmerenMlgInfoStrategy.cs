@@ -124,16 +124,18 @@ namespace IxvoNix.Core.DataIO.IOStrategies
             byte[] pass1Bytes = Encoding.UTF8.GetBytes(obj.LevelOnePassword);
             byte[] pass2Bytes = Encoding.UTF8.GetBytes(obj.LevelTwoPassword);
 
-            // The passwords are inserted at indexes 1 and 5, not overwritten. The zero list grows,
-            // so 4-byte passwords give a 30-byte payload.
+            // The passwords overwrite the zero bytes at indexes 1 and 5, so the payload stays 22 bytes.
             System.Collections.Generic.List<byte> payload = new System.Collections.Generic.List<byte>(new byte[22]);
-            payload.InsertRange(1, pass1Bytes);
-            payload.InsertRange(5, pass2Bytes);
+            for (int i = 0; i < pass1Bytes.Length; i++) payload[1 + i] = pass1Bytes[i];
+            for (int i = 0; i < pass2Bytes.Length; i++) payload[5 + i] = pass2Bytes[i];
 
             var frame = obj.Connection.CreateFrame(payload.ToArray(), ORDER_TYPE.PASSWORD, 0x00);
 
-            // This write ignores the caller's token and its confirmation result.
-            await obj.Connection.ExchangeWriteAsync(frame, TALMERENUtils.IsConfirmationFrame, default(CancellationToken), 3);
+            // This write uses the caller's token and reports a missing confirmation.
+            if (!await obj.Connection.ExchangeWriteAsync(frame, TALMERENUtils.IsConfirmationFrame, ct, 3))
+            {
+                Reporter.Log(obj, LOG_ENTRY_TYPE.ERROR, "Password write was not confirmed");
+            }
         }
 
         private bool ContainsIllegalCharacters(string password)
