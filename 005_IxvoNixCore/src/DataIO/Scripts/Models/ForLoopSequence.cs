@@ -95,32 +95,45 @@ namespace IxvoNix.Core.DataIO.Scripts.Models
         /// <inheritdoc/>
         public IRunnableSequence GetNext()
         {
-            if (_internalSequences[_stepExecutionSequenceCounter] is INestingRunnableSequence nestingSequence)
+            while (_stepExecutionForLoopsDoneCounter < _forLoopCount)
             {
-                return nestingSequence.GetNext();
+                if (_stepExecutionSequenceCounter >= _internalSequences.Count)
+                {
+                    _stepExecutionForLoopsDoneCounter++;
+                    _stepExecutionSequenceCounter = 0;
+                    continue;
+                }
+
+                if (_internalSequences[_stepExecutionSequenceCounter] is INestingRunnableSequence nestingSequence)
+                {
+                    var nested = nestingSequence.GetNext();
+                    if (nested != null)
+                    {
+                        return nested;
+                    }
+
+                    nestingSequence.Reset();
+                    _stepExecutionSequenceCounter++;
+                    continue;
+                }
+
+                _stepExecutionSequenceCounter++;
+                return _internalSequences[_stepExecutionSequenceCounter - 1];
             }
 
-            _stepExecutionSequenceCounter++;
-            if (_stepExecutionSequenceCounter > _internalSequences.Count)
-            {
-                _stepExecutionForLoopsDoneCounter++;
-                _stepExecutionSequenceCounter = 0;
-            }
-
-            if (_stepExecutionForLoopsDoneCounter >= _forLoopCount)
-            {
-                return null;
-            }
-
-            return _internalSequences[_stepExecutionSequenceCounter - 1];
+            return null;
         }
 
         /// <inheritdoc/>
         public void Reset()
         {
-            // This clears only the counters of this loop. Nested loops keep their own position.
+            // This clears the counters of this loop and of its nested loops.
             _stepExecutionForLoopsDoneCounter = 0;
             _stepExecutionSequenceCounter = 0;
+            foreach (var nestingSequence in _internalSequences.OfType<INestingRunnableSequence>())
+            {
+                nestingSequence.Reset();
+            }
         }
 
         /// <inheritdoc/>
