@@ -52,7 +52,7 @@ namespace IxvoNix.Core.DataIO.Scripts
 
         /// <summary>
         /// This counts leading tab characters only, so space indentation counts as 0. A line made
-        /// entirely of tabs also returns 0.
+        /// entirely of tabs returns its length.
         /// </summary>
         private static int CountTabs(string text)
         {
@@ -64,7 +64,7 @@ namespace IxvoNix.Core.DataIO.Scripts
                 }
             }
 
-            return 0;
+            return text.Length;
         }
     }
 }
