@@ -58,9 +58,11 @@ namespace IxvoNix.Core.DataIO.VirtualIOStrategies {
             List<byte[]> bytes = obj.Translate();
             List<PageInfo> infos = WriterUtils.GetChanges(obj, bytes).ToList();
 
+            Dictionary<int, byte[]> previousBasis = new Dictionary<int, byte[]>();
             foreach (PageInfo info in infos) {
-                // The changed data is copied into Basis before any write, so a failed write still
-                // leaves these pages marked as written.
+                // The changed data is copied into Basis before any write; pages that end up
+                // unwritten get their previous Basis back before returning.
+                previousBasis[info.PageNum] = obj.Basis[info.PageNum];
                 obj.Basis[info.PageNum] = info.Data; //temp
             }
 
@@ -80,13 +82,23 @@ namespace IxvoNix.Core.DataIO.VirtualIOStrategies {
                 bool success = await client.WritePage(obj, ct, info);
                 // Stops at the first failed page; pages already written stay written and are not
                 // rolled back.
-                if (!success) return false;
+                if (!success) {
+                    RestoreBasis(obj, previousBasis);
+                    return false;
+                }
                 obj.Basis[originalPage] = info.Data; //refresh
+                previousBasis.Remove(originalPage);
                 observer.Increment(1);
             }
 
+            RestoreBasis(obj, previousBasis);
             return true;
         }
         #endregion
+        private static void RestoreBasis(ConfigurationObject obj, Dictionary<int, byte[]> previousBasis) {
+            foreach (KeyValuePair<int, byte[]> entry in previousBasis) {
+                obj.Basis[entry.Key] = entry.Value;
+            }
+        }
     }
 }
