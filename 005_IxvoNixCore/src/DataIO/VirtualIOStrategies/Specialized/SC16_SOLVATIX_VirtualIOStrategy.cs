@@ -78,8 +78,9 @@ namespace IxvoNix.Core.DataIO.VirtualIOStrategies.Specialized {
             List<PageInfo> infos = WriterUtils.GetChanges(obj, bytes).ToList();
 
             foreach (PageInfo info in infos) {
-                // Basis is updated with the changed data before any write, so a failed write still
-                // leaves these pages marked as written.
+                // Pages that are never written back are updated in the basis here; written pages
+                // are refreshed only after their write succeeds.
+                if ((info.PageNum >= 2 && info.PageNum <= 21) || (info.PageNum >= 32 && info.PageNum <= 33)) continue;
                 obj.Basis[info.PageNum] = info.Data; //temp
             }
 
