@@ -56,7 +56,7 @@ namespace IxvoNix.Core.DataIO
             for (int i = 0; i < obj.LabelCount; i++)
             {
                 // For labels the first and last bytes are left out of the comparison.
-                for(int j = 1; j < rawData[i].Length - 1; j++)
+                for(int j = 1; j < rawData[obj.NumConfigurationHalfPages + i].Length - 1; j++)
                 {
                     int loc = obj.NumConfigurationHalfPages + i;
                     if(rawData[loc][j] != obj.Basis[loc][j])
