@@ -36,17 +36,17 @@
           if (_enumType == value)
             return;
 
-          // A nullable enum such as Foo? is unwrapped to Foo for the check, but the original
-          // nullable type is the one stored.
+          // A nullable enum such as Foo? is unwrapped to Foo for the check, and the unwrapped
+          // type is the one stored.
           var enumType = Nullable.GetUnderlyingType(value) ?? value;
 
           // Only enum types, or nullable enums, pass this check.
           if (!enumType.IsEnum)
             throw new ArgumentException("Type must be an Enum.");
 
-          // The type is stored as given, without unwrapping. ProvideValue and GetDescription both
+          // The type is stored unwrapped. ProvideValue and GetDescription both
           // use this stored value.
-          _enumType = value;
+          _enumType = enumType;
         }
       }
 
