@@ -130,6 +130,7 @@ namespace IxvoNix.Core.Updater
                     // Spaces are encoded so the path stays a single argument on the updater
                     // command line.
                     localUpdatePath = updateExecutablePath.Replace(" ", SPACE_CHAR_REPLACEMENT);
+                    isLocalUpdate = true;
                     return true;
                 }
                 else
@@ -177,6 +178,7 @@ namespace IxvoNix.Core.Updater
                 });
             }
             catch (FileNotFoundException) { }
+            catch (System.ComponentModel.Win32Exception) { }
         }
 
         // Wstawia domyślne nagłówki do nagłówków zapytania http
@@ -186,7 +188,7 @@ namespace IxvoNix.Core.Updater
             headersCollection.Clear();
 
             headersCollection.Add("Accept", "text/html,application/xhtml+xml,application/xml;q=0.9,*/*;q=0.8");
-            headersCollection.Add("Accept-Encoding", "gzip, deflate, br");
+            headersCollection.Add("Accept-Encoding", "gzip");
             headersCollection.Add("Accept-Language", "pl,en-US;q=0.7,en;q=0.3");
             headersCollection.Add("Connection", "keep-alive");
             // The Host value must match the host of the address asked.
