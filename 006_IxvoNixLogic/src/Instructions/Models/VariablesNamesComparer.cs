@@ -22,8 +22,8 @@ namespace IxvoNix.Logic.Instructions.Models
                 return false;
             }
 
-            // Equality rests only on the hash of the name.
-            return GetHashCode(x) == GetHashCode(y);
+            // Equality rests only on the name.
+            return string.Equals(x.Name, y.Name);
         }
 
         public int GetHashCode(Variable obj)
