@@ -210,10 +210,10 @@ namespace IxvoNix.Logic.Instructions.Parsers
                 bool seconds = durationMatch.Groups["seconds"].Success;
                 bool miliseconds = durationMatch.Groups["miliseconds"].Success;
 
-                double daysValue = days ? double.Parse(durationMatch.Groups["days"].Value, CultureInfo.InvariantCulture) : 0;
-                double hoursValue = hours ? double.Parse(durationMatch.Groups["hours"].Value, CultureInfo.InvariantCulture) : 0;
-                double minutesValue = minutes ? double.Parse(durationMatch.Groups["minutes"].Value, CultureInfo.InvariantCulture) : 0;
-                double secondsValue = seconds ? double.Parse(durationMatch.Groups["seconds"].Value, CultureInfo.InvariantCulture) : 0;
+                double daysValue = days ? double.Parse(durationMatch.Groups["days"].Value.Replace("_", ""), CultureInfo.InvariantCulture) : 0;
+                double hoursValue = hours ? double.Parse(durationMatch.Groups["hours"].Value.Replace("_", ""), CultureInfo.InvariantCulture) : 0;
+                double minutesValue = minutes ? double.Parse(durationMatch.Groups["minutes"].Value.Replace("_", ""), CultureInfo.InvariantCulture) : 0;
+                double secondsValue = seconds ? double.Parse(durationMatch.Groups["seconds"].Value.Replace("_", ""), CultureInfo.InvariantCulture) : 0;
                 double milisecondsValue = miliseconds ? double.Parse(durationMatch.Groups["miliseconds"].Value, CultureInfo.InvariantCulture) : 0;
 
                 // The prefix with no components, for example "T#", still matches because every
