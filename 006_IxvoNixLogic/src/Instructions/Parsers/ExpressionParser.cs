@@ -16,7 +16,7 @@ namespace IxvoNix.Logic.Instructions.Parsers
         /// The content is matched lazily up to the first ) that is not preceded by *, so a nested
         /// bracket inside the content ends the match early.
         /// </summary>
-        private const string IL_EXPRESSION_PATTERN = @"(?<parent_operation>(?<operator>AND|&|OR|XOR|ANDN|&N|ORN|XORN|ADD|SUB|MUL|DIV|MOD|GT|GE|EQ|LT|LE|NE)\([\ ]*(?<operand>\S*)?)\s*?(?<content>(?:(?:.|\n)*?))(?:[^*]\))";
+        private const string IL_EXPRESSION_PATTERN = @"(?<parent_operation>(?<operator>AND|&|OR|XOR|ANDN|&N|ORN|XORN|ADD|SUB|MUL|DIV|MOD|GT|GE|EQ|LT|LE|NE)\([\ ]*(?<operand>\S*)?)\s*?(?<content>(?:(?:.|\n)*?))(?:(?<!\*)\))";
 
         private readonly Regex _patternRegex = new Regex(IL_EXPRESSION_PATTERN, RegexOptions.Multiline | RegexOptions.Compiled);
         private readonly ParametersParser _parametersParser = new ParametersParser();
