@@ -13,7 +13,7 @@ namespace IxvoNix.Logic.Instructions.Parsers
         /// CAL is listed first, but the match still succeeds for CALC and CALCN only if whitespace
         /// follows the operator. Otherwise CAL plus C is read as a name.
         /// </summary>
-        private const string CALL_OPERATION_PATTERN = @"(?<il_call_operator>CAL|CALC|CALCN)\s+(?<fb_name>\S+)\s*(?:\((?<content>(.*|\n|\r)*?)\))?";
+        private const string CALL_OPERATION_PATTERN = @"(?<il_call_operator>CAL|CALC|CALCN)\s+(?<fb_name>\S+)\s*(?:\((?<content>.*?)\))?";
 
         /// <summary>
         /// Singleline lets the parameter list span several lines.
@@ -46,7 +46,7 @@ namespace IxvoNix.Logic.Instructions.Parsers
                 return null;
             }
 
-            return new ILFunctionCall(match.Groups["il_call_operator"].Value, parameters);
+            return new ILFunctionCall(match.Groups["fb_name"].Value, parameters);
         }
     }
 }
