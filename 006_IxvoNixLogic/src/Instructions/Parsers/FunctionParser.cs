@@ -34,7 +34,7 @@ namespace IxvoNix.Logic.Instructions.Parsers
             RegexOptions.Multiline | RegexOptions.Compiled);
 
         private readonly Regex _commentBlockRegex = new Regex(COMMENT_BLOCK_PATTERN,
-            RegexOptions.Multiline | RegexOptions.Compiled);
+            RegexOptions.Multiline | RegexOptions.Singleline | RegexOptions.Compiled);
 
         private readonly InstructionParser _instructionParser = new InstructionParser();
 
