@@ -44,7 +44,7 @@ namespace IxvoNix.Logic.Instructions.Parsers
         //   -> operator: 'Add'
         //   -> operands:
         //      -> [0] = String:   'Pump01'
-        public const string OPERANDS_PATTERN = @"(?:(?<constant>\d+)|(?<relative_address>\%(?:I|Q|M)(?<adress_type>[A-Za-z]*)\S+)|(?<string_parameter>[\w#\.\-\:]+))(?:\,|$|\s*?)";
+        public const string OPERANDS_PATTERN = @"(?:(?<constant>\d+(?![\w#\.\:]))|(?<relative_address>\%(?:I|Q|M)(?<adress_type>[A-Za-z]*)[^\s,\)\]]+)|(?<string_parameter>[\w#\.\-\:]+))(?:\,|$|\s*?)";
 
         private readonly Regex _parametersRegex = new Regex(PARAMETERS_PATTERN, RegexOptions.Multiline | RegexOptions.Compiled);
         private readonly Regex _operandsRegex = new Regex(OPERANDS_PATTERN, RegexOptions.Multiline | RegexOptions.Compiled);
