@@ -14,7 +14,7 @@ namespace IxvoNix.Logic.Instructions.Parsers
         private readonly Regex _programPatternRegex = new Regex(PROGRAM_BLOCK_PATTERN, RegexOptions.Multiline | RegexOptions.Compiled);
 
         //Obiekt reprezentujący wyrażenie regularne do dopasowania bloków komentarzy
-        private readonly Regex _commentBlockRegex = new Regex(COMMENT_BLOCK_PATTERN, RegexOptions.Multiline | RegexOptions.Compiled);
+        private readonly Regex _commentBlockRegex = new Regex(COMMENT_BLOCK_PATTERN, RegexOptions.Multiline | RegexOptions.Singleline | RegexOptions.Compiled);
 
         private readonly InstructionParser _instructionParser = new InstructionParser(null);
         protected override ILProgram InternalParse(string text, bool throwsException)
@@ -31,7 +31,7 @@ namespace IxvoNix.Logic.Instructions.Parsers
             }
 
             //Parsowanie obecnego tekstu jako program ST (takiego, który nie posiada jawnej sekcji programu (tj. nie używa sekcji PROGRAM)
-            return ParseProgramBlock(string.Empty, text);
+            return ParseProgramBlock(string.Empty, noCommentsBlocks);
         }
 
         private ILProgram ParseProgramBlock(string name, string content)
