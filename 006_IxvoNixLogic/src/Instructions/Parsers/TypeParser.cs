@@ -11,7 +11,7 @@ namespace IxvoNix.Logic.Instructions.Parsers
     /// </summary>
     public class TypeParser
     {
-        private const string VARIABLE_BLOCK_PATTERN = @"(?TYPE(?<variables_list>(.|\n|\r)*)END_TYPE";
+        private const string VARIABLE_BLOCK_PATTERN = @"(?:TYPE(?<variables_list>(.|\n|\r)*)END_TYPE)";
         private const string VARIABLES_LIST_PATTERN = @"(?<variable_def>(?<variable_names>(.*?))\s*?:\s*?(?<variable_type>\w+))";
         private const string VARIABLE_NAMES_PATTERN = @"(?:(?<name>\w+?)(?:\s|,|$))";
         
