@@ -19,7 +19,7 @@ namespace IxvoNix.Logic.Instructions.Parsers
         /// The lazy body stops at the first END_VAR, so several blocks in one text each match
         /// separately. Plain VAR comes last so the longer keywords are tried first.
         /// </summary>
-        private const string VARIABLE_BLOCK_PATTERN = @"(?<blockType>VAR_INPUT|VAR_IN_OUT|VAR_EXTERNAL|VAR_TEMP|VAR_ACCESS|VAR_GLOBAL|VAR_CONFIG|VAR)(?<variables_list>(.|\n|\r)*?)END_VAR";
+        private const string VARIABLE_BLOCK_PATTERN = @"(?<blockType>VAR_INPUT|VAR_OUTPUT|VAR_IN_OUT|VAR_EXTERNAL|VAR_TEMP|VAR_ACCESS|VAR_GLOBAL|VAR_CONFIG|VAR)(?<variables_list>(.|\n|\r)*?)END_VAR";
         /// <summary>
         /// One declaration ends with a semicolon. An AT address and a ':=' start value are both
         /// optional. The value is read up to the first whitespace.
@@ -38,7 +38,7 @@ namespace IxvoNix.Logic.Instructions.Parsers
         private readonly Regex _blockPattern = new Regex(VARIABLE_BLOCK_PATTERN, RegexOptions.Multiline | RegexOptions.Compiled);
         private readonly Regex _variablesListPattern = new Regex(VARIABLES_LIST_PATTERN, RegexOptions.Multiline | RegexOptions.Compiled);
         private readonly Regex _namesPattern = new Regex(VARIABLE_NAMES_PATTERN, RegexOptions.Multiline | RegexOptions.Compiled);
-        private readonly Regex _commentBlockRegex = new Regex(COMMENT_BLOCK_PATTERN, RegexOptions.Multiline | RegexOptions.Compiled);
+        private readonly Regex _commentBlockRegex = new Regex(COMMENT_BLOCK_PATTERN, RegexOptions.Multiline | RegexOptions.Singleline | RegexOptions.Compiled);
 
         /// <summary>
         /// Maps each block keyword captured by the block pattern to the VariableType stored on its
