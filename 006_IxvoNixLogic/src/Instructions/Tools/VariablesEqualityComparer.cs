@@ -4,8 +4,8 @@ using IxvoNix.Logic.Instructions.Models.Symbols;
 namespace IxvoNix.Logic.Instructions.Tools
 {
     /// <summary>
-    /// Treats variables as equal when name, variable type, value type and constant value hash
-    /// alike.
+    /// Treats variables as equal when name, variable type, value type and constant value
+    /// match.
     /// </summary>
     public class VariablesEqualityComparer : IEqualityComparer<Variable>
     {
@@ -23,20 +23,22 @@ namespace IxvoNix.Logic.Instructions.Tools
                 return false;
             }
 
-            // Equal hashes count as equal, so two different variables with colliding hashes
-            // compare equal.
-            return GetHashCode(x) == GetHashCode(y);
+            // Compare each field directly rather than relying on hashes.
+            return object.Equals(x.Name, y.Name)
+                && object.Equals(x.VariableType, y.VariableType)
+                && object.Equals(x.ValueType, y.ValueType)
+                && object.Equals(x.Value.Value, y.Value.Value);
         }
 
         public int GetHashCode(Variable obj)
         {
             var usefulHashCode = obj.Name.GetHashCode() ^ obj.VariableType.GetHashCode() ^ obj.ValueType.GetHashCode();
 
-            // A variable whose constant value is null always hashes to 0, whatever its name.
+            // A variable whose constant value is null hashes by its name and types alone.
             var constValHash = obj.Value.Value?.GetHashCode();
             int? safeHash = (constValHash.HasValue)
                 ? usefulHashCode ^ constValHash.GetValueOrDefault()
-                : default(int?);
+                : usefulHashCode;
 
             return safeHash ?? 0;
         }
