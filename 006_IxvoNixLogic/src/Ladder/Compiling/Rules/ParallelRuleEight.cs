@@ -47,9 +47,8 @@ namespace IxvoNix.Logic.Ladder.Compiling.Rules
                 yield return il;
             }
 
-            // The OR bracket takes v1's auxiliary output address as its parameter, so v1 must have
-            // an entry in the address map or the lookup throws KeyNotFoundException.
-            yield return CreateExpression("OR", _variablesAdresses[v1.AuxiliaryVariableOutputId]);
+            // The OR bracket takes no operand; it combines v1's result with the v2 computation.
+            yield return CreateExpression("OR", "");
 
             foreach (var il in CreateInstructionOrGetInstructionsForElement(v2))
             {
