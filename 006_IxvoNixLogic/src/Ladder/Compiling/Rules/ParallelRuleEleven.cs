@@ -64,7 +64,7 @@ namespace IxvoNix.Logic.Ladder.Compiling.Rules
                     yield return il;
                 }
 
-                yield return CreateExpression(")", "");
+                yield return CreateInstruction(")", "");
             }
 
             // This closes the AND bracket opened after the initial load.
