@@ -40,6 +40,7 @@ namespace IxvoNix.Logic.Ladder.Compiling.Rules
             if (parentNode.IsAuxiliaryVariableOutput)
             {
                 yield return CreateInstruction("LD", _variablesAdresses[parentNode.AuxiliaryVariableOutputId]);
+                inputOperation = (inputSignal is NormallyClosedContact) ? "ANDN" : "AND";
             }
 
             if (v1.Type == EntryType.Source)
