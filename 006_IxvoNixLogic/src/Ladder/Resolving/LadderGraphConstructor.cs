@@ -64,8 +64,8 @@ namespace IxvoNix.Logic.Ladder.Resolving
         private void FindAndMergeAllAdjacentConnectors(GraphNode[,] graphDiagram)
         {
             var idGenerator = new ObjectIDGenerator();
-            for (var row = 0; row < graphDiagram.GetUpperBound(0); row++)
-                for (var column = 1; column < graphDiagram.GetUpperBound(1); column++)
+            for (var row = 0; row <= graphDiagram.GetUpperBound(0); row++)
+                for (var column = 1; column <= graphDiagram.GetUpperBound(1); column++)
                 {
                     if (graphDiagram[row, column] != null && graphDiagram[row, column].Type == GraphNodeType.ConnectionVertex)
                         AddAdjecentConnectorOrFillerToGroup(
@@ -116,10 +116,10 @@ namespace IxvoNix.Logic.Ladder.Resolving
         //If it is a filler and direction is horizontal then it returns true
         private bool IsConnectorAndIsConnectedToThis(GraphNode[,] graphDiagram, int row, int column, int direction)
         {
-            // Treats the last row and last column as outside the grid, matching the scan limits
-            // used elsewhere.
-            if (row < 0 || row >= graphDiagram.GetUpperBound(0) ||
-                column < 0 || column >= graphDiagram.GetUpperBound(1))
+            // Treats cells beyond the last row and last column as outside the grid, matching the
+            // scan limits used elsewhere.
+            if (row < 0 || row > graphDiagram.GetUpperBound(0) ||
+                column < 0 || column > graphDiagram.GetUpperBound(1))
                 return false;
 
             var connectorP = graphDiagram[row, column]?.Element as Connector;
@@ -213,8 +213,8 @@ namespace IxvoNix.Logic.Ladder.Resolving
 
         private void UnifyConnectorsWithSameGroupToSingleReference(GraphNode[,] graphDiagram)
         {
-            // Grouping covers every non-source node, not only connectors. Coils and contacts have
-            // unique ids, so their single-member groups find no links and have no effect.
+            // Grouping covers connector nodes only. Coils and contacts keep their own nodes, so
+            // links between them stay as they are.
             var allElements = GetAllNodes(graphDiagram).Where(x => x.Type != GraphNodeType.SourceVertex)
                                           .ToArray();
             var nonConnectors = allElements.Where(
@@ -222,7 +222,8 @@ namespace IxvoNix.Logic.Ladder.Resolving
                     x.Type == GraphNodeType.CoilVertex || x.Type == GraphNodeType.ContactVertex
             ).ToArray();
 
-            var groupedConnectors = allElements.GroupBy(c => c.Group);
+            var groupedConnectors = allElements.Where(x => x.Type == GraphNodeType.ConnectionVertex)
+                                               .GroupBy(c => c.Group);
 
             foreach (var connectorsGroup in groupedConnectors)
             {
@@ -270,8 +271,8 @@ namespace IxvoNix.Logic.Ladder.Resolving
         {
             // Scans the same inner area as the group merge. Column 0 is always the source node, so
             // column 1 elements link to it.
-            for (var row = 0; row < graphDiagram.GetUpperBound(0); row++)
-            for (var column = 1; column < graphDiagram.GetUpperBound(1); column++)
+            for (var row = 0; row <= graphDiagram.GetUpperBound(0); row++)
+            for (var column = 1; column <= graphDiagram.GetUpperBound(1); column++)
             {
                 if (graphDiagram[row, column] != null && 
                     (graphDiagram[row, column].Type == GraphNodeType.ContactVertex || 
@@ -280,9 +281,8 @@ namespace IxvoNix.Logic.Ladder.Resolving
                     // Assumes the left cell is not null. An element with an empty cell on its left
                     // would fail here.
                     ConnectNodes(graphDiagram[row, column - 1], graphDiagram[row, column]);
-                    // Skips the right link for the last scanned column, which has no scanned
-                    // neighbour.
-                    if (column + 1 < graphDiagram.GetUpperBound(1)) //handling the end of the row
+                    // Skips the right link for the last column, which has no right neighbour.
+                    if (column + 1 <= graphDiagram.GetUpperBound(1)) //handling the end of the row
                         ConnectNodes(graphDiagram[row, column], graphDiagram[row, column + 1]);
                 }
             }
@@ -290,19 +290,19 @@ namespace IxvoNix.Logic.Ladder.Resolving
 
         private GraphNode[,] ConvertDiagramElementsToGraphNodes(LadderElement[,] diagram)
         {
-            // The graph grid is one row shorter and two columns narrower than the input's upper
-            // bounds. For a 5x8 input (bounds 4,7) it is 4x6, and the inner columns 1..5 are
-            // filled from input columns 1..5.
-            var graphDiagramArr = new GraphNode[diagram.GetUpperBound(0), diagram.GetUpperBound(1) - 1];
+            // The graph grid has every row of the input and is two columns narrower than the
+            // input's upper bound. For a 5x8 input (bounds 4,7) it is 5x6, and the inner columns
+            // 1..5 are filled from input columns 1..5.
+            var graphDiagramArr = new GraphNode[diagram.GetUpperBound(0) + 1, diagram.GetUpperBound(1) - 1];
             
             // One node is shared by all rows so that every rung starts from the same node. Its
             // group is 1.
             var sourceVertex = new GraphNode(GraphNodeType.SourceVertex, null){Group = 1};
-            for (var row = 0; row < diagram.GetUpperBound(0); row++)
+            for (var row = 0; row <= diagram.GetUpperBound(0); row++)
             {
                 graphDiagramArr[row, 0] = sourceVertex;
             }
-            for (var row = 0; row < diagram.GetUpperBound(0); row++)
+            for (var row = 0; row <= diagram.GetUpperBound(0); row++)
                 for (var column = 1; column < diagram.GetUpperBound(1) - 1; column++)
                 {
                     // Empty cells stay null, and every grid scan checks for null.
