@@ -114,6 +114,7 @@ namespace IxvoNix.Logic.Ladder.Resolving.Tree
             var connectingNodes = currentPath
                                   .Where(element => element.Type != GraphNodeType.SourceVertex)
                                   .SelectMany(element => element.Following.Concat(element.Preceeding))
+                                  .Concat(currentPath)
                                   .Distinct()
                                   .ToArray();
             return nodes.Intersect(connectingNodes);
