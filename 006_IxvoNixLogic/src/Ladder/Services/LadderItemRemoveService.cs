@@ -49,6 +49,10 @@ namespace IxvoNix.Logic.Ladder.Services
                 for (int rowOffset = 0; rowOffset < block.RowsUsed; rowOffset++)
                 {
                     var elementToRemove = program[location.Row + rowOffset][location.Column + columnOffset].Content;
+                    if (elementToRemove == LadderElement.Empty)
+                    {
+                        continue;
+                    }
                     var elementRemoveRequest = RemoveItemRequest.Create(elementToRemove);
 
                     RemoveElement(program, elementRemoveRequest);
