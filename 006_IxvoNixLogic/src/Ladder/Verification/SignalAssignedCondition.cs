@@ -20,9 +20,9 @@ namespace IxvoNix.Logic.Ladder.Verification
 
         public void Check(Base.LadderElement[,] diagramGrid)
         {
-            for (int row = 0; row < diagramGrid.GetUpperBound(0); row++)
+            for (int row = 0; row <= diagramGrid.GetUpperBound(0); row++)
             {
-                for (int column = 1; column < diagramGrid.GetUpperBound(1) - 1; column++)
+                for (int column = 1; column < diagramGrid.GetUpperBound(1); column++)
                 {
                     if (diagramGrid[row, column] is PLCCoil || diagramGrid[row, column] is Elements.Contact)
                     {
