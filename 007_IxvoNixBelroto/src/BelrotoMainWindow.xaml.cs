@@ -193,7 +193,7 @@ namespace IxvoNix.Belroto
             {
                 if (LeftLine?.IsSelected == true)
                 {
-                    var plotModel = SinusPlots.Items.OfType<OxyPlot.PlotModel>().FirstOrDefault();            
+                    var plotModel = SinusPlots.Items.OfType<OxyPlot.PlotModel>().FirstOrDefault() ?? SquarePlots.Items.OfType<OxyPlot.PlotModel>().FirstOrDefault();            
                     double XOrign = LeftLine.GetPosition();
                     var offset = PlotModelExtension.GetXInterval(plotModel);
                     var newPos = XOrign - offset;
@@ -209,7 +209,7 @@ namespace IxvoNix.Belroto
 
                 if (RightLine?.IsSelected == true)
                 {
-                    var plotModel = SinusPlots.Items.OfType<OxyPlot.PlotModel>().FirstOrDefault();
+                    var plotModel = SinusPlots.Items.OfType<OxyPlot.PlotModel>().FirstOrDefault() ?? SquarePlots.Items.OfType<OxyPlot.PlotModel>().FirstOrDefault();
                     double XOrign = RightLine.GetPosition();
                     // The right cursor may not step past the left cursor, or past the left margin
                     // when there is none.
@@ -230,7 +230,7 @@ namespace IxvoNix.Belroto
             {
                 if (LeftLine?.IsSelected == true)
                 {
-                    var plotModel = SinusPlots.Items.OfType<OxyPlot.PlotModel>().FirstOrDefault();
+                    var plotModel = SinusPlots.Items.OfType<OxyPlot.PlotModel>().FirstOrDefault() ?? SquarePlots.Items.OfType<OxyPlot.PlotModel>().FirstOrDefault();
                     double XOrign = LeftLine.GetPosition();
                     // The left cursor may not step past the right cursor, or past the right margin
                     // when there is none.
@@ -248,7 +248,7 @@ namespace IxvoNix.Belroto
 
                 if (RightLine?.IsSelected == true)
                 {
-                    var plotModel = SinusPlots.Items.OfType<OxyPlot.PlotModel>().FirstOrDefault();
+                    var plotModel = SinusPlots.Items.OfType<OxyPlot.PlotModel>().FirstOrDefault() ?? SquarePlots.Items.OfType<OxyPlot.PlotModel>().FirstOrDefault();
                     double XOrign = RightLine.GetPosition();
                     var offset = PlotModelExtension.GetXInterval(plotModel);
                     var newPos = XOrign + offset;
