@@ -48,7 +48,7 @@ namespace IxvoNix.Belroto.Strategies.Models
 
             // Example: with 3 channels and 1 rate, baseIndex is 5, frequency is line 5, nrates
             // line 6, rate line 7, start time line 8.
-            var startTimeIndex = 2 + baseIndex + ci.NRates;
+            var startTimeIndex = 2 + baseIndex + Math.Max(ci.NRates, 1);
 
             ci.ParseStartAndTriggerTimes(headerLines.ElementAtOrDefault(startTimeIndex), headerLines.ElementAtOrDefault(startTimeIndex + 1));
 
