@@ -131,7 +131,10 @@ namespace IxvoNix.ViewModels.AccessControls
                     return;
                 }
                 _currentDevice.LevelOnePassword = LevelOnePassword;
-                _currentDevice.LevelTwoPassword = levelTwoPassword;
+                if (AccessControl.Check(ACCESS_LEVEL.CONFIGURATION_LEVEL_2, _currentDevice))
+                {
+                    _currentDevice.LevelTwoPassword = levelTwoPassword;
+                }
                 // Marking the settings as changed is what lets the new passwords be treated as
                 // unsaved device settings.
                 _currentDevice.ChangeState(DEVICE_STATE.NOT_IN_SYNC);
