@@ -110,6 +110,7 @@ namespace IxvoNix.ViewModels.Buffers.Components
 
 			if (!await ConfObj.CanRead())
 			{
+				_isObserving = false;
 				return resultBuffer;
 			}
 
@@ -132,6 +133,7 @@ namespace IxvoNix.ViewModels.Buffers.Components
 						{
 							// A null return drops any sectors already read, so a partial result is
 							// never handed on.
+							_isObserving = false;
 							return null;
 						}
 
@@ -162,6 +164,7 @@ namespace IxvoNix.ViewModels.Buffers.Components
 		public void Restart()
 		{
             _isFaulted = false;
+            _faults = 0;
 		}
 	}
 }
