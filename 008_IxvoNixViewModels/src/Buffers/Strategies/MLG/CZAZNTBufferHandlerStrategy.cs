@@ -214,11 +214,10 @@ namespace IxvoNix.ViewModels.Buffers.Strategies.MLG
                 var alarm = BitUtils.IsBitSet(data[0xB][0], i);
 
                 // Both bits equal gives null; warning alone gives true and alarm alone gives
-                // false. Warning is tested first, so it wins when only one path applies.
+                // false.
                 if (warning == alarm)
                     alarms[i].Prop = null;
-
-                if (warning)
+                else if (warning)
                     alarms[i].Prop = true;
                 else if (alarm)
                     alarms[i].Prop = false;
