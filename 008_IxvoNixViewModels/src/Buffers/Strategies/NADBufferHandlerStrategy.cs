@@ -162,8 +162,8 @@ namespace IxvoNix.ViewModels.Buffers.Strategies
             vm.PowerValues.AlternatingPowerP4 = Translator.ToUInt16(data[8], 7);
 
             vm.PowerValues.AlternatingAngleDiffP1 = (short)(Translator.ToInt16(data[8], 9) / 2);
-            vm.PowerValues.AlternatingAngleDiffP1 = (short)(Translator.ToInt16(data[8], 11) / 2);
-            vm.PowerValues.AlternatingAngleDiffP1 = (short)(Translator.ToInt16(data[8], 13) / 2);
+            vm.PowerValues.AlternatingAngleDiffP2 = (short)(Translator.ToInt16(data[8], 11) / 2);
+            vm.PowerValues.AlternatingAngleDiffP3 = (short)(Translator.ToInt16(data[8], 13) / 2);
 
             vm.PowerValues.AlternatingPowerTotal = Translator.ToUInt16(data[8], 15);
 
