@@ -43,8 +43,8 @@ namespace IxvoNix.ViewModels.Cases
             {
                 int address = obj.Address;
                 int casenum = obj.CaseNumber;
-                if (address > _highestAddress)
-                    _highestAddress = address;
+                if (address - casenum * _addressesPerCassette > _highestAddress)
+                    _highestAddress = address - casenum * _addressesPerCassette;
 
                 var container = GetContainerOrCreate(casenum);
 
