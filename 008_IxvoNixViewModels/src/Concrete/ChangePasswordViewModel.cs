@@ -78,6 +78,8 @@ namespace IxvoNix.ViewModels.Concrete
             var confObj = selectedConfig.ConfObj as MLGBase;
             if (confObj != null)
             {
+                if (newPassword == null)
+                    return;
                 if(newPassword.Length > 4)
                 {
                     Status("Podane hasło jest zbyt długie", false);
