@@ -260,9 +260,9 @@ namespace IxvoNix.ViewModels.Concrete
             if (viewModel != null)
             {
                 parent.AddChild(viewModel);
-                // The detail view model is replaced so that it refers to the new module and its
-                // device; the new module is not selected.
-                _singleModuleConfigurationViewModel = new SingleModuleConfigurationViewModel() { Device = targetParent, Module = viewModel };
+                // The detail view model is replaced so that it refers to the new module's device
+                // while keeping the selected module; the new module is not selected.
+                _singleModuleConfigurationViewModel = new SingleModuleConfigurationViewModel() { Device = targetParent, Module = _singleModuleConfigurationViewModel.Module };
                 viewModel.OnCreated();
             }
             return viewModel;
