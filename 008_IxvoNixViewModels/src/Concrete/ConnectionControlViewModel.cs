@@ -97,6 +97,7 @@ namespace IxvoNix.ViewModels.Concrete
             if (!pingReceived)
             {
                 Reporter.StatusError ("Nie otrzymano odpowiedzi z urządzenia");
+                await createdConnection.Close ();
                 RemoveFromLastConnectionList (createdConnection);
                 return false;
             }
