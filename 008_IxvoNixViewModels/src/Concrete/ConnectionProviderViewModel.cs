@@ -356,7 +356,15 @@ namespace IxvoNix.ViewModels.Concrete
 
                 // Runs after both catch blocks, so the search state is always reset unless
                 // OnSearchBegin itself throws.
+                // A device picked during the scan goes on over this connection (its clone shares
+                // it), so the connection is closed only when no device was picked.
+                var searchConnection = _searchTargetConnection;
+                var devicePicked = _searchCancellationTokenSource.IsCancellationRequested && !_logSearchCancelledError;
                 OnSearchEnded();
+                if (!devicePicked)
+                {
+                    await searchConnection.Close();
+                }
             }
             else
             {
