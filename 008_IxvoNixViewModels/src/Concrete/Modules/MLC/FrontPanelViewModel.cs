@@ -143,9 +143,9 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLC
                 // button without an explicit release.
                 if (await confObj.Connection.ExchangeReadAsync(onOrderFrame, REQUEST_TYPE.WRITE, new System.Threading.CancellationToken()) != null)
                 {
-                    // Holds the button for 2.5 s; Thread.Sleep blocks the calling thread for that
-                    // whole time instead of yielding.
-                    System.Threading.Thread.Sleep(2500);
+                    // Holds the button for 2.5 s; the delay yields the calling thread for that
+                    // whole time.
+                    await Task.Delay(2500);
                     await confObj.Connection.ExchangeReadAsync(offOrderFrame, REQUEST_TYPE.WRITE, new System.Threading.CancellationToken());
                 }
             }
