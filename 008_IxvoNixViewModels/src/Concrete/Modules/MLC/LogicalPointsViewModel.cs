@@ -84,8 +84,8 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLC
 
             SearchResults = new SafeObservableCollection<LogicPointDefinition>(logicPointDefinitions);
 
-            // Only the LED shown at construction has its duplications refreshed from the database;
-            // SwitchRepresentedLED does not call this.
+            // The LED shown has its duplications refreshed from the database;
+            // SwitchRepresentedLED calls this too.
             MatchDefinitions();
 
             AddLogicPointDuplicationCommand = new ParameterizedRelayCommand<LogicPointDefinition>(AddLogicPointDuplication);
@@ -99,6 +99,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLC
             // and shows "LED 1".
             CurrentLedIndex = MathUtils.LimitToRange(CurrentLedIndex, 0, ledViewModels.Count - 1);
             CurrentLED = ledViewModels[CurrentLedIndex];
+            MatchDefinitions();
             Name = $"LED {CurrentLedIndex + 1}";
         }
 
