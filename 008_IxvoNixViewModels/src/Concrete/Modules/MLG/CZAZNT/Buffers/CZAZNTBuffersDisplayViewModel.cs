@@ -267,6 +267,11 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.Buffers
             int moduleID = 0;
             ModuleBaseViewModel module;
 
+            foreach (var slot in this.Modules)
+            {
+                slot.Prop = ModuleBufferDisplay.Empty;
+            }
+
             //Wypelnienie config[0]
             for (int i = 0; i < 3 && i < config[0].Identificators.Length; i++)
             {
