@@ -115,12 +115,17 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.Hardware
         }
 
         /// <summary>
-        /// Only non-zero identificators are written; slots with a zero id keep whatever they held
-        /// before.
+        /// All slots are cleared first; only non-zero identificators are then written, so slots
+        /// with a zero id stay empty.
         /// </summary>
         private void RewriteExistingConfiguredModulesCollection(PrimitiveTypeBindingHelper<ModuleInfo>[] targetCollection, HardwareConnectorConfiguration[] configurationSource)
         {
             int currentId = 0;
+
+            foreach (var slot in targetCollection)
+            {
+                slot.Prop = ModuleInfo.Empty;
+            }
 
             //rear end
             for (int i = 0; i < 3 && i < configurationSource[0].Identificators.Length; i++)
