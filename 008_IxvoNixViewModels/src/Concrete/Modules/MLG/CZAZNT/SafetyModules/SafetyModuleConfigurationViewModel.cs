@@ -239,16 +239,22 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.SafetyModules
         {
             if (this.Current != null)
             {
-                // Removing works on the list of chain heads, so if Current is an inner level,
-                // FindIndex gives -1 and Remove finds nothing to remove.
+                // Removing works on the list of chain heads, so the head of the current chain is
+                // looked up first.
                 SafeObservableCollection<SafetyModuleBase> collection = this.parentConfObj.SafetyModules;
 
-                int index = collection.FindIndex(x => x == Current);
+                SafetyModuleBase head = this.Current;
+                while (head.Previous != null)
+                {
+                    head = head.Previous;
+                }
+
+                int index = collection.FindIndex(x => x == head);
 
                 // The index is taken before removal so that, after the chain is removed, the entry
                 // that slides into that position becomes current; when the last entry is removed,
                 // the new last one (or null on an empty list) is used.
-                RemoveAllSafetyModuleLevels(this.Current);
+                RemoveAllSafetyModuleLevels(head);
 
                 Current = index < collection.Count ? collection[index] : collection.LastOrDefault();
                 Reporter.Status(APPLICATION_STATUS.NORMAL, UserMessages.SafetyModuleRemoved);
@@ -334,7 +340,10 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT.SafetyModules
                 if (safetyConfig != null)
                 {
                     AddNewSafetyModuleInstance(safetyConfig, addAsNewLevel: true);
-                    Current = safetyConfig;
+                    if (this.Current?.GetLastInChain() == safetyConfig)
+                    {
+                        Current = safetyConfig;
+                    }
                 }
             }
         }
