@@ -182,9 +182,9 @@ namespace IxvoNix.ViewModels.Concrete.Modules.MWE
 			int allMAIBytes = BYTES_PER_MODULE * ConfObj.Parent.FindChildrenOfType<MAI_Model>().Count();
 
 			int moduleOffsetByte = ConfObj.Parent.FindChildrenOfType<MWE_Model>().IndexOf(ConfObj); // MWE_model offset
-			// allMAIBytes is already in bytes but is doubled again with the index. Example: 1 MAI
-			// (2), index 1, constant (2) gives (2+1)*2+2+1 = 9.
-			int bitPosition = (allMAIBytes + moduleOffsetByte) * BYTES_PER_MODULE + reqPos + 1;		// +1 - add offset from bytes
+			// allMAIBytes is already in bytes; only the index is doubled. Example: 1 MAI
+			// (2), index 1, constant (2) gives 2+1*2+2+1 = 7.
+			int bitPosition = allMAIBytes + moduleOffsetByte * BYTES_PER_MODULE + reqPos + 1;		// +1 - add offset from bytes
 
 			var ask = new byte[ConfObj.MaxFrameSize];
 			ToggleBit(ref ask[bitPosition], trackNum - 1, true);
