@@ -160,6 +160,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.SOLVATIX
                 TracksDuplications.CollectionChanged += HandleTracksDuplicationsCollectionChanged;
 
             _currentDuplicationUser = nextUser;
+            Search();
         }
 
         /// <summary>
@@ -218,9 +219,10 @@ namespace IxvoNix.ViewModels.Concrete.Modules.SOLVATIX
 
         private void Search()
         {
-            // Except uses default equality, whereas configured entries are deep copies, so whether
-            // they are excluded depends on TrackDuplication's Equals.
-            var associatedDuplications = _allAvailableDuplications.Except(TracksDuplications).ToList();
+            // Configured entries are deep copies, so they are matched by address and parent
+            // address rather than by reference.
+            IEqualityComparer<TrackDuplication> comparer = new TrackDuplicationComparer();
+            var associatedDuplications = _allAvailableDuplications.Where(x => !TracksDuplications.Contains(x, comparer)).ToList();
             AvailableTracks.Clear();
 
             if (string.IsNullOrEmpty(SearchText))
