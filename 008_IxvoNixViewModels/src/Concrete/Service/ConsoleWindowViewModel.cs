@@ -154,8 +154,17 @@ namespace IxvoNix.ViewModels.Concrete.Service
                 return;
             if (SkipBuffers && _bufferFrameRegex.IsMatch(text))
                 return;
-            if (UsePattern && !Regex.IsMatch(text, patternPrefix + _actualPattern))
-                return;
+            if (UsePattern)
+            {
+                try
+                {
+                    if (!Regex.IsMatch(text, patternPrefix + _actualPattern))
+                        return;
+                }
+                catch (ArgumentException)
+                {
+                }
+            }
 
 
             // Frames are logged from every communicating thread at once.
