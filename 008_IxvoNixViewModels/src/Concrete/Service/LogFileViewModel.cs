@@ -70,7 +70,7 @@ namespace IxvoNix.ViewModels.Concrete.Service
             foreach (string logLine in logContent)
             {
                 var match = Regex.Match(logLine, APPLICATION_LOG_REGEX_PATTERN);
-                yield return new LogEntry(match.Groups["Content"].Value,
+                yield return new LogEntry(match.Success ? match.Groups["Content"].Value : logLine,
                     Regex.IsMatch(match.Groups["Type"].Value, "ERROR") ? LOG_ENTRY_TYPE.ERROR : LOG_ENTRY_TYPE.INFO);
             }
         }
