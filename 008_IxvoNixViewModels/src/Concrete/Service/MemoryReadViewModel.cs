@@ -119,7 +119,7 @@ namespace IxvoNix.ViewModels.Concrete.Service
             // selection is null only if the list is empty.
             CurrentlySelected = CurrentConfigurations.Contains(target) ? target : CurrentConfigurations.FirstOrDefault();
 
-            _configurationPagesCopy = new List<MemoryInfo>();
+            _configurationPagesCopy = _configurationPagesCopy ?? new List<MemoryInfo>();
 
             _requestIoOperationAction = requestIoOperationAction;
 
@@ -142,9 +142,12 @@ namespace IxvoNix.ViewModels.Concrete.Service
         {
             foreach (var page in ConfigurationPages)
             {
-                // Every page gets a fresh 22-byte array of 0xFF, so the page number kept in the
-                // page object is unchanged but any byte stored in Data is overwritten too.
-                page.Data = Enumerable.Repeat<byte>(0xFF, 22).ToArray();
+                // Every page gets a fresh 22-byte array of 0xFF; the page number byte at the start
+                // of Data is carried over so the address stays intact.
+                byte[] reset = Enumerable.Repeat<byte>(0xFF, 22).ToArray();
+                if (page.Data?.Length > 0)
+                    reset[0] = page.Data[0];
+                page.Data = reset;
             }
 
             // The pages were changed in place, so a new list is needed for SetProperty to see a
@@ -185,9 +188,9 @@ namespace IxvoNix.ViewModels.Concrete.Service
                 return;
 
             int index = FindIndexOfSelectedRow();
-            // The clipboard instance itself is placed in the grid, so pasting twice puts the same
-            // object in two rows.
-            ConfigurationPages[index] = _clipBoard;
+            // A deep clone of the clipboard is placed in the grid, so each pasted row is its own
+            // object.
+            ConfigurationPages[index] = (MemoryInfo)_clipBoard.DeepClone<MemoryInfo>();
         }
 
         private void RowCopy()
