@@ -531,6 +531,8 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.SC64.General
             // stage that is running now.
             _secondTestCts = new CancellationTokenSource();
             SecondTestStageRunning = true;
+            try
+            {
 
             if (_secondTestStage == SECOND_TEST_STAGE.FIRST)
             {
@@ -693,9 +695,13 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.SC64.General
                 FinishSecondTest();
             }
 
-            // Not in a finally block. A cancellation or a failed exchange leaves
-            // SecondTestStageRunning true, and the stage is not advanced.
-            SecondTestStageRunning = false;
+            }
+            finally
+            {
+                // In a finally block, so a cancellation or a failed exchange still clears
+                // SecondTestStageRunning, and the stage is not advanced.
+                SecondTestStageRunning = false;
+            }
         }
 
         private void FinishSecondTest()
