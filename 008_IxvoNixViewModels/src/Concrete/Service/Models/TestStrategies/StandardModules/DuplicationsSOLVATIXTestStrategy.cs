@@ -70,9 +70,9 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.StandardModu
                     result = false;
                 }
 
-                // The loop runs over the fetched count. If that count is larger than the expected
-                // one, indexing minimumConfig throws after the count mismatch has been logged.
-                for (int j = 0; j < SOLVATIXObject.Tracks[i].TrackSignalDuplications.Count; j++)
+                // The loop runs over the smaller of the fetched and expected counts, after any
+                // count mismatch has been logged.
+                for (int j = 0; j < Math.Min(SOLVATIXObject.Tracks[i].TrackSignalDuplications.Count, minimumConfig.Tracks[i].TrackSignalDuplications.Count); j++)
                 {
                     if (SOLVATIXObject.Tracks[i].TrackSignalDuplications[j].Address != minimumConfig.Tracks[i].TrackSignalDuplications[j].Address)
                     {
