@@ -73,9 +73,9 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.StandardModu
             bool logicPointsCompareResult = true;
             ForEach.Double(SOLVATIXObject.Tracks, minimumConfig.Tracks, (track_1, track_2) =>
             {
-                // Compares the two collection references, so logicPointsCompareResult only stays
-                // true when the same collection instance is held by both tracks.
-                logicPointsCompareResult &= track_1.LogicalPointDuplications == track_2.LogicalPointDuplications;
+                // Compares the two collection sizes, so logicPointsCompareResult only stays
+                // true when both tracks hold the same number of points.
+                logicPointsCompareResult &= track_1.LogicalPointDuplications.Count == track_2.LogicalPointDuplications.Count;
                 if (logicPointsCompareResult)
                 {
                     ForEach.Double(track_1.LogicalPointDuplications, track_2.LogicalPointDuplications, (logicDupl_1, logicDupl_2) =>
@@ -86,8 +86,8 @@ namespace IxvoNix.ViewModels.Concrete.Service.Models.TestStrategies.StandardModu
                 }
             });
 
-            // logicPointsCompareResult is never folded into result, so the per-point check above
-            // does not change the pass/fail outcome.
+            // The per-point check above counts towards the pass/fail outcome.
+            result &= logicPointsCompareResult;
             ConstructMaxConfiguration(SOLVATIXObject);
             //Write Maximum configuration
             var maximumConfig = Cloner.DeepClone(SOLVATIXObject);
