@@ -36,11 +36,11 @@ namespace IxvoNix.ViewModels.Data.Changelog
 
 		public static IEnumerable<ChangelogEntry> GetChanges(MLGBase mlgObj)
 		{
-			// The device's children are searched as well as the device itself. GetChanges throws
-			// if LoadChangelog has not yet set _changelogEntries.
+			// The device's children are searched as well as the device itself. GetChanges yields
+			// nothing if LoadChangelog has not yet set _changelogEntries.
 			foreach (var module in mlgObj.Children.With(mlgObj))
 			{
-				var test = _changelogEntries.Where(x => x.ModuleName == module.Name);
+				var test = (_changelogEntries ?? Enumerable.Empty<ChangelogEntry>()).Where(x => x.ModuleName == module.Name);
 
 				foreach (var entry in test)
 				{
