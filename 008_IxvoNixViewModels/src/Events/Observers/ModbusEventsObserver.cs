@@ -335,7 +335,7 @@ namespace IxvoNix.ViewModels.Events.Observers
                 EventReport report = TryParseEventReport(eventData);
 
                 yield return report;
-                if (yieldedEventsCount++ > count)
+                if (yieldedEventsCount++ > eventsToFetch)
                 {
                     break;
                 }
@@ -476,6 +476,7 @@ namespace IxvoNix.ViewModels.Events.Observers
         public void Restart()
         {
             _isFaulted = false;
+            _faults = 0;
         }
 
         /// <summary>
