@@ -142,9 +142,9 @@ namespace IxvoNix.ViewModels.Misc
                 if (value > _referenceValue)
                 {
                     track.Increment = -delta;
-                    // Adding the ushort-cast negative step subtracts modulo 65536 in an unchecked
-                    // context. 100 - 50 gives 50, but 30 - 50 wraps to 65516.
-                    track.RepresentedTrack.Calibration += (ushort)track.Increment;
+                    // The step is subtracted and the result is held at 0 or above. 100 - 50 gives
+                    // 50, but 30 - 50 gives 0.
+                    track.RepresentedTrack.Calibration = (ushort)Math.Max(track.RepresentedTrack.Calibration + track.Increment, 0);
                 }
                 else if (value < _referenceValue)
                 {
