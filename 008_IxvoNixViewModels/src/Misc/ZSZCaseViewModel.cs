@@ -31,7 +31,7 @@ namespace IxvoNix.ViewModels.Misc
 
             // Example: address 30 with 22 per cassette gives cassette 1, which starts at address
             // 22.
-            var targetCase = moduleAddress / _addressesPerCassette;
+            var targetCase = (moduleAddress - 1) / _addressesPerCassette;
             // Address and configured case number must agree, otherwise the module is only logged
             // and not shown.
             if (targetCase != confObj.CaseNumber)
