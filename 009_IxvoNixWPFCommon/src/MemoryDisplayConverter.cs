@@ -31,7 +31,7 @@ namespace IxvoNix.WPF.Common
             string res = string.Empty;
             
 
-            if (displayType)
+            if (DisplayType)
             {
                 string a = Encoding.UTF8.GetString(v, 1, 15);
                 for (int i = 0; i < a.Length; i++)
