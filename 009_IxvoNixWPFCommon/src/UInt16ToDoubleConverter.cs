@@ -28,7 +28,7 @@ namespace IxvoNix.WPF.Common
         {
             var denominator = System.Convert.ToDouble(parameter);
 
-            return (int)(System.Convert.ToDouble(value) * denominator);
+            return (ushort)(System.Convert.ToDouble(value) * denominator);
         }
 
         public override object ProvideValue(IServiceProvider serviceProvider)
