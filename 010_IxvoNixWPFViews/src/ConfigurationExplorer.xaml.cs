@@ -117,7 +117,8 @@ namespace IxvoNix.WPF.Views
                     // Example: a configuration named "Pump" dragged on 3 March 2024 becomes
                     // "PUMP_2024_03_05.talmeren" in the temp folder, so drags of the same name on one
                     // day reuse one file.
-                    var filepath = Path.Combine(Path.GetTempPath(), $"{moduleView.ConfObj.Name.ToUpper()}_{DateTime.Now:yyyy_MM_dd}.talmeren");
+                    var safeName = string.Join("_", moduleView.ConfObj.Name.ToUpper().Split(Path.GetInvalidFileNameChars()));
+                    var filepath = Path.Combine(Path.GetTempPath(), $"{safeName}_{DateTime.Now:yyyy_MM_dd}.talmeren");
                     // An earlier file from the same day is removed before writing a fresh one.
                     File.Delete(filepath);
 
