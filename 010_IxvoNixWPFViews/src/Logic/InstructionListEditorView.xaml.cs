@@ -50,9 +50,9 @@ namespace IxvoNix.WPF.Views.Logic
 
             //Add numbers, punctuation etc to AvalonEdit texteditor
             XshdSyntaxDefinition definition;
-            // The path is relative to the working directory, so the editor fails to load if the
-            // process starts elsewhere.
-            using (XmlReader reader = XmlReader.Create("Resources//IL-Mode.xshd"))
+            // The path is resolved against the application's base directory, so the editor loads
+            // whatever the working directory is.
+            using (XmlReader reader = XmlReader.Create(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", "IL-Mode.xshd")))
             {
                 definition = HighlightingLoader.LoadXshd(reader);
             }
