@@ -440,13 +440,13 @@ namespace IxvoNix.WPF.Views.Logic
             switch (e.Key)
             {
                 case Key.Y:
-                    // Undo and redo run only when SystemKey reports the left Ctrl key.
-                    if (e.SystemKey == Key.LeftCtrl)
+                    // Undo and redo run only when the Ctrl key is held.
+                    if ((Keyboard.Modifiers & ModifierKeys.Control) != 0)
                         _viewModel.RedoChangeCommand.Execute(null);
                     break;
 
                 case Key.Z:
-                    if (e.SystemKey == Key.LeftCtrl)
+                    if ((Keyboard.Modifiers & ModifierKeys.Control) != 0)
                         _viewModel.UndoChangeCommand.Execute(null);
                     break;
             }
