@@ -7,6 +7,7 @@ using IxvoNix.Logic.ViewModels;
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using IxvoNix.Logic.Base;
@@ -48,7 +49,9 @@ namespace IxvoNix.WPF.Views.Logic
 
         private void LadderElementTemplate_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // Any data context that is not a LadderElement throws.
+            // A cleared or disconnected data context is ignored; any other data context that is not a LadderElement throws.
+            if (e.NewValue == null || e.NewValue == BindingOperations.DisconnectedSource)
+                return;
             _dataContextElement = e.NewValue as LadderElement ??
                 throw new ArgumentException("Invalid view model type.");
 
