@@ -68,6 +68,7 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.ARNT.CalendarViews
             _entriesPoints = new List<EntryPoint>();
 
             Loaded += CalendarChartViewLoaded;
+            Unloaded += CalendarChartViewUnloaded;
         }
 
         private void CalendarChartViewLoaded(object sender, RoutedEventArgs e)
@@ -76,10 +77,10 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.ARNT.CalendarViews
             {
                 _viewModel = viewModel;
                 _viewModel.PropertyChanged += _viewModel_PropertyChanged;
-                AddRequest += (source, f) => _viewModel.AddNewEntryCommand.Execute(null);
-                DeleteRequest += (source, f) => _viewModel.DeleteEntryCommand.Execute(_viewModel.CurrentEntry);
+                AddRequest += CalendarChartViewAddRequest;
+                DeleteRequest += CalendarChartViewDeleteRequest;
 
-                SizeChanged += (source, f) => { ReloadChart(); };
+                SizeChanged += CalendarChartViewSizeChanged;
 
                 ChartCanvas.MouseDown += ChartCanvas_MouseDown;
                 ChartCanvas.MouseUp += ChartCanvas_MouseUp;
@@ -88,6 +89,47 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.ARNT.CalendarViews
                 EntriesGroupChanged(_viewModel.CurrentGroup);
                 ReloadChart();
             }
+        }
+
+        private void CalendarChartViewUnloaded(object sender, RoutedEventArgs e)
+        {
+            if (_viewModel != null)
+            {
+                _viewModel.PropertyChanged -= _viewModel_PropertyChanged;
+            }
+
+            if (_currentEntries != null)
+            {
+                _currentEntries.CollectionChanged -= CurrentEntriesPropertyChanged;
+            }
+
+            if (_currentGroup != null)
+            {
+                _currentGroup.PropertyChanged -= CurrentGroupPropertyChanged;
+            }
+
+            AddRequest -= CalendarChartViewAddRequest;
+            DeleteRequest -= CalendarChartViewDeleteRequest;
+            SizeChanged -= CalendarChartViewSizeChanged;
+
+            ChartCanvas.MouseDown -= ChartCanvas_MouseDown;
+            ChartCanvas.MouseUp -= ChartCanvas_MouseUp;
+            ChartCanvas.MouseMove -= ChartCanvas_MouseMove;
+        }
+
+        private void CalendarChartViewSizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            ReloadChart();
+        }
+
+        private void CalendarChartViewAddRequest(object sender, EventArgs e)
+        {
+            _viewModel.AddNewEntryCommand.Execute(null);
+        }
+
+        private void CalendarChartViewDeleteRequest(object sender, EventArgs e)
+        {
+            _viewModel.DeleteEntryCommand.Execute(_viewModel.CurrentEntry);
         }
 
         #endregion
