@@ -15,14 +15,14 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT
         }
 
         /// <summary>
-        /// The match keeps the leading run of digits already in the box; it checks the current
-        /// text, not the character being typed.
+        /// The match checks the text being typed; input that is not all digits is rejected
+        /// before it reaches the box.
         /// </summary>
         private void PinInputTextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             TextBox textBox = sender as TextBox;
-            // For "12a3" the match is "12", so everything from the first non-digit on is dropped.
-            textBox.Text = _allowedCharactesRegex.Match(textBox.Text).Value;
+            // For "a" the match is "", which differs from the input, so the input is marked handled.
+            e.Handled = _allowedCharactesRegex.Match(e.Text).Value != e.Text;
         }
     }
 }
