@@ -42,8 +42,14 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT
         /// <param name="e">Event arguments containing information about setted object.</param>
         private void ViewDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // Any other type throws, and so does a null DataContext. This control must only ever
-            // be given an AutomationConfigurationViewModel.
+            // Any other type throws. A null DataContext clears the stored objects. This control must
+            // only ever be given an AutomationConfigurationViewModel.
+            if (e.NewValue == null)
+            {
+                _viewModel = null;
+                _czazParent = null;
+                return;
+            }
             _viewModel = e.NewValue as AutomationConfigurationViewModel ?? throw new ArgumentException("Invalid view model type!");
             // The "as" cast yields null rather than throwing when ConfObj is of another type.
             _czazParent = _viewModel.Parent.ConfObj as CZAZNT_MLG;
