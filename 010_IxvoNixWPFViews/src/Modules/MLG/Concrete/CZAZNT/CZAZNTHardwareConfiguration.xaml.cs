@@ -43,8 +43,13 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT
         private void CZAZNTHardwareConfigurationWindow_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             // Only a configurator view model is accepted; any other value, including null when the
-            // context is cleared, throws instead of leaving the handlers without a model.
-            _viewModel = (e.NewValue as CZAZNTHardwareConfiguratorViewModel) ?? throw new ArgumentException("Invalid view model type");
+            // context is cleared, is ignored so the handlers keep the last model.
+            if (e.NewValue is not CZAZNTHardwareConfiguratorViewModel viewModel)
+            {
+                return;
+            }
+
+            _viewModel = viewModel;
             Grid48TE.Visibility = _viewModel.Execution >= CZAZ_EXECUTION.CASE_48TE ? Visibility.Visible : Visibility.Collapsed;
             Grid58TE.Visibility = _viewModel.Execution >= CZAZ_EXECUTION.CASE_58TE ? Visibility.Visible : Visibility.Collapsed;
         }
