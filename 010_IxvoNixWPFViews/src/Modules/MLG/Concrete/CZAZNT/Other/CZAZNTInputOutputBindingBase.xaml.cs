@@ -128,7 +128,7 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT.Other
                     CreateAndSetTracksCollection(module);
                     _tracksListComboBox.SelectedItem = _mostRecentTracksCollection
                         .FirstOrDefault(x => x.Prop.Address == _binding.Track) 
-                        ?? _mostRecentTracksCollection[0];
+                        ?? _mostRecentTracksCollection.FirstOrDefault();
                 }
 
 
@@ -146,7 +146,7 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT.Other
 
                 _tracksListComboBox.SelectedItem = _mostRecentTracksCollection
                     .FirstOrDefault(x => x.Prop?.Address == _binding.Track) 
-                    ?? _mostRecentTracksCollection[0];
+                    ?? _mostRecentTracksCollection.FirstOrDefault();
 
             });
         }
@@ -222,7 +222,7 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT.Other
             _modulesListComboBox.ItemsSource = extractedModules;
             // Keeps the current binding selected after the list is rebuilt; with no match the
             // placeholder is shown.
-            _modulesListComboBox.SelectedItem = extractedModules.FirstOrDefault(x => x.Address == _binding.Module - 1) ?? extractedModules[0];
+            _modulesListComboBox.SelectedItem = extractedModules.Skip(1).FirstOrDefault(x => x.Address == _binding.Module - 1) ?? extractedModules[0];
             _mostRecentModulesCollection = extractedModules;
         }
 
@@ -277,7 +277,7 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT.Other
             // the current Track is not among this module's tracks, the first track is chosen and
             // written back.
             _binding.Module = (byte)(item.Address + 1);
-            _binding.Track = element.Prop.Address;
+            _binding.Track = element?.Prop.Address ?? 0;
             _tracksListComboBox.ItemsSource = extractedTracks;
             _tracksListComboBox.SelectedItem = element;
             _mostRecentTracksCollection = extractedTracks;
@@ -285,9 +285,8 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT.Other
 
         protected NamedBinding<TrackBase> MatchTrackAndReturnOrReturnDefault(List<NamedBinding<TrackBase>> tracksElements)
         {
-            var defaultElement = tracksElements[0];
-            // Throws when the module has no tracks, because the first element is read as the
-            // default.
+            var defaultElement = tracksElements.FirstOrDefault();
+            // The first element is the default; when the module has no tracks the result is null.
             return tracksElements.FirstOrDefault(x => x.Prop.Address == _binding.Track) ?? defaultElement;
         }
 
