@@ -4,6 +4,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Threading;
 
 namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT.SafetyModules
@@ -24,22 +25,28 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT.SafetyModules
 
         private void BasicSafetyModuleView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // Null also throws here, so clearing the DataContext is not allowed.
+            // A cleared or disconnected DataContext is ignored; any other type throws.
+            if (e.NewValue == null || e.NewValue == BindingOperations.DisconnectedSource)
+                return;
             _viewModel = e.NewValue as SafetyModuleBase ?? throw new ArgumentException("Invalid view model type.");
+
+            if (IsVisible)
+            {
+                LevelsStatesItemsControl.ItemsSource = _viewModel.Levels;
+            }
         }
 
         /// <summary>
-        /// The levels are bound only when the view becomes visible and the shown item count differs
-        /// from the module's level count, so hidden views skip the binding work.
+        /// The levels are bound only when the view becomes visible and the shown items are not
+        /// the module's levels, so hidden views skip the binding work.
         /// </summary>
         private void BasicSafetyModuleView_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             var isVisible = (bool)e.NewValue;
 
-            // A module with the same number of levels as the current list is not rebound even if
-            // its levels differ.
+            // The list is rebound whenever it does not show the current module's levels.
             if (isVisible && _viewModel != null
-                && LevelsStatesItemsControl.Items.Count != _viewModel.Levels.Count())
+                && !ReferenceEquals(LevelsStatesItemsControl.ItemsSource, _viewModel.Levels))
             {
                 LevelsStatesItemsControl.ItemsSource = _viewModel.Levels;
             }
