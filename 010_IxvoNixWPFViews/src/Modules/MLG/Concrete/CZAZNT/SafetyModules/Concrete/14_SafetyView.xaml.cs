@@ -25,8 +25,12 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT.SafetyModules.Concrete
 
         private void SafetyView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // Unlike _13_SafetyView there is no null check, so clearing the DataContext also runs
-            // the lookup and throws if the ScrollViewer's DataContext is not an IReferencesParent.
+            // A cleared DataContext is ignored; otherwise the lookup
+            // throws if the ScrollViewer's DataContext is not an IReferencesParent.
+            if (e.NewValue == null)
+            {
+                return;
+            }
             if (VisualHelper.FindParent<ScrollViewer>(sender as UserControl).DataContext is IReferencesParent viewModel)
             {
                 _owner = viewModel.Parent.ConfObj;
