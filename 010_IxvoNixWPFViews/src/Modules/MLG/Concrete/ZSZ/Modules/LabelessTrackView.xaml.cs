@@ -5,6 +5,7 @@ using IxvoNix.ViewModels.Concrete.Modules.SOLVATIX;
 using IxvoNix.WPF.Common;
 using IxvoNix.WPF.Views.Other;
 using System;
+using System.Collections.Specialized;
 using System.Globalization;
 using System.Linq;
 using System.Windows;
@@ -29,21 +30,27 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.ZSZ.Modules
 
         private void TrackView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // Any data context other than SOLVATIXTrackViewModel throws, including null, so this view
-            // cannot be detached by clearing DataContext.
+            // A null data context detaches the view; any other data context than SOLVATIXTrackViewModel throws.
+            if (e.NewValue == null)
+                return;
             _viewModel = e.NewValue as SOLVATIXTrackViewModel ?? throw new ArgumentException("Invalid data context type.");
             _parentConfObj = _viewModel.RepresentedTrack.Parent as ZSZ_MLG ??
                              throw new ArgumentException("Invalid parent type.");
             // Each data context change adds new handlers and never removes the old ones, so an
             // earlier track still updates this text if it changes.
-            _viewModel.RepresentedTrack.LogicalPointDuplications.CollectionChanged +=
-                (sender1, e1) => DuplicationCollectionChanged();
-            _viewModel.RepresentedTrack.PropertyChanged += (sender2, e2) =>
+            var track = _viewModel.RepresentedTrack;
+            var duplicationsCollection = track.LogicalPointDuplications;
+            NotifyCollectionChangedEventHandler collectionHandler = (sender1, e1) => DuplicationCollectionChanged();
+            duplicationsCollection.CollectionChanged += collectionHandler;
+            track.PropertyChanged += (sender2, e2) =>
             {
-                // When the whole collection is replaced, the text is refreshed here, but the
-                // CollectionChanged handler stays on the old collection.
+                // When the whole collection is replaced, the CollectionChanged handler moves to the
+                // new collection and the text is refreshed here.
                 if (e2.PropertyName == nameof(_viewModel.RepresentedTrack.LogicalPointDuplications))
                 {
+                    duplicationsCollection.CollectionChanged -= collectionHandler;
+                    duplicationsCollection = track.LogicalPointDuplications;
+                    duplicationsCollection.CollectionChanged += collectionHandler;
                     DuplicationCollectionChanged();
                 }
             };
