@@ -6,6 +6,7 @@ using IxvoNix.ViewModels.Concrete.Modules.SOLVATIX;
 using IxvoNix.WPF.Common;
 using IxvoNix.WPF.Views.Other;
 using System;
+using System.Collections.Specialized;
 using System.Globalization;
 using System.Windows;
 
@@ -19,6 +20,7 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.ZSZ.Modules
         private SOLVATIXTrackViewModel _viewModel;
         private ZSZ_SOLVATIX_Model _parentConfObj;
         private DuplicationsToStringConverter _converter;
+        private INotifyCollectionChanged _duplications;
 
         public TrackView()
         {
@@ -29,23 +31,42 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.ZSZ.Modules
 
         private void TrackView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            if (e.NewValue == null)
+            {
+                return;
+            }
             _viewModel = e.NewValue as SOLVATIXTrackViewModel ?? throw new ArgumentException("Invalid data context type.");
             // The parent comes from the parent view model's ConfObj, not from the track; a parent
             // view model that is not a ModuleBaseViewModel throws InvalidCastException.
             _parentConfObj = ((ModuleBaseViewModel)_viewModel.ParentViewModel).ConfObj as ZSZ_SOLVATIX_Model ??
                              throw new ArgumentException("Invalid parent type.");
-            _viewModel.RepresentedTrack.LogicalPointDuplications.CollectionChanged +=
-                (sender1, e1) => DuplicationCollectionChanged();
+            AttachDuplications();
             _viewModel.RepresentedTrack.PropertyChanged += (sender2, e2) =>
             {
                 // Refreshes only on a full replacement; item changes arrive through the
-                // CollectionChanged handler, which stays attached to the first collection.
+                // CollectionChanged handler, which is moved to the current collection.
                 if (e2.PropertyName == nameof(_viewModel.RepresentedTrack.LogicalPointDuplications))
                 {
+                    AttachDuplications();
                     DuplicationCollectionChanged();
                 }
             };
             // Fills the text for the new data context right away.
+            DuplicationCollectionChanged();
+        }
+
+        private void AttachDuplications()
+        {
+            if (_duplications != null)
+            {
+                _duplications.CollectionChanged -= Duplications_CollectionChanged;
+            }
+            _duplications = _viewModel.RepresentedTrack.LogicalPointDuplications;
+            _duplications.CollectionChanged += Duplications_CollectionChanged;
+        }
+
+        private void Duplications_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
             DuplicationCollectionChanged();
         }
 
