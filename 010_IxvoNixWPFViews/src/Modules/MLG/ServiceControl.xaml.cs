@@ -33,9 +33,9 @@ namespace IxvoNix.WPF.Views.Modules.MLG
 
 		void ServiceControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
 		{
-			// Any context other than an MLGViewModel, null included, throws here rather than
-			// leaving a stale view model.
-			_viewModel = e.NewValue as MLGViewModel ?? throw new ArgumentException("Invalid view model type.");
+			// A null context clears the view model; any other context that is not an MLGViewModel
+			// throws here rather than leaving a stale view model.
+			_viewModel = e.NewValue == null ? null : e.NewValue as MLGViewModel ?? throw new ArgumentException("Invalid view model type.");
 		}
 
 
