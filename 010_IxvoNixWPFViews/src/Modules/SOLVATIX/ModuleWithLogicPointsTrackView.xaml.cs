@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.Globalization;
 using System.Linq;
 using System.Windows;
@@ -29,20 +30,30 @@ namespace IxvoNix.WPF.Views.Modules.SOLVATIX
         }
         private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // A data context that is not a TrackViewModel, including null when the control is
-            // detached, throws here rather than leaving the view half bound.
+            // A null data context, set when the control is detached, is ignored. Any other data
+            // context that is not a TrackViewModel throws here rather than leaving the view half bound.
+            if (e.NewValue == null)
+            {
+                return;
+            }
+
             this._viewModel = e.NewValue as TrackViewModel ?? throw new ArgumentException("Invalid data context type.");
 
-            (
-               this._viewModel.RepresentedTrack.LogicalPointDuplications).CollectionChanged +=
-                (sender1, e1) => DuplicationCollectionChanged();
+            var track = this._viewModel.RepresentedTrack;
+            var duplications = track.LogicalPointDuplications;
+            NotifyCollectionChangedEventHandler collectionHandler = (sender1, e1) => DuplicationCollectionChanged();
+            duplications.CollectionChanged += collectionHandler;
 
             // A whole new collection assigned to the track raises PropertyChanged, not
-            // CollectionChanged, so the text is refreshed on either path.
-            this._viewModel.RepresentedTrack.PropertyChanged += (sender2, e2) =>
+            // CollectionChanged, so the handler moves to the new collection and the text is
+            // refreshed on either path.
+            track.PropertyChanged += (sender2, e2) =>
             {
                 if (e2.PropertyName == nameof(Track.LogicalPointDuplications))
                 {
+                    duplications.CollectionChanged -= collectionHandler;
+                    duplications = track.LogicalPointDuplications;
+                    duplications.CollectionChanged += collectionHandler;
                     DuplicationCollectionChanged();
                 }
             };
