@@ -172,9 +172,8 @@ namespace IxvoNix.WPF.Views.Other
 
         private void DuplicationDataGrid_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
         {
-            // Runs while the edit is still ending, before the edited value is committed to the row
-            // item.
-            _manager.MatchDuplicationsWithTracks();
+            // Queued so it runs after the edited value is committed to the row item.
+            Dispatcher.BeginInvoke(new Action(() => _manager.MatchDuplicationsWithTracks()));
         }
     }
 }
