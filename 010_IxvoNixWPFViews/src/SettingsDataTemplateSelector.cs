@@ -39,7 +39,7 @@ namespace IxvoNix.WPF.Views
 
 				if (setting.Type == typeof(Int16))
 					return element.FindResource("shortSettingTemplate") as DataTemplate;
-				if (setting.Type.BaseType == typeof(IEnumerable<>))
+				if (typeof(System.Collections.IEnumerable).IsAssignableFrom(setting.Type))
 					return element.FindResource("ListSettingTemplate") as DataTemplate;
 				if (setting.Type.BaseType == typeof(Enum))
 					return element.FindResource("EnumSettingTemplate") as DataTemplate;
