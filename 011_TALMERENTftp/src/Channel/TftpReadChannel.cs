@@ -20,8 +20,7 @@ namespace TALMEREN.Tftp.Channel {
   /// <param name="resultFilePath">File path for file to be downloaded.</param>
   public TftpReadChannel(TftpClient client, string resultFilePath) {
    this._client         = client ?? throw new ArgumentNullException(nameof(client));
-   // OpenOrCreate with Write access does not truncate, so old bytes past the new length stay in an
-   // existing file.
+   // Create truncates an existing file, so no old bytes remain past the new length.
    this._internalWriter = this.CreateInternalFileHandler(resultFilePath);
   }
 
@@ -50,8 +49,15 @@ namespace TALMEREN.Tftp.Channel {
    while (true) {
     if (commandType == TFTP_COMMAND_TYPE.DATA) { // Received data frame, write content, send ack
      var recievedData = Data.Parse(received);
-     // Blocks must arrive strictly in order starting at 1. A repeated block throws instead of
-     // being acknowledged again.
+     // Blocks must arrive strictly in order starting at 1. A repeated block is acknowledged again.
+     if (recievedData.BlockNumber > 0 && recievedData.BlockNumber == this._previousBlockNumber) {
+      received = await this._client.Connection.ExchangeAsync(Acknowledgment.Create(recievedData.BlockNumber));
+      if (received == null) {
+       throw new TftpException("Did not receive data");
+      }
+      commandType = TftpCommand.ParseType(received);
+      continue;
+     }
      if (recievedData.BlockNumber != this._previousBlockNumber+1) {
       throw new TftpException("Invalid block number.");
      }
@@ -72,11 +78,13 @@ namespace TALMEREN.Tftp.Channel {
      if (received == null) {
       throw new TftpException("Did not receive data");
      }
-     // Any reply other than DATA or ERROR makes the loop spin on the same command type.
+     // Any reply other than DATA or ERROR ends the transfer with an exception.
      commandType = TftpCommand.ParseType(received);
     } else if (commandType == TFTP_COMMAND_TYPE.ERROR) { // Transfer finished with error
      break;
-    } 
+    } else {
+     throw new TftpException("Unexpected reply from device.");
+    }
    }
    
    var error = Error.Parse(received);
@@ -98,7 +106,7 @@ namespace TALMEREN.Tftp.Channel {
   private FileStream CreateInternalFileHandler(string filePath) {
    try {
     // The file handle is owned by this channel and released in Dispose.
-    return File.Open(filePath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+    return File.Open(filePath, FileMode.Create, FileAccess.Write, FileShare.None);
    } catch (Exception e) {
     throw new TftpException("Could not create handle to result file", e);
    }
