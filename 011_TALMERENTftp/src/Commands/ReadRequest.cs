@@ -64,9 +64,10 @@ namespace TALMEREN.Tftp.Commands {
    }
 
    var fileName    = Encoding.ASCII.GetString(receivedFrame, 2, foundIndex);
-   // The mode starts after the name's terminator at foundIndex+3. Its length excludes the opcode,
-   // name, both terminators: 10-4-3 = 3 would read "oct" for an 10 byte tail.
-   var modeStr     = Encoding.ASCII.GetString(receivedFrame, foundIndex+3, receivedFrame.Length-4-foundIndex);
+   // The mode starts after the name's terminator at foundIndex+3. It ends at the next zero byte,
+   // which precedes any options.
+   var modeEnd     = Array.IndexOf(receivedFrame, (byte)0, foundIndex+3);
+   var modeStr     = Encoding.ASCII.GetString(receivedFrame, foundIndex+3, modeEnd-foundIndex-3);
    // Parsing is case insensitive through ToUpper. An unknown mode throws ArgumentException.
    var mode        = (TFTP_MODE)Enum.Parse(typeof(TFTP_MODE), modeStr.ToUpper());
    
