@@ -64,9 +64,10 @@ namespace TALMEREN.Tftp.Commands {
    }
 
    var fileName    = Encoding.ASCII.GetString(receivedFrame, 2, foundIndex);
-   // The mode starts one byte after the name terminator, at foundIndex+3, and stops before the
-   // final zero. Any option bytes would be read as part of the mode.
-   var modeStr     = Encoding.ASCII.GetString(receivedFrame, foundIndex+3, receivedFrame.Length-4-foundIndex);
+   // The mode starts one byte after the name terminator, at foundIndex+3, and stops at its own
+   // zero terminator, so any option bytes that follow are not part of the mode.
+   var modeEnd     = Array.IndexOf(receivedFrame, (byte)0, foundIndex+3);
+   var modeStr     = Encoding.ASCII.GetString(receivedFrame, foundIndex+3, modeEnd-foundIndex-3);
    // The mode is matched case-insensitively through ToUpper. An unknown mode throws.
    var mode        = (TFTP_MODE)Enum.Parse(typeof(TFTP_MODE), modeStr.ToUpper());
    
