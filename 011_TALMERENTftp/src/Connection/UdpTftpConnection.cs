@@ -52,6 +52,9 @@ namespace TALMEREN.Tftp.Connection {
    try {
     // Each wait gets its own token source so the pending delay can be cancelled once the other
     // task finishes.
+    if (this._pendingRead != null && this._pendingRead.IsCompleted) {
+     this._pendingRead = null;
+    }
     var cancelSource = new CancellationTokenSource();
     var delayTask    = Task.Delay(UDP_TIMEOUT, cancelSource.Token);
     var writeTask    = this._client.SendAsync(frame, frame.Length);
@@ -66,11 +69,12 @@ namespace TALMEREN.Tftp.Connection {
     }
     cancelSource = new CancellationTokenSource();
     delayTask    = Task.Delay(UDP_TIMEOUT, cancelSource.Token);
-    var readTask = this._client.ReceiveAsync();
+    var readTask = this._pendingRead ?? this._client.ReceiveAsync();
+    this._pendingRead = null;
     await Task.WhenAny(delayTask, readTask);
-    // On timeout the receive is left pending and can later take a datagram meant for the next
-    // exchange.
+    // On timeout the receive is kept pending and is reused by the next exchange.
     if (readTask.IsCompleted == false) {
+     this._pendingRead = readTask;
      return null;
     }
 
@@ -89,5 +93,6 @@ namespace TALMEREN.Tftp.Connection {
   /// </summary>
   private const int             UDP_TIMEOUT = 2000;
   private readonly UdpClient    _client;
+  private Task<UdpReceiveResult> _pendingRead;
  }
 }
