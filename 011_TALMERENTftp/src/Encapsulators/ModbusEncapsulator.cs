@@ -23,11 +23,11 @@ namespace TALMEREN.Tftp.Encapsulators {
   /// <param name="receivedFrame">Full received frame.</param>
   /// <returns>TFTP frame.</returns>
   public byte[] Decapsulate(byte[] receivedFrame) {
-   // Strips a 3 byte header and 1 trailing byte, and leaves index 0 free as a zero byte. A 10 byte
-   // frame gives 7 bytes: a zero, then frame bytes 4 to 9.
-   byte[] tftpData = new byte[receivedFrame.Length-4+1];
-   // Copying starts at offset 4, so the fourth received byte is dropped and the last byte is kept.
-   Array.Copy(receivedFrame, 4, tftpData, 1, tftpData.Length-1);
+   // Strips a 3 byte header and 2 trailing CRC bytes, and leaves index 0 free as a zero byte. A 10 byte
+   // frame gives 6 bytes: a zero, then frame bytes 3 to 7.
+   byte[] tftpData = new byte[receivedFrame.Length-5+1];
+   // Copying starts at offset 3, so the whole payload is kept and the CRC bytes are dropped.
+   Array.Copy(receivedFrame, 3, tftpData, 1, tftpData.Length-1);
    return tftpData;
   }
 
@@ -38,9 +38,8 @@ namespace TALMEREN.Tftp.Encapsulators {
   /// <returns>Encapsulated data into new protocol frame.</returns>
   public byte[] Encapsulate(byte[] tftpFrame) {
    // The layout is 3 header bytes, the TFTP frame without its first byte, and 2 CRC bytes. A 4
-   // byte TFTP frame gives 3+3+2 = 8 bytes, so total length is tftpFrame.Length + 4 and the last
-   // array byte stays unused before the CRC.
-   byte[] toReturn = new byte[3+tftpFrame.Length+2];
+   // byte TFTP frame gives 3+3+2 = 8 bytes, so total length is tftpFrame.Length + 4.
+   byte[] toReturn = new byte[3+tftpFrame.Length-1+2];
    Array.Copy(tftpFrame, 1, toReturn, 3, tftpFrame.Length-1);
    toReturn[0] = this._deviceAddress;
    toReturn[1] = ModbusEncapsulator.MODBUS_FUNC_FOR_TFTP;
