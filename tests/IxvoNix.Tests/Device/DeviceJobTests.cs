@@ -12,6 +12,7 @@ using IxvoNix.Core.ConcreteModels.MAN;
 using IxvoNix.Core.ConcreteModels.MLG;
 using IxvoNix.Core.ConcreteModels.MLG.ARNT;
 using IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarTasks;
+using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSafetyModules;
 using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Modules;
 using IxvoNix.Core.ConcreteModels.MWE;
 using IxvoNix.Core.ConcreteModels.MLC.Concrete;
@@ -100,6 +101,17 @@ namespace IxvoNix.Tests.Device
             Assert.Equal(time, arntAgain.RegulationTimeLeft);
             // Settings beside it come back as they were (the image's 1050, little-endian in tens).
             Assert.Equal(1050, arntAgain.TransformerMeasurementSettings[0].VoltageBigger);
+        }
+
+        [Fact]
+        public async Task SafetyFunctionSettingsAreFetchedAsTheDeviceHoldsThem()
+        {
+            var czaznt = await DeviceImages.FetchAsync<CZAZNT_MLG>(DeviceImages.Czaznt());
+
+            // Slot 0 of the image: the overcurrent function's floats, IEEE-754 high word first.
+            var overcurrent = czaznt.SafetyModules.OfType<IDE_51>().First();
+            Assert.Equal(1.2f, overcurrent.StartingCurrent);
+            Assert.Equal(0.95f, overcurrent.ReversionFactor);
         }
 
         [Fact]
