@@ -67,6 +67,18 @@ namespace IxvoNix.Tests.Connect
         }
 
         [Fact]
+        public async Task OneByteReplyWithAnErrorCodeLikeChecksumGivesItsPayload()
+        {
+            // One data byte, and the checksum (0x24 + 0xBD = 0xE1) stands where an error code would.
+            var payload = Addressing.Concat(new byte[] { 0xBD }).ToArray();
+
+            var result = await ExchangeWithPeerReplying(Frame(payload));
+
+            Assert.True(result.Success);
+            Assert.Equal(payload, result.Frame);
+        }
+
+        [Fact]
         public async Task BadChecksumIsRetried()
         {
             var result = await ExchangeWithPeerReplying(Frame(Addressing.Concat(new byte[] { 0x14, 0x18, 0x05 }).ToArray(), checksumError: 1));
