@@ -8,9 +8,8 @@ namespace IxvoNix.Connect.Protocols.TALMEREN.Handlers
         public override void Handle(byte[] data)
         {
             // A reply counts as a device error only when every payload byte after the 11th is in
-            // 0xE0 to 0xE4. An empty payload also passes All, and the data[11] lookup then throws
-            // IndexOutOfRangeException.
-            if (data.Skip(11).Take(data.Length - 13).All(x => x >= 0xE0 && x <= 0xE4))
+            // 0xE0 to 0xE4. A reply with no such byte is passed on.
+            if (data.Length > 13 && data.Skip(11).Take(data.Length - 13).All(x => x >= 0xE0 && x <= 0xE4))
             {
                 // The first error byte picks the message, and the code is passed on in the
                 // exception.
