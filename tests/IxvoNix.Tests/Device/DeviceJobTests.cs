@@ -115,6 +115,21 @@ namespace IxvoNix.Tests.Device
         }
 
         [Fact]
+        public async Task LogicPointBoundWithoutAMaskBitIsRead()
+        {
+            var arnt = await DeviceImages.FetchAsync<ARNT_MLG>(DeviceImages.Arnt());
+            // The image's logic point pages as a cleared device holds them: the first slot of page
+            // 8 bound to address 0, its mask byte four pages on left 0.
+            var pages = arnt.Translate();
+            pages[8][1] = 0;
+            pages[12][1] = 0;
+
+            arnt.Translate(pages);
+
+            Assert.Contains(arnt.LogicPointDefinitions, d => d.Page == 8 && d.ByteOrder == 1 && d.Address == 0);
+        }
+
+        [Fact]
         public async Task ServiceOrdersReachTheDeviceAndItsModule()
         {
             // ServiceControl's reset buttons (MLGViewModel) on the editor's ARN-T: the device, its NAD,
