@@ -1,6 +1,7 @@
 using System.IO;
 using IxvoNix.Core;
 using IxvoNix.Core.ConcreteModels.Enums;
+using IxvoNix.Core.ConcreteModels.MLG;
 using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules;
 using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSafetyModules;
 using IxvoNix.Core.ConcreteModels.MWE;
@@ -73,6 +74,18 @@ namespace IxvoNix.Tests.Core
             Assert.Equal(1230, read.Tracks[0].ExcitementDelay);
             Assert.Equal(3400, read.Tracks[1].ExcitementDelay);
             Assert.Equal(ACTION_TYPE.ACOUSTICS_UNSET, read.Tracks[2].ActionType);
+        }
+
+        [Fact]
+        public void ModuleNameWithPolishLettersIsCutToItsField()
+        {
+            var device = ConfigurationObjectDatabase.GetDevice<CZAZNT_MLG>();
+            device.ModulesNames[0].Prop = "Wyłącznik";
+
+            device.Translate(device.Translate());
+
+            // The field holds five bytes of UTF-8, and "Wyłą" would take six.
+            Assert.Equal("Wył", device.ModulesNames[0].Prop);
         }
     }
 }
