@@ -1,10 +1,12 @@
 using System.IO;
 using IxvoNix.Core;
+using IxvoNix.Core.ConcreteModels;
 using IxvoNix.Core.ConcreteModels.Enums;
 using IxvoNix.Core.ConcreteModels.MLG;
 using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules;
 using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSafetyModules;
 using IxvoNix.Core.ConcreteModels.MWE;
+using IxvoNix.Core.ConcreteModels.SOLVATIX;
 using IxvoNix.Core.DataIO.FileHandlers.SafetyModules;
 using Xunit;
 
@@ -86,6 +88,20 @@ namespace IxvoNix.Tests.Core
 
             // The field holds five bytes of UTF-8, and "Wyłą" would take six.
             Assert.Equal("Wył", device.ModulesNames[0].Prop);
+        }
+
+        [Fact]
+        public void NegatedLogicPointDuplicationKeepsItsNegationThroughThePages()
+        {
+            var module = ConfigurationObjectDatabase.GetModule<SOLVATIX_Model>();
+            module.Tracks[0].LogicalPointDuplications.Add(new LogicalPointDuplication { Number = 12, IsNegation = true });
+
+            var read = ConfigurationObjectDatabase.GetModule<SOLVATIX_Model>();
+            read.Translate(module.Translate());
+
+            var duplication = Assert.Single(read.Tracks[0].LogicalPointDuplications);
+            Assert.Equal(12, duplication.Number);
+            Assert.True(duplication.IsNegation);
         }
     }
 }
