@@ -347,7 +347,8 @@ namespace IxvoNix.Core.ConcreteModels.MLG.OTS
         {
             System.Array.Clear(targetArray, 0, 22);
             char[] textTable = text.Where(c => !char.IsControl(c)).ToArray();
-            Encoding.UTF8.GetBytes(textTable, 0, textTable.Length, targetArray, 1);
+            byte[] textBytes = Encoding.UTF8.GetBytes(textTable);
+            System.Array.Copy(textBytes, 0, targetArray, 1, Math.Min(textBytes.Length, targetArray.Length - 1));
             ChangeZerosToSpacesInTextBlock(targetArray);
         }
 
