@@ -236,7 +236,10 @@ namespace IxvoNix.Core.DataIO.FileHandlers.Reading.Specific
 			// Parent status is reassigned only after all modules are added, so the full set of
 			// children is in place when it runs.
 			device.ReassignParentStatus();
-			TranslateAllBasises(device);
+			if (!TranslateAllBasises(device))
+			{
+				return null;
+			}
 			device.FilePath = sourceFile.FullName;
 			return device;
 		}
