@@ -213,5 +213,22 @@ namespace IxvoNix.Tests.Device
             Assert.EndsWith(" OK", lines[1]);
             Assert.EndsWith("expected 00-08-00-00-00-05-F8-03-02-FF-FF", lines[3]);
         }
+
+        [Fact]
+        public void ScriptLoopBodyGoesOnPastALineOfTabs()
+        {
+            // An editor leaves a line of tabs inside the loop; both reads still run in each pass.
+            var script = Script.Parse($"OPEN: 127.0.0.1, {DeviceImages.CzazntModbusPort}\n"
+                + "FOR 2\n"
+                + "\tOUT: 00-07-00-00-00-06-F8-03-00-14-00-01 IN: 00-07-00-00-00-05-F8-03-02-??-??\n"
+                + "\t\n"
+                + "\tOUT: 00-08-00-00-00-06-F8-03-00-14-00-01 IN: 00-08-00-00-00-05-F8-03-02-??-??\n");
+
+            string output = script.Run(MediumFactory.CreateMedium(DeviceConnection.CreateRequest(script.MediumInfo)));
+
+            var lines = output.Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal(8, lines.Length);
+            Assert.All(lines.Where((line, i) => i % 2 == 1), line => Assert.EndsWith(" OK", line));
+        }
     }
 }
