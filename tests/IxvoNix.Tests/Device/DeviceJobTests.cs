@@ -14,6 +14,7 @@ using IxvoNix.Core.ConcreteModels.MLG.ARNT;
 using IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarTasks;
 using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules.ConcreteSafetyModules;
 using IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Modules;
+using IxvoNix.Core.ConcreteModels.MLG.ZSZ;
 using IxvoNix.Core.ConcreteModels.MWE;
 using IxvoNix.Core.ConcreteModels.MLC.Concrete;
 using IxvoNix.Core.ConcreteModels.NAD;
@@ -127,6 +128,21 @@ namespace IxvoNix.Tests.Device
             arnt.Translate(pages);
 
             Assert.Contains(arnt.LogicPointDefinitions, d => d.Page == 8 && d.ByteOrder == 1 && d.Address == 0);
+        }
+
+        [Fact]
+        public async Task FrontPanelsOfBothCasesAreWrittenAndFetchedAgain()
+        {
+            var zsz = await DeviceImages.FetchAsync<ZSZ_MLG>(DeviceImages.Zsz());
+            zsz.Layout.Add(new Position { Module = typeof(ZSZFront_Model), Address = 20 });
+            zsz.Layout.Add(new Position { Module = typeof(ZSZFront_Model), Address = 21, CaseNumber = 1 });
+            await Tasks.WriteConfiguration(zsz, new ProgressObserver(), CancellationToken.None);
+            Assert.Equal(DEVICE_STATE.IN_SYNC, zsz.State);
+
+            var again = await DeviceImages.FetchAsync<ZSZ_MLG>(DeviceImages.Zsz());
+            Assert.Equal(new byte[] { 20, 21 }, again.Layout.Where(p => p.Module == typeof(ZSZFront_Model)).Select(p => p.Address).OrderBy(a => a));
+            again.Layout.Clear();
+            await Tasks.WriteConfiguration(again, new ProgressObserver(), CancellationToken.None);
         }
 
         [Fact]
