@@ -16,9 +16,9 @@ namespace IxvoNix.Logic.Ladder.Verification
     {
         public void Check(LadderElement[,] diagramGrid)
         {
-            for (int row = 0; row < diagramGrid.GetUpperBound(0); row++)
+            for (int row = 0; row <= diagramGrid.GetUpperBound(0); row++)
             {
-                // The first and last two columns are skipped, and the final row is not visited.
+                // The first and last two columns are skipped.
                 for (int column = 1; column < diagramGrid.GetUpperBound(1) - 1; column++)
                 {
                     if (diagramGrid[row, column] is PLCCoil || diagramGrid[row, column] is Contact)
@@ -65,7 +65,7 @@ namespace IxvoNix.Logic.Ladder.Verification
             if (connections[3])
             {
                 // A line going down must meet a connector below whose up bit, bit 1, is set.
-                if (!(row + 1 < diagramGrid.GetUpperBound(0) && diagramGrid[row + 1, column] is Connector c && BitUtils.IsBitSet((ushort)c.Type, 1)))
+                if (!(row + 1 <= diagramGrid.GetUpperBound(0) && diagramGrid[row + 1, column] is Connector c && BitUtils.IsBitSet((ushort)c.Type, 1)))
                 {
                     throw new VerifierException($"Nieprawidłowa konfiguracja połączenia  w kolumnie {column} w rzędzie {row + 1}.");
                 }
