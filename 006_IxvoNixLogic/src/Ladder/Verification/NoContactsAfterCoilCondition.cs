@@ -12,9 +12,8 @@ namespace IxvoNix.Logic.Ladder.Verification
     {
         public void Check(Base.LadderElement[,] diagramGrid)
         {
-            // The bounds are exclusive of GetUpperBound, so the last row and last column are not
-            // checked.
-            for (int i = 0; i < diagramGrid.GetUpperBound(0); i++)
+            // The column bound is exclusive of GetUpperBound, so the last column is not checked.
+            for (int i = 0; i <= diagramGrid.GetUpperBound(0); i++)
             {
                 var coilFound = false;
                 for (int j = 0; j < diagramGrid.GetUpperBound(1); j++)
