@@ -70,6 +70,18 @@ namespace IxvoNix.Tests.Logic
             Assert.Equal(File.ReadAllBytes(listPath).Skip(24), File.ReadAllBytes(ladderPath).Skip(24));
         }
 
+        [Theory]
+        [InlineData(LadderDiagramEditorViewModel.NUMBER_OF_ROWS - 2)]
+        [InlineData(LadderDiagramEditorViewModel.NUMBER_OF_ROWS - 1)]
+        public void RungInTheLastRowsCompilesToItsInstructions(int row)
+        {
+            var editor = Rung(row);
+            string path = Path.GetTempFileName();
+
+            Assert.True(editor.WriteToFileBinary(path), string.Join("; ", editor.ConsoleMessages));
+            Assert.Equal(24 + 3 * 8, File.ReadAllBytes(path).Length);
+        }
+
         [Fact]
         public void StoreFileOpensWithTheSameDiagramAndNamesItsContent()
         {
