@@ -83,6 +83,18 @@ namespace IxvoNix.Tests.Logic
         }
 
         [Fact]
+        public void CoilWiredStraightToTheRailCompiles()
+        {
+            var editor = new LadderDiagramEditorViewModel(InstructionListTests.Signals);
+            Add(editor, new Coil(), 0, 1, "%Q0.0");
+            string path = Path.GetTempFileName();
+
+            Assert.True(editor.WriteToFileBinary(path), string.Join("; ", editor.ConsoleMessages));
+            // A load of TRUE, then the store.
+            Assert.Equal(24 + 2 * 8, File.ReadAllBytes(path).Length);
+        }
+
+        [Fact]
         public void StoreFileOpensWithTheSameDiagramAndNamesItsContent()
         {
             var editor = Rung(LadderDiagramEditorViewModel.NUMBER_OF_ROWS - 1);
