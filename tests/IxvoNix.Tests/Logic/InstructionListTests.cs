@@ -39,6 +39,19 @@ namespace IxvoNix.Tests.Logic
             Assert.Equal(64, binary[24 + 2 * 8 + 2]);
         }
 
+        [Fact]
+        public void BracketClosedRightAfterItsLastOperandCompilesLikeOneClosedOnTheNextLine()
+        {
+            string sameLine = Path.GetTempFileName(), nextLine = Path.GetTempFileName();
+            var editor = new InstructionListEditorViewModel(Signals) { UserCode = "PROGRAM main\nLD %I0.0\nAND(%I0.1\nOR %I0.0)\nST %Q0.0\nEND_PROGRAM\n" };
+            var reference = new InstructionListEditorViewModel(Signals) { UserCode = "PROGRAM main\nLD %I0.0\nAND(%I0.1\nOR %I0.0\n)\nST %Q0.0\nEND_PROGRAM\n" };
+
+            Assert.True(editor.WriteToFileBinary(sameLine), string.Join("; ", editor.ConsoleMessages));
+            Assert.True(reference.WriteToFileBinary(nextLine));
+            // Past the preamble (the hash of each source): LD, AND(, OR, ), ST alike.
+            Assert.Equal(File.ReadAllBytes(nextLine).Skip(24), File.ReadAllBytes(sameLine).Skip(24));
+        }
+
         [Theory]
         [InlineData("%Q9.0", "nie został znaleziony")]
         [InlineData("%I0.0", "przestrzeni wejść")]
