@@ -83,6 +83,7 @@ namespace IxvoNix.ViewModels.Buffers.Components
 
 			if (!await ConfObj.CanRead())
 			{
+				_isObserving = false;
 				return null;
 			}
 
@@ -98,6 +99,7 @@ namespace IxvoNix.ViewModels.Buffers.Components
 				// updated.
 				if (recivedData == null)
 				{
+					_isObserving = false;
 					return null;
 				}
 
