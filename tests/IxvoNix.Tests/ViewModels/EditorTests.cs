@@ -145,6 +145,19 @@ namespace IxvoNix.Tests.ViewModels
         }
 
         [Fact]
+        public async Task PasswordChangeWithNoNewPasswordKeepsTheOld()
+        {
+            var (editor, device) = await Editor.OpenArntAsync();
+            Assert.True(AccessControl.Instance.LogIn(device.ConfObj, "1111".ToSecureString()));
+
+            // The new password box left untouched: its password stays null.
+            new ChangePasswordViewModel(editor.ConfigurationExplorerViewModel) { SelectedConfig = device, OldPassword = "1111".ToSecureString(), CloseAction = () => { } }
+                .PasswordChangeCommand.Execute(null);
+            AccessControl.Instance.LogOut();
+            Assert.Equal("1111", ((MLGBase)device.ConfObj).LevelOnePassword);
+        }
+
+        [Fact]
         public async Task ConfigurationIsSavedOpenedAndTheExplorerAddsImportsAndRemoves()
         {
             var (editor, device) = await Editor.OpenArntAsync();
