@@ -188,5 +188,19 @@ namespace IxvoNix.Tests.ViewModels
             explorer.RemoveObjectCommand.Execute(added);
             Assert.Equal(2, explorer.CurrentConfigurations.Count);
         }
+
+        [Fact]
+        public void SelectionMovesOffTheDeviceAModuleWasAddedTo()
+        {
+            var explorer = Editor.Create().ConfigurationExplorerViewModel;
+            new AddDeviceViewModel(explorer.OnDeviceCreatorTypeSelected).ConfirmCommand.Execute(ConfigurationObjectDatabase.GetDevice(typeof(CZAZNT_MLG)));
+            var device = explorer.CurrentConfigurations.Last();
+            explorer.OnModuleCreatorTypeSelected(ConfigurationObjectDatabase.GetAvailableModules(device.ConfObj).OfType<CZAZNT_MWE_Model>().First());
+
+            var module = Assert.Single(device.Children);
+            explorer.CurrentlySelected = module;
+            Assert.True(module.IsSelected);
+            Assert.False(device.IsSelected);
+        }
     }
 }
