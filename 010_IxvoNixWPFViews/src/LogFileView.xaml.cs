@@ -46,7 +46,9 @@ namespace IxvoNix.WPF.Views
 
         private void ChangeViewModel()
         {
-            // Any context other than LogFileViewModel, including null, throws here.
+            // A null context is ignored; any other context than LogFileViewModel throws here.
+            if (DataContext == null)
+                return;
             _viewModel = DataContext as LogFileViewModel ??
                 throw new ArgumentException("Invalid data context for LogFileView");
             _viewModel.PropertyChanged += ViewModel_PropertyChanged;
