@@ -46,8 +46,12 @@ namespace IxvoNix.WPF.Views.Modules.MAI_Type_B
         /// </summary>
         private void TappingPointsConfigurationView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // Any new data context that is not a TappingPointsConfigurationViewModel throws,
-            // including null when the context is cleared.
+            // A cleared data context is ignored; any other that is not a
+            // TappingPointsConfigurationViewModel throws.
+            if (e.NewValue == null)
+            {
+                return;
+            }
             _tappingPointsConfigurationViewModel = e.NewValue as TappingPointsConfigurationViewModel ?? throw new ArgumentException("Invalid view model type.");
         }
     }
