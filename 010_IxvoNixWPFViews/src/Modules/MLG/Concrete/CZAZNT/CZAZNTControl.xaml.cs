@@ -34,7 +34,10 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT
         /// <param name="e">Information about dependency property changed arguments.</param>
         private void CZAZNTConfirmations_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // A null or foreign DataContext throws, so only a CZAZNTViewModel may be assigned.
+            // A null DataContext is ignored; a foreign one throws, so only a CZAZNTViewModel may
+            // be assigned.
+            if (e.NewValue == null)
+                return;
             _viewModel = e.NewValue as CZAZNTViewModel ?? throw new ArgumentException("Invalid view model type.");
         }
 
