@@ -23,6 +23,8 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT
 
         private void CZAZNTRecorders_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            if (e.NewValue == null)
+                return;
             _viewModel = e.NewValue as CZAZNTViewModel ??
                 throw new ArgumentException("Invalid view model type");
             // Both the view model and its recorder controller must be the CZAZNT types; either
