@@ -73,8 +73,13 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT
 
         private void ViewDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // Any other DataContext, including null when the view is unloaded, throws rather than
-            // leaving a stale view model.
+            // A null DataContext, set when the view is unloaded, is ignored; any other DataContext
+            // throws rather than leaving a stale view model.
+            if (e.NewValue == null)
+            {
+                return;
+            }
+
             _viewModel = e.NewValue as SafetyModuleConfigurationViewModel
                          ?? throw new ArgumentException("Invalid view model type!");
 
