@@ -28,7 +28,9 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT
         #region Methods
         private void CZAZNTServiceView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // A DataContext that is not a CZAZNTViewModel, including null, throws.
+            // A null DataContext is ignored; any other that is not a CZAZNTViewModel throws.
+            if (e.NewValue == null)
+                return;
             _viewModel = e.NewValue as CZAZNTViewModel ?? throw new ArgumentException("Invalid view model type.");
         }
 
