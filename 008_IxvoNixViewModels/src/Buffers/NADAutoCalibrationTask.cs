@@ -83,9 +83,8 @@ namespace IxvoNix.ViewModels.Buffers
                                 if (measuredValue > ReferenceVaulue)
                                 {
                                     track.Increment = -unit;
-                                    // Adding the ushort cast of a negative step wraps modulo
-                                    // 65536, which subtracts the step from Calibration.
-                                    track.RepresentedTrack.Calibration += (ushort)track.Increment;
+                                    // The step is subtracted and the result is held at 0 or above.
+                                    track.RepresentedTrack.Calibration = (ushort)Math.Max(track.RepresentedTrack.Calibration + track.Increment, 0);
                                 }
                                 else if (measuredValue < ReferenceVaulue)
                                 {
@@ -126,7 +125,7 @@ namespace IxvoNix.ViewModels.Buffers
                                 }
                                 else
                                 {
-                                    track.RepresentedTrack.Calibration += (ushort)track.Increment;
+                                    track.RepresentedTrack.Calibration = (ushort)Math.Max(track.RepresentedTrack.Calibration + track.Increment, 0);
                                 }
                             }
                         }
