@@ -127,6 +127,11 @@ namespace IxvoNix.Tests.ViewModels
             var console = new ConsoleWindowViewModel(editor.ConfigurationExplorerViewModel.CurrentConfigurations.Select(x => x.ConfObj.Connection).Distinct()) { Data = "68-06-06-68-1F-01-00-09-00-00-29-16" };
             await console.SendCommnd.ExecuteAsync();
             Assert.Contains("MANUAL RES: 68-1C-1C-68-1F-01-00-09-00-00-00-1F-00-00-12-34-56-", console.ConsoleText);
+            // A filter typed half-way, not yet a pattern, lets the frames through.
+            console.ClearCommand.Execute(null);
+            console.FilterPattern = "MANUAL RES: 68-1C-[";
+            await console.SendCommnd.ExecuteAsync();
+            Assert.Contains("MANUAL RES: 68-1C-1C-68-1F-01-00-09-00-00-00-1F-00-00-12-34-56-", console.ConsoleText);
             console.ClosingCommand.Execute(null);
         }
 
