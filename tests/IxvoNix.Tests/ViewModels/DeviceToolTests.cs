@@ -136,6 +136,22 @@ namespace IxvoNix.Tests.ViewModels
         }
 
         [Fact]
+        public async Task MemoryRowIsRevertedBeforeAnyRead()
+        {
+            var (editor, device) = await Editor.OpenArntAsync();
+            editor.ConfigurationExplorerViewModel.CurrentlySelected = device;
+            editor.ServiceViewModel.ShowReadMemoryViewCommand.Execute(null);
+            var memory = Assert.IsType<MemoryReadViewModel>(editor.NavigationViewModel.SelectedViewModel);
+
+            // The pages as the view opens: an edited row gets its bytes back.
+            byte[] held = memory.ConfigurationPages[47].Data.ToArray();
+            memory.ConfigurationPages[47].Data = new byte[22];
+            memory.SelectedConfig = memory.ConfigurationPages[47];
+            memory.RowRevertCommand.Execute(null);
+            Assert.Equal(held, memory.ConfigurationPages[47].Data);
+        }
+
+        [Fact]
         public async Task FullViewAndDeviceTestRunOnTheSelectedModule()
         {
             var (editor, device) = await Editor.OpenAsync(DeviceImages.Ats3());
