@@ -13,6 +13,7 @@ using IxvoNix.Tests.Device;
 using IxvoNix.ViewModels.AccessControls;
 using IxvoNix.ViewModels.Concrete;
 using IxvoNix.ViewModels.Concrete.Modules.MLG;
+using IxvoNix.ViewModels.Concrete.Modules.MLG.CZAZNT;
 using IxvoNix.ViewModels.Delegates;
 using Xunit;
 
@@ -68,6 +69,21 @@ namespace IxvoNix.Tests.ViewModels
             var (_, device) = await Editor.OpenAsync(DeviceImages.Czaznt(), 30000);
             // Seven buffer polls reading nothing would put the device in ERROR.
             Assert.False(await Editor.WaitFor(() => device.ConfObj.State == DEVICE_STATE.ERROR, 3000));
+        }
+
+        [Fact]
+        public async Task SafetyFunctionIsRemovedFromItsSecondLevel()
+        {
+            var (_, device) = await Editor.OpenAsync(DeviceImages.Czaznt(), 30000);
+            var safety = ((CZAZNTViewModel)device).SafetyModulesConfiguration;
+            var functions = ((CZAZNT_MLG)device.ConfObj).SafetyModules;
+            // The image's first function, an IDE_51, has two levels: removing on the second takes the whole function.
+            var first = functions[0];
+            var next = functions[1];
+            safety.Current = first.Next;
+            safety.RemoveSafetyModuleCommand.Execute(null);
+            Assert.DoesNotContain(first, functions);
+            Assert.Same(next, safety.Current);
         }
 
         [Fact]
