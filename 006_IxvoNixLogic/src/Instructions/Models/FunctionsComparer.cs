@@ -4,8 +4,8 @@ using IxvoNix.Logic.Instructions.Models.InstructionList;
 namespace IxvoNix.Logic.Instructions.Models
 {
     /// <summary>
-    /// Functions count as equal when name hash XOR parameter-count hash agree, so overloads
-    /// differing in parameter count can coexist.
+    /// Functions count as equal when name and parameter count agree, so overloads differing in
+    /// parameter count can coexist.
     /// </summary>
     public class FunctionsComparer : IEqualityComparer<ILFunction>
     {
@@ -23,8 +23,7 @@ namespace IxvoNix.Logic.Instructions.Models
                 return false;
             }
 
-            // Equality rests only on the hash values, not on a direct field comparison.
-            return GetHashCode(x) == GetHashCode(y);
+            return x.Name == y.Name && x.Variables.Length == y.Variables.Length;
         }
 
         public int GetHashCode(ILFunction obj)
