@@ -179,7 +179,7 @@ namespace IxvoNix.ViewModels.Concrete.Service
 
             // Restores from the snapshot taken when the grid was last filled; the clone keeps
             // later edits from changing the snapshot.
-            ConfigurationPages[index] = (MemoryInfo)_configurationPagesCopy[index].DeepClone<MemoryInfo>();
+            ConfigurationPages[index] = _configurationPagesCopy[index].DeepClone<MemoryInfo>();
         }
 
         private void RowPaste()
@@ -190,7 +190,7 @@ namespace IxvoNix.ViewModels.Concrete.Service
             int index = FindIndexOfSelectedRow();
             // A deep clone of the clipboard is placed in the grid, so each pasted row is its own
             // object.
-            ConfigurationPages[index] = (MemoryInfo)_clipBoard.DeepClone<MemoryInfo>();
+            ConfigurationPages[index] = _clipBoard.DeepClone<MemoryInfo>();
         }
 
         private void RowCopy()
@@ -200,7 +200,7 @@ namespace IxvoNix.ViewModels.Concrete.Service
 
             int index = FindIndexOfSelectedRow();
             // A deep clone keeps edits to the source row out of the clipboard.
-            _clipBoard = (MemoryInfo)ConfigurationPages[index].DeepClone<MemoryInfo>();
+            _clipBoard = ConfigurationPages[index].DeepClone<MemoryInfo>();
         }
 
         private int FindIndexOfSelectedRow()
