@@ -40,9 +40,9 @@ namespace IxvoNix.ViewModels.Data.Changelog
 			// nothing if LoadChangelog has not yet set _changelogEntries.
 			foreach (var module in mlgObj.Children.With(mlgObj))
 			{
-				var test = (_changelogEntries ?? Enumerable.Empty<ChangelogEntry>()).Where(x => x.ModuleName == module.Name);
+				var moduleEntries = (_changelogEntries ?? Enumerable.Empty<ChangelogEntry>()).Where(x => x.ModuleName == module.Name);
 
-				foreach (var entry in test)
+				foreach (var entry in moduleEntries)
 				{
 					yield return entry;
 				}

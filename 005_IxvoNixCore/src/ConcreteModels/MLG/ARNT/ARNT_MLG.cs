@@ -338,9 +338,9 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ARNT
             result[42].InsertUInt16((ushort)(TransformerMeasurementSettings[1].VoltageBigger / 10), 13, Endianness.Little);
             // Split by hand because the value crosses from page 42 into page 43; InsertUInt16
             // writes two adjacent bytes of one page only.
-            var tttt = BitConverter.GetBytes((ushort)(TransformerMeasurementSettings[1].VoltageSmaller / 10));
-            result[42][15] = tttt[0];
-            result[43][1] = tttt[1];
+            var voltageSmallerBytes = BitConverter.GetBytes((ushort)(TransformerMeasurementSettings[1].VoltageSmaller / 10));
+            result[42][15] = voltageSmallerBytes[0];
+            result[43][1] = voltageSmallerBytes[1];
             result[43].InsertUInt16((ushort)TransformerMeasurementSettings[1].CurrentBigger, 2, Endianness.Little);
             result[43][4] = (byte)(DelayFromVoltageDecrease * 10);
             result[43][5] = (byte)(DelayFromVoltageIncrease * 10);

@@ -633,12 +633,12 @@ namespace IxvoNix.ViewModels.Concrete.Modules.ARNT
                 var num = DateTime.DaysInMonth(2000, (int)month + 1);
                 for (int i = 1; i <= num; i++)
                 {
-                    IOrderedEnumerable<CalendarEntry> stuff =
+                    IOrderedEnumerable<CalendarEntry> dayEntries =
                         local.Where(x => x.Day == i).OrderBy(k => k.Time.ToOADate());
                     currGroup.Groups.Add(new CalendarModels.CalendarEntriesGroup()
                     {
                         Header = $"{i}",
-                        Entries = new SafeObservableCollection<CalendarEntry>(stuff),
+                        Entries = new SafeObservableCollection<CalendarEntry>(dayEntries),
                         Prototype = GetPrototype(day: i, month: (CalendarEnums.MONTH)month)
                     });
                 }
