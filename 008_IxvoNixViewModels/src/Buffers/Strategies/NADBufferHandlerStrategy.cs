@@ -21,7 +21,7 @@ namespace IxvoNix.ViewModels.Buffers.Strategies
         private const double RADIANS_CONSTANT = 0.0003834951969714103;  
         private const double PERIOD_CONSTANT = 0.009765625;
 
-        private IEnumerable<int> _tracskNums;
+        private IEnumerable<int> _tracksNums;
 
         /// <summary>
         /// By default tracks 0 to 7 are decoded.
@@ -32,7 +32,7 @@ namespace IxvoNix.ViewModels.Buffers.Strategies
 
         public NADBufferHandlerStrategy(IEnumerable<int> tracksNums)
         {
-            _tracskNums = tracksNums;
+            _tracksNums = tracksNums;
         }
 
         public void HandleData(List<byte[]> data, ModuleBaseViewModel client)
@@ -55,7 +55,7 @@ namespace IxvoNix.ViewModels.Buffers.Strategies
             // 3 - bufor - wartosc CHWILOWA wielkosci
             // 4 - bufor - wartosc CHWILOWA kata
 
-            foreach (int i in _tracskNums)
+            foreach (int i in _tracksNums)
             {
                 // Track 0 reads bytes 1 and 2, and track 3 reads bytes 7 and 8.
                 var idx = i * 2 + 1;

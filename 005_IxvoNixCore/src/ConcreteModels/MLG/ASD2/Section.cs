@@ -18,7 +18,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ASD2
         private int warningVoltageOverThreshold;
         private int delayWarningVoltageUnderThreshold;
         private int delayWarningVoltageOverThreshold;
-        private int alarmgVoltageUnderThreshold;
+        private int alarmVoltageUnderThreshold;
         private int alarmVoltageOverThreshold;
         private int delayAlarmVoltageUnderThreshold;
         private int delayAlarmVoltageOverThreshold;
@@ -34,7 +34,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ASD2
         public int WarningVoltageOverThreshold { get { return warningVoltageOverThreshold; } set { SetProperty(ref warningVoltageOverThreshold, value); } }
         public int DelayWarningVoltageUnderThreshold { get { return delayWarningVoltageUnderThreshold; } set { SetProperty(ref delayWarningVoltageUnderThreshold, value); } }
         public int DelayWarningVoltageOverThreshold { get { return delayWarningVoltageOverThreshold; } set { SetProperty(ref delayWarningVoltageOverThreshold, value); } }
-        public int AlarmVoltageUnderThreshold { get { return alarmgVoltageUnderThreshold; } set { SetProperty(ref alarmgVoltageUnderThreshold, value); } }
+        public int AlarmVoltageUnderThreshold { get { return alarmVoltageUnderThreshold; } set { SetProperty(ref alarmVoltageUnderThreshold, value); } }
         public int AlarmVoltageOverThreshold { get { return alarmVoltageOverThreshold; } set { SetProperty(ref alarmVoltageOverThreshold, value); } }
         public int DelayAlarmVoltageUnderThreshold { get { return delayAlarmVoltageUnderThreshold; } set { SetProperty(ref delayAlarmVoltageUnderThreshold, value); } }
         public int DelayAlarmVoltageOverThreshold { get { return delayAlarmVoltageOverThreshold; } set { SetProperty(ref delayAlarmVoltageOverThreshold, value); } }

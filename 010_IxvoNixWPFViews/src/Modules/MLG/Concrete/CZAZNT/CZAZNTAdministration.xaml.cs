@@ -7,7 +7,7 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT
 {
     public partial class CZAZNTAdministration : UserControl
     {
-        private readonly Regex _allowedCharactesRegex = new Regex("^\\d*", RegexOptions.Compiled);
+        private readonly Regex _allowedCharactersRegex = new Regex("^\\d*", RegexOptions.Compiled);
 
         public CZAZNTAdministration()
         {
@@ -22,7 +22,7 @@ namespace IxvoNix.WPF.Views.Modules.MLG.Concrete.CZAZNT
         {
             TextBox textBox = sender as TextBox;
             // For "a" the match is "", which differs from the input, so the input is marked handled.
-            e.Handled = _allowedCharactesRegex.Match(e.Text).Value != e.Text;
+            e.Handled = _allowedCharactersRegex.Match(e.Text).Value != e.Text;
         }
     }
 }
