@@ -20,8 +20,6 @@ namespace IxvoNix.WPF.Common
         public static readonly DependencyProperty DisplayTypeProperty =
     DependencyProperty.RegisterAttached("DisplayType", typeof(bool), typeof(MemoryDisplayConverter), new UIPropertyMetadata(false));
 
-        private static bool displayType = false;
-
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             
