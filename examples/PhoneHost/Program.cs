@@ -11,7 +11,7 @@ namespace IXVONIX.PhoneHost
     /// <summary>
     /// Usage: IXVONIX_WEBSERVICES_URL=http://127.0.0.1:5080/ dotnet run --project examples/PhoneHost
     /// (unset, the app calls its services where the code says). Sets up the stand-in platform
-    /// (Forms.Init's part), registers 002's implementations, installs the package's id and version,
+    /// (Forms.Init's part), registers IXVONIX.Droid's implementations, installs the package's id and version,
     /// creates IXVONIX.App and prints each page it opens and each dialog it shows (answered with the
     /// dialog's cancel button), until the start, with its master-list sync, is over. The app's
     /// database is IXVONIX.db3 in the device's data folder: $XDG_DATA_HOME, else ~/.local/share.

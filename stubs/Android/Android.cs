@@ -1,4 +1,4 @@
-// Stand-in for the Android API (Mono.Android): the members 002_IXVONIXDroid calls, done on the host that runs the phone app.
+// Stand-in for the Android API (Mono.Android): the members IXVONIX.Droid calls, done on the host that runs the phone app.
 namespace Android.OS
 {
     /// <summary>The app's process: on the host it is this process, so killing it ends the app as on a device.</summary>
@@ -23,7 +23,7 @@ namespace Android.Runtime
     {
         /// <summary>
         /// On a device this brings the resource ids of referenced Android libraries in line with the
-        /// app's. The host compiles no Android resources (no aapt), so the ids written in 002's
+        /// app's. The host compiles no Android resources (no aapt), so the ids written in IXVONIX.Droid's
         /// Resource partials stand as generated and there is nothing to update.
         /// </summary>
         public static void UpdateIdValues()

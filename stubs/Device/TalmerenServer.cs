@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 namespace IxvoNix.DeviceStub
 {
     /// <summary>
-    /// TALMEREN over TCP, shaped for 004 TALMERENProtocol (ParseIn reads byte by byte, so a reply
+    /// TALMEREN over TCP, shaped for IxvoNix.Connect TALMERENProtocol (ParseIn reads byte by byte, so a reply
     /// may arrive in any number of pieces). A frame is 0x68 L L 0x68, L payload bytes, the payload
     /// byte sum mod 256, 0x16. Payload: deviceType, address, field, command, commandNumber,
     /// special, data. A reply echoes those six bytes and carries the data worked out from

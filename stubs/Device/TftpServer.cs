@@ -9,7 +9,7 @@ using System.Threading;
 namespace IxvoNix.DeviceStub
 {
     /// <summary>
-    /// TFTP server shaped for the TALMEREN.Tftp client (011_TALMERENTftp):
+    /// TFTP server shaped for the TALMEREN.Tftp client (TALMEREN.Tftp):
     /// - every reply goes out from the port the request came to (the client uses UdpClient.Connect
     ///   and would drop replies from a fresh transfer port), so there is one transfer at a time;
     ///   a new RRQ/WRQ replaces an unfinished one;

@@ -17,7 +17,7 @@ using Xunit;
 namespace IXVONIX.Tests
 {
     /// <summary>
-    /// The device the tests drive: the stand-in platform with 002's implementations, the app's
+    /// The device the tests drive: the stand-in platform with IXVONIX.Droid's implementations, the app's
     /// services at stubs/WebServices (IXVONIX_WEBSERVICES_URL, where it stores posts:
     /// IXVONIX_WEBSERVICES_STORE; README's defaults otherwise), and the user's taps.
     /// </summary>
