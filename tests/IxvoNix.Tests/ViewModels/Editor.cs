@@ -39,7 +39,14 @@ namespace IxvoNix.Tests.ViewModels
             return condition();
         }
 
-        public static Task<(EditorViewModel editor, ModuleBaseViewModel device)> OpenArntAsync() => OpenAsync(DeviceImages.ViewModelsArnt());
+        public static async Task<(EditorViewModel editor, ModuleBaseViewModel device)> OpenArntAsync()
+        {
+            var opened = await OpenAsync(DeviceImages.ViewModelsArnt());
+            // The fetch takes the device first and its modules after it, as ConfigurationIOViewModel
+            // does; the ARN-T's modules all answer, so its fetch ends with each of them in sync.
+            Assert.True(await WaitFor(() => opened.device.ConfObj.Children.All(module => module.State == DEVICE_STATE.IN_SYNC)));
+            return opened;
+        }
 
         public static EditorViewModel Create()
         {
