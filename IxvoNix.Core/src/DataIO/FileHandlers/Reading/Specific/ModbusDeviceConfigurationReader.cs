@@ -228,7 +228,10 @@ namespace IxvoNix.Core.DataIO.FileHandlers.Reading.Specific
 			foreach (ConfigurationObject module in deviceConfigurationInfo.Children.Select(x => this.ExtractConfigurationObjectFromInfo(x, parentDevice: device)).ToArray())
 				device.AddChild(module);
 
-			TranslateAllBasises(device);
+			if (!TranslateAllBasises(device))
+			{
+				return null;
+			}
 			return device;
 		}
 
