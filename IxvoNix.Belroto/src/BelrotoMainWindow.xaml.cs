@@ -193,7 +193,7 @@ namespace IxvoNix.Belroto
             {
                 if (LeftLine?.IsSelected == true)
                 {
-                    var plotModel = SinusPlots.Items.OfType<OxyPlot.PlotModel>().FirstOrDefault() ?? SquarePlots.Items.OfType<OxyPlot.PlotModel>().FirstOrDefault();            
+                    var plotModel = FirstPlotModel();
                     double XOrign = LeftLine.GetPosition();
                     var offset = PlotModelExtension.GetXInterval(plotModel);
                     var newPos = XOrign - offset;
@@ -209,7 +209,7 @@ namespace IxvoNix.Belroto
 
                 if (RightLine?.IsSelected == true)
                 {
-                    var plotModel = SinusPlots.Items.OfType<OxyPlot.PlotModel>().FirstOrDefault() ?? SquarePlots.Items.OfType<OxyPlot.PlotModel>().FirstOrDefault();
+                    var plotModel = FirstPlotModel();
                     double XOrign = RightLine.GetPosition();
                     // The right cursor may not step past the left cursor, or past the left margin
                     // when there is none.
@@ -230,7 +230,7 @@ namespace IxvoNix.Belroto
             {
                 if (LeftLine?.IsSelected == true)
                 {
-                    var plotModel = SinusPlots.Items.OfType<OxyPlot.PlotModel>().FirstOrDefault() ?? SquarePlots.Items.OfType<OxyPlot.PlotModel>().FirstOrDefault();
+                    var plotModel = FirstPlotModel();
                     double XOrign = LeftLine.GetPosition();
                     // The left cursor may not step past the right cursor, or past the right margin
                     // when there is none.
@@ -248,7 +248,7 @@ namespace IxvoNix.Belroto
 
                 if (RightLine?.IsSelected == true)
                 {
-                    var plotModel = SinusPlots.Items.OfType<OxyPlot.PlotModel>().FirstOrDefault() ?? SquarePlots.Items.OfType<OxyPlot.PlotModel>().FirstOrDefault();
+                    var plotModel = FirstPlotModel();
                     double XOrign = RightLine.GetPosition();
                     var offset = PlotModelExtension.GetXInterval(plotModel);
                     var newPos = XOrign + offset;
@@ -406,6 +406,14 @@ namespace IxvoNix.Belroto
         /// chart. The time is from the first sample, or right minus left cursor in the Alt view;
         /// uses the first analogue chart, else the first on/off chart.
         /// </summary>
+        /// <summary>
+        /// The first sine chart, or the first square chart when there is no sine chart.
+        /// </summary>
+        private OxyPlot.PlotModel FirstPlotModel()
+        {
+            return SinusPlots.Items.OfType<OxyPlot.PlotModel>().FirstOrDefault() ?? SquarePlots.Items.OfType<OxyPlot.PlotModel>().FirstOrDefault();
+        }
+
         private DataLine ConstructDataLine(double XPos, bool IsLeft)
         {
             var dataLine = new DataLine
@@ -423,7 +431,7 @@ namespace IxvoNix.Belroto
             {
                 if (!IsLeft)
                 {
-                    var plotModel = SinusPlots.Items.OfType<OxyPlot.PlotModel>().FirstOrDefault() ?? SquarePlots.Items.OfType<OxyPlot.PlotModel>().FirstOrDefault();
+                    var plotModel = FirstPlotModel();
 
                     var (_, _, rightXValue, _) = plotModel.GetNearestPoint(XPos);
                     // In the Alt view the left cursor must already exist; the KeyDown guard
@@ -436,7 +444,7 @@ namespace IxvoNix.Belroto
             }
             else
             {
-                var plotModel = SinusPlots.Items.OfType<OxyPlot.PlotModel>().FirstOrDefault() ?? SquarePlots.Items.OfType<OxyPlot.PlotModel>().FirstOrDefault();
+                var plotModel = FirstPlotModel();
 
                 var (_, _, XValue, _) = plotModel.GetNearestPoint(XPos);
                 var xStart = plotModel.GetXStartValue();
