@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Text;
 
 namespace Common.Library
 {
@@ -92,6 +93,18 @@ namespace Common.Library
             }
 
             return fallbacks.FirstOrDefault(x => !string.IsNullOrWhiteSpace(x)) ?? fallbacks.LastOrDefault();
+        }
+
+        /// <summary>
+        /// How many leading characters of text, at most maxBytes of them, fit in maxBytes bytes
+        /// of UTF-8: "żółw" with 4 gives 2, as ż and ó take two bytes each.
+        /// </summary>
+        public static int CountCharactersFittingUtf8(string text, int maxBytes)
+        {
+            int count = Math.Min(text.Length, maxBytes);
+            while (Encoding.UTF8.GetByteCount(text.Substring(0, count)) > maxBytes)
+                count--;
+            return count;
         }
 
         /// <summary>

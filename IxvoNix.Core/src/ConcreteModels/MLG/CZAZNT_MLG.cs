@@ -868,10 +868,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG
 			{
 				byte[] buffer = new byte[BYTES_PER_MODULE_NAME];
 				string name = ModulesNames[i].Prop ?? string.Empty;
-				int nameLength = MathUtils.LimitToRange(name.Length, 0, BYTES_PER_MODULE_NAME - 1);
-				while (Encoding.UTF8.GetByteCount(name.Substring(0, nameLength)) > BYTES_PER_MODULE_NAME - 1)
-					nameLength--;
-				Encoding.UTF8.GetBytes(name, 0, nameLength,
+				Encoding.UTF8.GetBytes(name, 0, StringUtils.CountCharactersFittingUtf8(name, BYTES_PER_MODULE_NAME - 1),
 					buffer, 0);
 				var output = ModbusUtils.ReverseByPairs(buffer);
 				for (int j = i * BYTES_PER_MODULE_NAME; j < (i + 1) * BYTES_PER_MODULE_NAME; j++)

@@ -663,12 +663,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.AWZ
             // Only the first 16 characters are encoded, capped to the 16-byte field. When
             // characters take more than one UTF-8 byte, fewer characters are encoded so the
             // result fits the buffer.
-            int charCount = MathUtils.LimitToRange(Header.Length, 0, temp.Length);
-
-            while (Encoding.UTF8.GetByteCount(Header.Substring(0, charCount)) > temp.Length)
-                charCount--;
-
-            Encoding.UTF8.GetBytes(Header, 0, charCount, temp, 0);
+            Encoding.UTF8.GetBytes(Header, 0, StringUtils.CountCharactersFittingUtf8(Header, temp.Length), temp, 0);
 
             Array.Copy(temp, 0, collection[collection.Count - 1], 1, 16);
 
