@@ -157,8 +157,8 @@ namespace IxvoNix.Belroto
             Recordings = new List<Recording>();
 
             // DisplayData runs on the thread pool, so the command returns at once and plots are
-            // added or removed later.
-            DisplayDataCommand = new ParameterizedRelayCommand<DataSet>((set) => { Task.Run(() => DisplayData(set)); });
+            // added or removed later, one set at a time.
+            DisplayDataCommand = new ParameterizedRelayCommand<DataSet>((set) => { Task.Run(() => { lock (_displayLock) DisplayData(set); }); });
             ChangeSelectedCommand = new ParameterizedRelayCommand<DataSet>(ChangeSelected);
             ChangeColorCommand = new ParameterizedRelayCommand<DataSet>(ChangeColor);
             LoadDataFromFileCommand = new AsyncRelayCommand(LoadDataFromFile);
@@ -285,10 +285,11 @@ namespace IxvoNix.Belroto
         }
 
         private List<(DataSet set, PlotModel model)> DisplayedSets;
+        private readonly object _displayLock = new object();
 
         private bool AddToDisplay(DataSet set, PlotModel model)
         {
-            // The pair is recorded before the limit check.
+            // The pair is recorded before the limit check and dropped again when no plot is shown.
             DisplayedSets.Add((set, model));
             if (set.Parent.Type == DATA_TYPE.ANALOG
                 && SinusPlots.Count < MAX_ANALOG_PLOTS)
@@ -305,6 +306,7 @@ namespace IxvoNix.Belroto
                 return true;
             }
 
+            DisplayedSets.Remove((set, model));
             return false;
         }
 

@@ -13,6 +13,7 @@ namespace IxvoNix.Core.DataIO
                 JsonSerializerSettings settings = new JsonSerializerSettings()
                 {
                     TypeNameHandling = TypeNameHandling.All,
+                    SerializationBinder = new FileHandlers.ProgramTypesBinder(),
                     ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
                     PreserveReferencesHandling = PreserveReferencesHandling.All,
                     Formatting = Formatting.Indented,

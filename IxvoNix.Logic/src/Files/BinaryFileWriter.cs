@@ -64,7 +64,8 @@ namespace IxvoNix.Logic.Files
             // Type and code keep 6 bits, but bit 6 is then overwritten by a flag, so values above
             // 63 do not survive.
             instructionBuffer[0] |= (byte)(instruction.Code & 0x3F);
-            BitUtils.ToggleBit(ref instructionBuffer[0], 7, instruction.Negated);
+            // The reader takes bit 7 as TrueOnly for codes 18 to 21, so either flag sets it.
+            BitUtils.ToggleBit(ref instructionBuffer[0], 7, instruction.Negated || instruction.TrueOnly);
             BitUtils.ToggleBit(ref instructionBuffer[0], 6, instruction.Bracket);
 
             instructionBuffer[1] |= (byte)(instruction.Type & 0x3F);

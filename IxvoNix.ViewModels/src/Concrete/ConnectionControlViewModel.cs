@@ -29,8 +29,9 @@ namespace IxvoNix.ViewModels.Concrete
         public event EventHandler<ResolverModuleInfo[]> ConfigurationIncompatibleError = delegate { };
 
         /// <summary>
-        /// Set only while a connection change is in progress, and always cleared in the finally
-        /// block. While it is null, a successful connect is treated as a new device.
+        /// Set only while a connection change is in progress; cleared in the finally block, and
+        /// when a new device is connected instead. While it is null, a successful connect is
+        /// treated as a new device.
         /// </summary>
         private ModuleBaseViewModel _connectionChangeTarget = null;
 
@@ -41,6 +42,7 @@ namespace IxvoNix.ViewModels.Concrete
 
         public void ConnectWith (DeviceConnection deviceConnectionFromLastConnections)
         {
+            _connectionChangeTarget = null;
             // Runs on a thread-pool thread, and its result and exceptions are not observed.
             Task.Run (async () => await HandleNewConnectionCreated (deviceConnectionFromLastConnections));
         }
@@ -58,6 +60,7 @@ namespace IxvoNix.ViewModels.Concrete
 
         private void CreateConnection ()
         {
+            _connectionChangeTarget = null;
             ConnectionProviderViewModel connectionProvider = new ConnectionProviderViewModel (HandleNewConnectionCreated);
             ChangeViewModelRequest (this, connectionProvider);
         }

@@ -137,6 +137,7 @@ namespace IxvoNix.Tests.Belroto
             Assert.Equal(3200, recordings[1].AnalogChannels[3].RawValues[32768 - 25599]);
             Assert.Equal(3199, recordings[1].AnalogChannels[3].RawValues[32768 - 25600]);
             Assert.Equal(start.AddSeconds(61), recordings[1].TriggerTime);
+            Assert.All(recordings[1].AnalogChannels, c => Assert.Equal(0.0, c.Offset));
 
             Assert.True(await new CZAZSZFileStrategy().SaveToFile(recordings[1], Path.Combine(_dir, "card.CFG"), _ => { }));
             Assert.Equal("08,08A,00D", File.ReadAllLines(Path.Combine(_dir, "card.CFG"))[1]);
@@ -179,6 +180,25 @@ namespace IxvoNix.Tests.Belroto
             viewModel.SelectedRecording = recording;
             Assert.Empty(viewModel.SquarePlots);
             Assert.False(digital.IsDisplayed);
+        }
+
+        [Fact]
+        public async Task SetRefusedAtThePlotLimitIsShownOnceAPlotIsHidden()
+        {
+            var recordings = await new CZAZSZGeneratorStrategy().GenerateData();
+            var viewModel = new BelrotoViewModel { Recordings = recordings };
+            foreach (var set in recordings[0].AnalogChannels)
+                await Toggle(viewModel, set);
+            var ninth = recordings[1].AnalogChannels[0];
+
+            await Toggle(viewModel, ninth);
+            Assert.Equal(8, viewModel.SinusPlots.Count);
+            Assert.False(ninth.IsDisplayed);
+
+            await Toggle(viewModel, recordings[0].AnalogChannels[0]);
+            await Toggle(viewModel, ninth);
+            Assert.True(ninth.IsDisplayed);
+            Assert.Equal(8, viewModel.SinusPlots.Count);
         }
 
         /// <summary>

@@ -13,6 +13,8 @@ using IxvoNix.ViewModels.Concrete.Modules.MLG;
 using IxvoNix.ViewModels.Concrete.Modules.MWE;
 using IxvoNix.ViewModels.Concrete.Service;
 using IxvoNix.ViewModels.Events.Controllers;
+using IxvoNix.ViewModels.Events.EventReports;
+using IxvoNix.ViewModels.Events.Filters;
 using IxvoNix.ViewModels.Recorders.Controllers;
 using Xunit;
 
@@ -50,6 +52,11 @@ namespace IxvoNix.Tests.ViewModels
             Assert.True(await Editor.WaitFor(() => events.Events.Count == 3));
             await events.SaveEventsToFile(path);
             Assert.Equal(3, File.ReadLines(path).Count(line => line.Length > 0) - 1);
+
+            // The image's events carry Inf 0x42, 0x0C and 0x0D.
+            ((TALMERENEventsFilter)events.Filter).Inf = "12";
+            events.FilterEventsCommand.Execute(null);
+            Assert.Equal(12, Assert.IsType<TALMERENEventReport>(Assert.Single(events.Events)).Inf);
 
             events.ResetEventsCountersCommand.Execute(null);
             await events.ReadServiceCountersCommand.ExecuteAsync();

@@ -64,6 +64,18 @@ namespace IxvoNix.Tests.ViewModels
         }
 
         [Fact]
+        public async Task DeviceOpenedAfterAnAbandonedConnectionChangeIsANewDevice()
+        {
+            var (editor, device) = await Editor.OpenArntAsync();
+            editor.ConnectionControlViewModel.ChangeConnectionCommand.Execute(device);
+            Assert.IsType<ConnectionProviderViewModel>(editor.NavigationViewModel.SelectedViewModel);
+
+            // The user leaves the connection window and opens a device from the recent list.
+            editor.HandleConfigurationOpenRequest(DeviceImages.ViewModelsArnt());
+            Assert.True(await Editor.WaitFor(() => editor.ConfigurationExplorerViewModel.CurrentConfigurations.Count == 2));
+        }
+
+        [Fact]
         public async Task SelectedCzazntStaysInSync()
         {
             var (_, device) = await Editor.OpenAsync(DeviceImages.Czaznt(), 30000);

@@ -185,7 +185,7 @@ namespace IxvoNix.Belroto.Strategies.CZAZSZ
                         CicuitComponent = string.Empty,
                         Unit = CZAZSZ_ANALOG_DATA_UNIT,
                         Multiplier = CZAZSZ_MULTIPLIER,
-                        Offset = 1.0,
+                        Offset = CZAZSZ_OFFSET,
                         Skew = TimeSpan.Zero,
                         Min = translatedData.Min(),
                         Max = translatedData.Max(),

@@ -6,8 +6,8 @@ using System.Linq;
 namespace IxvoNix.Core.ConcreteModels.MLG
 {
     /// <summary>
-    /// The first instance is stored in the static instance field; later constructions return early
-    /// and never open a connection, so their calls throw NullReferenceException.
+    /// The first instance is stored in the static instance field and creates the database file;
+    /// later constructions only get their own connection to it.
     /// </summary>
     public class LogicPointDatabaseConnection
     {
@@ -21,11 +21,11 @@ namespace IxvoNix.Core.ConcreteModels.MLG
 
         public LogicPointDatabaseConnection()
         {
+            connection = new SQLiteConnection(@DBpath);
             if (instance != null) return;
             instance = this;
 
             DatabaseFile.CreateFromSql(DBpath);
-            connection = new SQLiteConnection(@DBpath);
         }
 
         public List<LogicPointDefinition> RequestLogicPointList(string tableName)

@@ -87,27 +87,33 @@ namespace IxvoNix.ViewModels.Buffers.Components
 				return null;
 			}
 
-			// Ask numbers go from 0 to Asks - 1; the byte counter limits Asks to 255.
-			for (byte i = 0; i < Asks; i++)
+			// A cancelled poll ends here too, so IsObserving never outlasts the poll.
+			try
 			{
-				ct.ThrowIfCancellationRequested();
-
-				var recivedData = await
-					ConfObj.Connection.ExchangeReadAsync(ConstructAsk(i), REQUEST_TYPE.READ, ct, 3);
-
-				// One failed exchange abandons the whole poll, so the states are never half
-				// updated.
-				if (recivedData == null)
+				// Ask numbers go from 0 to Asks - 1; the byte counter limits Asks to 255.
+				for (byte i = 0; i < Asks; i++)
 				{
-					_isObserving = false;
-					return null;
-				}
+					ct.ThrowIfCancellationRequested();
 
-				// Only part of each reply is kept, taken with fixed arguments 7 and 21.
-				buffer.Add(TALMERENUtils.GetActualData(recivedData, 7, 21));
+					var recivedData = await
+						ConfObj.Connection.ExchangeReadAsync(ConstructAsk(i), REQUEST_TYPE.READ, ct, 3);
+
+					// One failed exchange abandons the whole poll, so the states are never half
+					// updated.
+					if (recivedData == null)
+					{
+						return null;
+					}
+
+					// Only part of each reply is kept, taken with fixed arguments 7 and 21.
+					buffer.Add(TALMERENUtils.GetActualData(recivedData, 7, 21));
+				}
+			}
+			finally
+			{
+				_isObserving = false;
 			}
 
-			_isObserving = false;
 			return buffer;
 		}
 

@@ -103,8 +103,7 @@ namespace IxvoNix.ViewModels.Events.Filters
             IEnumerable<byte> infs = GetCodes(Inf);
             if (infs.Count() > 0)
             {
-                // The Inf text is compared with the report's Code, not its Inf.
-                talmerenReports = talmerenReports.Where(x => infs.Any(z => z == x.Code));
+                talmerenReports = talmerenReports.Where(x => infs.Any(z => z == x.Inf));
             }
 
             IEnumerable<byte> idents = GetIdents(ModuleIdent);

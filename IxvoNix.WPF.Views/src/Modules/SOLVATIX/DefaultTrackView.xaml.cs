@@ -115,9 +115,10 @@ namespace IxvoNix.WPF.Views.Modules.SOLVATIX
         private void PowerVanishClick(object sender, RoutedEventArgs e)
         {
             Track track = concreteViewModel.RepresentedTrack;
-            // Existing duplications are always cleared first, so each click rebuilds the presets
-            // from the current pair of checkboxes. Unchecking both leaves none.
+            // Existing duplications, table and logic-point, are always cleared first, so each click
+            // rebuilds the presets from the current pair of checkboxes. Unchecking both leaves none.
             track.TrackSignalDuplications.Clear();
+            track.LogicalPointDuplications.Clear();
             if (WorkWithTableOfDuplicationRadioButton.IsChecked == true)
             {
                 var duplicationManager = new DuplicationViewModel(track);

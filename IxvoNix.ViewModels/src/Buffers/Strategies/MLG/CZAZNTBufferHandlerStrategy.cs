@@ -283,9 +283,8 @@ namespace IxvoNix.ViewModels.Buffers.Strategies.MLG
                 viewModel.BuffersDisplayViewModel.SafetyMalfunction = safetyMalfunctionStatus.Value;
             }
 
-            // This unconditionally overwrites SafetyMalfunction with the non-inverted bit,
-            // whatever the block above assigned.
-            viewModel.BuffersDisplayViewModel.SafetyMalfunction = BitUtils.IsBitSet(automaticsStatuses, 63);
+            // Set also when no bit-63 entry is listed, inverted like that entry.
+            viewModel.BuffersDisplayViewModel.SafetyMalfunction = !BitUtils.IsBitSet(automaticsStatuses, 63);
         }
 
         private void HandleStructuresStatusesData(List<byte[]> data, CZAZNTViewModel viewModel)

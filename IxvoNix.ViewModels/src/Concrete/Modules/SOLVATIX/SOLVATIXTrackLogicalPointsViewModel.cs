@@ -39,8 +39,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.SOLVATIX
             get { return header; }
             set
             {
-                // Setting the header also refreshes the search, so switching tracks recomputes the
-                // addable definitions for the new track.
+                // Setting the header also refreshes the search.
                 SetProperty(ref header, value);
                 SearchForLogicPointWithText();
             }
@@ -124,6 +123,7 @@ namespace IxvoNix.ViewModels.Concrete.Modules.SOLVATIX
             GroupHeader = manager.Name;
             CurrentDuplications = manager.LogicalPointDuplications;
             MatchDefinitionsInList(CurrentDuplications);
+            RefreshSearchResults();
         }
 
         private void MatchDefinitionsInList(IEnumerable<LogicalPointDuplication> pointDuplications)

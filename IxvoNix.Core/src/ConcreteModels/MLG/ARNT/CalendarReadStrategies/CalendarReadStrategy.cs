@@ -213,7 +213,7 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarReadStrategies
 
                     ct.ThrowIfCancellationRequested();
                     //zapis konfiguracji
-                    var request = obj.Connection.CreateFrame(null, IxvoNix.Connect.ORDERTYPE.CONFIG_WRITE_ORDER, (byte)halfPage.pageNum);
+                    var request = obj.Connection.CreateFrame(halfPage.Data, IxvoNix.Connect.ORDERTYPE.CONFIG_WRITE_ORDER, (byte)halfPage.PageNum);
 
                     byte[] response = obj.Connection.Exchange(request, IxvoNix.Connect.REQUESTTYPE.ORDER);
 

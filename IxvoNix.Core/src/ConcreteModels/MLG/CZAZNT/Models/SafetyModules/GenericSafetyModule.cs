@@ -132,7 +132,10 @@ namespace IxvoNix.Core.ConcreteModels.MLG.CZAZNT.Models.SafetyModules
                 NumberOfEnergizedPhases = this.NumberOfEnergizedPhases,
                 ProfileOne = this.ProfileOne,
                 ProfileTwo = this.ProfileTwo,
-                Estimate = this.Estimate
+                Estimate = this.Estimate,
+                IsUserVisible = this.IsUserVisible,
+                IsEnabled = this.IsEnabled,
+                ActionType = this.ActionType
             };
             
             for (int i = 0; i < this.ParametersValues.Count; i++)
