@@ -93,12 +93,12 @@ namespace IxvoNix.Logic
 
         bool CanWriteProgramToDevice()
         {
-            return CanConnectWithPlc() && !_writePlcProgramOperationInProgress;
+            return !_writePlcProgramOperationInProgress;
         }
 
         bool CanReadProgramFromDevice()
         {
-            return CanConnectWithPlc() && !_readPlcProgramOperationInProgress;
+            return !_readPlcProgramOperationInProgress;
         }
 
         (EditorType, LogicEditorViewModelBase) ResolvePlcLogicEditor(System.Collections.Generic.Dictionary<EditorType, LogicEditorViewModelBase> editors)
@@ -118,7 +118,7 @@ namespace IxvoNix.Logic
         }
 
         /// <summary>
-        /// This is also the command's can-execute check, so each query refreshes
+        /// Each device command checks this when the user starts it, so each start refreshes
         /// IsConnectedWithDevice and shows the no-connection dialog when disconnected.
         /// </summary>
         bool CanConnectWithPlc()
@@ -150,6 +150,7 @@ namespace IxvoNix.Logic
 
         async Task WriteToDeviceAsync()
         {
+            if (!CanConnectWithPlc()) return;
             await Task.Run(async () =>
             {
                 try
@@ -222,6 +223,7 @@ namespace IxvoNix.Logic
 
         async Task ReadFromDeviceAsync()
         {
+            if (!CanConnectWithPlc()) return;
             await Task.Run(async () =>
             {
                 try
@@ -309,6 +311,7 @@ namespace IxvoNix.Logic
 
         async Task ClearPlcProgramInDevice()
         {
+            if (!CanConnectWithPlc()) return;
             await Task.Run(async () =>
             {
                 try

@@ -2,6 +2,7 @@ using IxvoNix.Connect;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -13,6 +14,7 @@ namespace IxvoNix.Core.DataIO
         private static Queue<ConnectionTask> tasksQueue = new Queue<ConnectionTask>();
         
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static bool IsSlotAvailable()
         {
             var running = connectionTasks.Where(t => t.task.Status == TaskStatus.Running);
@@ -20,6 +22,7 @@ namespace IxvoNix.Core.DataIO
             return running.Count() <= 0 && queue.Count() <= 0;
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private static void StartConnectionTask()
         {
             if (tasksQueue.Count <= 0)
@@ -47,6 +50,7 @@ namespace IxvoNix.Core.DataIO
             });
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static void StartConnectionTask (Action action, CancellationTokenSource cts, TaskCreationOptions options, IConnectionMedium _medium)
         {
             if (_medium == null)
@@ -61,6 +65,7 @@ namespace IxvoNix.Core.DataIO
             task.task.Start();
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static void StartConnectionTask(Task t, CancellationTokenSource cts, IConnectionMedium _medium)
         {
             if (_medium == null)
@@ -76,6 +81,7 @@ namespace IxvoNix.Core.DataIO
             task.task.Start();
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static void StartConnectionTasks(List<Task> queue, CancellationTokenSource cts, IConnectionMedium _medium)
         {
             if (_medium == null)
@@ -94,6 +100,7 @@ namespace IxvoNix.Core.DataIO
             StartConnectionTask();
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static void CancelTasks()
         {
             connectionTasks.Select(t => t.medium).Distinct().ToList().ForEach(m =>
@@ -102,6 +109,7 @@ namespace IxvoNix.Core.DataIO
             });
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static void CancelTasks(IConnectionMedium _medium)
         {
             for (int i = connectionTasks.Count - 1; i >= 0; i--)

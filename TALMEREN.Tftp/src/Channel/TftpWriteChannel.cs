@@ -103,7 +103,7 @@ namespace TALMEREN.Tftp.Channel {
   private FileStream CreateInternalFileHandler(string filePath) {
    try {
     // FileShare.None keeps other handles off the file during the transfer.
-    return File.Open(filePath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
+    return File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.None);
    } catch (Exception e) {
     throw new TftpException("Could not create handle to input file", e);
    }

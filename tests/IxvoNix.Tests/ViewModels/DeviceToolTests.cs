@@ -50,8 +50,11 @@ namespace IxvoNix.Tests.ViewModels
 
             events.FetchAllEventsCommand.Execute(null);
             Assert.True(await Editor.WaitFor(() => events.Events.Count == 3));
+            // A description holding the separator stays one field of its row.
+            events.Events[0].Description = "a;b";
             await events.SaveEventsToFile(path);
             Assert.Equal(3, File.ReadLines(path).Count(line => line.Length > 0) - 1);
+            Assert.Contains(";\"a;b\";", File.ReadAllText(path));
 
             // The image's events carry Inf 0x42, 0x0C and 0x0D.
             ((TALMERENEventsFilter)events.Filter).Inf = "12";

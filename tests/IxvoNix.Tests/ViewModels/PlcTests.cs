@@ -60,6 +60,9 @@ namespace IxvoNix.Tests.ViewModels
             Settings.Load();
             // As MainWindow opens the logic configurator on the first configuration managing a PLC.
             var configurator = new LogicConfiguratorMainViewModel(plc);
+            // The menu queries its commands whenever it likes; with no device that opens no message
+            // box (none can open here), which is kept for the user's own click.
+            Assert.True(new LogicConfiguratorMainViewModel().ReadFromDeviceCommand.CanExecute(null));
 
             configurator.EditorType = EditorType.InstructionList;
             var list = (InstructionListEditorViewModel)configurator.CurrentEditor;

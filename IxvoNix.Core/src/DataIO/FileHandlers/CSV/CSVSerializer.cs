@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 
 namespace IxvoNix.Core.DataIO.FileHandlers.CSV
 {
@@ -66,9 +67,9 @@ namespace IxvoNix.Core.DataIO.FileHandlers.CSV
         {
             foreach (string serializedObject in serializedObjects)
             {
-                // Values are not quoted or escaped, so a string containing a semicolon splits into
-                // extra fields.
-                string[] serializedProperties = serializedObject.Split(SEPARATOR.ToCharArray());
+                // A quoted value keeps its semicolons: each field is a quoted value or runs to the
+                // next separator.
+                string[] serializedProperties = Regex.Matches(serializedObject, "(?<=^|;)(\"(?:[^\"]|\"\")*\"|[^;]*)").Cast<Match>().Select(m => m.Value).ToArray();
 
                 PropertyInfo[] properties = _orderedPropertiesToSerialize.Select(x => x.Prop).ToArray();
                 T obj = new T();
@@ -183,6 +184,9 @@ namespace IxvoNix.Core.DataIO.FileHandlers.CSV
 
         private string SerializeStringValue(string value)
         {
+            // A value holding the separator or a quote is quoted, with its quotes doubled.
+            if (value != null && (value.Contains(SEPARATOR) || value.Contains("\"")))
+                return "\"" + value.Replace("\"", "\"\"") + "\"";
             return value ?? "";
         }
 
@@ -193,6 +197,8 @@ namespace IxvoNix.Core.DataIO.FileHandlers.CSV
 
         private string DeserializeStringValue(string value)
         {
+            if (value.Length > 1 && value.StartsWith("\"") && value.EndsWith("\""))
+                return value.Substring(1, value.Length - 2).Replace("\"\"", "\"");
             return value;
         }
 

@@ -82,9 +82,9 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarReadStrategies
                 var coilMeasType = payloadList[i] >> 6 & 0x3;
                 byte tHigh = (byte)(payloadList[i] & 0x3F);
                 byte tLow = payloadList[i + 1];
-                // The two low bytes are read little-endian, so the 6-bit field is the low byte.
-                // For example, bytes 0x01 0x02 give 513.
-                ushort totalminutes = BitConverter.ToUInt16(new byte[]{tHigh, tLow}, 0);
+                // The 6-bit field is the high byte and the next byte the low one.
+                // For example, bytes 0x01 0x02 give 258.
+                ushort totalminutes = BitConverter.ToUInt16(new byte[]{tLow, tHigh}, 0);
                 // 8928 is 31 days × 288 five-minute spans.
                 if (totalminutes > 8928) {
                     Reporter.Log(this, Reporter.TYPE.ERROR, string.Format("Parser error total minutes was out of range : {0}", totalminutes), null);
@@ -149,9 +149,9 @@ namespace IxvoNix.Core.ConcreteModels.MLG.ARNT.CalendarReadStrategies
                 // TargetVoltage is divided by 100 and cut to a byte, so any remainder is dropped.
                 tempentry[2] = (byte)(calendarEntry.TargetVoltage / 100);
                 var ms = BitConverter.GetBytes(calendarEntry.TotalFiveMinutesSpans);
-                tempentry[1] = ms[1];
-                tempentry[0] = ms[0];
-                // The low 6 bits of the span count share byte 0 with the 2-bit coil type in the
+                tempentry[1] = ms[0];
+                tempentry[0] = ms[1];
+                // The high 6 bits of the span count share byte 0 with the 2-bit coil type in the
                 // top bits.
                 tempentry[0] &= 0x3F;
                 tempentry[0] |= (byte)((byte)calendarEntry.CoilMeasurementType << 6);
